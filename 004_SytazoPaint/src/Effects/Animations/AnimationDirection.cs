@@ -1,0 +1,7 @@
+namespace Sytazo.Paint.Effects.Animations
+{
+    public enum AnimationDirection
+    {
+        Horizontal, Vertical
+    }
+}

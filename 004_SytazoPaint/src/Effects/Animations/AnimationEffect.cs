@@ -1,0 +1,7 @@
+namespace Sytazo.Paint.Effects.Animations
+{
+    public enum AnimationEffect
+    {
+        In, Out
+    }
+}

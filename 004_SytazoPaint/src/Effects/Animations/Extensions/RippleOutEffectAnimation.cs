@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace Sytazo.Paint.Effects.Animations.Extensions
+{
+    public class RippleOutEffectAnimation : RippleEffectAnimation
+    {
+        internal RippleOutEffectAnimation() { }
+        public RippleOutEffectAnimation(UIElement owner) : base(owner) { }
+    }
+}

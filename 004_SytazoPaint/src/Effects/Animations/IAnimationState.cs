@@ -1,0 +1,8 @@
+namespace Sytazo.Paint.Effects.Animations
+{
+    public interface IAnimationState
+    {
+        void BackToPreparingState();
+        void GoToPlayedState();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint.Effects.Particles
+{
+    public enum CircleType
+    {
+        Ring,
+        RadialSpread,
+        CentralInward
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows.Media.Effects;
+using Microsoft.Expression.Media.Effects;
+
+namespace Sytazo.Paint.Effects.Shaders.Transition
+{
+    public class WaterTransitionEffect : CloudyTransitionEffect
+    {
+        #region Constructors
+
+        public WaterTransitionEffect()
+        {
+            var shader = new PixelShader { UriSource = Global.MakePackUri("Effects/Shaders/Resources/ShaderSource/WaterTransitionEffect.ps") };
+            PixelShader = shader;
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Provides the TransitionEffect used when a copy is requested.
+        /// </summary>
+        /// <returns>Returns this TransitionEffect.</returns>
+        protected override TransitionEffect DeepCopy()
+        {
+            return this;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,5 @@
+namespace Sytazo.Paint
+{
+    public delegate void ElementGroupChangedEventHandler(object sender, ElementGroupChangedEventArgs e);
+    public delegate void ElementGroupChangedRoutedEventHandler(object sender, ElementGroupChangedRoutedEventArgs e);
+}

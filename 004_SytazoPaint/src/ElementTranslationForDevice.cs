@@ -1,0 +1,6 @@
+namespace Sytazo.Paint
+{
+    internal class ElementTranslationForDevice
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sytazo.Paint
+{
+    public interface IAdvancedTransformSensitive
+    {
+        void TransformDelta(TransformRoutedEventArgs args);
+    }
+}

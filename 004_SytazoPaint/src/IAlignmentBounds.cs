@@ -1,0 +1,8 @@
+using System.Windows;
+namespace Sytazo.Paint
+{
+    public interface IAlignmentBounds
+    {
+        Rect GetAlignmentBounds();
+    }
+}

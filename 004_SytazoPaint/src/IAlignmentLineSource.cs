@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Sytazo.Paint
+{
+    public interface IAlignmentLineSource
+    {
+        IEnumerable<AlignmentLine> GetAlignmentLines(AlignerBase aligner);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace Sytazo.Paint
+{
+    public interface IAlignmentSelfAspectRatio
+    {
+        Size? SelfAspectRatio { get; }
+    }
+}

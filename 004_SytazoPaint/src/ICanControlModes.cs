@@ -1,0 +1,7 @@
+namespace Sytazo.Paint
+{
+    internal interface ICanControlModes
+    {
+        IModeController ModeController { get; set; }
+    }
+}

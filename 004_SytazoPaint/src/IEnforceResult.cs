@@ -1,0 +1,11 @@
+using System;
+using System.Diagnostics;
+
+namespace Sytazo.Paint
+{
+    public interface IEnforceResult
+    {
+        [DebuggerStepThrough]
+        void OtherwiseThrow(Exception exception);
+    }
+}

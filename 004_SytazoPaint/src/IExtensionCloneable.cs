@@ -1,0 +1,7 @@
+namespace Sytazo.Paint
+{
+    public interface IExtensionCloneable
+    {
+        void OnCloned(int seed);
+    }
+}

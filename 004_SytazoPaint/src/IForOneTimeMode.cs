@@ -1,0 +1,7 @@
+namespace Sytazo.Paint
+{
+    public interface IForOneTimeMode
+    {
+        IOneTimeMode OneTimeMode { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint
+{
+    internal interface IModeController
+    {
+        Mode CurrentMode { get; set; }
+        void SwitchOn();
+        void SwitchOff();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sytazo.Paint
+{
+    public interface IModeHoverOperation :IModeOperation
+    {
+        void OnHover(ModeInputEventArgs e);
+    }
+}

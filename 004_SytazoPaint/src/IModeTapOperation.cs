@@ -1,0 +1,7 @@
+namespace Sytazo.Paint
+{
+    public interface IModeTapOperation : IModeOperation
+    {
+        void OnTap(ModeInputEventArgs e);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint
+{
+    public interface IOneTimeMode
+    {
+        bool IsActive { get; }
+        bool AutoSwitchOff { get; set; }
+        void EndOneTimeMode();
+    }
+}

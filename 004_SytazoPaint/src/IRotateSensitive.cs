@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Sytazo.Paint
+{
+    public interface IRotateSensitive
+    {
+        List<double> GetSensitiveAngles();
+        AlignResult GetAlignResult(double angle);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows.Media.Imaging;
+
+namespace Sytazo.Paint
+{
+    public interface IThumbnailOperator
+    {
+        BitmapSource Create();
+        BitmapSource Update();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Sytazo.Paint.Images
+{
+    public interface IMultiFrameImage
+    {
+        void Play();
+        void Stop();
+    }
+}

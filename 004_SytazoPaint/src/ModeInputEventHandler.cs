@@ -1,0 +1,4 @@
+namespace Sytazo.Paint
+{
+    public delegate void ModeInputEventHandler(object sender, ModeInputEventArgs e);
+}

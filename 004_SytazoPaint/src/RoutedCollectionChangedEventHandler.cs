@@ -1,0 +1,4 @@
+namespace Sytazo.Paint
+{
+    public delegate void RoutedCollectionChangedEventHandler<T>(object sender, RoutedCollectionChangedEventArgs<T> e);
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint.Settings
+{
+    public enum ElementBehaviorOnManipulation
+    {
+        None,
+        ElementManipulation,
+        SlideManipulation
+    }
+}

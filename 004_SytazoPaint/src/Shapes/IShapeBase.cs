@@ -1,0 +1,7 @@
+namespace Sytazo.Paint.Shapes
+{
+    public interface IShapeBase
+    {
+        ShapeBase ShapeBase { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Sytazo.Paint.Table
+{
+    public enum CellPosition
+    {
+        None,
+        Top,
+        Bottom,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint.Table
+{
+    public interface ICellEventOperator
+    {
+        void AddListener();
+
+        void RemoveListener();
+    }
+}

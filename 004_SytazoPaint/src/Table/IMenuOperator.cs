@@ -1,0 +1,7 @@
+namespace Sytazo.Paint.Table
+{
+    internal interface IMenuOperator
+    {
+        void SetContextMenu();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint.Table
+{
+    public enum SortBehaviour
+    {
+        Asc,
+        Desc,
+        Src
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint
+{
+    public enum TransformProxyBehavior
+    {
+        None,
+        ProxyOnly,
+        ProxyWithBody
+    }
+}

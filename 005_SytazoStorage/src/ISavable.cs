@@ -1,0 +1,15 @@
+namespace Sytazo.Storage
+{
+    /// <summary>
+    /// 可储存的接口。
+    /// </summary>
+    /// <typeparam name="T"></typeparam>
+    public interface ISavable<T> : ISavable where T : SaveInfo
+    {
+        /// <summary>
+        /// Returns the current state for saving; SetSaveInfo restores it on load.
+        /// </summary>
+        T GetSaveInfo();
+        void SetSaveInfo(T saveInfo);
+    }
+}

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+using Sytazo.Pipe.Http.Request;
+
+namespace Sytazo.WebService.Account
+{
+    /// <summary>
+    /// Empty; the outcome is read only from the base response fields.
+    /// </summary>
+    [DataContract]
+    class UpdateUserSettingResponse : AccountResponse
+    {
+    }
+}

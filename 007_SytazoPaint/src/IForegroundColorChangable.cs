@@ -1,0 +1,10 @@
+namespace Sytazo.Paint
+{
+    /// <summary>
+    /// Tells whether the foreground color may be changed.
+    /// </summary>
+    public interface IForegroundColorChangable
+    {
+        bool CanChangeForegroundColor { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sytazo.Paint.Table
+{
+    public interface ISplit
+    {
+        void RefreshSkin();
+
+        void RefreshSplit();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Empty marker attribute, sealed so no other attribute derives from it.
+    /// </summary>
+    sealed class EmbeddedAttribute : System.Attribute
+    {
+    }
+}

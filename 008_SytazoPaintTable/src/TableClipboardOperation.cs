@@ -1,0 +1,423 @@
+using Sytazo.Documents;
+using Sytazo.Paint.Framework;
+using Sytazo.Paint.Framework.Controls.Texts;
+using Sytazo.Paint.Framework.Operations;
+using Sytazo.Windows;
+using Sytazo.Windows.TextEditorPlus.Document;
+using Sytazo.Windows.TextEditorPlus.Storage;
+using Linq;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using DataObject = System.Windows.DataObject;
+using IDataObject = System.Windows.Forms.IDataObject;
+
+namespace Sytazo.Paint.Table
+{
+    internal class TableClipboardOperation : ITableClipboard
+    {
+        private readonly ITableElement _owner;
+
+        public TableClipboardOperation(ITableElement owner)
+        {
+            _owner = owner;
+        }
+
+        private bool CanCopy()
+        {
+            // A single cell in edit mode is left to the text editor's own copy. A table that is
+            // displaying, or has no selection, cannot be copied.
+            return !(_owner.SelectedCells.Count < 1 || _owner.IsDisplaying || (_owner.SelectedCells.Count == 1 && ((TableCell) _owner.SelectedCells.First()).CellEditor.IsEditable));
+        }
+
+        public bool TryCopy()
+        {
+            if (!CanCopy())
+                return false;
+            System.Windows.Clipboard.SetDataObject((object) GetTableData());
+            return true;
+        }
+
+        private DataObject GetTableData()
+        {
+            DataObject dataObject = new DataObject();
+            if (_owner.SelectedCells.Count < 1)
+                throw new ArgumentOutOfRangeException("无选中的单元格");
+            TableSaveInfo tableSaveInfoFromOwner = GetTableSaveInfoFromOwner();
+            // A GUID gives each copy its own file. The file is not removed here.
+            string path = System.IO.Path.Combine(TableService.TempFolder, Guid.NewGuid().ToString());
+            ElementSaveInfoCollection saveInfo1 = new ElementSaveInfoCollection();
+            saveInfo1.Elements = (IList<ElementSaveInfo>)new List<ElementSaveInfo>()
+            {
+                (ElementSaveInfo) tableSaveInfoFromOwner
+            };
+            string content = TableService.SaveInfoParser.Deparse(saveInfo1);
+            File.WriteAllText(path, content);
+            // The clipboard holds only the path of the temp file, keyed by the collection type.
+            // Pasting reads it back through GetTableSaveInfoFromClipboard.
+            dataObject.SetData(typeof (ElementSaveInfoCollection), (object) path);
+            return dataObject;
+        }
+
+        private TableSaveInfo GetTableSaveInfoFromOwner()
+        {
+            Element element = _owner.ToElement();
+            TableSaveInfo saveInfo = new TableSaveInfo();
+            saveInfo.Skin = _owner.Skin.ToSaveInfo();
+            saveInfo.Rows = new List<RowSaveInfo>();
+            saveInfo.ColumnWidths = new List<double>();
+            saveInfo.IsWholeTable = false;
+            saveInfo.CellVPadding = _owner.CellVPadding;
+            saveInfo.CellHPadding = _owner.CellHPadding;
+            List<List<TableCell>> tableCellsList = _owner.SortTableCells(_owner.SelectedCells);
+            saveInfo.X = element.Bounds.X;
+            saveInfo.Y = element.Bounds.Y;
+            int num1 = int.MaxValue;
+            int num2 = int.MinValue;
+            foreach (List<TableCell> source in tableCellsList)
+            {
+                RowSaveInfo rowSaveInfo = new RowSaveInfo();
+                rowSaveInfo.Cells = new List<CellSaveInfo>();
+                // Row is 1-based, hence the - 1.
+                rowSaveInfo.Height = _owner.RowHeights[((TableCell) source.First()).Row - 1];
+                foreach (TableCell tableCell in source)
+                {
+                    rowSaveInfo.Cells.Add(tableCell.GetCellSaveInfo());
+                    if (num1 > tableCell.Column)
+                        num1 = tableCell.Column;
+                    if (num2 < tableCell.Column)
+                        num2 = tableCell.Column;
+                }
+                saveInfo.Rows.Add(rowSaveInfo);
+            }
+            // Widths cover columns 1 through the rightmost selected column. Columns left of the
+            // selection get -1 so that the list index stays column - 1. For example, selecting
+            // columns 3 and 4 gives [-1, -1, w3, w4].
+            for (int index = 0; index < num2; ++index)
+            {
+                if (index >= num1 - 1)
+                    saveInfo.ColumnWidths.Add(_owner.ColumnWidths[index]);
+                else
+                    saveInfo.ColumnWidths.Add(-1.0);
+            }
+            return saveInfo;
+        }
+
+        private (TableSaveInfo, TextSaveInfo) GetTableSaveInfoFromClipboard(IDataObject dataObject)
+        {
+            // A missing or deleted temp file makes the paste fall back to plain text.
+            if (!(dataObject.GetData(typeof (ElementSaveInfoCollection)) is string path) || !File.Exists(path))
+                return (null, null);
+            ElementSaveInfoCollection saveInfoCollection = TableService.SaveInfoParser.Parse(File.ReadAllText(path)) as ElementSaveInfoCollection;
+            return (saveInfoCollection?.Elements.OfType<TableSaveInfo>().OneOrDefault<TableSaveInfo>(), saveInfoCollection?.Elements.OfType<TextSaveInfo>().OneOrDefault<TextSaveInfo>());
+        }
+
+        public bool TryPaste()
+        {
+            if (_owner.SelectedCells.Count < 1 || _owner.IsDisplaying)
+                return false;
+            IDataObject dataObjectEx = ClipboardHelper.GetDataObject(3);
+            (TableSaveInfo tableSaveInfo, TextSaveInfo textSaveInfo) = GetTableSaveInfoFromClipboard(dataObjectEx);
+            TableSaveInfo tableSaveInfo1 = tableSaveInfo;
+            foreach (ITableClipboardParsingFilter tableClipboardParsingFilter in _owner.TableConfigure.TableClipboardParsingFilterProvider.GetTableClipboardParsingFilters())
+            {
+                // Every filter receives the table read from the clipboard, not an earlier filter's
+                // result. The last filter that lets filtering continue decides the table. A filter
+                // that stops filtering contributes no table of its own.
+                TableElementPastingFilterResult elementPastingFilterResult = tableClipboardParsingFilter.OnPasting(new TableElementPastingArgs(dataObjectEx, tableSaveInfo, textSaveInfo));
+                if (!elementPastingFilterResult.CanPaste)
+                    return false;
+                if (!elementPastingFilterResult.CanContinueFilter)
+                    break;
+                tableSaveInfo1 = elementPastingFilterResult.TableSaveInfo;
+            }
+            if (tableSaveInfo1 == null)
+            {
+                PasteTextToSelectedCells();
+                return true;
+            }
+            // The lines are cleared on a clone, so the filter result stays unchanged.
+            TableSaveInfo saveInfo = (TableSaveInfo) tableSaveInfo1.Clone();
+            saveInfo.Rows.ForEach((Action<RowSaveInfo>) (x => x.Cells.ForEach((Action<CellSaveInfo>) (y => y.Text.RichText.Paragraphs.ForEach((Action<ParagraphSaveInfo>) (z => z.Lines = new List<LineSaveInfo>()))))));
+            if (_owner.SelectedCells.Count == 1)
+                PasteWithSingleSelected(saveInfo);
+            else
+                PasteWithMutilSelected(saveInfo);
+            return true;
+        }
+
+        private void PasteTextToSelectedCells()
+        {
+            _owner.SelectedCells.ForEach((Action<TableCell>) (x =>
+            {
+                PaintTextEditor cellEditor = x.CellEditor;
+                // The editor is made editable only for the paste. SelectAll makes the pasted text
+                // replace the old content.
+                cellEditor.IsEditable = true;
+                cellEditor.SelectAll();
+                ApplicationCommands.Paste.Execute((object) null, (IInputElement) cellEditor.TextArea);
+                cellEditor.IsEditable = false;
+            }));
+        }
+
+        private void PasteWithSingleSelected(TableSaveInfo saveInfo)
+        {
+            TableCell firstCell = (TableCell) _owner.SelectedCells.First();
+            int row1 = firstCell.Row;
+            int column1 = firstCell.Column;
+            // Source positions are made relative to the first source row and the leftmost source
+            // column. For example, source rows 4..5 and columns 2..3 pasted at (1,1) map (4,2) to
+            // (1,1) and (5,3) to (2,2).
+            int startColumn = GetStartColumn(saveInfo.Rows);
+            int row2 = saveInfo.Rows.First().Cells.First().Row;
+            // Slide tables are never grown. Cells that fall outside them are dropped by the breaks
+            // below.
+            if (!_owner.IsSlideElement)
+                CheckAndCreatePasteCells(saveInfo.Rows, row1, column1);
+            Dictionary<TableCell, RichTextSaveInfo> prevDic = new Dictionary<TableCell, RichTextSaveInfo>();
+            Dictionary<TableCell, RichTextSaveInfo> nextDic = new Dictionary<TableCell, RichTextSaveInfo>();
+            ElementUndoRedoProvider undoRedo = _owner.GetUndoRedo();
+            using (IUndoRedoTransaction undoRedoTransaction = undoRedo.BeginTransaction())
+            {
+                foreach (RowSaveInfo row3 in saveInfo.Rows)
+                {
+                    int num1 = row3.Cells.First().Row - row2 + row1;
+                    // Source rows come in ascending order, so once one row falls past the table,
+                    // every later row does too.
+                    if (num1 > _owner.RowCount)
+                        break;
+                    foreach (CellSaveInfo cell in row3.Cells)
+                    {
+                        int num2 = cell.Column - startColumn + column1;
+                        // Stopping here assumes the cells of a row are in ascending column order.
+                        if (num2 > _owner.ColumnCount)
+                            break;
+                        TableCell cell1 = _owner.TableCells[num1 - 1][num2 - 1];
+                        prevDic.Add(cell1, cell1.CellEditor.GetRichText());
+                        nextDic.Add(cell1, cell.Text.RichText);
+                        cell1.CellEditor.SetRichText(cell.Text.RichText, true);
+                        if (!(cell.Remark == null))
+                        {
+                            // Pasted remarks start hidden.
+                            cell.Remark.IsShowed = false;
+                            IOperation withOperation = cell1.SetRemarkFromSaveInfoWithOperation(cell.Remark);
+                            undoRedoTransaction.Insert(withOperation);
+                        }
+                    }
+                }
+                // The text change is recorded after the remark operations, and both are committed
+                // as one transaction.
+                ClipboardOperation clipboardOperation = new ClipboardOperation(undoRedo.TheElement, prevDic, nextDic);
+                undoRedoTransaction.Insert(clipboardOperation);
+                undoRedoTransaction.Commit();
+            }
+        }
+
+        private void CheckAndCreatePasteCells(
+          List<RowSaveInfo> saveInfos,
+          int selectedRow,
+          int selectColumn)
+        {
+            int row1 = saveInfos.First().Cells.First().Row;
+            int startColumn = GetStartColumn(saveInfos);
+            // The target bottom row uses the last source row's Row and ignores its RowSpan. For
+            // example, source rows 2..4 pasted at row 5 end at row 7. On a 6-row table, one row is
+            // inserted.
+            int num1 = saveInfos.Last().Cells.First().Row - row1 + selectedRow;
+            int num2 = GetEndColumn(saveInfos) - startColumn + selectColumn;
+            int num3 = num1 - _owner.RowCount;
+            int num4 = num2 - _owner.ColumnCount;
+            // RowCount grows with each insert, so every new row is appended at the end.
+            for (int index = 0; index < num3; ++index)
+                _owner.TableConfigure.WiresOperation.InsertRow(_owner.RowCount + 1, _owner.InitialHeight, CellPosition.Bottom);
+            for (int index = 0; index < num4; ++index)
+                _owner.TableConfigure.WiresOperation.InsertColumn(_owner.ColumnCount + 1, _owner.InitialWidth, CellPosition.Right);
+        }
+
+        private void PasteWithMutilSelected(TableSaveInfo saveInfo)
+        {
+            List<TableCell> cells1 = new List<TableCell>();
+            _owner.SortTableCells(_owner.SelectedCells).ForEach((Action<List<TableCell>>) (x => cells1.AddRange((IEnumerable<TableCell>) x)));
+            Dictionary<TableCell, RichTextSaveInfo> dictionary1 = new Dictionary<TableCell, RichTextSaveInfo>();
+            Dictionary<TableCell, RichTextSaveInfo> dictionary2 = new Dictionary<TableCell, RichTextSaveInfo>();
+            List<CellSaveInfo> saveCells = new List<CellSaveInfo>();
+            saveInfo.Rows.ForEach((Action<RowSaveInfo>) (x => saveCells.AddRange((IEnumerable<CellSaveInfo>) x.Cells)));
+            for (int index = 0; index < cells1.Count; ++index)
+            {
+                // Source cells are reused cyclically in row order. Two source cells pasted into
+                // five selected cells give A, B, A, B, A. The source must hold at least one cell,
+                // or the modulo divides by zero.
+                CellSaveInfo cell = saveCells[index % saveCells.Count];
+                dictionary1.Add(cells1[index], cells1[index].CellEditor.GetRichText());
+                dictionary2.Add(cells1[index], cell.Text.RichText);
+                cells1[index].CellEditor.SetRichText(cell.Text.RichText, true);
+            }
+            // Remarks are not pasted here, and the text change is recorded as a single operation
+            // without a transaction.
+            _owner.GetUndoRedo()?.Insert((IOperation) new ClipboardOperation(_owner.GetUndoRedo().TheElement, dictionary1, dictionary2));
+        }
+
+        private int GetStartColumn(List<RowSaveInfo> saveInfo)
+        {
+            // With no rows this returns int.MaxValue. A row with no cells makes Min throw.
+            int num = int.MaxValue;
+            foreach (RowSaveInfo rowSaveInfo in saveInfo)
+                num = Math.Min(rowSaveInfo.Cells.Min<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), num);
+            return num;
+        }
+
+        private int GetEndColumn(List<RowSaveInfo> saveInfos)
+        {
+            int num = int.MinValue;
+            foreach (RowSaveInfo saveInfo in saveInfos)
+                num = Math.Max(saveInfo.Cells.Max<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), num);
+            return num;
+        }
+
+        public bool TryCut()
+        {
+            if (!CanCopy())
+                return false;
+            // The content is copied before the cells are cleared, and prevDic is captured before
+            // the clear as well.
+            TryCopy();
+            Dictionary<TableCell, RichTextSaveInfo> prevDic = _owner.SelectedCells.ToDictionary<TableCell, TableCell, RichTextSaveInfo>((Func<TableCell, TableCell>) (x => x), (Func<TableCell, RichTextSaveInfo>) (x => x.CellEditor.GetRichText()));
+            using (IUndoRedoTransaction transaction = _owner.GetUndoRedo().BeginTransaction())
+            {
+                _owner.SelectedCells.ForEach((Action<TableCell>) (x =>
+                {
+                    // Each remark deletion goes into the same transaction, so undo brings back
+                    // both the text and the remarks.
+                    if (x.HasRemark)
+                    {
+                        IOperation withIoperation = x.RemarkController.DeleteWithIOperation();
+                        transaction.Insert(withIoperation);
+                    }
+                    x.CellEditor.SetChars(new List<ICharObject>());
+                }));
+                Dictionary<TableCell, RichTextSaveInfo> nextDic = _owner.SelectedCells.ToDictionary<TableCell, TableCell, RichTextSaveInfo>((Func<TableCell, TableCell>) (x => x), (Func<TableCell, RichTextSaveInfo>) (x => x.CellEditor.GetRichText()));
+                ClipboardOperation clipboardOperation = new ClipboardOperation(_owner.GetUndoRedo().TheElement, prevDic, nextDic);
+                transaction.Insert(clipboardOperation);
+                transaction.Commit();
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// This appends to the owner's rows, widths and cells, so they are expected to start empty.
+        /// </summary>
+        public void SetTableFromClipboard(TableSaveInfo saveInfo)
+        {
+            _owner.CellHPadding = saveInfo.CellHPadding;
+            _owner.CellVPadding = saveInfo.CellVPadding;
+            int startColumn = GetStartColumn(saveInfo.Rows);
+            // Only positive widths are counted, so the -1 placeholders are skipped. For example,
+            // [-1, -1, 80, 90] gives 2 columns.
+            int columns = saveInfo.ColumnWidths.Count<double>((Func<double, bool>) (x => x > 0.0));
+            int row1 = saveInfo.Rows.First().Cells.First().Row;
+            CellSaveInfo cellSaveInfo = saveInfo.Rows.Last().Cells.First();
+            int row2 = cellSaveInfo.Row;
+            int rowSpan = cellSaveInfo.RowSpan;
+            // The row count reaches the bottom of the last row's span. For example, rows 3..5 with
+            // RowSpan 2 on the last row give 5 + 2 - 3 = 4 rows.
+            int rows = row2 + rowSpan - row1;
+            SetTableRowAndColumn(row1, rows, startColumn, columns, saveInfo);
+            int index1 = 0;
+            for (int index2 = 0; index2 < rows; ++index2)
+            {
+                List<TableCell> tableCellList = new List<TableCell>();
+                bool flag = false;
+                // The flag tells whether this table row has a saved row. Rows lying inside a span
+                // get blank cells.
+                if (index1 < saveInfo.Rows.Count)
+                    flag = saveInfo.Rows[index1].Cells.First().Row - row1 == index2;
+                int index3 = 0;
+                for (int index4 = 0; index4 < columns; ++index4)
+                {
+                    TableCell cell = _owner.CreateCell(0.0, 0.0, index2 + 1, index4 + 1);
+                    // Saved cells are used in order. A grid position with no saved cell keeps the
+                    // default cell.
+                    if (flag && saveInfo.Rows[index1].Cells.Count > index3 && saveInfo.Rows[index1].Cells[index3].Column - startColumn == index4)
+                    {
+                        CellSaveInfo saveInfo1 = saveInfo.Rows[index1].Cells[index3];
+                        cell.SetCellSaveInfo(saveInfo1, _owner.Skin);
+                        ++index3;
+                    }
+                    _owner.UpdateCellLayout(cell, true);
+                    tableCellList.Add(cell);
+                }
+                _owner.TableCells.Add(tableCellList);
+                if (flag)
+                    ++index1;
+            }
+            // Covered cells are flagged, and their spans count down to the edge of the merge. A
+            // RowSpan of 3 at row 1 gives the cells below RowSpan 2 and 1.
+            SetHMergedAndVMerged(_owner.TableCells);
+            _owner.TableCells.ForEach((Action<List<TableCell>>) (x => x.ForEach((Action<TableCell>) (y =>
+            {
+                // Only cells that are not covered by a merge get a visual.
+                if (y.HorizonMerged || y.VerticalMerged)
+                    return;
+                _owner.AddCellToVisualTree(y);
+            }))));
+        }
+
+        private void SetHMergedAndVMerged(List<List<TableCell>> cells)
+        {
+            for (int index1 = 0; index1 < cells.Count; ++index1)
+            {
+                for (int index2 = 0; index2 < cells[index1].Count; ++index2)
+                {
+                    TableCell tableCell = cells[index1][index2];
+                    if (tableCell.RowSpan > 1)
+                    {
+                        for (int index3 = 1; index3 < tableCell.RowSpan; ++index3)
+                        {
+                            cells[index1 + index3][index2].VerticalMerged = true;
+                            cells[index1 + index3][index2].RowSpan = tableCell.RowSpan - index3;
+                            cells[index1 + index3][index2].ColumnSpan = tableCell.ColumnSpan;
+                        }
+                    }
+                    if (tableCell.ColumnSpan > 1)
+                    {
+                        for (int index4 = 1; index4 < tableCell.ColumnSpan; ++index4)
+                        {
+                            cells[index1][index2 + index4].HorizonMerged = true;
+                            cells[index1][index2 + index4].ColumnSpan = tableCell.ColumnSpan - index4;
+                            cells[index1][index2 + index4].RowSpan = tableCell.RowSpan;
+                        }
+                    }
+                }
+            }
+        }
+
+        private void SetTableRowAndColumn(
+          int startRow,
+          int rows,
+          int startColumn,
+          int columns,
+          TableSaveInfo saveInfo)
+        {
+            int index1 = 0;
+            for (int index2 = 0; index2 < rows; ++index2)
+            {
+                // Rows without saved data keep 56. Rows that have saved data get their saved
+                // height.
+                _owner.RowHeights.Add(56.0);
+                if (index1 < saveInfo.Rows.Count && saveInfo.Rows[index1].Cells.First().Row - startRow == index2)
+                {
+                    _owner.RowHeights[index2] = saveInfo.Rows[index1].Height;
+                    ++index1;
+                }
+            }
+            for (int index = 0; index < columns; ++index)
+                _owner.ColumnWidths.Add(saveInfo.ColumnWidths[startColumn - 1 + index]);
+            // The element size is computed only after all heights and widths are in place.
+            _owner.SetSizeFromRowAndColumn();
+            _owner.Skin = saveInfo.Skin.ToTableSkin();
+        }
+    }
+}

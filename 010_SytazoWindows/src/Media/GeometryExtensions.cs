@@ -1,0 +1,63 @@
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Media;
+
+namespace Sytazo.Windows.Media;
+
+[StructLayout(LayoutKind.Auto, CharSet = CharSet.Unicode)]
+public static class GeometryExtensions
+{
+  public static IEnumerable<Point> GetPoints(this Geometry geometry)
+  {
+    // Flattening turns curves into line and polyline segments, so those are the only segment types
+    // read below.
+    var steps = geometry.GetFlattenedPathGeometry()
+                        .Figures.SelectMany(
+                             x =>
+                             {
+                               return x.Segments;
+                             }
+                         )
+                        .ToArray();
+
+    // All polyline points are returned before all single line-segment points.
+    return steps.OfType<PolyLineSegment>().SelectMany(
+                                           x =>
+                                           {
+                                             return x.Points;
+                                           }
+                                       ).Concat(
+                                         steps.OfType<LineSegment>()
+                                              .Select(
+                                                   x =>
+                                                   {
+                                                     return x.Point;
+                                                   }
+                                               )
+                                     );
+  }
+
+  public static StreamGeometry ConvertToGeometry(this IEnumerable<Point> points)
+  {
+    var streamGeometry = new StreamGeometry();
+    using (var context = streamGeometry.Open())
+    {
+      // The sequence is materialized once so that Any, First and Skip do not each enumerate a lazy
+      // source.
+      points = points as ICollection<Point> ?? points.ToArray();
+      if (points.Any())
+      {
+        // The figure is filled and closed, so the last point joins back to the first. Empty input
+        // yields an empty geometry.
+        context.BeginFigure(points.First(), true, true);
+        foreach (var item in points.Skip(1))
+        {
+          context.LineTo(item, true, true);
+        }
+      }
+    }
+    // Freezing makes the geometry immutable and usable from other threads.
+    streamGeometry.Freeze();
+    return streamGeometry;
+  }
+}

@@ -1,0 +1,23 @@
+namespace Sytazo.Windows.TextEditorPlus.Layout
+{
+    /// <summary>
+    /// 插入符状态
+    /// </summary>
+    public enum CaretType
+    {
+        /// <summary>
+        /// 正常显示
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// 透明的
+        /// </summary>
+        Transparent,
+
+        /// <summary>
+        /// 拖动悬浮
+        /// </summary>
+        DragOver
+    }
+}

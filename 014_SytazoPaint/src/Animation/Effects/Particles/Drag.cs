@@ -1,0 +1,9 @@
+namespace Sytazo.Paint.Animation.Effects.Particles
+{
+    /// <summary>
+    /// Declares no behaviour of its own beyond Force.
+    /// </summary>
+    public class Drag : Force
+    {
+    }
+}

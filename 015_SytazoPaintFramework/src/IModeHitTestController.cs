@@ -1,0 +1,12 @@
+namespace Sytazo.Paint.Framework
+{
+    public interface IModeHitTestController
+    {
+        /// <summary>
+        /// Paired calls: Disable first, then Restore.
+        /// </summary>
+        void Restore();
+
+        void Disable();
+    }
+}

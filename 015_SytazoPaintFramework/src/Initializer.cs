@@ -1,0 +1,15 @@
+namespace Sytazo.Paint.Framework
+{
+    public class Initializer : IPaintInitializer
+    {
+        void IPaintInitializer.Initialize()
+        {
+        }
+
+        void IPaintInitializer.Initialize(Board board)
+        {
+            // Every board this initializer runs on gets an ExclusiveModeFilter.
+            board.AddFilter(new ExclusiveModeFilter());
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Marker attribute for embedded types.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute
+    { }
+}

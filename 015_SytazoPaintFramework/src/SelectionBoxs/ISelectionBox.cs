@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace Sytazo.Paint.Framework.SelectionBoxs
+{
+    /// <summary>
+    /// Visual box around one or more selected elements.
+    /// </summary>
+    public interface ISelectionBox
+    {
+        /// <summary>
+        /// Elements the box encloses; replacing the list changes what it tracks.
+        /// </summary>
+        IList<Element> SelectedElements { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Sytazo.DordaVan
+{
+    /// <summary>
+    /// Window whose close button can be triggered from code.
+    /// </summary>
+    public interface ICloseEventRouterWindow
+    {
+        void ClickClose();
+    }
+}

@@ -1,0 +1,198 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Linq
+{
+    /// <summary>
+    /// Extension helpers for sequences, lists, collections and two-dimensional arrays.
+    /// </summary>
+    public static class EnumerableExtensions
+    {
+        /// <summary>
+        /// True only when the sequence is non-empty and every item matches; an empty source gives
+        /// false, unlike Enumerable.All.
+        /// </summary>
+        public static bool AllAny<T>(this IEnumerable<T> source, Predicate<T> predicate)
+        {
+            if (source == null)
+                throw new ArgumentNullException(nameof(source));
+            var hasOneAtLeast = false;
+            foreach (var item in source)
+                if (predicate(item))
+                {
+                    hasOneAtLeast = true;
+                }
+                else
+                {
+                    // Stops at the first item that fails, so later items are never enumerated or
+                    // tested.
+                    return false;
+                }
+
+            return hasOneAtLeast;
+        }
+
+        /// <summary>
+        ///     说明：执行效率低
+        ///     判断两个列表是否有交集
+        ///     由于需要多次调用<see cref="List{T}.Contains" />, 如果列表超过10项目 认为可以显著提升效率
+        ///     在两个清单数量都不多的情况下 可以考虑IEnumerable的拓展方法，更加简便
+        ///     数量为10项目的由来：
+        ///     https://stackoverflow.com/questions/7556419/is-linqs-intersect-method-more-efficient-than-nested-loops
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="a"></param>
+        /// <param name="b"></param>
+        /// <returns></returns>
+        public static bool AnyIntersect<T>(this List<T> a, List<T> b)
+        {
+            // A null or empty list on either side means no overlap, so false rather than an
+            // exception.
+            if (a == null || b == null || !a.Any() || !b.Any())
+                return false;
+            // For two small lists the nested Contains scan, at most 10 x 10 = 100 comparisons, is
+            // kept instead of building a hash set.
+            if (a.Count <= 10 && b.Count <= 10)
+                return a.Any(b.Contains);
+            // The longer list is passed as the receiver and the shorter one as the argument to the
+            // Intersect overload.
+            return a.Count < b.Count ? ((IEnumerable<T>)b).AnyIntersect(a) : ((IEnumerable<T>)a).AnyIntersect(b);
+        }
+
+        public static bool AnyIntersect<T>(this IEnumerable<T> a, IEnumerable<T> b)
+        {
+            // Intersect uses the default equality comparer and throws if either sequence is null.
+            return a.Intersect(b).Any();
+        }
+
+        /// <summary>
+        /// Compares counts and checks that each item of item1 is in item2, so duplicates are not
+        /// counted: {1,1,2} and {1,2,2} are reported equal.
+        /// </summary>
+        public static bool SequenceEqualIgnoringOrder<T>(this ICollection<T> item1, ICollection<T> item2)
+        {
+            if (item1 == null)
+                throw new ArgumentNullException(nameof(item1));
+            if (item2 == null)
+                throw new ArgumentNullException(nameof(item2));
+            return item1.Count == item2.Count && item1.All(item2.Contains);
+        }
+
+        public static bool SequenceContains<T>(this ICollection<T> item1, ICollection<T> item2)
+        {
+            if (item1 == null)
+                throw new ArgumentNullException(nameof(item1));
+            if (item2 == null)
+                throw new ArgumentNullException(nameof(item2));
+            // Strict containment: item1 must be larger than item2, so two equal collections give
+            // false.
+            return item1.Count > item2.Count && item2.All(item1.Contains);
+        }
+
+        /// <summary>
+        /// Returns the only element, or default when the source is empty or has two or more
+        /// elements; it never throws for a wrong count.
+        /// </summary>
+        public static T OneOrDefault<T>(this IEnumerable<T> source)
+        {
+            if (source == null)
+                throw new ArgumentNullException(nameof(source));
+            var list = source as IList<T>;
+            // An IList answers from Count without enumerating.
+            if (list != null)
+            {
+                if (list.Count == 1)
+                    return list[0];
+                return default;
+            }
+
+            using (var e = source.GetEnumerator())
+            {
+                if (e.MoveNext())
+                {
+                    T result = e.Current;
+                    // A second MoveNext only checks whether a second element exists, so at most
+                    // two elements are read.
+                    return !e.MoveNext() ? result : default;
+                }
+            }
+
+            return default;
+        }
+
+        public static TSource OneOrDefault<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate)
+        {
+            if (source == null)
+                throw new ArgumentNullException(nameof(source));
+            if (predicate == null)
+                throw new ArgumentNullException(nameof(predicate));
+            // Filters first, then reads at most two matches; a second match gives default.
+            using (var enumerator = source.Where(predicate).GetEnumerator())
+            {
+                if (enumerator.MoveNext())
+                {
+                    var current = enumerator.Current;
+                    if (!enumerator.MoveNext())
+                        return current;
+                }
+            }
+
+            return default;
+        }
+
+        /// <summary>
+        ///     弃用<see cref="Enumerable.SingleOrDefault{TSource}(System.Collections.Generic.IEnumerable{TSource})" />方法。
+        ///     使用命名更优雅的 <see cref="OneOrDefault{TSource}(System.Collections.Generic.IEnumerable{TSource})" />。
+        /// </summary>
+        /// <typeparam name="TSource"></typeparam>
+        /// <param name="source"></param>
+        /// <returns></returns>
+        [Obsolete("建议使用命名更优雅的 OneOrDefault。" +
+                  "这个命名很长的方法的存在，只是为了通过代码提示告诉你 SingleOrDefault 可能甩异常，从而避免你忘了处理。")]
+        public static TSource SingleOrDefaultWithoutException<TSource>(this IEnumerable<TSource> source)
+        {
+            return OneOrDefault(source);
+        }
+
+        /// <summary>
+        ///     弃用<see cref="Enumerable.SingleOrDefault{TSource}(System.Collections.Generic.IEnumerable{TSource})" />方法。
+        ///     使用命名更优雅的 <see cref="OneOrDefault{TSource}(System.Collections.Generic.IEnumerable{TSource})" />。
+        /// </summary>
+        /// <typeparam name="TSource"></typeparam>
+        /// <param name="source"></param>
+        /// <param name="predicate"></param>
+        /// <returns></returns>
+        [Obsolete("建议使用命名更优雅的 OneOrDefault。" +
+                  "这个命名很长的方法的存在，只是为了通过代码提示告诉你 SingleOrDefault 可能甩异常，从而避免你忘了处理。")]
+        public static TSource SingleOrDefaultWithoutException<TSource>(this IEnumerable<TSource> source,
+            Func<TSource, bool> predicate)
+        {
+            return OneOrDefault(source, predicate);
+        }
+
+        public static IEnumerable<T> SliceRow<T>(this T[,] array, int row)
+        {
+            if (array == null)
+                throw new ArgumentNullException(nameof(array));
+            // Only the upper side is checked: row = 3 on a 3-row zero-based array throws, but a
+            // negative row passes this check.
+            if (array.GetUpperBound(0) - array.GetLowerBound(0) < row)
+                throw new ArgumentOutOfRangeException(nameof(array), "row的值比数组长度大");
+            // Indexes are taken from the array's own bounds, so non-zero lower bounds are walked
+            // in full.
+            for (var i = array.GetLowerBound(1); i <= array.GetUpperBound(1); i++) yield return array[row, i];
+        }
+
+        public static IEnumerable<T> SliceColumn<T>(this T[,] array, int column)
+        {
+            if (array == null)
+                throw new ArgumentNullException(nameof(array));
+            // Same upper-only check as SliceRow, applied to the column dimension.
+            if (array.GetUpperBound(1) - array.GetLowerBound(1) < column)
+                throw new ArgumentOutOfRangeException(nameof(array), "column的值比数组长度大");
+            for (var i = array.GetLowerBound(0); i <= array.GetUpperBound(0); i++) yield return array[i, column];
+        }
+    }
+}

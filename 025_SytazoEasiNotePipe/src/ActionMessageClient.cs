@@ -1,0 +1,6 @@
+namespace Sytazo.EasiNote.Pipe
+{
+    public class ActionMessageClient : MessageServiceBase
+    {
+    }
+}
