@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Sytazo.Examples
+{
+    /// <summary>
+    /// Runs one job of a library part on the user's input: Sytazo.Examples.exe &lt;command&gt; [arguments].
+    /// </summary>
+    internal static class Program
+    {
+        private static readonly Dictionary<string, (string Usage, Func<string[], int> Run)> Commands =
+            new Dictionary<string, (string, Func<string[], int>)>
+            {
+                ["systeminfo"] = ("systeminfo [drive]: memory, OS, disk space, network bytes and CPU figures (001)", SystemInfoExample.Run),
+            };
+
+        private static int Main(string[] args)
+        {
+            if (args.Length == 0 || !Commands.TryGetValue(args[0], out var command))
+            {
+                Console.WriteLine("usage: Sytazo.Examples <command> [arguments]");
+                foreach (var c in Commands.Values) Console.WriteLine("  " + c.Usage);
+                return 2;
+            }
+            return command.Run(args.Skip(1).ToArray());
+        }
+    }
+}
