@@ -30,6 +30,7 @@ namespace Sytazo.IPC.Framework
 
 		public event EventHandler<string> ChannelRemoved;
 		public event EventHandler<string> ChannelInserted;
+		public event EventHandler<ErrorEventArgs> ReplyFailed;
 
 		#endregion
 
@@ -78,6 +79,27 @@ namespace Sytazo.IPC.Framework
 			if (_channels.TryRemove(channelID, out output))
 			{
 				this.ChannelRemoved?.Invoke(this, channelID);
+			}
+		}
+
+		/// <summary>
+		/// Sends the message to its target client, or to every client when it is a broadcast. A
+		/// client that cannot be reached is removed.
+		/// </summary>
+		public void ReplyMessage(Message message)
+		{
+			var channelIDs = message.Header.Type == MessageType.Broadcast
+				? this.ChannelIDs
+				: new List<string> { message.Header.TargetId };
+
+			foreach (var channelID in channelIDs)
+			{
+				try { this.GetChannel(channelID)?.ReplyMessage(message.ToJson()); }
+				catch (Exception ex)
+				{
+					this.RemoveChannel(channelID);
+					this.ReplyFailed?.Invoke(this, new ErrorEventArgs(ErrorType.SendMessageError, message, ex));
+				}
 			}
 		}
 

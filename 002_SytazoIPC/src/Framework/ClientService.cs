@@ -105,7 +105,7 @@ namespace Sytazo.IPC.Framework
 			if (_proxy == null) throw new InvalidOperationException("must Start first before SendMessage.");
 			if (_proxy.State != CommunicationState.Opened) throw new InvalidOperationException("must Start first before SendMessage.");
 
-			this.Managers.Processors.RegisterProcessor(message.Header.SerialNumber, new NotifyProcessor(respondAction));
+			this.Managers.Responders.RegisterProcessor(message.Header.SerialNumber, new NotifyProcessor(respondAction));
 			this.SendInner(message);
 		}
 

@@ -5,7 +5,7 @@ using System;
 
 namespace Sytazo.IPC.Framework
 {
-	internal class MessageDispatcher
+	internal abstract class MessageDispatcher
 	{
 		readonly QueueWorker<Message> _worker;
 
@@ -23,6 +23,9 @@ namespace Sytazo.IPC.Framework
 
 		public Action<Message> ProcessAction { get; set; }
 
+		/// <summary>The factory of the service that owns this dispatcher; it builds the replies.</summary>
+		public MessageFactory MessageFactory { get; set; }
+
 		public bool IsWorking { get { return _worker.IsWorking; } set { _worker.IsWorking = value; } }
 
 
@@ -32,5 +35,12 @@ namespace Sytazo.IPC.Framework
 			if (message == null) throw new ArgumentNullException("message");
 			_worker.InsertWorkItem(message, ProcessAction);
 		}
+
+		public void Dispatch(Message message)
+		{
+			this.ProcessorDispatch(message);
+		}
+
+		protected abstract void ProcessorDispatch(Message message);
 	}
 }

@@ -44,6 +44,7 @@ namespace Sytazo.IPC.Framework
 			MessageFactory.SourceId = string.IsNullOrEmpty(id) ? BuildinTargetId.Server : id;
 			this.Observer = new ServerObserver(this.Managers);
 			Observers.Server = this.Observer;
+			this.Managers.Channels.ReplyFailed += (sender, e) => this.OnErrorOccurred(e);
 		}
 
 		#endregion
@@ -123,7 +124,7 @@ namespace Sytazo.IPC.Framework
 			if (this.Host == null) throw new InvalidOperationException("must Start first before SendMessage.");
 			if (this.Host.State != CommunicationState.Opened) return;
 
-			this.Managers.Processors
+			this.Managers.Responders
 				.RegisterProcessor(message.Header.SerialNumber,
 				new NotifyProcessor(respondAction));
 			this.SendInner(message);

@@ -30,9 +30,9 @@ namespace Sytazo.IPC.Framework
 
 		protected ServiceBase()
 		{
-			this.Managers = new Managers();
-			this.Worker = new QueueWorker<Message>();
 			this.MessageFactory = new MessageFactory();
+			this.Managers = new Managers(this);
+			this.Worker = new QueueWorker<Message>();
 
 			this.Managers.Dispatcher.ProcessAction = this.ProcessMessage;
 		}
@@ -115,17 +115,7 @@ namespace Sytazo.IPC.Framework
 			foreach (var item in this.Managers.Inspectors.Processors)
 				item.Process(message);
 
-			if (message.Header.Type == MessageType.Notify)
-				ProcessNotify(message);
-
-			if (message.Header.Type == MessageType.Request)
-				this.ProcessRequest(message);
-
-			if (message.Header.Type == MessageType.Respond)
-				this.ProcessRespond(message);
-
-			if (message.Header.Type == MessageType.Broadcast)
-				this.ProcessBroadcast(message);
+			this.Managers.Dispatcher.Dispatch(message);
 		}
 
 		#endregion

@@ -5,16 +5,25 @@ namespace Sytazo.IPC.Network
 {
 	#region IDuplexService
 
+	/// <summary>
+	/// A session is required because the callback channel only exists within a client's session.
+	/// </summary>
 	[ServiceContract(
 		SessionMode = SessionMode.Required,
 		CallbackContract = typeof(IDuplexCallback))]
 	public interface IDuplexService
 	{
-		[OperationContract(IsOneWay = true)]
+		/// <summary>
+		/// Connect must be the first call; it starts the session that SendMessage relies on.
+		/// </summary>
+		[OperationContract(IsOneWay = true, IsInitiating = true, IsTerminating = false)]
 		void Connect(string clientID);
-		[OperationContract(IsOneWay = true)]
+		[OperationContract(IsOneWay = true, IsInitiating = false, IsTerminating = false)]
 		void SendMessage(string message);
-		[OperationContract(IsOneWay = true)]
+		/// <summary>
+		/// Disconnect ends the session, so no further calls can follow on this channel.
+		/// </summary>
+		[OperationContract(IsOneWay = true, IsInitiating = false, IsTerminating = true)]
 		void Disconnect(string clientID);
 	}
 

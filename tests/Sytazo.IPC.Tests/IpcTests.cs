@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using Sytazo.IPC.Framework;
+using Sytazo.IPC.Network;
+using Xunit;
+
+namespace Sytazo.IPC.Tests
+{
+    /// <summary>A server and its clients in this process over net.tcp on localhost.</summary>
+    public sealed class IpcTests : IDisposable
+    {
+        static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+        readonly ServerService _server = new ServerService();
+        readonly Uri _address;
+
+        public IpcTests()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _address = new Uri($"net.tcp://localhost:{port}/ipc");
+            _server.Start(_address, new NetTcpBinding());
+        }
+
+        public void Dispose() => _server.Stop();
+
+        ClientService Connect(string id)
+        {
+            var client = new ClientService(id);
+            client.Start(_address, new NetTcpBinding());
+            return client;
+        }
+
+        static T Take<T>(BlockingCollection<T> received)
+        {
+            Assert.True(received.TryTake(out var item, Wait), "nothing arrived");
+            return item;
+        }
+
+        [Fact]
+        public void NotifyReachesTheServerProcessorAndItsInspector()
+        {
+            var processed = new BlockingCollection<Message>();
+            var inspected = new BlockingCollection<string>();
+            _server.RegisterProcessor("greet", processed.Add);
+            _server.RegisterInspector("all", m => inspected.Add(m.Header.Id));
+            var client = Connect("a");
+
+            client.SendAsync(client.MessageFactory.GetNotifyServer("greet", "hello"));
+
+            var message = Take(processed);
+            Assert.Equal("hello", message.Content);
+            Assert.Equal("a", message.Header.SourceId);
+            Assert.Equal(BuildinMessageId.Connect, Take(inspected));
+            Assert.Equal("greet", Take(inspected));
+            client.Stop();
+        }
+
+        [Fact]
+        public void RequestsGetTheirResponsesBothWays()
+        {
+            _server.RegisterResponder("double", m => _server.MessageFactory.GetRespond(m, m.Content + m.Content));
+            var client = Connect("a");
+            client.RegisterResponder("name", m => client.MessageFactory.GetRespond(m, "client a"));
+            var responses = new BlockingCollection<Message>();
+
+            var request = client.MessageFactory.GetRequestServer("double", "ab");
+            client.RequestAsync(request, responses.Add);
+            var response = Take(responses);
+            Assert.Equal("abab", response.Content);
+            Assert.Equal(MessageType.Respond, response.Header.Type);
+            Assert.Equal(request.Header.SerialNumber, response.Header.SerialNumber);
+
+            SpinWait.SpinUntil(() => _server.ClientIDs.Contains("a"), Wait);
+            _server.RequestAsync(_server.MessageFactory.GetRequest("a", "name"), responses.Add);
+            Assert.Equal("client a", Take(responses).Content);
+            client.Stop();
+        }
+
+        [Fact]
+        public void RequestWithoutResponderGetsAnEmptyResponse()
+        {
+            var client = Connect("a");
+            var responses = new BlockingCollection<Message>();
+
+            client.RequestAsync(client.MessageFactory.GetRequestServer("nobody"), responses.Add);
+
+            var response = Take(responses);
+            Assert.Equal("", response.Content);
+            Assert.Equal("nobody", response.Header.Id);
+            Assert.Equal(BuildinTargetId.Server, response.Header.SourceId);
+            client.Stop();
+        }
+
+        [Fact]
+        public void BroadcastReachesEveryClientAndNotifyOnlyItsTarget()
+        {
+            var a = Connect("a");
+            var b = Connect("b");
+            var toA = new BlockingCollection<Message>();
+            var toB = new BlockingCollection<Message>();
+            var toServer = new BlockingCollection<Message>();
+            a.RegisterProcessor("news", toA.Add);
+            b.RegisterProcessor("news", toB.Add);
+            a.RegisterProcessor("private", toA.Add);
+            b.RegisterProcessor("private", toB.Add);
+            _server.RegisterProcessor("news", toServer.Add);
+
+            a.SendAsync(a.MessageFactory.GetNotify("b", "private", "for b"));
+            Assert.Equal("for b", Take(toB).Content);
+
+            a.SendAsync(a.MessageFactory.GetBroadcast("news", "for all"));
+            Assert.Equal("for all", Take(toServer).Content);
+            Assert.Equal("for all", Take(toA).Content);
+            Assert.Equal("for all", Take(toB).Content);
+            Assert.Equal(0, toA.Count + toB.Count);
+            a.Stop();
+            b.Stop();
+        }
+
+        [Fact]
+        public void ClientListAndStateFollowConnectAndStop()
+        {
+            var disconnected = new BlockingCollection<string>();
+            _server.RegisterProcessor(BuildinMessageId.Disconnect, m => disconnected.Add(m.Content));
+            var a = Connect("a");
+            var b = Connect("b");
+            Assert.Equal(ServiceState.Opened, a.State);
+            Assert.True(SpinWait.SpinUntil(() => _server.ClientIDs.Count == 2, Wait));
+
+            a.Stop();
+
+            Assert.Equal(ServiceState.None, a.State);
+            Assert.Equal("a", Take(disconnected));
+            Assert.Equal(new[] { "b" }, _server.ClientIDs);
+            Assert.Throws<CommunicationException>(() => a.SendAsync(a.MessageFactory.GetNotifyServer("late")));
+            Assert.Throws<InvalidOperationException>(() => b.RequestAsync(b.MessageFactory.GetNotifyServer("not a request"), m => { }));
+            b.Stop();
+        }
+    }
+}
