@@ -4,13 +4,17 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
+using System.Threading.Tasks;
 using Sytazo.IPC.Framework;
 using Sytazo.IPC.Network;
 using Xunit;
 
 namespace Sytazo.IPC.Tests
 {
-    /// <summary>A server and its clients in this process over net.tcp on localhost.</summary>
+    /// <summary>
+    /// A server and its clients in this process over net.tcp on localhost. Clients are left open: on Mono a client's
+    /// Close waits a minute for the end of its session, and the server's Stop aborts them.
+    /// </summary>
     public sealed class IpcTests : IDisposable
     {
         static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
@@ -33,6 +37,7 @@ namespace Sytazo.IPC.Tests
         {
             var client = new ClientService(id);
             client.Start(_address, new NetTcpBinding());
+            Assert.True(SpinWait.SpinUntil(() => _server.ClientIDs.Contains(id), Wait));
             return client;
         }
 
@@ -58,7 +63,6 @@ namespace Sytazo.IPC.Tests
             Assert.Equal("a", message.Header.SourceId);
             Assert.Equal(BuildinMessageId.Connect, Take(inspected));
             Assert.Equal("greet", Take(inspected));
-            client.Stop();
         }
 
         [Fact]
@@ -76,10 +80,8 @@ namespace Sytazo.IPC.Tests
             Assert.Equal(MessageType.Respond, response.Header.Type);
             Assert.Equal(request.Header.SerialNumber, response.Header.SerialNumber);
 
-            SpinWait.SpinUntil(() => _server.ClientIDs.Contains("a"), Wait);
             _server.RequestAsync(_server.MessageFactory.GetRequest("a", "name"), responses.Add);
             Assert.Equal("client a", Take(responses).Content);
-            client.Stop();
         }
 
         [Fact]
@@ -94,7 +96,6 @@ namespace Sytazo.IPC.Tests
             Assert.Equal("", response.Content);
             Assert.Equal("nobody", response.Header.Id);
             Assert.Equal(BuildinTargetId.Server, response.Header.SourceId);
-            client.Stop();
         }
 
         [Fact]
@@ -119,8 +120,6 @@ namespace Sytazo.IPC.Tests
             Assert.Equal("for all", Take(toA).Content);
             Assert.Equal("for all", Take(toB).Content);
             Assert.Equal(0, toA.Count + toB.Count);
-            a.Stop();
-            b.Stop();
         }
 
         [Fact]
@@ -128,19 +127,19 @@ namespace Sytazo.IPC.Tests
         {
             var disconnected = new BlockingCollection<string>();
             _server.RegisterProcessor(BuildinMessageId.Disconnect, m => disconnected.Add(m.Content));
-            var a = Connect("a");
+            var a = new ClientService("a");
+            Assert.Equal(ServiceState.None, a.State);
+            Assert.Throws<CommunicationException>(() => a.SendAsync(a.MessageFactory.GetNotifyServer("early")));
+            a.Start(_address, new NetTcpBinding());
             var b = Connect("b");
             Assert.Equal(ServiceState.Opened, a.State);
             Assert.True(SpinWait.SpinUntil(() => _server.ClientIDs.Count == 2, Wait));
+            Assert.Throws<InvalidOperationException>(() => b.RequestAsync(b.MessageFactory.GetNotifyServer("not a request"), m => { }));
 
-            a.Stop();
+            Task.Run(() => a.Stop());
 
-            Assert.Equal(ServiceState.None, a.State);
             Assert.Equal("a", Take(disconnected));
             Assert.Equal(new[] { "b" }, _server.ClientIDs);
-            Assert.Throws<CommunicationException>(() => a.SendAsync(a.MessageFactory.GetNotifyServer("late")));
-            Assert.Throws<InvalidOperationException>(() => b.RequestAsync(b.MessageFactory.GetNotifyServer("not a request"), m => { }));
-            b.Stop();
         }
     }
 }
