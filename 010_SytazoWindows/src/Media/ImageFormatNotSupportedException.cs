@@ -32,9 +32,7 @@ public class ImageFormatNotSupportedException : NotSupportedException
   }
 
   /// <inheritdoc cref="Exception(SerializationInfo, StreamingContext)" />
-  [Obsolete("This API supports obsolete formatter-based serialization. It should not be called or extended by application code.",
-    DiagnosticId = "SYSLIB0051",
-    UrlFormat = "https://aka.ms/dotnet-warnings/{0}")]
+  [Obsolete("This API supports obsolete formatter-based serialization. It should not be called or extended by application code.")]
   [EditorBrowsable(EditorBrowsableState.Never)]
   protected ImageFormatNotSupportedException(SerializationInfo info, StreamingContext context)
       : base(info, context)

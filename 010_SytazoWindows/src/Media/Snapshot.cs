@@ -3,10 +3,12 @@ using System.Runtime.InteropServices;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.Media.Imaging;
-using Sytazo.Windows.Native;
 using Image = System.Drawing.Image;
 
 namespace Sytazo.Windows.Media;
+
+// Inside the namespace, so that Win32 means the Native class and not the Sytazo.Windows.Win32 namespace.
+using Sytazo.Windows.Native;
 
 /// <summary>
 ///     快照工具

@@ -7,9 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Sytazo.Windows.Threading;
-
-namespace Sytazo.Paint.Images
+namespace Sytazo.Windows.Controls
 {
     public class GifAnimation : Image
     {
@@ -75,8 +73,36 @@ namespace Sytazo.Paint.Images
             _isStop = true;
         }
 
+        /// <summary>
+        /// The file that <see cref="Init(bool)"/> and <see cref="CheckImageCount"/> read; set by <see cref="GifImage"/>.
+        /// </summary>
+        public string FilePath { get; set; }
+
+        /// <summary>
+        /// True once the file has been read by Init.
+        /// </summary>
+        public bool IsLoaded => _gifData != null;
+
+        public void Init(bool isPlay = false) => Init(FilePath, isPlay);
+
+        /// <summary>
+        /// Counts the frames of <see cref="FilePath"/>; 0 when it cannot be read as an image.
+        /// </summary>
+        public int CheckImageCount()
+        {
+            try
+            {
+                return BitmapDecoder.Create(new Uri(Path.GetFullPath(FilePath)), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames.Count;
+            }
+            catch (Exception e) when (e is IOException || e is NotSupportedException || e is ArgumentException || e is UnauthorizedAccessException)
+            {
+                return 0;
+            }
+        }
+
         public void Init(string filePath, bool isPlay = false)
         {
+            FilePath = filePath;
             InitializeProperty();
             InitializeData(filePath);
             ParseGif();

@@ -12,9 +12,9 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
 using Sytazo.Linq;
-using Sytazo.Mathematics;
+using Sytazo.Windows.Mathematics;
 
-namespace Sytazo.Paint.Images {
+namespace Sytazo.Windows.Media {
 	/// <summary>
 	/// 灵活的图片元素，支持居中布局与伸缩比例。
 	/// </summary>
@@ -910,6 +910,67 @@ namespace Sytazo.Paint.Images {
 		private event RoutedEventHandler Reloaded {
 			add => AddHandler(ReloadedEvent, value);
 			remove => RemoveHandler(ReloadedEvent, value);
+		}
+
+		/// <summary>
+		/// 按 <paramref name="reloadMode"/> 找出 <paramref name="root"/> 下的图像，以 <paramref name="scale"/> 立即重新生成它们（例如供截图使用），
+		/// 在返回的对象释放时恢复正常渲染。
+		/// </summary>
+		public static IDisposable ReloadAllTemporarily(DependencyObject root, double scale, ReloadMode reloadMode) {
+			var images = FindImages(root, reloadMode).ToList();
+			foreach (var image in images) {
+				image.RaiseEvent(new ImageReloadingEventArgs(ReloadingEvent, image) {ReloadMode = reloadMode, Scale = scale});
+			}
+
+			return new ReloadScope(images);
+		}
+
+		/// <summary>
+		/// 立即重新绘制 <paramref name="root"/> 下可视树中的全部图像。
+		/// </summary>
+		public static void RenderAllManually(DependencyObject root) {
+			foreach (var image in FindImages(root, ReloadMode.OnlyVisualElement)) {
+				image.InvalidateRender(true, ReloadMode.OnlyVisualElement);
+			}
+		}
+
+		private static IEnumerable<FlexibleImage> FindImages(DependencyObject root, ReloadMode reloadMode) {
+			var found = new HashSet<FlexibleImage>();
+			var pending = new Stack<DependencyObject>();
+			pending.Push(root);
+			while (pending.Count > 0) {
+				var node = pending.Pop();
+				if (node is FlexibleImage image && found.Add(image)
+				    && !(reloadMode == ReloadMode.OnlyVisualElementExceptLazy && image.RenderingMode == BitmapRenderingMode.WhenArranged)) {
+					yield return image;
+				}
+
+				if (node is Visual || node is System.Windows.Media.Media3D.Visual3D) {
+					for (var i = 0; i < VisualTreeHelper.GetChildrenCount(node); i++) {
+						pending.Push(VisualTreeHelper.GetChild(node, i));
+					}
+				}
+
+				if (reloadMode == ReloadMode.All) {
+					foreach (var child in LogicalTreeHelper.GetChildren(node).OfType<DependencyObject>()) {
+						pending.Push(child);
+					}
+				}
+			}
+		}
+
+		private sealed class ReloadScope : IDisposable {
+			private List<FlexibleImage> _images;
+
+			public ReloadScope(List<FlexibleImage> images) => _images = images;
+
+			public void Dispose() {
+				var images = _images;
+				_images = null;
+				foreach (var image in images ?? Enumerable.Empty<FlexibleImage>()) {
+					image.RaiseEvent(new ImageReloadedEventArgs(ReloadedEvent, image));
+				}
+			}
 		}
 
 		#endregion

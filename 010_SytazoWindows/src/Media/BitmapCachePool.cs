@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
-namespace Sytazo.Paint.Images
+namespace Sytazo.Windows.Media
 {
     /// <summary>
     /// 位图缓存器。
