@@ -40,6 +40,12 @@ namespace Sytazo.Composition
             }
         }
 
+        public ModulesInitializationException(string message, Dictionary<IModule, Exception> moduleExceptions)
+            : base(message, moduleExceptions.Values)
+        {
+            ModuleExceptions = moduleExceptions;
+        }
+
         /// <summary>
         /// 模块 和对应的初始化异常的键值对集合。
         /// </summary>

@@ -69,5 +69,32 @@ namespace Sytazo.Security
                 }
             }
         }
+
+        /// <summary>
+        /// 获取文件SHA1值
+        /// </summary>
+        /// <param name="filePath">文件地址</param>
+        /// <returns>SHA1值字符串</returns>
+        public static string GetSha1HashFromFile(string filePath)
+        {
+            if (!File.Exists(filePath))
+            {
+                throw new FileNotFoundException(filePath);
+            }
+
+            using (var file = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+            {
+                using (var sha1 = new SHA1CryptoServiceProvider())
+                {
+                    var retVal = sha1.ComputeHash(file);
+                    var stringBuilder = new StringBuilder();
+                    for (var i = 0; i < retVal.Length; i++)
+                    {
+                        stringBuilder.Append(retVal[i].ToString("x2", CultureInfo.InvariantCulture));
+                    }
+                    return stringBuilder.ToString();
+                }
+            }
+        }
     }
 }

@@ -143,4 +143,40 @@ namespace Sytazo.Diagnostics.Annotations
 
         public string ParameterName { get; private set; }
     }
+    /// <summary>
+    /// Indicates that the method does not make any observable state changes.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class PureAttribute : Attribute
+    { }
+
+    /// <summary>
+    /// Indicates that the marked symbol is used implicitly (e.g. via reflection), so it shall not
+    /// be marked as unused.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class UsedImplicitlyAttribute : Attribute
+    { }
+
+    /// <summary>
+    /// Indicates that the marked symbol is a part of the public API and is not used inside.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All, Inherited = false)]
+    public sealed class PublicAPIAttribute : Attribute
+    { }
+
+    /// <summary>
+    /// Describes the dependency between the method's input and output, e.g. "element:null => false".
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class ContractAnnotationAttribute : Attribute
+    {
+        public ContractAnnotationAttribute([NotNull] string contract)
+        {
+            Contract = contract;
+        }
+
+        [NotNull]
+        public string Contract { get; private set; }
+    }
 }

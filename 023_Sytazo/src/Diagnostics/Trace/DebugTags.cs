@@ -26,7 +26,7 @@ namespace Sytazo.Diagnostics.Trace
             this.EnabledDebugTags = enabledDebugTags;
         }
 
-        public bool IsTagEnable(string[] tags)
+        public bool IsTagEnable(params string[] tags)
         {
             // Untagged calls are always enabled.
             if (tags == null || tags.Length == 0) return true;
