@@ -402,5 +402,18 @@ namespace Sytazo.Linq
             }
             return -1;
         }
+
+        /// <summary>
+        /// 以相反的顺序枚举序列，不修改序列本身（不同于 <see cref="List{T}.Reverse()"/>）。
+        /// </summary>
+        public static IEnumerable<T> ReverseAsEnumerable<T>(this IEnumerable<T> source)
+        {
+            if (source == null)
+            {
+                throw new ArgumentNullException(nameof(source));
+            }
+
+            return source.Reverse();
+        }
     }
 }
