@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace Sytazo.Configuration
@@ -20,7 +19,7 @@ namespace Sytazo.Configuration
         {
             _filePath = filePath ?? throw new ArgumentNullException(nameof(filePath));
             if (!File.Exists(filePath)) return;
-            foreach (var line in File.ReadAllLines(filePath, Encoding.UTF8))
+            foreach (var line in File.ReadAllLines(filePath))
             {
                 var index = line.IndexOf('=');
                 if (index > 0)
@@ -70,7 +69,7 @@ namespace Sytazo.Configuration
                 text = string.Concat(_values.Select(x => x.Key + "=" + x.Value + Environment.NewLine));
             }
 
-            return Task.Run(() => File.WriteAllText(_filePath, text, Encoding.UTF8));
+            return Task.Run(() => File.WriteAllText(_filePath, text));
         }
     }
 }

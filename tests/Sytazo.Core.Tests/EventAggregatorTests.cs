@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+namespace Sytazo.Core.Tests
+{
+    public class EventAggregatorTests
+    {
+        private class NamedEventArgs : EventArgs
+        {
+        }
+
+        [Fact]
+        public void PublishReachesTheSubscribersOfAKeyOrType()
+        {
+            var hub = new EventAggregator();
+            var calls = new List<string>();
+            EventHandler<NamedEventArgs> typed = (s, e) => calls.Add("typed " + s);
+            hub.Subscribe("saved", (s, e) => calls.Add("key " + s));
+            hub.Subscribe(typed);
+
+            hub.Publish("me", "saved");
+            hub.Publish("me", new NamedEventArgs());
+            hub.Unsubscribe(typed);
+            hub.Publish(new NamedEventArgs());
+            hub.Publish("unknown");
+
+            Assert.Equal(new[] { "key me", "typed me" }, calls);
+        }
+
+        [Fact]
+        public void ConcurrentAggregatorDeliversTheSameWay()
+        {
+            var hub = new ConcurrentEventAggregator();
+            var calls = new List<string>();
+            hub.Subscribe<NamedEventArgs>((s, e) => calls.Add("typed " + s));
+            hub.Subscribe("saved", (s, e) => calls.Add("key " + s));
+
+            hub.Publish("me", new NamedEventArgs());
+            hub.UnsubscribeAll("saved");
+            hub.Publish("saved");
+
+            Assert.Equal(new[] { "typed me" }, calls);
+        }
+    }
+}
