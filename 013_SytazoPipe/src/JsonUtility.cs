@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.Serialization.Json;
 
-namespace Sytazo.Pipe.Protocol
+namespace Sytazo.Pipe
 {
     /// <summary>
     /// Wrappers around DataContractJsonSerializer. The types involved need data-contract or

@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 using System.Reflection;
 
-namespace Sytazo.Pipe.Protocol
+namespace Sytazo.Pipe
 {
     /// <summary>
     /// Reflection helpers for attribute type T, looked up on an object's runtime type, a type or a
     /// property.
     /// </summary>
-    internal static class AttributeUtility<T> where T : Attribute
+    public static class AttributeUtility<T> where T : Attribute
     {
         /// <summary>
         /// Checks the object's runtime type, so obj must not be null.
