@@ -1,6 +1,13 @@
 namespace Sytazo.Pipe.Protocol
 {
     /// <summary>
+    /// Marker of every handler; loaders hand handlers out under this type.
+    /// </summary>
+    public interface IMessageHandler
+    {
+    }
+
+    /// <summary>
     /// Typed handler. The contravariant parameters let a handler written for a base message type
     /// serve derived ones.
     /// </summary>

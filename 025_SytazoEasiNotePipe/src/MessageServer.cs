@@ -23,10 +23,10 @@ namespace Sytazo.EasiNote.Pipe
 
         internal ActionServerContext ActionContext { get; set; }
 
-        public MessageServer()
+        public MessageServer(int port = ActionPort)
         {
             InitHanlderLoader();
-            InitActionServer();
+            InitActionServer(port);
         }
 
         private void InitHanlderLoader()
@@ -35,7 +35,7 @@ namespace Sytazo.EasiNote.Pipe
             ActionHandlerLoader.TryLoad(Assembly.GetExecutingAssembly().GetTypes());
         }
 
-        private void InitActionServer()
+        private void InitActionServer(int port)
         {
             // 初始化 Context
             ActionContext = new ActionServerContext();
@@ -47,7 +47,7 @@ namespace Sytazo.EasiNote.Pipe
             parser.SetLoader(loader);
 
             ActionChannel = new MessageChannel<ActionMessageSession>(ActionName,
-                                                                         new AsyncSocketListener(ActionPort, ActionBacklog), parser)
+                                                                         new AsyncSocketListener(port, ActionBacklog), parser)
             {
                 IsHostingSession = true,
                 IsHeartbeat = false,

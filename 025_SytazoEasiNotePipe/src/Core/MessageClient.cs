@@ -1,6 +1,5 @@
 namespace Sytazo.EasiNote.Pipe.Core
 {
-    using Sytazo.IO.cc;
     using Sytazo.Pipe.Protocol;
     using Sytazo.Pipe.Socket;
     using System;
