@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using Sytazo.Windows.Diagnostics;
 
 namespace Sytazo.Windows.Input;
 

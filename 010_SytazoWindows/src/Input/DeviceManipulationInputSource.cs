@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Input;
 using Sytazo.Diagnostics;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Windows.Diagnostics;
 
 #pragma warning disable CS8618
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using Sytazo.Windows.Diagnostics;
 
 #pragma warning disable CS8618
 

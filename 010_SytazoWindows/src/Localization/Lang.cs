@@ -126,10 +126,23 @@ namespace Sytazo.Windows.Localization
 namespace Sytazo.Windows
 {
     /// <summary>
-    /// <see cref="Localization.Lang" /> 在 Sytazo.Windows 命名空间下的入口。
+    /// <see cref="Localization.Lang" /> 在 Sytazo.Windows 命名空间下的入口（Sytazo.Windows.* 命名空间里的代码直接看到的是它）。
     /// </summary>
     public static class Lang
     {
+        /// <inheritdoc cref="Localization.Lang.Sources" />
+        public static System.Collections.ObjectModel.Collection<Localization.ILanguageSource> Sources => Localization.Lang.Sources;
+
+        /// <inheritdoc cref="Localization.Lang.Current" />
+        public static System.Globalization.CultureInfo Current
+        {
+            get => Localization.Lang.Current;
+            set => Localization.Lang.Current = value;
+        }
+
+        /// <inheritdoc cref="Localization.Lang.TryGet" />
+        public static bool TryGet(string key, out string? value) => Localization.Lang.TryGet(key, out value);
+
         /// <inheritdoc cref="Localization.Lang.Get" />
         public static string Get(string key) => Localization.Lang.Get(key);
     }

@@ -2,7 +2,7 @@ using System.Windows;
 
 using Sytazo.Mathematics;
 
-namespace Sytazo.Windows.Mathematics
+namespace Sytazo.Windows.Mathematics.Geometries
 {
     /// <summary>
     /// 二维几何的计算。
@@ -125,7 +125,7 @@ namespace Sytazo.Windows.Mathematics
         /// <summary>
         /// 获得矩形的中心点。
         /// </summary>
-        public static Point Center(Rect rect)
+        public static Point Center(this Rect rect)
         {
             return Midpoint(rect.TopLeft, rect.BottomRight);
         }
@@ -135,7 +135,7 @@ namespace Sytazo.Windows.Mathematics
         /// </summary>
         /// <param name="innerRect"> 尝试调整位置和大小的矩形。 </param>
         /// <param name="outerRect"> 用于参照的矩形。调整内部矩形的位置和大小而产生的矩形必定在此矩形范围内。 </param>
-        public static Rect FillInto(Rect innerRect, Rect outerRect, RectStretch stretch = RectStretch.Uniform)
+        public static Rect FillInto(this Rect innerRect, Rect outerRect, RectStretch stretch = RectStretch.Uniform)
         {
             // Only the size of innerRect is checked, because its position is always replaced by
             // the result. outerRect is checked in full, because its position places the result.
@@ -163,10 +163,10 @@ namespace Sytazo.Windows.Mathematics
             switch (stretch)
             {
                 case RectStretch.Uniform:
-                    return FillIntoByUniform(innerRect, outerRect);
+                    return innerRect.FillIntoByUniform(outerRect);
 
                 case RectStretch.UniformToFill:
-                    return FillIntoByUniformToFill(innerRect, outerRect);
+                    return innerRect.FillIntoByUniformToFill(outerRect);
 
                 default:
                     throw new System.NotImplementedException();
@@ -179,7 +179,7 @@ namespace Sytazo.Windows.Mathematics
         /// <param name="rect"> 尝试执行对齐的矩形。 </param>
         /// <param name="alignedRect"> 用于参照以执行对齐的矩形。该矩形自身不会产生变化。 </param>
         /// <param name="horizontalAlignment"> 在横轴方向的对齐方式。 </param>
-        public static Rect AlignTo(Rect rect, Rect alignedRect, RectHorizontalAlignment horizontalAlignment)
+        public static Rect AlignTo(this Rect rect, Rect alignedRect, RectHorizontalAlignment horizontalAlignment)
         {
             // Only the size of rect is checked, because X is replaced and Y is returned unchanged.
             if (!Finite.IsFinite(rect.Size))
@@ -221,7 +221,7 @@ namespace Sytazo.Windows.Mathematics
         /// <param name="rect"> 尝试执行对齐的矩形。 </param>
         /// <param name="alignedRect"> 用于参照以执行对齐的矩形。该矩形自身不会产生变化。 </param>
         /// <param name="verticalAlignment"> 在纵轴方向的对齐方式。 </param>
-        public static Rect AlignTo(Rect rect, Rect alignedRect, RectVerticalAlignment verticalAlignment)
+        public static Rect AlignTo(this Rect rect, Rect alignedRect, RectVerticalAlignment verticalAlignment)
         {
             // Only the size of rect is checked, because Y is replaced and X is returned unchanged.
             if (!Finite.IsFinite(rect.Size))
@@ -258,7 +258,7 @@ namespace Sytazo.Windows.Mathematics
         /// </summary>
         /// <param name="rect"> 尝试执行对齐的矩形。 </param>
         /// <param name="alignedRect"> 用于参照以执行对齐的矩形。该矩形自身不会产生变化。 </param>
-        public static Rect AlignTo(Rect rect, Rect alignedRect, AlignmentSettings alignment)
+        public static Rect AlignTo(this Rect rect, Rect alignedRect, AlignmentSettings alignment)
         {
             if (!Finite.IsFinite(rect.Size))
             {
@@ -271,13 +271,13 @@ namespace Sytazo.Windows.Mathematics
 
             // Each call changes only one coordinate, so the order of the two alignments does not
             // change the result. Rect is passed by value, so neither input is altered.
-            return AlignTo(AlignTo(rect, alignedRect, alignment.HorizontalAlignment), alignedRect, alignment.VerticalAlignment);
+            return rect.AlignTo(alignedRect, alignment.HorizontalAlignment).AlignTo(alignedRect, alignment.VerticalAlignment);
         }
 
         /// <summary>
         /// 等比例调整 <paramref name="size"/> 的宽高，使得 <paramref name="size"/> 的 <see cref="Size.Width"/> 符合相等。 
         /// </summary>
-        public static Size UniformSetWidth(Size size, double width)
+        public static Size UniformSetWidth(this Size size, double width)
         {
             if (!Finite.IsFinite(size))
             {
@@ -299,7 +299,7 @@ namespace Sytazo.Windows.Mathematics
         /// <summary>
         /// 等比例调整 <paramref name="rect"/> 的宽高，使得 <paramref name="rect"/> 的 <see cref="Rect.Width"/> 符合相等。 
         /// </summary>
-        public static Rect UniformSetWidth(Rect rect, double width)
+        public static Rect UniformSetWidth(this Rect rect, double width)
         {
             if (!Finite.IsFinite(rect.Size))
             {
@@ -320,7 +320,7 @@ namespace Sytazo.Windows.Mathematics
         /// <summary>
         /// 等比例调整 <paramref name="size"/> 的宽高，使得 <paramref name="size"/> 的 <see cref="Size.Height"/> 符合相等。 
         /// </summary>
-        public static Size UniformSetHeight(Size size, double height)
+        public static Size UniformSetHeight(this Size size, double height)
         {
             if (!Finite.IsFinite(size))
             {
@@ -342,7 +342,7 @@ namespace Sytazo.Windows.Mathematics
         /// <summary>
         /// 等比例调整 <paramref name="rect"/> 的宽高，使得 <paramref name="rect"/> 的 <see cref="Rect.Height"/> 符合相等。 
         /// </summary>
-        public static Rect UniformSetHeight(Rect rect, double height)
+        public static Rect UniformSetHeight(this Rect rect, double height)
         {
             if (!Finite.IsFinite(rect.Size))
             {
@@ -360,12 +360,12 @@ namespace Sytazo.Windows.Mathematics
             return rect;
         }
 
-        #region public static Rect FillInto(Rect innerRect, Rect outerRect, RectStretch stretch) 使用的私有方法
+        #region public static Rect FillInto(this Rect innerRect, Rect outerRect, RectStretch stretch) 使用的私有方法
 
         /// <summary>
         /// 以等比例缩放矩形，使其完整放入外部矩形。
         /// </summary>
-        private static Rect FillIntoByUniform(Rect innerRect, Rect outerRect)
+        private static Rect FillIntoByUniform(this Rect innerRect, Rect outerRect)
         {
             // The aspect ratios width/height decide which side is limited by the outer rectangle.
             bool innerRectIsWiderThanOuterRect = innerRect.Width / innerRect.Height > outerRect.Width / outerRect.Height;
@@ -401,7 +401,7 @@ namespace Sytazo.Windows.Mathematics
         /// <summary>
         /// 以等比例填满外部矩形的方式缩放矩形。
         /// </summary>
-        private static Rect FillIntoByUniformToFill(Rect innerRect, Rect outerRect)
+        private static Rect FillIntoByUniformToFill(this Rect innerRect, Rect outerRect)
         {
             // The same ratio test as Uniform is used, but the opposite side is matched, so the
             // result covers outerRect.

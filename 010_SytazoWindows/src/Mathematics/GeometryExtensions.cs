@@ -1,35 +1,21 @@
-using Sytazo.Mathematics;
-
 namespace Sytazo.Windows.Mathematics.Geometries;
 
 /// <summary>
-/// 矩形、尺寸和点的几何扩展方法，计算见 <see cref="Geometry2D" />。
+/// 矩形、点和向量的几何扩展方法（<see cref="Geometry2D" /> 之外的）。
 /// </summary>
 public static class GeometryExtensions
 {
-    /// <inheritdoc cref="Geometry2D.Center" />
-    public static Point Center(this Rect rect) => Geometry2D.Center(rect);
+    /// <summary>
+    /// 判断矩形的位置或尺寸是否有 NaN。
+    /// </summary>
+    public static bool HasAnyNaN(this Rect rect)
+        => double.IsNaN(rect.X) || double.IsNaN(rect.Y) || double.IsNaN(rect.Width) || double.IsNaN(rect.Height);
 
-    /// <inheritdoc cref="Geometry2D.FillInto" />
-    public static Rect FillInto(this Rect innerRect, Rect outerRect, RectStretch stretch = RectStretch.Uniform)
-        => Geometry2D.FillInto(innerRect, outerRect, stretch);
-
-    public static Rect AlignTo(this Rect rect, Rect alignedRect, RectHorizontalAlignment horizontalAlignment)
-        => Geometry2D.AlignTo(rect, alignedRect, horizontalAlignment);
-
-    public static Rect AlignTo(this Rect rect, Rect alignedRect, RectVerticalAlignment verticalAlignment)
-        => Geometry2D.AlignTo(rect, alignedRect, verticalAlignment);
-
-    public static Rect AlignTo(this Rect rect, Rect alignedRect, AlignmentSettings alignment)
-        => Geometry2D.AlignTo(rect, alignedRect, alignment);
-
-    public static Size UniformSetWidth(this Size size, double width) => Geometry2D.UniformSetWidth(size, width);
-
-    public static Rect UniformSetWidth(this Rect rect, double width) => Geometry2D.UniformSetWidth(rect, width);
-
-    public static Size UniformSetHeight(this Size size, double height) => Geometry2D.UniformSetHeight(size, height);
-
-    public static Rect UniformSetHeight(this Rect rect, double height) => Geometry2D.UniformSetHeight(rect, height);
+    /// <summary>
+    /// 判断矩形是否为空，或宽和高都近似为 0。
+    /// </summary>
+    public static bool IsZeroSize(this Rect rect)
+        => rect.IsEmpty || Nearly.Equals(rect.Width, 0) && Nearly.Equals(rect.Height, 0);
 
     /// <summary>
     /// 求两点之间的距离。
