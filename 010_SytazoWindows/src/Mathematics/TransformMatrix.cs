@@ -40,7 +40,7 @@ public static class TransformMatrix
         }
 
         var angle = Math.Atan2(matrix.M12, matrix.M11) * 180 / Math.PI;
-        var scaleRotate = new Matrix();
+        var scaleRotate = Matrix.Identity;
         scaleRotate.ScaleAt(scaleX, scaleY, centers.ScaleCenter.X, centers.ScaleCenter.Y);
         var rotateCenter = scaleRotate.Transform(centers.RotateCenter);
         scaleRotate.RotateAt(angle, rotateCenter.X, rotateCenter.Y);

@@ -74,7 +74,7 @@ public sealed class DispatcherAsyncOperation
 
         if (_frame is { } frame)
         {
-            frame.Dispatcher.BeginInvoke(new Action(() => frame.Continue = false));
+            frame.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() => frame.Continue = false));
         }
     }
 }

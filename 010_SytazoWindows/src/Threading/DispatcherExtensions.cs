@@ -27,7 +27,7 @@ public readonly struct DispatcherSwitcher : INotifyCompletion
 
     public bool IsCompleted => _dispatcher.CheckAccess();
 
-    public void OnCompleted(Action continuation) => _dispatcher.BeginInvoke(continuation);
+    public void OnCompleted(Action continuation) => _dispatcher.BeginInvoke(DispatcherPriority.Normal, continuation);
 
     public void GetResult()
     {

@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Windows.Threading;
 
 namespace Sytazo.Windows.Threading;
@@ -7,8 +8,11 @@ namespace Sytazo.Windows.Threading;
 /// </summary>
 public class DispatcherTask
 {
-    private readonly DispatcherTimer _timer;
+    private readonly Dispatcher _dispatcher;
     private readonly Action _action;
+    private readonly TimeSpan _delay;
+    private Timer? _timer;
+    private int _version;
 
     /// <summary>
     /// 创建延迟 <paramref name="delayInMilliseconds" /> 毫秒后执行的任务，需调用 <see cref="Restart" /> 开始计时。
@@ -16,11 +20,8 @@ public class DispatcherTask
     public DispatcherTask(double delayInMilliseconds, Action action)
     {
         _action = action ?? throw new ArgumentNullException(nameof(action));
-        _timer = new DispatcherTimer(DispatcherPriority.Normal, Dispatcher.CurrentDispatcher)
-        {
-            Interval = TimeSpan.FromMilliseconds(Math.Max(0, delayInMilliseconds)),
-        };
-        _timer.Tick += OnTick;
+        _delay = TimeSpan.FromMilliseconds(Math.Max(0, delayInMilliseconds));
+        _dispatcher = Dispatcher.CurrentDispatcher;
     }
 
     /// <summary>
@@ -33,20 +34,29 @@ public class DispatcherTask
     /// <summary>
     /// 获取任务是否已开始计时且尚未执行。
     /// </summary>
-    public bool HasStarted => _timer.IsEnabled;
+    public bool HasStarted { get; private set; }
 
     /// <summary>
     /// 停止计时；尚未执行的动作不再执行。
     /// </summary>
-    public void Stop() => _timer.Stop();
+    public void Stop()
+    {
+        _version++;
+        HasStarted = false;
+        _timer?.Dispose();
+        _timer = null;
+    }
 
     /// <summary>
     /// 从现在起重新计时。
     /// </summary>
     public void Restart()
     {
-        _timer.Stop();
-        _timer.Start();
+        Stop();
+        HasStarted = true;
+        var version = _version;
+        _timer = new Timer(_ => _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => Run(version))),
+            null, _delay, Timeout.InfiniteTimeSpan);
     }
 
     /// <summary>
@@ -64,9 +74,15 @@ public class DispatcherTask
     /// </summary>
     public static DispatcherTask Start(Action action) => Start(0, action);
 
-    private void OnTick(object? sender, EventArgs e)
+    private void Run(int version)
     {
-        _timer.Stop();
+        // A Stop or Restart after the timer fired but before this ran makes this run stale.
+        if (version != _version)
+        {
+            return;
+        }
+
+        Stop();
         _action();
     }
 }
