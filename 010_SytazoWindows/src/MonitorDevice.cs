@@ -14,6 +14,8 @@ namespace Sytazo.Windows
         {
             var b = screen.Bounds;
             PixelBounds = new Rect(b.X, b.Y, b.Width, b.Height);
+            var w = screen.WorkingArea;
+            PixelWorkingArea = new Rect(w.X, w.Y, w.Width, w.Height);
             IsPrimary = screen.Primary;
             Dpi = dpi;
         }
@@ -22,6 +24,11 @@ namespace Sytazo.Windows
         ///     获取显示器在虚拟屏幕上的像素边界。
         /// </summary>
         public Rect PixelBounds { get; }
+
+        /// <summary>
+        ///     获取显示器除任务栏等之外的工作区（像素）。
+        /// </summary>
+        public Rect PixelWorkingArea { get; }
 
         /// <summary>
         ///     获取是否为主显示器。
