@@ -37,7 +37,7 @@ public sealed class HttpDnsGatewayServer : IAsyncDisposable
         _app = builder.Build();
         _app.MapGet("/dns/resolve", Resolve);
         _app.MapGet("/api/sampling/{app}", Sampling);
-        _app.MapPost("/api/report/{app}/", Report);
+        _app.MapPost("/api/report/{app}/", (Delegate)Report);
     }
 
     public string AccessKey { get; }

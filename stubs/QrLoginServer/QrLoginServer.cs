@@ -28,9 +28,9 @@ public sealed class QrLoginServer : IAsyncDisposable
         builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0));
         _app = builder.Build();
         _app.MapGet("/scan/qrcode", Issue);
-        _app.MapGet("/scan/pcCheckQrcode", Check);
-        _app.MapGet("/scan/confirmStatus", ConfirmStatus);
-        _app.MapPost("/auth/checkToken", CheckToken);
+        _app.MapGet("/scan/pcCheckQrcode", (Delegate)Check);
+        _app.MapGet("/scan/confirmStatus", (Delegate)ConfirmStatus);
+        _app.MapPost("/auth/checkToken", (Delegate)CheckToken);
         _app.MapPost("/app/scan", (string qrkey) => Move(qrkey, State.Waiting, State.Scanned, null));
         _app.MapPost("/app/confirm", (string qrkey, string userName) =>
             Users.ContainsKey(userName) ? Move(qrkey, State.Scanned, State.Confirmed, userName) : Results.NotFound());
@@ -101,7 +101,8 @@ public sealed class QrLoginServer : IAsyncDisposable
         var token = body.ValueKind == JsonValueKind.Object && body.TryGetProperty("token", out var value) ? value.GetString() : null;
         if (token is null || !_tokens.TryGetValue(token, out var session) || Find(context) != session)
             return Results.Json(new { statusCode = 4001, message = "token 无效" }, statusCode: StatusCodes.Status401Unauthorized);
-        return Results.Json(new { UserInfo = Users[session.UserName!], statusCode = 200, message = "ok" });
+        // The protocol spells this key with a capital U, so no camel-case policy is applied.
+        return Results.Json(new { UserInfo = Users[session.UserName!], statusCode = 200, message = "ok" }, JsonSerializerOptions.Default);
     }
 
     private IResult Move(string qrkey, State from, State to, string? userName)
