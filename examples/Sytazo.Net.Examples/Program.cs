@@ -1,0 +1,101 @@
+using System.Net;
+using Stubs;
+using Sytazo.Net.HttpDns;
+using Sytazo.Net.HttpServices;
+using Sytazo.Net.HttpServices.Account.Velsatec.QrCode;
+
+namespace Sytazo.Net.Examples;
+
+/// <summary>
+/// Runs a job of 026 Sytazo.Net on the user's input: Sytazo.Net.Examples &lt;command&gt; [arguments].
+/// Without a gateway or host of the user's, each command starts its stand-in server on 127.0.0.1.
+/// </summary>
+internal static class Program
+{
+    private static async Task<int> Main(string[] args)
+    {
+        switch (args.FirstOrDefault())
+        {
+            case "httpdns" when args.Length == 5 && args[2].StartsWith("https://"):
+                return await ResolveAsync(args[1], new Uri(args[2]), args[3], args[4], null);
+            case "httpdns" when args.Length >= 2:
+                await using (var gateway = await HttpDnsGatewayServer.StartAsync("example-key", "example-secret"))
+                {
+                    if (args.Length > 2)
+                        gateway.Records[args[1]] = args.Skip(2).Select(IPAddress.Parse).ToArray();
+                    Console.WriteLine($"stand-in gateway {gateway.BaseAddress} knows {gateway.Records.Count} host(s)");
+                    return await ResolveAsync(args[1], gateway.BaseAddress, gateway.AccessKey, gateway.Secret, gateway.CreateTrustingHandler());
+                }
+            case "qrlogin" when args.Length == 2:
+                return await QrLoginAsync(args[1], null);
+            case "qrlogin":
+                await using (var server = await QrLoginServer.StartAsync())
+                {
+                    server.Users["demo"] = new UserInfo { UserName = "demo", CnName = "示例用户", Phone = "10000000000", TokenId = "demo-token" };
+                    Console.WriteLine($"stand-in login server {server.BaseAddress}; the phone side scans and confirms as 'demo'");
+                    return await QrLoginAsync(server.BaseAddress.ToString(), server.BaseAddress);
+                }
+            default:
+                Console.WriteLine("usage: Sytazo.Net.Examples <command> [arguments]");
+                Console.WriteLine("  httpdns <host> [address ...]: resolve the host through a stand-in HttpDNS gateway that knows these addresses");
+                Console.WriteLine("  httpdns <host> <https gateway> <access key> <secret>: resolve the host through the given gateway");
+                Console.WriteLine("  qrlogin [host]: QR login v2 against the given login host, or against a stand-in whose phone side confirms");
+                return 2;
+        }
+    }
+
+    private static async Task<int> ResolveAsync(string host, Uri gateway, string accessKey, string secret, HttpMessageHandler? handler)
+    {
+        var options = new HttpDnsOptions
+        {
+            DeviceId = Environment.MachineName,
+            AppName = "Sytazo.Net.Examples",
+            AccessKey = accessKey,
+            Secret = secret,
+            Gateways = [gateway],
+            EnableMonitoring = false,
+        };
+        await using var service = new HttpDnsService(options, handler is null ? null : new HttpClient(handler));
+        service.Error += (_, e) => Console.WriteLine($"error ({e.Operation}, {e.Gateway}): {e.Exception.Message}");
+        try
+        {
+            var resolution = await service.ResolveAsync(new DnsEndPoint(host, 443));
+            Console.WriteLine(resolution.Count == 0
+                ? $"{host}: no addresses (the gateway does not serve this host)"
+                : $"{host}: {string.Join(", ", resolution)}");
+            return 0;
+        }
+        catch (Exception exception) when (exception is HttpRequestException or ArgumentException)
+        {
+            Console.WriteLine($"{host}: {exception.Message}");
+            return 1;
+        }
+    }
+
+    private static async Task<int> QrLoginAsync(string host, Uri? standInPhone)
+    {
+        var login = new QrLogin2("Sytazo.Net.Examples", configuration: new HttpServiceConfiguration { Host = host });
+        var image = await login.GetLoginQrAsync();
+        if (image is null)
+        {
+            Console.WriteLine("no QR code: the host gave no image with a qrkey cookie");
+            return 1;
+        }
+        Console.WriteLine($"QR code saved to {image.FilePath} (qrkey {image.BarCode}); waiting for the scan");
+        using var phone = new HttpClient { BaseAddress = standInPhone };
+        var seen = new HashSet<QrCodeState>();
+        var result = await login.WaitUntilUserLoggedInAsync(image.BarCode, state =>
+        {
+            if (!seen.Add(state))
+                return;
+            Console.WriteLine($"state: {state}");
+            var action = state switch { QrCodeState.Ok => "scan?", QrCodeState.Scanned => "confirm?userName=demo&", _ => null };
+            if (standInPhone is not null && action is not null)
+                phone.PostAsync($"app/{action}qrkey={image.BarCode}", null).Result.EnsureSuccessStatusCode();
+        });
+        Console.WriteLine(result.UserInfo is { } user
+            ? $"logged in: {user.UserId} ({user.CnName}), phone {user.Phone}, token id {user.TokenId}"
+            : $"ended: {result.State} {result.OriginInfo?.Message}");
+        return result.State == QrCodeState.LoggedIn ? 0 : 1;
+    }
+}
