@@ -21,7 +21,6 @@ namespace Stubs;
 public sealed class HttpDnsGatewayServer : IAsyncDisposable
 {
     private readonly WebApplication _app;
-    private int _samplingRequests;
     private int _resolveRequests;
 
     private HttpDnsGatewayServer(string accessKey, string secret, string monitorApiKey)
@@ -56,7 +55,6 @@ public sealed class HttpDnsGatewayServer : IAsyncDisposable
     /// <summary>The monitoring reports received, as posted.</summary>
     public ConcurrentQueue<JsonNode> Reports { get; } = new();
 
-    public int SamplingRequests => Volatile.Read(ref _samplingRequests);
     public int ResolveRequests => Volatile.Read(ref _resolveRequests);
 
     public static async Task<HttpDnsGatewayServer> StartAsync(string accessKey, string secret, string monitorApiKey = "")
@@ -122,7 +120,6 @@ public sealed class HttpDnsGatewayServer : IAsyncDisposable
         {
             return Results.StatusCode(StatusCodes.Status401Unauthorized);
         }
-        Interlocked.Increment(ref _samplingRequests);
         // Reporting on, policy refreshed every minute, flushed every second.
         return Results.Json(new { r = true, rf = 60, fi = 1, bs = 50 });
     }

@@ -99,9 +99,10 @@ public class HttpDnsTests
 
         var body = await http.GetStringAsync($"http://download.test:{files.BaseAddress.Port}/files/hello.txt");
         var next = await service.ResolveAsync(new DnsEndPoint("download.test", files.BaseAddress.Port));
-        for (var i = 0; i < 100 && gateway.SamplingRequests == 0; i++)
+        // The monitor fetches its policy (flush every second) and then reports.
+        for (var i = 0; i < 100 && gateway.Reports.IsEmpty; i++)
             await Task.Delay(50);
-        await service.DisposeAsync(); // flushes what is left to the monitoring endpoint
+        await service.DisposeAsync();
 
         Assert.Equal("hello through httpdns", body);
         // The refused address backs off; the one that answered is offered first.
