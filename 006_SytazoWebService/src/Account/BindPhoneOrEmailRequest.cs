@@ -1,5 +1,5 @@
 using System;
-using Sytazo.Pipe.Http.Request;
+using Sytazo.Pipe.Http;
 using System.Runtime.Serialization;
 
 namespace Sytazo.WebService.Account

@@ -38,7 +38,7 @@ namespace Sytazo.WebService.Account
             try
             {
                 db = (TDB) Activator.CreateInstance(typeof(TDB),
-                    new LinqToDB.DataProvider.SQLite.SQLiteDataProvider("SQLite.Classic"), ConnectionString);
+                    LinqToDB.DataProvider.SQLite.SQLiteTools.GetDataProvider(LinqToDB.DataProvider.SQLite.SQLiteProvider.System), ConnectionString);
                 execute(db);
             }
             catch (Exception e)
@@ -61,7 +61,7 @@ namespace Sytazo.WebService.Account
             try
             {
                 db = (TDB) Activator.CreateInstance(typeof(TDB),
-                    new LinqToDB.DataProvider.SQLite.SQLiteDataProvider("SQLite.Classic"), ConnectionString);
+                    LinqToDB.DataProvider.SQLite.SQLiteTools.GetDataProvider(LinqToDB.DataProvider.SQLite.SQLiteProvider.System), ConnectionString);
                 using (var transaction = db.BeginTransaction())
                 {
                     try
@@ -94,7 +94,7 @@ namespace Sytazo.WebService.Account
             try
             {
                 db = (TDB) Activator.CreateInstance(typeof(TDB),
-                    new LinqToDB.DataProvider.SQLite.SQLiteDataProvider("SQLite.Classic"), ConnectionString);
+                    LinqToDB.DataProvider.SQLite.SQLiteTools.GetDataProvider(LinqToDB.DataProvider.SQLite.SQLiteProvider.System), ConnectionString);
                 return execute(db);
             }
             catch (Exception e)

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using Sytazo.Pipe.Http.Request;
+using Sytazo.Pipe.Http;
 
 namespace Sytazo.WebService.Account
 {

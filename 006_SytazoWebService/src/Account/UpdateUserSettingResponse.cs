@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Sytazo.Pipe.Http.Request;
+using Sytazo.Pipe.Http;
 
 namespace Sytazo.WebService.Account
 {

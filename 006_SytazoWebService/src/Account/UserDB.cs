@@ -68,7 +68,7 @@ namespace Sytazo.WebService.Account
     /// </summary>
     class UserDB : DataConnection
     {
-        public ITable<UserEntry> Users => GetTable<UserEntry>();
+        public ITable<UserEntry> Users => this.GetTable<UserEntry>();
 
         public UserDB()
         {

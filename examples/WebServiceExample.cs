@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using Sytazo.WebService.Account;
+
+namespace Sytazo.Examples
+{
+    /// <summary>
+    /// webservice &lt;folder&gt; [add &lt;id&gt; &lt;name&gt; &lt;password&gt;]: saves a login in the folder's User.db (created when
+    /// missing, the password DES-encrypted), then lists the saved logins, newest first. It needs a .NET (net10.0)
+    /// examples host: the net48 one cannot restore System.Data.SQLite's .NET Framework natives, and linq2db fails
+    /// under Mono.
+    /// </summary>
+    internal static class WebServiceExample
+    {
+        public static int Run(string[] args)
+        {
+            if (args.Length != 1 && !(args.Length == 5 && args[1] == "add"))
+            {
+                Console.WriteLine("usage: webservice <folder> [add <id> <name> <password>]");
+                return 2;
+            }
+            var cache = new AccountCache(args[0], args[0]);
+            if (args.Length == 5)
+            {
+                cache.Insert(new UserInfo { Key = "EasiUser", Id = args[2], Name = args[3], Password = args[4], LastTime = DateTime.Now.Ticks });
+                Console.WriteLine($"saved {args[2]}; its password reads back as \"{cache.GetById(args[2])?.Password}\"");
+            }
+            foreach (var user in cache.GetAllUserInfo())
+                Console.WriteLine($"{user.Id}\t{user.Name}");
+            return 0;
+        }
+    }
+}
