@@ -35,11 +35,14 @@ internal static class Program
                     Console.WriteLine($"stand-in login server {server.BaseAddress}; the phone side scans and confirms as 'demo'");
                     return await QrLoginAsync(server.BaseAddress.ToString(), server.BaseAddress);
                 }
+            case "webservice":
+                return WebServiceExample.Run(args.Skip(1).ToArray());
             default:
                 Console.WriteLine("usage: Sytazo.Net.Examples <command> [arguments]");
                 Console.WriteLine("  httpdns <host> [address ...]: resolve the host through a stand-in HttpDNS gateway that knows these addresses");
                 Console.WriteLine("  httpdns <host> <https gateway> <access key> <secret>: resolve the host through the given gateway");
                 Console.WriteLine("  qrlogin [host]: QR login v2 against the given login host, or against a stand-in whose phone side confirms");
+                Console.WriteLine("  webservice <folder> [add <id> <name> <password>]: save a login in the folder's User.db, then list the saved logins");
                 return 2;
         }
     }

@@ -2,4 +2,4 @@ using System.Runtime.CompilerServices;
 
 // AccountCache is internal: the tests and the example reach it.
 [assembly: InternalsVisibleTo("Sytazo.WebService.Tests")]
-[assembly: InternalsVisibleTo("Sytazo.Examples")]
+[assembly: InternalsVisibleTo("Sytazo.Net.Examples")]

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Sytazo.WebService.Account;
 
-namespace Sytazo.Examples
+namespace Sytazo.Net.Examples
 {
     /// <summary>
     /// webservice &lt;folder&gt; [add &lt;id&gt; &lt;name&gt; &lt;password&gt;]: saves a login in the folder's User.db (created when
