@@ -19,7 +19,7 @@ namespace Sytazo.Storage
                 .Register<AesFileContentParserSaveInfo>("AesFileContentParser")
                 .Register<Base64FileContentParserSaveInfo>("Base64Parser")
                 .Register<FileContentParserSaveInfo>("ContentParser")
-                .Register<ItemSaveInfo>("StorableTypeItem")
+                .Register<AdvancedSaveInfos.ItemSaveInfo>("StorableTypeItem")
                 .Register<Standard.AdjustSaveInfo>("Adjust")
                 .Register<StandardTypeClone.CloneItemSaveInfo>("TypeCloneItem");
         }

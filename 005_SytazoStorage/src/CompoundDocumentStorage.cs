@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Storage.CompoundDocumentParsers;
 using Sytazo.Storage.Encryption;
 
 namespace Sytazo.Storage

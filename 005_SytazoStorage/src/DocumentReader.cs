@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
-using Sytazo.Preconditions;
 
 namespace Sytazo.Storage;
 

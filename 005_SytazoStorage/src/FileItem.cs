@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Security.Cryptography;
-using Sytazo.Preconditions;
 
 namespace Sytazo.Storage;
 

@@ -1,6 +1,13 @@
 namespace Sytazo.Storage
 {
     /// <summary>
+    /// 可储存对象的非泛型标记接口。
+    /// </summary>
+    public interface ISavable
+    {
+    }
+
+    /// <summary>
     /// 可储存的接口。
     /// </summary>
     /// <typeparam name="T"></typeparam>

@@ -27,5 +27,15 @@ public enum SaveInfoType
     /// 该节点所代表的类型应当映射为一个容器，无属性名称，(不能用于Unknown节点解析)
     /// 位于父级中
     /// </summary>
-    Container
+    Container,
+
+    /// <summary>
+    /// The following values are bits that a contract combines with "|", e.g. an element whose
+    /// changes are saved as differences.
+    /// </summary>
+    DifferencesElement = 4,
+
+    Common = 8,
+
+    AutoDiff = 16
 }

@@ -157,7 +157,7 @@ namespace Sytazo.Storage
             return storableNodeDelta;
         }
 
-        internal static bool HasDuplicatedItem(List<StorableNode> nodeChildren)
+        internal static bool HasDuplicatedItem(this List<StorableNode> nodeChildren)
         {
             // Compares every pair, which costs O(n²) for n children.
             return nodeChildren.Any(n => nodeChildren.Where(node => node != n).Any(s => s.InternalKey == n.InternalKey));

@@ -17,6 +17,15 @@ namespace Sytazo.Storage
             return type.Name == typeof(Nullable<>).Name;
         }
 
+        /// <summary>
+        /// True for an empty collection, false for a non-empty one, null for a value that is not a
+        /// collection.
+        /// </summary>
+        internal static bool? IsEmptyArray(this object value)
+        {
+            return value is System.Collections.ICollection collection ? collection.Count == 0 : (bool?)null;
+        }
+
         #endregion Public Methods
     }
 }

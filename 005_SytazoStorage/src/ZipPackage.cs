@@ -31,7 +31,7 @@ namespace Sytazo.Storage
             {
                 foreach (var path in filesToDelete)
                 {
-                    var uri_target_part = PackUriHelper.CreatePartUri(new Uri(@".\" + path, UriKind.Relative));
+                    var uri_target_part = PackUriHelper.CreatePartUri(new Uri("/" + path.Replace('\\', '/'), UriKind.Relative));
 
                     if (target_package.PartExists(uri_target_part))
                     {
@@ -60,7 +60,7 @@ namespace Sytazo.Storage
                             continue;
                         }
 
-                        var uri_target_part = PackUriHelper.CreatePartUri(new Uri($@".\{relativePath}", UriKind.Relative));
+                        var uri_target_part = PackUriHelper.CreatePartUri(new Uri("/" + relativePath.Replace('\\', '/'), UriKind.Relative));
                         if (target_package.PartExists(uri_target_part))
                         {
                             target_package.DeletePart(uri_target_part);
@@ -102,7 +102,7 @@ namespace Sytazo.Storage
         {
             try
             {
-                using (var target_package = Package.Open(target, FileMode.Create, FileAccess.Write, FileShare.None))
+                using (var target_package = Package.Open(target, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
                 {
                     foreach (var (sourceFile, relativePath) in filesToCompress)
                     {
@@ -112,7 +112,7 @@ namespace Sytazo.Storage
                             continue;
                         }
 
-                        var uri_target_part = PackUriHelper.CreatePartUri(new Uri($@".\{relativePath}", UriKind.Relative));
+                        var uri_target_part = PackUriHelper.CreatePartUri(new Uri("/" + relativePath.Replace('\\', '/'), UriKind.Relative));
                         if (target_package.PartExists(uri_target_part))
                         {
                             continue;

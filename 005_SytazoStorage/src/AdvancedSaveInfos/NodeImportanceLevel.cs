@@ -12,5 +12,6 @@ namespace Sytazo.Storage.AdvancedSaveInfos
         Advise = 1,
         Important = 2,
         Strict = 3,
+        Visible = 4,
     }
 }

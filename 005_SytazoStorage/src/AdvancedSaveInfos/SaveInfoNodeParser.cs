@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Sytazo.Core;
 using Sytazo.Storage.Standard;
 
 namespace Sytazo.Storage.AdvancedSaveInfos

@@ -42,7 +42,7 @@ namespace Sytazo.Storage.Document
         {
             _contentParserManager.ReadAndSetContentOpenParser(inDocument, _saveInfoParser, RelativeFileExtension);
 
-            var result = new CompoundDocument(inDocument.Name, inDocument.Version);
+            var result = new CompoundDocument(inDocument.Name, inDocument.Version, null);
             FileContentSaveParser.Initialize();
 
             foreach (var file in inDocument.Files)

@@ -12,7 +12,7 @@ namespace Sytazo.Storage.Optimizations
         /// </summary>
         private static ConditionalWeakTable<object, DocumentSaveInfoStringPool> PoolTable { get; } = new ConditionalWeakTable<object, DocumentSaveInfoStringPool>();
 
-        public static DocumentSaveInfoStringPool GetStringValuePool(object instanceThatAttachedTo)
+        public static DocumentSaveInfoStringPool GetStringValuePool(this object instanceThatAttachedTo)
         {
             // The same object always gets the same pool; a new one is created on first request.
             return PoolTable.GetOrCreateValue(instanceThatAttachedTo);

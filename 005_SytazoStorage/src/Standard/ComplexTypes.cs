@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Sytazo.ComponentModel;
-using Sytazo.Elements;
-using Sytazo.IO;
 
 namespace Sytazo.Storage.Standard;
 

@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Xml;
 using Sytazo.Collections;
 using Sytazo.Storage.Differ.Utils;
-using Sytazo.Storage.Differ.PropertyParse;
+using Sytazo.Storage.PropertyParse;
 using Sytazo.Storage.NodeParsers;
 using Sytazo.Storage.Standard;
 using Uri = Sytazo.Storage.Standard.Uri;
