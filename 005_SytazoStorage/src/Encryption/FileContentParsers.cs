@@ -93,7 +93,8 @@ public class Base64FileContentParser : IFileContentParser
 
 /// <summary>
 /// AES 解析器：以密码派生的密钥加密内容。首次保存时（<see cref="Initialize"/>）生成盐并记录在解析器信息中，
-/// 打开文档时沿用文档中的盐，使增量保存保留的旧文件仍可读取；每个文件以随机 IV 开头。打开时需要同样的密码。
+/// 打开文档时沿用文档中的盐，使增量保存保留的旧文件仍可读取。每个文件以由内容导出的 IV 开头，
+/// 相同内容得到相同的文件，增量保存因而只写入变化的部分。打开时需要同样的密码。
 /// </summary>
 public class AesFileContentParser : IFileContentParser
 {
@@ -116,13 +117,13 @@ public class AesFileContentParser : IFileContentParser
     {
         Initialize();
         var path = System.IO.Path.Combine(buildPath, Guid.NewGuid().ToString("N") + FileExtensionName);
+        var bytes = Encoding.UTF8.GetBytes(content);
         using var aes = Aes.Create();
         aes.Key = _key;
-        aes.GenerateIV();
+        using (var hmac = new HMACSHA256(_key)) aes.IV = hmac.ComputeHash(bytes).Take(16).ToArray();
         using var file = File.Create(path);
         file.Write(aes.IV, 0, aes.IV.Length);
         using var crypto = new CryptoStream(file, aes.CreateEncryptor(), CryptoStreamMode.Write);
-        var bytes = Encoding.UTF8.GetBytes(content);
         crypto.Write(bytes, 0, bytes.Length);
         return path;
     }
