@@ -47,7 +47,7 @@ namespace Sytazo.Storage.Document
 
             foreach (var file in inDocument.Files)
             {
-                if (file.RelativePath == _contentParserManager.FilePath)
+                if (file.RelativePath == _contentParserManager.FilePath + RelativeFileExtension)
                 {
                     continue;
                 }
