@@ -60,6 +60,31 @@ namespace Sytazo.Storage.Tests
         }
 
         [Fact]
+        public void UnknownElementFallsBackAndIsWrittenBack()
+        {
+            var newer = new XmlCompoundDocumentSaveInfoParser(Documents.Manager());
+            var text = newer.Deparse(new SlideInfo
+            {
+                Id = "s", Elements = new[] { new ElementInfo { Id = "1" }, new NewerShapeInfo { Id = "2", Sides = 7 } }
+            });
+            var olderManager = new SaveInfoManager();
+            foreach (var type in new[] { typeof(SlideInfo), typeof(ElementInfo), typeof(FallbackElementInfo) })
+                olderManager.TryRegisterType(type);
+            var older = new XmlCompoundDocumentSaveInfoParser(olderManager);
+            older.LoadMetadata(newer.GetMetadata());
+
+            var slide = (SlideInfo)older.Parse(text);
+            older.ResetMetadataManager();
+            var saved = older.Deparse(slide);
+
+            var fallback = Assert.IsType<FallbackElementInfo>(slide.Elements[1]);
+            Assert.True(fallback.IsFallbackSaveInfo);
+            Assert.Equal(("2", "TestNewerShape"), (fallback.Id, fallback.SaveInfoMetadataName));
+            Assert.Contains("<Sides>7</Sides>", saved);
+            Assert.Single(older.GetMetadata(), m => m.Name == "TestNewerShape");
+        }
+
+        [Fact]
         public void DeltaSaveWritesOnlyTheChangedEntries()
         {
             var path = Documents.NewPath();

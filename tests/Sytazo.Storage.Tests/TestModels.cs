@@ -33,6 +33,29 @@ namespace Sytazo.Storage.Tests
         [SaveInfoMember("Id")] public string Id { get; set; }
         [SaveInfoMember("Index")] public int Index { get; set; }
         [SaveInfoMember("Notes")] public IList<NoteInfo> Notes { get; set; }
+        [SaveInfoMember("Elements", IsFallbackArray = true)] public IList<ElementInfo> Elements { get; set; }
+    }
+
+    [SaveInfoContract("TestElement", FallbackSaveInfoType = typeof(FallbackElementInfo))]
+    public class ElementInfo : AdvancedSaveInfo
+    {
+        public ElementInfo() => Metadata = new AdvancedSaveInfoMetadata { SupportsFallback = true };
+
+        [SaveInfoMember("Id")] public string Id { get; set; }
+    }
+
+    [SaveInfoContract("TestFallback", IsFallbackElement = true)]
+    public class FallbackElementInfo : ElementInfo
+    {
+    }
+
+    /// <summary>
+    /// An element type of a newer program, unknown to a manager that does not register it.
+    /// </summary>
+    [SaveInfoContract("TestNewerShape", FallbackSaveInfoType = typeof(FallbackElementInfo))]
+    public class NewerShapeInfo : ElementInfo
+    {
+        [SaveInfoMember("Sides")] public int Sides { get; set; }
     }
 
     [SaveInfoContract("TestNote")]
