@@ -17,6 +17,8 @@ namespace Sytazo.Examples
                 ["windows"] = ("windows drag <mouse,touch,stylus tolerances> <mouse|touch|stylus> <x,y>... | windows split m11 m12 m21 m22 dx dy width height: tap or drag by device tolerance, transform split (010)", WindowsExample.Run),
                 ["briviro"] = ("briviro <server-url> <event-id> [value]: posts an event through the analytics server at that address, e.g. stubs/Briviro.AnalyticsServer (012)", BriviroExample.Run),
                 ["storage"] = ("storage save <file> <title> [note]... [-k key] | storage add <file> <note> [-k key] | storage open <file> [-k key] | storage text <xml|json> <title> [note]...: save, delta-save, open a note document (AES with -k), save info as text (005)", StorageExample.Run),
+                ["ipc"] = ("ipc server <port> | ipc client <port> <message>: WCF message bus on net.tcp://localhost:<port>/ipc; the client notifies, broadcasts and requests with the message (002)", IpcExample.Run),
+                ["mcu"] = ("mcu [model name...]: generation-8 tier of each touch-frame model name, and the USB HID devices present (003)", McuExample.Run),
                 ["log"] = ("log <folder> <debug|info|warn|error> <message>: configure file logging in a folder, write one entry, list the log files (009)", LogExample.Run),
                 ["pipe"] = ("pipe <picture file> [port]: start the pipe hub, connect a whiteboard and a companion, route an InsertPicture (013, 016, 025)", PipeExample.Run),
             };
