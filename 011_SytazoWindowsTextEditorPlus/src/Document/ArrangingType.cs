@@ -18,6 +18,23 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         /// <summary>
         /// 蒙文
         /// </summary>
-        Mongolian
+        Mongolian,
+
+        /// <summary>
+        /// 横排的其它叫法
+        /// </summary>
+        Normal = Horizontal,
+
+        LeftToRight_TopToBottom = Horizontal,
+
+        /// <summary>
+        /// 竖排，行从左到右（蒙文）
+        /// </summary>
+        VerticalLeftToRight = Mongolian,
+
+        /// <summary>
+        /// 竖排，行从右到左
+        /// </summary>
+        VerticalRightToLeft = Vertical
     }
 }

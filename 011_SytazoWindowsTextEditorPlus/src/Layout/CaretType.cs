@@ -18,6 +18,11 @@ namespace Sytazo.Windows.TextEditorPlus.Layout
         /// <summary>
         /// 拖动悬浮
         /// </summary>
-        DragOver
+        DragOver,
+
+        /// <summary>
+        /// 编辑状态，与正常显示相同
+        /// </summary>
+        Editive = Normal
     }
 }

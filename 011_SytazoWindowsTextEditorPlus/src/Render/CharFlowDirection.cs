@@ -15,6 +15,16 @@ namespace Sytazo.Windows.TextEditorPlus.Render
         /// <summary>
         /// 字符从右到左
         /// </summary>
-        RightToLeft
+        RightToLeft,
+
+        /// <summary>
+        /// 连写字符从上到下，即从右到左
+        /// </summary>
+        TopToBottom = RightToLeft,
+
+        /// <summary>
+        /// 连写字符从下到上，即从左到右
+        /// </summary>
+        BottomToTop = LeftToRight
     }
 }

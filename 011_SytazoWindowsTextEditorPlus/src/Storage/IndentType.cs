@@ -7,6 +7,9 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
     {
         Hanging,
         FirstLine,
-        None
+        None,
+        IndentChar = Hanging,
+        HangingIndent = Hanging,
+        FirstLineChar = FirstLine
     }
 }
