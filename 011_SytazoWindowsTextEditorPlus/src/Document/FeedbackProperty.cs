@@ -1,6 +1,6 @@
 using Sytazo.Windows.TextEditorPlus.Api;
 using Sytazo.Windows.TextEditorPlus.Utils;
-using Sytazo.Windows.TextEditorPlus.Utils.TextContext;
+using static Sytazo.Windows.TextEditorPlus.Utils.TextContext;
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,6 +1,6 @@
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Utils;
-using Sytazo.Windows.TextEditorPlus.Utils.TextContext;
+using static Sytazo.Windows.TextEditorPlus.Utils.TextContext;
 using System.Windows;
 using System.Windows.Media.TextFormatting;
 

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Windows.TextEditorPlus.Api;
 using Sytazo.Windows.TextEditorPlus.Utils;
-using Sytazo.Windows.TextEditorPlus.Utils.TextContext;
+using static Sytazo.Windows.TextEditorPlus.Utils.TextContext;
 using System.Windows.Media;
 
 namespace Sytazo.Windows.TextEditorPlus.Document

@@ -4,7 +4,7 @@ using Sytazo.Linq;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Utils;
 using System.Windows;
-using Sytazo.Windows.TextEditorPlus.Utils.TextContext;
+using static Sytazo.Windows.TextEditorPlus.Utils.TextContext;
 
 namespace Sytazo.Windows.TextEditorPlus.Document
 {

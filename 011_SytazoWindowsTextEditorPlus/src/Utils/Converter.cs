@@ -38,9 +38,9 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
 
                 // This check runs after the auto-number mapping. When the marker char is a known
                 // one, it overrides any style derived from the auto number.
-                if (MarkerStyleExtension.MarkerCharDic.ContainsValue(markerProperty.MarkerChar?.ToText()))
+                if (TextContext.MarkerStringDic.ContainsValue(markerProperty.MarkerChar?.ToText()))
                 {
-                    markerStyle = MarkerStyleExtension.MarkerCharDic
+                    markerStyle = TextContext.MarkerStringDic
                         .FirstOrDefault(x => x.Value.Equals(markerProperty.MarkerChar.ToText())).Key;
                 }
             }
