@@ -4,7 +4,6 @@ using System.Linq;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Editing;
 using Sytazo.Windows.TextEditorPlus.Utils;
-using Sytazo.Windows.TextEditorPlus.Algorithms;
 
 namespace Sytazo.Windows.TextEditorPlus
 {

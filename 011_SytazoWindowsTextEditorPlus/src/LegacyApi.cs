@@ -6,7 +6,6 @@ using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Windows.TextEditorPlus.Utils.CaretPosition;
 using Sytazo.Windows.TextEditorPlus.Utils;
 using Sytazo.Linq;
-using Sytazo.Windows.TextEditorPlus.Utils.Selection;
 
 namespace Sytazo.Windows.TextEditorPlus
 {

@@ -3187,7 +3187,7 @@ namespace Sytazo.Windows.TextEditorPlus
             {
                 // includingNextParagraph is passed as true, so first and last are taken as the
                 // paragraph indexes of the selection's first and last entries.
-                var paragraphIndexs = TextHelperInner.GetParagraphIndexBySegment(DocumentManager.CharsManager, DocumentManager.Selection.ToSegment(), includingNextParagraph: true);
+                var paragraphIndexs = TextHelperInner.GetParagraphIndexBySegment(DocumentManager.CharsManager, DocumentManager.Selection.ToSegment(), includeFirstParagraph: true);
                 var first = paragraphIndexs.First();
                 var last = paragraphIndexs.Last();
                 return (first, last);

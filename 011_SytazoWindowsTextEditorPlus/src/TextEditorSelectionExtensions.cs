@@ -2,8 +2,6 @@ using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Editing;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Windows.TextEditorPlus.Utils;
-using Sytazo.Windows.TextEditorPlus.Utils.Events;
-using Sytazo.Windows.TextEditorPlus.Utils.Lines;
 
 namespace Sytazo.Windows.TextEditorPlus
 {

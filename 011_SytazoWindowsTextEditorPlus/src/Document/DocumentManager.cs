@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Sytazo.Core;
-using Sytazo.Core.Exceptions;
 using Sytazo.Diagnostics;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Documents;

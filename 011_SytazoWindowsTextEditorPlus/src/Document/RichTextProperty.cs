@@ -1,4 +1,3 @@
-using Sytazo.Windows.TextEditorPlus.Base;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Utils;
 using System;

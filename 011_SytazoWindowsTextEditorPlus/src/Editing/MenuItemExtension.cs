@@ -35,7 +35,7 @@ namespace Sytazo.Windows.TextEditorPlus.Editing
         /// Returns a new list on every call, empty when no hyperlink action applies; entries follow
         /// the fixed order add, edit, remove, open.
         /// </summary>
-        internal static List<MenuItem> GetHyperlinkMenuItem(TextArea textArea, Style menuItemStyle)
+        internal static List<MenuItem> GetHyperlinkMenuItem(this TextArea textArea, Style menuItemStyle)
         {
             List<MenuItem> allMenu = new List<MenuItem>();
             if (HyperlinkHelper.CanAddHyperlink(textArea))
@@ -87,7 +87,7 @@ namespace Sytazo.Windows.TextEditorPlus.Editing
         /// Appends copy, paste and cut in that order, each only when its feature is enabled, so
         /// with none enabled the menu is left unchanged.
         /// </summary>
-        internal static void AddNormalMenuItem(ContextMenu textContextMenu, Document.Feature currentFeature, Style menuItemStyle)
+        internal static void AddNormalMenuItem(this ContextMenu textContextMenu, Document.Feature currentFeature, Style menuItemStyle)
         {
             if (currentFeature.HasFeature(Features.CopyReadOnlyFeature))
             {

@@ -81,7 +81,7 @@ namespace Sytazo.Windows.TextEditorPlus.Extensions
             return extensionalChar;
         }
 
-        public static System.Windows.Size GetTextCharSize(RunProperty runProperty) =>
+        public static System.Windows.Size GetTextCharSize(this RunProperty runProperty) =>
             TextHelperInner.BuildDefaultCharSize(runProperty);
 
         internal static void StyleAdapter(ExtensionalChar extensionalChar, PropertyChangedArgs args,

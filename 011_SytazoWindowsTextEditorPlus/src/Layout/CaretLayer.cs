@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Windows.TextEditorPlus.Document;
-using Sytazo.Windows.TextEditorPlus.Layout.Diagnosis;
 using Sytazo.Windows.TextEditorPlus.Render;
-using Sytazo.Windows.TextEditorPlus.Settings;
 using Sytazo.Windows.TextEditorPlus.Utils;
 using Sytazo.Windows.TextEditorPlus.Core;
 

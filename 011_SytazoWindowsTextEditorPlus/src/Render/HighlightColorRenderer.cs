@@ -3,9 +3,6 @@ using System.Windows.Media;
 using Sytazo.Storage.Standard;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Editing;
-using Sytazo.Windows.TextEditorPlus.Highlight.InlineFormat.EmphasisFormat;
-using Sytazo.Windows.TextEditorPlus.LabelType;
-using Sytazo.Windows.TextEditorPlus.Rendering;
 
 namespace Sytazo.Windows.TextEditorPlus.Render
 {

@@ -2,14 +2,9 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
 using Sytazo.Windows.TextEditorPlus.Document;
-using Sytazo.Windows.TextEditorPlus.Factory;
 using Sytazo.Windows.TextEditorPlus.Layout;
 using Sytazo.Windows.TextEditorPlus.Utils;
-using Sytazo.Windows.TextEditorPlus.Utils.CharacterTypeUtils;
-using Sytazo.Windows.TextEditorPlus.Utils.Collection;
-using Sytazo.Windows.TextEditorPlus.Utils.FontRender;
 using Sytazo.Windows.TextEditorPlus.Utils.Glyph;
-using Sytazo.Windows.TextEditorPlus.Utils.ResourceManage;
 
 namespace Sytazo.Windows.TextEditorPlus.Render;
 

@@ -35,7 +35,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
         /// </summary>
         /// <param name="textArea">The text area.</param>
         /// <returns>System.Windows.DataObject.</returns>
-        public static System.Windows.DataObject CreateDataObjectFromSelection(TextArea textArea)
+        public static System.Windows.DataObject CreateDataObjectFromSelection(this TextArea textArea)
         {
             var dataObj = new System.Windows.DataObject();
             var segment = textArea.DocumentManager.Selection.ToSegment();

@@ -144,7 +144,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils {
             public Render.TextCharGlyphData Data { get; set; }
         }
 
-        internal static Point CorrectPosition(RoutedEventArgs e, UIElement element) {
+        internal static Point CorrectPosition(this RoutedEventArgs e, UIElement element) {
             var position = new Point();
             switch (e) {
                 case MouseEventArgs mouseEventArgs:
@@ -286,7 +286,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils {
         /// X and the negated value on Y, so a box of width w and height h lines up with its swapped
         /// h x w box. For w=10 and h=20 the shift is (+5, -5).
         /// </summary>
-        internal static Geometry CorrectToVerticalGeometry(Geometry geometry, Size size, bool isNeedRotated = true,
+        internal static Geometry CorrectToVerticalGeometry(this Geometry geometry, Size size, bool isNeedRotated = true,
             double angle = 90) {
             if (isNeedRotated)
                 GeometryTransformHelper.TransformRotate(geometry, angle, size.Width / 2, size.Height / 2);

@@ -434,7 +434,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
         /// line break becomes a "\r" object followed by a "\n" object, for example "a\rb" gives a,
         /// \r, \n, b. Null or empty text gives an empty list.
         /// </summary>
-        internal static List<ICharObject> GetCharsFromText(string text)
+        internal static List<ICharObject> GetCharsFromText(this string text)
         {
             var result = new List<ICharObject>();
             if (string.IsNullOrEmpty(text))

@@ -7,7 +7,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils.CaretPosition {
         /// Returns combined flags. An empty document returns DocumentAll before any layout is read.
         /// A caret outside the first and last paragraph gives DocumentNone.
         /// </summary>
-        public static SpecialCaretPosition GetSpecialCaretPositionByCaretOffset(TextEditor editor) {
+        public static SpecialCaretPosition GetSpecialCaretPositionByCaretOffset(this TextEditor editor) {
             if (CheckIsEmptyDocument(editor)) {
                 return SpecialCaretPosition.DocumentAll;
             }

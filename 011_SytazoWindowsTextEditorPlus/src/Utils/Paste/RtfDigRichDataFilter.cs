@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using Sytazo.Windows.TextEditorPlus.Document;
 
 namespace Sytazo.Windows.TextEditorPlus.Utils.Paste
 {

@@ -1,6 +1,7 @@
 using Sytazo.Windows.TextEditorPlus.Api;
+using Sytazo.Windows.TextEditorPlus.Utils;
 
-namespace Sytazo.Windows.TextEditorPlus.Utils
+namespace Sytazo.Windows.TextEditorPlus.Core
 {
     /// <summary>
     /// 字体回退：没有安装的字体用默认字体渲染
