@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Sytazo.Linq;
+using Sytazo.Mathematics;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Utils;
 using System.Windows;

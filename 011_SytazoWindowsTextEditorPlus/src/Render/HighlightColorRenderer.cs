@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Storage.Standard;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Editing;
 

@@ -1,5 +1,4 @@
 using Sytazo.ComponentModel;
-using Sytazo.Storage.Standard;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Extensions;
 using Sytazo.Windows.TextEditorPlus.Utils;

@@ -152,7 +152,7 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
             {
                 // A trailing newline in the last run is stripped. For example "ab\r\n" becomes
                 // "ab", "ab\n" becomes "ab", and "\n" alone becomes empty.
-                if (lastRunOfLastParagraph.Text.EndsWith('\n'))
+                if (lastRunOfLastParagraph.Text.EndsWith("\n"))
                 {
                     if (lastRunOfLastParagraph.Text.Length == 1)
                     {

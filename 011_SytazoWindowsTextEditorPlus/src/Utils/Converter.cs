@@ -7,6 +7,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
     using System.Windows.Media;
     using Api;
     using Sytazo.Linq;
+    using Sytazo.Mathematics;
     using Document;
     using Extensions;
     using Storage;

@@ -17,6 +17,7 @@ using Sytazo.Windows.TextEditorPlus.Extensions.SupportedExtChars;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Windows.TextEditorPlus.Utils.Paste;
 using IDataObject = System.Windows.Forms.IDataObject;
+using Path = System.IO.Path;
 
 namespace Sytazo.Windows.TextEditorPlus.Utils
 {

@@ -27,7 +27,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
             {
                 if (!string.IsNullOrEmpty(fontFamily.BaseUri))
                 {
-                    return new FontName(new System.Windows.Media.FontFamily(new Uri(fontFamily.BaseUri), fontFamily.Source));
+                    return new FontName(new System.Windows.Media.FontFamily(new System.Uri(fontFamily.BaseUri), fontFamily.Source));
                 }
                 return new FontName(new System.Windows.Media.FontFamily(fontFamily.Source));
             }

@@ -6,19 +6,19 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
 {
     internal static class TextDecorationCollectionExtensions
     {
-        internal static Storage.Standard.TextDecorationCollection ToStorageTextDecorationCollection(
+        internal static Sytazo.Storage.Standard.TextDecorationCollection ToStorageTextDecorationCollection(
             this System.Windows.TextDecorationCollection textDecorationCollection)
         {
             // An empty collection maps to an empty stored collection without decoding anything.
             if (textDecorationCollection.Count == 0)
             {
-                return new Storage.Standard.TextDecorationCollection();
+                return new Sytazo.Storage.Standard.TextDecorationCollection();
             }
 
             if (textDecorationCollection.Count == 1)
             {
                 var text = ConvertToStorageText(textDecorationCollection[0]);
-                var temp = new Storage.Standard.TextDecorationCollection();
+                var temp = new Sytazo.Storage.Standard.TextDecorationCollection();
                 temp.TryDecode(text);
                 return temp;
             }
@@ -49,7 +49,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
                 }
             }
 
-            var decoration = new Storage.Standard.TextDecorationCollection();
+            var decoration = new Sytazo.Storage.Standard.TextDecorationCollection();
             // The joined text, such as "Underline,Strikethrough", goes through the same decoder as
             // stored data.
             decoration.TryDecode(string.Join(",", textList));

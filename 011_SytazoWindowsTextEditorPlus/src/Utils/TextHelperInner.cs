@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.TextFormatting;
+using Sytazo.Mathematics;
 using Tuple = System.Tuple;
 
 // ReSharper disable once CheckNamespace

@@ -1,5 +1,4 @@
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Diagnostics.Tag;
 using Sytazo.Diagnostics.Trace;
 using System;
 using System.Collections.Generic;
