@@ -1,0 +1,59 @@
+using Sytazo.Windows.TextEditorPlus.Document;
+using Xunit;
+
+namespace Sytazo.Windows.TextEditorPlus.Tests
+{
+    public class SelectionAndFeatureTests
+    {
+        [Fact]
+        public void Selection_SegmentStartsAfterTheFrontCaretWhicheverWayItWasDragged()
+        {
+            // carets after char 1 and after char 4 select chars 2, 3 and 4
+            var backwards = new Selection(new CaretOffset { Offset = 4 }, new CaretOffset { Offset = 1 });
+
+            var segment = backwards.ToSegment();
+
+            Assert.Equal(2, segment.StartOffset);
+            Assert.Equal(3, segment.Length);
+            Assert.Equal(1, backwards.FrontOffset.Offset);
+            Assert.Equal(4, backwards.BehindOffset.Offset);
+            Assert.False(backwards.IsEmpty);
+        }
+
+        [Fact]
+        public void Selection_EqualsComparesCarets()
+        {
+            var a = new Selection(CaretOffset.Default, new CaretOffset { Offset = 3 });
+
+            Assert.Equal(a, new Selection(CaretOffset.Default, new CaretOffset { Offset = 3 }));
+            Assert.NotEqual(a, new Selection(CaretOffset.Default, new CaretOffset { Offset = 3, IsAtLineStart = true }));
+            Assert.True(new Selection(new CaretOffset { Offset = 2 }, new CaretOffset { Offset = 2 }).IsEmpty);
+        }
+
+        [Fact]
+        public void Features_ReadOnlyEditorKeepsSelectionWhenEditIsTakenAway()
+        {
+            var feature = Features.FullReadOnlyFeature.Clone();
+
+            feature.Exclusive(Features.EditReadOnlyFeature);
+            feature.Inclusive(Features.SelectReadOnlyFeature);
+
+            Assert.True(feature.HasFeature(Features.SelectReadOnlyFeature));
+            Assert.False(feature.HasFeature(Features.EditTextReadOnlyFeature));
+            // a composite feature is present only when all its parts are
+            Assert.False(feature.HasFeature(Features.EditReadOnlyFeature));
+            Assert.True(feature.HasFeature(Features.CcpReadOnlyFeature));
+        }
+
+        [Fact]
+        public void CaretOffset_EqualityOperatorIgnoresParagraphStartButEqualsDoesNot()
+        {
+            var inParagraph = new CaretOffset { Offset = 5, IsAtLineStart = true };
+            var atParagraphStart = new CaretOffset { Offset = 5, IsAtParagraphStart = true };
+
+            Assert.True(inParagraph == atParagraphStart);
+            Assert.False(inParagraph.Equals(atParagraphStart));
+            Assert.True(new CaretOffset { Offset = -1 }.IsAtLineStart);
+        }
+    }
+}
