@@ -297,9 +297,9 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             {
                 if (!item.IsDeleted)
                 {
-                    // Being one past a paragraph's EndOffset means the caret sits at the start of
-                    // the next paragraph.
-                    if (caretOffset.Offset == item.EndOffset + 1)
+                    // Being just before a paragraph's StartOffset, on the delimiter that ends the
+                    // previous paragraph, means the caret sits at the start of this paragraph.
+                    if (caretOffset.Offset == item.StartOffset - 1)
                     {
                         caretOffset.IsAtParagraphStart = true;
                     }

@@ -232,9 +232,9 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 var text = charObject.ToText();
                 if (TextUtilities.IsLigature(text))
                 {
+                    // 不换行时按 32000 这个排版时当作不限宽的宽度排版
                     var (newRenderInner, lastOffset, charVisuals, isNeedWrap) = BuildMongolian(documentOffset,
-                        isWrap ? available : double.MaxValue / 4, position,
-                        isWrap ? notFirstRenderInner : double.MaxValue / 4);
+                        isWrap ? available : 32000, position, isWrap ? notFirstRenderInner : 32000);
                     line.CharVisuals.AddRange(charVisuals);
                     if (line.CharVisuals.Any())
                     {
