@@ -36,4 +36,10 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
 			Hyperlink = hyperlink;
 		}
 	}
+
+	/// <summary>
+	/// 内部使用的超链接事件
+	/// </summary>
+	[Serializable]
+	internal delegate void InternalHyperlinkHandler(object sender, InternalHyperlinkEventArgs eventArgs);
 }
