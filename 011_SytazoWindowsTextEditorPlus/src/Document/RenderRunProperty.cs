@@ -1,10 +1,11 @@
 using System;
 using System.Linq;
 using Sytazo.Linq;
+using Sytazo.Mathematics;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Utils;
 using System.Windows;
-using Sytazo.Windows.TextEditorPlus.Utils.TextContext;
+using static Sytazo.Windows.TextEditorPlus.Utils.TextContext;
 
 namespace Sytazo.Windows.TextEditorPlus.Document
 {
