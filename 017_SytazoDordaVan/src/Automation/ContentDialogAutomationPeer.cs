@@ -43,8 +43,10 @@ public class ContentDialogAutomationPeer : FrameworkElementAutomationPeer
         return string.IsNullOrEmpty(automationId) ? ContentDialog.GetDialog(Owner)?.Name ?? "" : automationId;
     }
 
+#if !NETFRAMEWORK
     protected override bool IsDialogCore()
     {
         return true;
     }
+#endif
 }

@@ -38,6 +38,13 @@ public class EasiDialogProvider : DialogProvider, IEasiDialogProvider, IDisposab
     }
 
     /// <summary>
+    /// Shows content dialogs as modal windows of their owners.
+    /// </summary>
+    public EasiDialogProvider() : this(new ContentDialogMessageBoxShow())
+    {
+    }
+
+    /// <summary>
     /// On the application's UI thread, this falls back to the active window when no owner is given.
     /// On any other thread it avoids Application.Windows, which belongs to the UI thread, and
     /// returns null without an owner.

@@ -5,6 +5,7 @@ using System.Windows.Threading;
 using Sytazo.Windows.Localization;
 using Sytazo.Windows;
 using Sytazo.Windows.Notifications;
+using Lang = Sytazo.Windows.Localization.Lang;
 
 namespace Sytazo.DordaVan.Controls
 {

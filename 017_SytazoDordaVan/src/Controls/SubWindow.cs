@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Sytazo.Windows.Controls;
+using WindowScene = Sytazo.GurnetUI.Controls.WindowScene;
 
 namespace Sytazo.DordaVan.Controls
 {

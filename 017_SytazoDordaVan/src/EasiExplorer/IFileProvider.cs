@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
+using Sytazo.DordaVan.Explorer;
 
 namespace Sytazo.DordaVan.EasiExplorer
 {

@@ -1,9 +1,8 @@
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Windows.Shell;
 // ReSharper disable InconsistentNaming
 
-namespace Sytazo.DordaVan.Style
+namespace Sytazo.DordaVan.Styles
 {
     // 窗口的操作
     public partial class MainWindowStyle : ResourceDictionary

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 
-namespace Sytazo.DordaVan.Style
+namespace Sytazo.DordaVan.Styles
 {
     public partial class SimpleWindow : ResourceDictionary
     {

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
+using Sytazo.DordaVan.Explorer;
 
 namespace Sytazo.DordaVan.Controls.Explorer
 {
