@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Sytazo.GurnetUI.Controls;
 using Sytazo.GurnetUI.EasiNote;
 using Sytazo.IO;
-using Sytazo.Paint.Framework;
 using Sytazo.Windows;
 using Sytazo.Windows.Notifications;
 using Sytazo.Windows.Threading;

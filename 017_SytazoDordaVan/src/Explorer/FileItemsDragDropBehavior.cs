@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Sytazo.Paint.Framework;
 using Sytazo.Windows.Media;
 using Sytazo.Windows.Native;
 using Microsoft.Xaml.Behaviors;

@@ -12,8 +12,6 @@ using System.Windows.Media;
 using Sytazo.DordaVan.Controls;
 using Sytazo.Paint.Framework;
 using Sytazo.Windows;
-using Sytazo.Windows.Animations;
-using Sytazo.Windows.Collections;
 using Sytazo.Windows.Controls;
 using CW = Sytazo.Windows.Native.Win32.User32;
 using Rectangle = Sytazo.Windows.Native.Win32.Rectangle;

@@ -1,4 +1,3 @@
-using Sytazo.Windows.Graphics;
 using System.Windows;
 
 namespace Sytazo.DordaVan.Helper;
