@@ -18,11 +18,12 @@ namespace Sytazo.Platform
 		}
 
 		/// <summary>
-		/// Confirm and Cancel both just close the window, without setting DialogResult.
+		/// Confirm closes the dialog with DialogResult true, so the client activates with the serial
+		/// typed in SerialTextBox; Cancel closes it without.
 		/// </summary>
 		private void ConfirmButtons_Click(object sender, RoutedEventArgs e)
 		{
-			Close();
+			DialogResult = true;
 		}
 
 		private void CancelButtons_Click(object sender, RoutedEventArgs e)

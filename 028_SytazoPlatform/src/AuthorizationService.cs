@@ -1,6 +1,6 @@
 using System;
 using SWCoreSharp.SWAuthorization.SWAuthClients;
-using Sytazo.IO.Log;
+using Sytazo.IO;
 using Sytazo.Windows.Annotations;
 
 namespace Sytazo.Platform
