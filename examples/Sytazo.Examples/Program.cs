@@ -19,6 +19,8 @@ namespace Sytazo.Examples
                 ["storage"] = ("storage save <file> <title> [note]... [-k key] | storage add <file> <note> [-k key] | storage open <file> [-k key] | storage text <xml|json> <title> [note]...: save, delta-save, open a note document (AES with -k), save info as text (005)", StorageExample.Run),
                 ["ipc"] = ("ipc server <port> | ipc client <port> <message>: WCF message bus on net.tcp://localhost:<port>/ipc; the client notifies, broadcasts and requests with the message (002)", IpcExample.Run),
                 ["mcu"] = ("mcu [model name...]: generation-8 tier of each touch-frame model name, and the USB HID devices present (003)", McuExample.Run),
+                ["dordavan"] = ("dordavan filter <filter type> <folder>: the files of a folder that a file explorer filter lets through (017)", DordaVanExample.Run),
+                ["licence"] = ("licence [serial]: the activation state, trial time left and feature gate; with a serial, an activation (028; the licence SDK stand-in refuses)", LicenceExample.Run),
                 ["log"] = ("log <folder> <debug|info|warn|error> <message>: configure file logging in a folder, write one entry, list the log files (009)", LogExample.Run),
                 ["pipe"] = ("pipe <picture file> [port]: start the pipe hub, connect a whiteboard and a companion, route an InsertPicture (013, 016, 025)", PipeExample.Run),
             };

@@ -9,7 +9,7 @@ namespace dotnetCampus.WindowsAPICodePack.Shell
     /// <summary>
     /// A file or folder of the shell.
     /// </summary>
-    public class ShellObject : IDisposable
+    public partial class ShellObject : IDisposable
     {
         internal ShellObject(string parsingName)
         {
