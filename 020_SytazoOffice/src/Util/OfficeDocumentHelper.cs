@@ -21,6 +21,7 @@ using System.Windows.Media;
 using System.Windows;
 using InkCanvas = System.Windows.Controls.InkCanvas;
 using Sytazo.IO;
+using Sytazo.Linq;
 
 namespace Sytazo.Office.Util
 {

@@ -46,6 +46,9 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater
 
         public OfficeOpenCompletedHandler OfficeOpenCompleted;
 
+        //承载文档的Office控件
+        public AxFramerControl OfficeFramer { get; private set; }
+
         /// <summary>
         /// The open event is hooked here, before any Open call, so every document the framer opens
         /// is counted and refreshed, even when the open was started elsewhere.

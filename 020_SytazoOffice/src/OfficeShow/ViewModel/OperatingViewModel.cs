@@ -20,6 +20,7 @@ namespace Sytazo.Office.OfficeShow.ViewModel
     using AxDSOFramer;
 
     using Sytazo.IO;
+    using Sytazo.Linq;
     using Sytazo.Office.OfficeShow.Mode;
     using Sytazo.Office.OfficeShow.OfficeOperater;
     using Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint;
@@ -29,10 +30,12 @@ namespace Sytazo.Office.OfficeShow.ViewModel
     using Sytazo.Windows.Controls;
     using Sytazo.Windows.Environments;
     using Sytazo.Windows.Input;
+    using Sytazo.Windows.Notifications;
     using Sytazo.Office.OfficeShow.ViewModel;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.ViewModel;
 
+    using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
     using DialogResult = System.Windows.Forms.DialogResult;
     using MouseOperater = Sytazo.Office.Util.MouseOperater;
     using SaveFileDialog = System.Windows.Forms.SaveFileDialog;

@@ -34,7 +34,7 @@ namespace Sytazo.Office.OfficeShow.Views
             // WS_EX_NOACTIVATE stops the window from taking focus; OR keeps the existing extended
             // style bits.
             const int WsExNoActivate = 0x08000000;
-            Windows.Win32.SetWindowLong(pHandle, GwlExStyle, Windows.Win32.GetWindowLong(pHandle, GwlExStyle) | WsExNoActivate);
+            Windows.Native.Win32.SetWindowLong(pHandle, GwlExStyle, Windows.Native.Win32.GetWindowLong(pHandle, GwlExStyle) | WsExNoActivate);
         }
 
         private void FileOpenProgressWindow_Closing(object sender, CancelEventArgs e)

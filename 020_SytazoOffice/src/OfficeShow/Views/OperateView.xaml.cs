@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Sytazo.Windows.Helpers;
 using Sytazo.Office.OfficeShow.ViewModel;
 using Sytazo.Windows.Controls;
 using Sytazo.Windows.Internal;

@@ -39,6 +39,23 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint
             _isIndexChangedFromInner = true;
         }
         
+        /// <summary>
+        /// Like the Word and Excel operators, the opened presentation is taken from the framer. Its slide count
+        /// and the show's slide event are what the paging below relies on.
+        /// </summary>
+        protected override void DocumentOpened(object sender, _DFramerCtlEvents_OnDocumentOpenedEvent e)
+        {
+            base.DocumentOpened(sender, e);
+            var control = sender as AxFramerControl;
+            _pptPresentation = control == null ? null : control.ActiveDocument as PowerPoint.Presentation;
+            if (_pptPresentation != null)
+            {
+                PptPageCount = _pptPresentation.Slides.Count;
+                _pptApp = _pptPresentation.Application;
+                _pptApp.SlideShowNextSlide += ApplicationOnSlideShowNextSlide;
+            }
+        }
+
         public override void Save()
         {
             try

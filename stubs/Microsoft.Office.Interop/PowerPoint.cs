@@ -1,3 +1,5 @@
+// Stand-in for the PowerPoint interop (Microsoft.Office.Interop.PowerPoint), with PowerPointHost.cs: the
+// declarations that 020 and 021 call. PowerPoint is a host that cannot be had here.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -9,11 +11,10 @@ using Microsoft.Office.Core;
 namespace Microsoft.Office.Interop.PowerPoint
 {
     /// <summary>
-    /// Embedded interop declarations holding only the members this code uses. The GUIDs and DispIds
+    /// Interop declarations holding only the members this code uses. The GUIDs and DispIds
     /// must equal those of the PowerPoint type library, or calls bind to the wrong member.
     /// </summary>
     [Guid("914934F3-5A91-11CF-8700-00AA0060263B")]
-    [TypeIdentifier]
     [ComImport]
     public interface CustomLayout
     {
@@ -27,7 +28,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
 
     [Guid("91493489-5A91-11CF-8700-00AA0060263B")]
-    [TypeIdentifier]
     [ComImport]
     public interface LinkFormat
     {
@@ -36,7 +36,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
 
     [Guid("91493466-5A91-11CF-8700-00AA0060263B")]
-    [TypeIdentifier]
     [ComImport]
     public interface PageSetup
     {
@@ -50,7 +49,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
 
     [Guid("9C5B7379-CE75-4980-8E9B-D0E957AF4A41")]
-    [TypeIdentifier("91493440-5a91-11cf-8700-00aa0060263b", "Microsoft.Office.Interop.PowerPoint.PpExportMode")]
     public enum PpExportMode
     {
         ppRelativeToSlide = 1,
@@ -60,7 +58,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
 
     [Guid("8E3D8175-9840-4F3D-9558-ADBCF2339E94")]
-    [TypeIdentifier("91493440-5a91-11cf-8700-00aa0060263b", "Microsoft.Office.Interop.PowerPoint.PpShapeFormat")]
     public enum PpShapeFormat
     {
         /// <summary>
@@ -76,7 +73,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("91493462-5A91-11CF-8700-00AA0060263B")]
     [DefaultMember("Item")]
     public interface Presentations : Collection
@@ -98,7 +94,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// </summary>
     [ComImport]
     [Guid("91493479-5A91-11CF-8700-00AA0060263B")]
-    [TypeIdentifier]
     public interface Shape
     {
         [DispId(109)]
@@ -128,7 +123,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         void Export([In] [MarshalAs(UnmanagedType.BStr)] string PathName, [In] PpShapeFormat Filter, [In] int ScaleWidth = 0, [In] int ScaleHeight = 0, [In] PpExportMode ExportMode = PpExportMode.ppRelativeToSlide);
     }
 
-    [TypeIdentifier]
     [ComImport]
     [DefaultMember("Item")]
     [Guid("91493475-5A91-11CF-8700-00AA0060263B")]
@@ -142,11 +136,12 @@ namespace Microsoft.Office.Interop.PowerPoint
         [DispId(-4)]
         [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
         new IEnumerator GetEnumerator();
+
+        Shape AddPicture(string FileName, MsoTriState LinkToFile, MsoTriState SaveWithDocument, float Left, float Top, float Width = -1, float Height = -1);
     }
 
     [ComImport]
     [Guid("91493469-5A91-11CF-8700-00AA0060263B")]
-    [TypeIdentifier]
     public interface Slides : Collection
     {
         /// <summary>

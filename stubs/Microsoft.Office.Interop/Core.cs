@@ -1,13 +1,12 @@
+// Stand-in for the Office core interop (office.dll, Microsoft.Office.Core): the enums that 020 and 021 use.
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace Microsoft.Office.Core
 {
     /// <summary>
-    /// Local copies of Office enums. TypeIdentifier with the scope GUID and full name lets them
-    /// unify with the real interop types, so every numeric value must match exactly.
+    /// Copies of Office enums; every numeric value matches the real interop types.
     /// </summary>
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoFillType")]
     public enum MsoFillType
     {
         msoFillMixed = -2,
@@ -19,7 +18,6 @@ namespace Microsoft.Office.Core
         msoFillPicture = 6
     }
 
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoShapeType")]
     public enum MsoShapeType
     {
         msoShapeTypeMixed = -2,
@@ -54,7 +52,6 @@ namespace Microsoft.Office.Core
         msoWebVideo = 26
     }
 
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoTriState")]
     public enum MsoTriState
     {
         /// <summary>
@@ -65,5 +62,13 @@ namespace Microsoft.Office.Core
         msoCTrue = 1,
         msoTriStateToggle = -3,
         msoTriStateMixed = -2
+    }
+
+    /// <summary>
+    /// Holds only the command that 020 sends.
+    /// </summary>
+    public enum MsoZOrderCmd
+    {
+        msoBringToFront
     }
 }
