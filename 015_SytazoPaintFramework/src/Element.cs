@@ -156,9 +156,9 @@ namespace Sytazo.Paint.Framework
             // visual children.
             this.outlinerControlCollection = new List<UIElement>
             {
-                this.effectContainer = new EffectContainer(this, AddVisualChild, RemoveVisualChild),
-                this.logicalChild = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild),
-                this.logicalCover = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild)
+                (this.effectContainer = new EffectContainer(this, AddVisualChild, RemoveVisualChild)),
+                (this.logicalChild = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild)),
+                (this.logicalCover = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild))
             };
 
             LogicalOriginPoint = new Point(0.5, 0.5);

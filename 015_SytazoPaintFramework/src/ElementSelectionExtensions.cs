@@ -474,7 +474,7 @@ namespace Sytazo.Paint.Framework
 
             // The timing label is "Select" whenever anything is selected, even if other elements
             // are also being unselected in the same call.
-            slide.GetPerformanceCollector().CollectUIDelay(
+            UIPerformance.GetPerformanceCollector(slide).CollectUIDelay(
                     "Select",
                     toSelect.Any() ? "Select" : "Unselect",
                     new OperatingElementsPerformanceBag(slide, toSelect),

@@ -23,7 +23,7 @@ namespace Sytazo.Paint.Framework;
 ///   </item>
 /// </list>
 /// </summary>
-public class PaintInitializationManager
+public class PaintInitializationManager : IPaintInitializerCollectionContext
 {
     /// <summary>
     /// The collector search runs on first use of Initializers, so it sees the call stack of
@@ -114,7 +114,7 @@ public class PaintInitializationManager
         IPaintInitializerCollector collector) {
         // Each factory is invoked during the lazy ToList, so one instance per initializer lives
         // for the manager's lifetime.
-        return collector.Collect()
+        return collector.Collect(this)
             .Select(x => x());
     }
     private static IPaintInitializerCollector? FindInitializerCollector() {

@@ -9,7 +9,7 @@ namespace Sytazo.Paint.Framework
     /// Before input starts, moves keyboard focus to the slide unless focus already sits inside the
     /// selected top-level group element that the input targets.
     /// </summary>
-    public sealed class SlideFocusModeOperation : IModePrepareOperation
+    public sealed class SlideFocusModeOperation : IModePrepareOperation, IModeInputPrepareOperation
     {
         public Slide CurrentSlide { get; set; }
 

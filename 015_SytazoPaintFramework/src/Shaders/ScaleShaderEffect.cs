@@ -20,7 +20,7 @@ namespace Sytazo.Paint.Framework.Shaders
             // loading the shader fails.
             PixelShader = new PixelShader();
             PixelShader.UriSource = new Uri("pack://application:,,,/"
-                + Assembly.GetExecutingAssembly().FullName
+                + Assembly.GetExecutingAssembly().GetName().Name
                 + ";component/Utils_/Shaders/ScaleShaderEffect.ps",
                 UriKind.Absolute);
 

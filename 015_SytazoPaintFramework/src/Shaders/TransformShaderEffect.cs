@@ -13,7 +13,7 @@ namespace Sytazo.Paint.Framework.Shaders
         {
             PixelShader = new PixelShader();
             PixelShader.UriSource = new Uri("pack://application:,,,/"
-                + Assembly.GetExecutingAssembly().FullName
+                + Assembly.GetExecutingAssembly().GetName().Name
                 + ";component/Utils_/Shaders/TransformShaderEffect.ps",
                 UriKind.Absolute);
             // Pushes the defaults to registers, since constant callbacks fire only on change.
