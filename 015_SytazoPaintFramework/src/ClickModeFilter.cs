@@ -1,6 +1,5 @@
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework.Controls;
-using Sytazo.Utilities.Threading;
 using System;
 using System.ComponentModel;
 using System.Windows;

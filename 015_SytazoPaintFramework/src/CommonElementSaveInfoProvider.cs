@@ -2,8 +2,6 @@ using System.Windows.Media;
 using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Diagnostics.Trace;
-using Sytazo.Paint.Framework.Diagnostics;
-using Sytazo.Paint.Framework.Extensions;
 using Sytazo.Storage;
 using Point = Sytazo.Storage.Standard.Point;
 

@@ -278,7 +278,7 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         /// <param name="inner"></param>
         /// <returns></returns>
-        public static Element FindGroupControlledChildOrRootElement(Element inner)
+        public static Element FindGroupControlledChildOrRootElement(this Element inner)
         {
             // An element outside any group is its own answer; inside a group, the answer is the
             // child of the top group on the path to inner.

@@ -4,6 +4,7 @@ using Sytazo.Paint.Framework.Animations;
 using Sytazo.Storage;
 using Sytazo.Storage.AdvancedSaveInfos;
 using Sytazo.Storage.Standard;
+using Uri = Sytazo.Storage.Standard.Uri;
 
 namespace Sytazo.Paint.Framework
 {

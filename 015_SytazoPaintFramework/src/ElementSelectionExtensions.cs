@@ -2,7 +2,6 @@ using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework.Elements;
-using Sytazo.Paint.Framework.Elements.Events;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Paint.Performance;
 using Sytazo.Windows;

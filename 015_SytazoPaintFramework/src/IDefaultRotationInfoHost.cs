@@ -1,4 +1,3 @@
-using Sytazo.Wpf.ComponentModel;
 
 namespace Sytazo.Paint.Framework
 {

@@ -4,6 +4,13 @@ namespace Sytazo.Paint.Framework
     /// Contravariant in T, so an IExtension&lt;Base&gt; can be used where an
     /// IExtension&lt;Derived&gt; is expected.
     /// </summary>
+    /// <summary>
+    /// Marks every extension type, whatever it extends.
+    /// </summary>
+    public interface IExtension
+    {
+    }
+
     public interface IExtension<in T> : IExtension where T : IExtensible<T>
     {
         void Attached(T owner);

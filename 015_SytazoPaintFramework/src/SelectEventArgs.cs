@@ -37,7 +37,7 @@ namespace Sytazo.Paint.Framework
         /// 创建一个 框选事件参数。
         /// </summary>
         public SelectEventArgs(int id, DeviceType type, DeviceButton button, Point originPosition, Point currentPosition, Vector offsetToOrigin, Vector offsetToLast)
-            : base(null, id, type, button, originPosition, currentPosition, offsetToOrigin, offsetToLast)
+            : base(null, id, type, button, originPosition, currentPosition, offsetToOrigin, offsetToLast, null)
         {
             // Starts as an empty list, so readers can enumerate the selected ids without a null
             // check until a setter replaces it.

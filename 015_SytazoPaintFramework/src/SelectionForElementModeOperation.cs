@@ -242,7 +242,7 @@ namespace Sytazo.Paint.Framework
 
             // Re-evaluated on every delta, so pressing or releasing Ctrl mid-drag switches between
             // moving and copying.
-            transformer.ProxyBehavior = CanClone() ? TransformProxyBehavior.Clone : TransformProxyBehavior.None;
+            transformer.ProxyBehavior = CanClone() ? TransformProxyBehavior.ProxyWithBody : TransformProxyBehavior.None;
 
             Vector vectorOffset = GetModifieredOffset(e.OffsetToOrigin);
             transformer.PerformTransform(vectorOffset);

@@ -26,6 +26,8 @@ using Sytazo.Windows;
 using Sytazo.Windows.Media;
 using Brush = Sytazo.Storage.Standard.Brush;
 using MediaBrush = System.Windows.Media.Brush;
+using Geometry = System.Windows.Media.Geometry;
+using Size = System.Windows.Size;
 using FallbackFrameworkElementObject = Sytazo.Paint.Framework.Elements.UtilitiesPanelElement;
 
 namespace Sytazo.Paint.Framework

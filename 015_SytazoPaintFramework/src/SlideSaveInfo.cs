@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
+using TimeSpan = Sytazo.Storage.Standard.TimeSpan;
 
 namespace  Sytazo.Paint.Framework
 {

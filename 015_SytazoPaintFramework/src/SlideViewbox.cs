@@ -344,7 +344,7 @@ namespace Sytazo.Paint.Framework
                     $"在{nameof(SlideViewbox)}的{nameof(ArrangeOverride)}中，发现{argumentMessage}存在不合法的值\r\n当前局部变量\r\n";
                 string localVariableMessages = $" {nameof(finalSize)}={finalSize} ; {nameof(childSize)}={childSize} ; " +
                                                $"{nameof(desiredScaleX)}={desiredScaleX} ; {nameof(desiredScaleY)}={desiredScaleY}";
-                Trace.Tracer.Error($"{startMessage} {nameof(desiredScale)}={desiredScale} ;{localVariableMessages}");
+                Diagnostics.Trace.Tracer.Error($"{startMessage} {nameof(desiredScale)}={desiredScale} ;{localVariableMessages}");
             }
 
             // A child with zero desired size cannot be scaled, since the ratio would divide by

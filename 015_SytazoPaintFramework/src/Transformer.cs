@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Sytazo.Collections.Extensions;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Paint.Performance;
@@ -351,9 +350,9 @@ namespace Sytazo.Paint.Framework {
                 return null;
             }
 
-            // Relies on the enum declaring every side and corner handle between LeftSide and
-            // TopLeftCorner, so all of them are logged as "Scale".
-            if (behavior >= TransformBehavior.LeftSide && behavior <= TransformBehavior.TopLeftCorner) {
+            // Relies on the enum declaring every side and corner handle between ScaleLeftCenter and
+            // ScaleBottomLeft, so all of them are logged as "Scale".
+            if (behavior >= TransformBehavior.ScaleLeftCenter && behavior <= TransformBehavior.ScaleBottomLeft) {
                 return "Scale";
             }
 

@@ -4,9 +4,7 @@ using System.Linq;
 using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework.Actions;
-using Sytazo.Paint.Framework.Extensions;
 using Sytazo.Paint.Framework.Operations;
-using Sytazo.Diagnostics.Collections;
 using Sytazo.Storage;
 using Sytazo.Documents;
 
@@ -87,7 +85,7 @@ public static class OperationBuilder
 
 
 
-            foreach (var (key, value) in _deltaDictionary)
+            foreach (var (key, value) in _deltaDictionary.Select(pair => (pair.Key, pair.Value)))
             {
 
 

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework.ElementLevel;
-using Sytazo.Paint.Framework.Extensions;
 using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Framework.Operations;
 

@@ -11,8 +11,7 @@ namespace Sytazo.Paint.Framework.Elements
     using Sytazo.Paint.Framework.Level;
     using Sytazo.Paint.Framework.Operations;
     using Sytazo.Windows;
-    using Sytazo.Windows.AttachedProperties;
-
+    
     /// <summary>
     /// 定义一个窗体上的组合元素。
     /// </summary>

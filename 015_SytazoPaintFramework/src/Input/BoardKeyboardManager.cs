@@ -3,8 +3,7 @@ namespace Sytazo.Paint.Framework.Input
     using System.Diagnostics.CodeAnalysis;
     using System.Windows;
     using System.Windows.Input;
-    using Sytazo.Windows.AttachedProperties;
-
+    
     /// <summary>
     /// 辅助处理键盘相关逻辑。
     /// </summary>

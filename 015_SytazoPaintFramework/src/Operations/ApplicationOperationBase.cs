@@ -1,5 +1,4 @@
 using Sytazo.Documents;
-using Sytazo.Paint.Framework.Extensions;
 
 namespace Sytazo.Paint.Framework.Operations;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Sytazo.Paint.Framework.Selection;
 using Sytazo.Windows.Mathematics;
 
 namespace Sytazo.Paint.Framework.Partial;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Sytazo.Core.Extensions;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint.Framework.Selection;
 
 namespace Sytazo.Paint.Framework.Partial;
 

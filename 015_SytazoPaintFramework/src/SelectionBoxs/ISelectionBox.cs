@@ -11,5 +11,10 @@ namespace Sytazo.Paint.Framework.SelectionBoxs
         /// Elements the box encloses; replacing the list changes what it tracks.
         /// </summary>
         IList<Element> SelectedElements { get; set; }
+
+        /// <summary>
+        /// Opacity of the box, lowered to hide it while its elements are transformed.
+        /// </summary>
+        double Opacity { get; set; }
     }
 }

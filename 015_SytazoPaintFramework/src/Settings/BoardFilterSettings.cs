@@ -1,4 +1,3 @@
-using Sytazo.Core.Extensions;
 
 namespace Sytazo.Paint.Framework.Settings
 {

@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using System.Windows;
 using System;
 using Sytazo.Paint.Framework.Level;
-using Sytazo.Paint.Framework.Extensions;
 
 using System.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
