@@ -18,7 +18,7 @@ namespace Sytazo.Paint.Framework
             var scale = GetSlideScale(slide, reloadMode) ?? 1;
             slide.ReloadElements(scale, reloadMode);
         }
-        public static void ReloadElement(Element element, ReloadMode reloadMode = ReloadMode.OnlyVisualElementExceptLazy)
+        public static void ReloadElement(this Element element, ReloadMode reloadMode = ReloadMode.OnlyVisualElementExceptLazy)
         {
             // An element that belongs to no slide is left as it is.
             var slide = Slide.GetSlide(element);

@@ -67,5 +67,15 @@ namespace Sytazo.Paint.Framework
         }
 
         #endregion
+
+        /// <summary>
+        /// The rotation origin of the element (<see cref="Element.LogicalOriginPoint"/>) in the
+        /// element's own coordinates.
+        /// </summary>
+        public static Point GetOriginPoint(this Element element)
+        {
+            var bounds = element.Bounds;
+            return new Point(element.LogicalOriginPoint.X * bounds.Width, element.LogicalOriginPoint.Y * bounds.Height);
+        }
     }
 }
