@@ -336,7 +336,16 @@ namespace Sytazo.Paint.Framework
         /// <summary>
         /// The viewbox of the template, which zooms the current slide.
         /// </summary>
-        public SlideViewbox Viewbox { get; private set; }
+        public SlideViewbox Viewbox
+        {
+            get
+            {
+                ApplyTemplate();
+                return _viewbox;
+            }
+        }
+
+        private SlideViewbox _viewbox;
 
         #endregion
 
@@ -394,7 +403,16 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         public static UIElement GetRenderSource(DependencyObject d) => FindBoard(d)?.RenderSource;
 
-        private BoardEventSource RenderSource { get; set; }
+        private BoardEventSource _renderSource;
+
+        private BoardEventSource RenderSource
+        {
+            get
+            {
+                ApplyTemplate();
+                return _renderSource;
+            }
+        }
 
         /// <summary>
         /// A board for itself, else the board whose slide holds the object, else a board above it
@@ -417,11 +435,7 @@ namespace Sytazo.Paint.Framework
         /// <summary>
         /// Puts an element (e.g. an ink layer) on the input layer, above the slide.
         /// </summary>
-        public void AddBoardUtilitiesElement(UIElement element)
-        {
-            ApplyTemplate();
-            RenderSource.Children.Add(element);
-        }
+        public void AddBoardUtilitiesElement(UIElement element) => RenderSource.Children.Add(element);
 
         public void RemoveBoardUtilitiesElement(UIElement element) => RenderSource?.Children.Remove(element);
 
@@ -430,9 +444,9 @@ namespace Sytazo.Paint.Framework
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            RenderSource = (BoardEventSource)GetTemplateChild("PART_DecoratorSource");
-            Viewbox = (SlideViewbox)GetTemplateChild("PART_Viewbox");
-            Controller.EventSource = RenderSource;
+            _renderSource = (BoardEventSource)GetTemplateChild("PART_DecoratorSource");
+            _viewbox = (SlideViewbox)GetTemplateChild("PART_Viewbox");
+            Controller.EventSource = _renderSource;
         }
 
         protected override AutomationPeer OnCreateAutomationPeer() => new BoardAutomationPeer(this);
