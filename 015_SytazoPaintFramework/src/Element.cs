@@ -14,10 +14,7 @@ using Sytazo.ComponentModel;
 using Sytazo.Core;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework.Automation.Peers;
-using Sytazo.Paint.Framework.FrameworkElementLoggers;
 using Sytazo.Paint.Framework.Level;
-using Sytazo.Private;
-using Sytazo.Shapes;
 using Sytazo.Windows;
 using Sytazo.Windows.Controls;
 using Sytazo.Windows.Mathematics;
@@ -156,9 +153,9 @@ namespace Sytazo.Paint.Framework
             // visual children.
             this.outlinerControlCollection = new List<UIElement>
             {
-                this.effectContainer = new EffectContainer(this, AddVisualChild, RemoveVisualChild),
-                this.logicalChild = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild),
-                this.logicalCover = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild)
+                (this.effectContainer = new EffectContainer(this, AddVisualChild, RemoveVisualChild)),
+                (this.logicalChild = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild)),
+                (this.logicalCover = new ElementLogicalPanel(this, AddVisualChild, RemoveVisualChild))
             };
 
             LogicalOriginPoint = new Point(0.5, 0.5);

@@ -2,7 +2,6 @@ using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework.Elements;
-using Sytazo.Paint.Framework.Elements.Events;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Paint.Performance;
 using Sytazo.Windows;
@@ -474,7 +473,7 @@ namespace Sytazo.Paint.Framework
 
             // The timing label is "Select" whenever anything is selected, even if other elements
             // are also being unselected in the same call.
-            slide.GetPerformanceCollector().CollectUIDelay(
+            UIPerformance.GetPerformanceCollector(slide).CollectUIDelay(
                     "Select",
                     toSelect.Any() ? "Select" : "Unselect",
                     new OperatingElementsPerformanceBag(slide, toSelect),
