@@ -12,18 +12,20 @@ using System.Windows.Threading;
 using Sytazo.EasiNote.Foundation.Services;
 using Sytazo.EasiNote.FunctionDraw.Utils_;
 using Sytazo.Paint;
-using Sytazo.Paint.Histories;
+using Sytazo.Paint.Features;
+using Sytazo.Paint.Framework;
 using Sytazo.Windows;
 using Sytazo.Windows.Controls;
-using Sytazo.Windows.Storage;
+using Sytazo.Linq;
+using Sytazo.Storage;
 
 #pragma warning disable 1591
 
 namespace Sytazo.EasiNote.FunctionDraw
 {
-    [Transform(PermittedTransforms.Rotation | PermittedTransforms.UniformScale)]
-    public partial class MathCoordinateControl : IElement, ISelectedAloneNotifiable, ICustomBoundsElement,
-                            ICustomAlignments, INotifyWhileTransform
+    [Transform(PermittedTransforms.Translate | PermittedTransforms.Rotate | PermittedTransforms.CornerScale | PermittedTransforms.FixedRatioByDefaultFlag)]
+    public partial class MathCoordinateControl : Element, ISelectionSensitive, ITransformedBounds,
+                            IAlignmentLineSource, ITransformSensitive, ISavable<MathCoordinateSaveInfo>
     {
 
         #region Constant
@@ -278,7 +280,6 @@ namespace Sytazo.EasiNote.FunctionDraw
             InitializeComponent();
             InitColors();
             Loaded += CoordinateControl_Loaded;
-            Extensions = new ExtensionCollection<IElement>(this);
         }
 
         public void UpdateAllGraph()
@@ -526,7 +527,7 @@ namespace Sytazo.EasiNote.FunctionDraw
             _startPoint = e.GetPosition(RootCanvas);
             ((IInputElement)sender).CaptureMouse();
 
-            ((IElement)this).StartOperation();
+            this.StartOperation();
         }
 
         private void Zoom_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -538,7 +539,7 @@ namespace Sytazo.EasiNote.FunctionDraw
             }
             if (element.IsMouseCaptured)
             {
-                ((IElement)this).EndOperation();
+                this.EndOperation();
             }
             element.ReleaseMouseCapture();
             // Graphs are re-plotted only on release; during the drag only the back border follows.
@@ -555,37 +556,36 @@ namespace Sytazo.EasiNote.FunctionDraw
             Canvas.SetTop(BackBorder, slideRect.Top);
         }
 
-        public SaveInfo GetObjectData()
+        public MathCoordinateSaveInfo GetSaveInfo()
         {
-            var info = SaveInfoFactory.New(this);
-            info.SaveExtensions(Extensions);
+            var info = new MathCoordinateSaveInfo();
 
-            // The absolute origin, CenterPoint plus this control's translation, is saved.
+            // The absolute origin, CenterPoint plus this control's location, is saved.
             // SetObjectData subtracts CenterPoint again, so centre (300,300) with translation
             // (40,-10) saves (340,290) and restores (40,-10).
-            info.SetDouble("RenderTransform_X", CenterPoint.X + ThisTranslateTransform.X);
-            info.SetDouble("RenderTransform_Y", CenterPoint.Y + ThisTranslateTransform.Y);
+            info.RenderTransformX = CenterPoint.X + Location.X;
+            info.RenderTransformY = CenterPoint.Y + Location.Y;
 
-            info.SetPoint("LeftPoint", ConvertToSavablePoint(LeftArrow.EndPoint));
-            info.SetPoint("RightPoint", ConvertToSavablePoint(RightArrow.EndPoint));
-            info.SetPoint("TopPoint", ConvertToSavablePoint(TopArrow.EndPoint));
-            info.SetPoint("BottomPoint", ConvertToSavablePoint(BottomArrow.EndPoint));
-            info.SetPoint("ZTopPoint", ConvertToSavablePoint(ZTopArrow.EndPoint));
-            info.SetPoint("ZBottomPoint", ConvertToSavablePoint(ZBottomArrow.EndPoint));
+            info.LeftPoint = ConvertToSavablePoint(LeftArrow.EndPoint);
+            info.RightPoint = ConvertToSavablePoint(RightArrow.EndPoint);
+            info.TopPoint = ConvertToSavablePoint(TopArrow.EndPoint);
+            info.BottomPoint = ConvertToSavablePoint(BottomArrow.EndPoint);
+            info.ZTopPoint = ConvertToSavablePoint(ZTopArrow.EndPoint);
+            info.ZBottomPoint = ConvertToSavablePoint(ZBottomArrow.EndPoint);
 
-            info.SetArray("Functions", _dictionary.Keys, ";");
+            info.Functions = string.Join(";", _dictionary.Keys);
             
-            info.SetBoolean("IsXReversed", IsXReversed);
-            info.SetBoolean("IsYReversed", IsYReversed);
-            info.SetBoolean("IsZReversed", IsZReversed);
-            info.SetBoolean("IsZVisible", IsZVisible);
+            info.IsXReversed = IsXReversed;
+            info.IsYReversed = IsYReversed;
+            info.IsZReversed = IsZReversed;
+            info.IsZVisible = IsZVisible;
 
-            info.SetDouble("XUnit", XUnit);
-            info.SetDouble("YUnit", YUnit);
-            info.SetDouble("ZUnit", ZUnit);
+            info.XUnit = XUnit;
+            info.YUnit = YUnit;
+            info.ZUnit = ZUnit;
 
-            info.SetBoolean("ShowGridLines", ShowGridLines);
-            info.SetDouble("Gap", Gap);
+            info.ShowGridLines = ShowGridLines;
+            info.Gap = Gap;
 
             return info;
         }
@@ -604,37 +604,35 @@ namespace Sytazo.EasiNote.FunctionDraw
             return CenterPoint + (point - new Point());
         }
 
-        public void SetObjectData(SaveInfo info)
+        public void SetSaveInfo(MathCoordinateSaveInfo info)
         {
-            info.LoadExtensions(Extensions);
-
             // Defaulting to CenterPoint gives zero translation when the key is missing.
-            ThisTranslateTransform.X = info.GetDouble("RenderTransform_X", CenterPoint.X) - CenterPoint.X;
-            ThisTranslateTransform.Y = info.GetDouble("RenderTransform_Y", CenterPoint.Y) - CenterPoint.Y;
+            Location = new Point((info.RenderTransformX ?? CenterPoint.X) - CenterPoint.X,
+                                 (info.RenderTransformY ?? CenterPoint.Y) - CenterPoint.Y);
 
             // A missing point defaults to (0,0), which places that arrow's end on the origin.
-            LeftArrow.EndPoint = ConvertFromSavablePoint(info.GetPoint("LeftPoint", new Point()));
-            RightArrow.EndPoint = ConvertFromSavablePoint(info.GetPoint("RightPoint", new Point()));
-            TopArrow.EndPoint = ConvertFromSavablePoint(info.GetPoint("TopPoint", new Point()));
-            BottomArrow.EndPoint = ConvertFromSavablePoint(info.GetPoint("BottomPoint", new Point()));
-            ZTopArrow.EndPoint = ConvertFromSavablePoint(info.GetPoint("ZTopPoint", new Point()));
-            ZBottomArrow.EndPoint = ConvertFromSavablePoint(info.GetPoint("ZBottomPoint", new Point()));
+            LeftArrow.EndPoint = ConvertFromSavablePoint(info.LeftPoint);
+            RightArrow.EndPoint = ConvertFromSavablePoint(info.RightPoint);
+            TopArrow.EndPoint = ConvertFromSavablePoint(info.TopPoint);
+            BottomArrow.EndPoint = ConvertFromSavablePoint(info.BottomPoint);
+            ZTopArrow.EndPoint = ConvertFromSavablePoint(info.ZTopPoint);
+            ZBottomArrow.EndPoint = ConvertFromSavablePoint(info.ZBottomPoint);
 
             // Properties set below run their changed callbacks and redraw at once, while
             // _dictionary still holds the previous functions. Setting Gap also schedules a second
             // redraw 500 ms later.
-            string[] functions = info.GetArray("Functions", ";");
-            IsXReversed = info.GetBoolean("IsXReversed", false);
-            IsYReversed = info.GetBoolean("IsYReversed", false);
-            IsZReversed = info.GetBoolean("IsZReversed", false);
-            IsZVisible = info.GetBoolean("IsZVisible", false);
+            string[] functions = (info.Functions ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            IsXReversed = info.IsXReversed;
+            IsYReversed = info.IsYReversed;
+            IsZReversed = info.IsZReversed;
+            IsZVisible = info.IsZVisible;
 
-            XUnit = info.GetDouble("XUnit", 1);
-            YUnit = info.GetDouble("YUnit", 1);
-            ZUnit = info.GetDouble("ZUnit", 1);
+            XUnit = info.XUnit;
+            YUnit = info.YUnit;
+            ZUnit = info.ZUnit;
 
-            ShowGridLines = info.GetBoolean("ShowGridLines", false);
-            Gap = info.GetDouble("Gap", 50);
+            ShowGridLines = info.ShowGridLines;
+            Gap = info.Gap;
 
             // Functions are stored joined by ';', so an expression containing ';' is split into
             // several on load. A repeated name makes Add throw.
@@ -645,25 +643,37 @@ namespace Sytazo.EasiNote.FunctionDraw
             UpdateAllGraph();
         }
 
-        public void Transform(TransformDelta delta)
+        /// <summary>
+        /// The board moves and scales an element by setting its bounds: the location moves it, and the change of
+        /// width scales the axes and Gap about the origin.
+        /// </summary>
+        public override Rect Bounds
         {
-            ThisTranslateTransform.X += delta.Translation.X;
-            ThisTranslateTransform.Y += delta.Translation.Y;
+            get { return base.Bounds; }
+            set
+            {
+                var oldBounds = base.Bounds;
+                base.Bounds = value;
+                ScaleAxes(value.Width / oldBounds.Width);
+            }
+        }
 
-            // Only uniform scale is permitted, so Scale.X stands for both axes. Changing Gap
+        private void ScaleAxes(double scale)
+        {
+            // Only uniform scale is permitted, so one factor stands for both axes. Changing Gap
             // schedules the debounced redraw.
-            Gap = Gap * delta.Scale.X;
+            Gap = Gap * scale;
 
             // Each arm end is scaled about the origin; a left end 100 from the centre becomes 150
             // at scale 1.5.
-            LeftArrow.EndPoint = new Point(CenterPoint.X - (CenterPoint.X - LeftArrow.EndPoint.X) * delta.Scale.X, LeftArrow.EndPoint.Y);
-            RightArrow.EndPoint = new Point(CenterPoint.X + (RightArrow.EndPoint.X - CenterPoint.X) * delta.Scale.X, RightArrow.EndPoint.Y);
-            TopArrow.EndPoint = new Point(TopArrow.EndPoint.X, CenterPoint.Y - (CenterPoint.Y - TopArrow.EndPoint.Y) * delta.Scale.Y);
-            BottomArrow.EndPoint = new Point(BottomArrow.EndPoint.X, CenterPoint.Y + (BottomArrow.EndPoint.Y - CenterPoint.Y) * delta.Scale.Y);
+            LeftArrow.EndPoint = new Point(CenterPoint.X - (CenterPoint.X - LeftArrow.EndPoint.X) * scale, LeftArrow.EndPoint.Y);
+            RightArrow.EndPoint = new Point(CenterPoint.X + (RightArrow.EndPoint.X - CenterPoint.X) * scale, RightArrow.EndPoint.Y);
+            TopArrow.EndPoint = new Point(TopArrow.EndPoint.X, CenterPoint.Y - (CenterPoint.Y - TopArrow.EndPoint.Y) * scale);
+            BottomArrow.EndPoint = new Point(BottomArrow.EndPoint.X, CenterPoint.Y + (BottomArrow.EndPoint.Y - CenterPoint.Y) * scale);
 
-            // Both z coordinates use Scale.X so the ends stay on their diagonal.
-            ZTopArrow.EndPoint = new Point(CenterPoint.X + (ZTopArrow.EndPoint.X - CenterPoint.X) * delta.Scale.X, CenterPoint.Y - (CenterPoint.Y - ZTopArrow.EndPoint.Y) * delta.Scale.X);
-            ZBottomArrow.EndPoint = new Point(CenterPoint.X - (CenterPoint.X - ZBottomArrow.EndPoint.X) * delta.Scale.X, CenterPoint.Y + (ZBottomArrow.EndPoint.Y - CenterPoint.Y) * delta.Scale.X);
+            // Both z coordinates use the same factor so the ends stay on their diagonal.
+            ZTopArrow.EndPoint = new Point(CenterPoint.X + (ZTopArrow.EndPoint.X - CenterPoint.X) * scale, CenterPoint.Y - (CenterPoint.Y - ZTopArrow.EndPoint.Y) * scale);
+            ZBottomArrow.EndPoint = new Point(CenterPoint.X - (CenterPoint.X - ZBottomArrow.EndPoint.X) * scale, CenterPoint.Y + (ZBottomArrow.EndPoint.Y - CenterPoint.Y) * scale);
 
             // The back border is resized only while this element is on the current slide.
             if (ServiceManager.BoardService.CurrentSlide.Contains(this))
@@ -673,21 +683,24 @@ namespace Sytazo.EasiNote.FunctionDraw
         }
 
         /// <summary>
-        /// Arm adjustment is enabled only while this element is the sole selection.
+        /// Arm adjustment is enabled only while this element is selected.
         /// </summary>
-        public void OnSelectedAlone()
+        public void Selected()
         {
             CanAdjust = true;
         }
 
-        public void OnUnselectedAlone()
+        public void Unselected()
         {
             CanAdjust = false;
         }
 
-        public ExtensionCollection<IElement> Extensions { get; private set; }
+        /// <summary>
+        /// The element's bounds on its parent are the box around the arm ends.
+        /// </summary>
+        Rect ITransformedBounds.TransformedBounds => GetCustomizedBounds((IInputElement)VisualParent);
 
-        public SlideRect GetCustomizedBounds(IInputElement relativeTo)
+        public Rect GetCustomizedBounds(IInputElement relativeTo)
         {
             // The bounds are the box around the arm ends. Z ends are included only while the z
             // axis is shown.
@@ -706,12 +719,12 @@ namespace Sytazo.EasiNote.FunctionDraw
             {
                 this.UpdateLayout();
             }
-            return (SlideRect)RootCanvas.TransformToVisual((Visual)relativeTo).TransformBounds(bounds);
+            return RootCanvas.TransformToVisual((Visual)relativeTo).TransformBounds(bounds);
         }
 
-        public ElementAlignments GetCustomizedAlignments(FrameworkElement relativeToSlide)
+        public IEnumerable<AlignmentLine> GetAlignmentLines(AlignerBase aligner)
         {
-            var center = RootCanvas.TranslatePoint(CenterPoint, relativeToSlide);
+            var center = RootCanvas.TranslatePoint(CenterPoint, Slide.GetSlide(this));
 
             // Line counts are the whole number of Gap steps across each full axis. With left 120,
             // right 180 and Gap 50, the span is 300, giving 6 vertical lines.
@@ -730,14 +743,14 @@ namespace Sytazo.EasiNote.FunctionDraw
 
             for (int i = 0; i < horizontalCount; i++)
             {
-                horizontal[i] = new AlignmentLine(topY + i*Gap, leftX, rightX, AlignmentLineType.Graph);
+                horizontal[i] = new AlignmentLine(new Point(leftX, topY + i*Gap), new Point(rightX, topY + i*Gap));
             }
             for (int i = 0; i < verticalCount; i++)
             {
-                vertical[i] = new AlignmentLine(leftX + i*Gap, topY, bottomY, AlignmentLineType.Graph);
+                vertical[i] = new AlignmentLine(new Point(leftX + i*Gap, topY), new Point(leftX + i*Gap, bottomY));
             }
 
-            return new ElementAlignments(horizontal, vertical);
+            return horizontal.Concat(vertical);
         }
 
         /// <summary>
@@ -757,12 +770,12 @@ namespace Sytazo.EasiNote.FunctionDraw
         /// <summary>
         /// The arm handles are hidden while the element is being transformed.
         /// </summary>
-        public void OnTransformStarted()
+        public void TransformStarted(TransformRoutedEventArgs args)
         {
             SetAdornersVisibility(Visibility.Hidden);
         }
 
-        public void OnTransformCompleted()
+        public void TransformCompleted(TransformRoutedEventArgs args)
         {
             SetAdornersVisibility(Visibility.Visible);
         }

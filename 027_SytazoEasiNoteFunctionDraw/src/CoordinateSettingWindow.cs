@@ -2,8 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Sytazo.EasiNote.Utils;
 using Sytazo.Paint;
-using Sytazo.Paint.Histories;
-using Sytazo.Windows.Storage;
+using Sytazo.Paint.Features;
 using System;
 
 namespace Sytazo.EasiNote.FunctionDraw
@@ -13,7 +12,7 @@ namespace Sytazo.EasiNote.FunctionDraw
     /// </summary>
     public partial class CoordinateSettingWindow : Window
     {
-        private readonly SaveInfo _oldCoordinateData;
+        private readonly MathCoordinateSaveInfo _oldCoordinateData;
 
         private MathCoordinateControl MathCoordinateControl
         {
@@ -24,7 +23,7 @@ namespace Sytazo.EasiNote.FunctionDraw
         {
             // The snapshot is taken before StartOperation and before the bindings attach, so
             // Cancel can restore the state the dialog opened with.
-            _oldCoordinateData = mathCoordinateControl.GetObjectData();
+            _oldCoordinateData = mathCoordinateControl.GetSaveInfo();
             mathCoordinateControl.StartOperation();
             // Bindings edit the control directly, so changes show live and must be undone on
             // Cancel.
@@ -49,7 +48,7 @@ namespace Sytazo.EasiNote.FunctionDraw
             // XAML Close command also routes here.
             MathCoordinateControl.ClearShapes();
             MathCoordinateControl.CancelOperation();
-            MathCoordinateControl.SetObjectData(_oldCoordinateData);
+            MathCoordinateControl.SetSaveInfo(_oldCoordinateData);
             DataContext = null;
             Close();
         }

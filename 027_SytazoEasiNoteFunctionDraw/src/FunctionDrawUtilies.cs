@@ -5,8 +5,6 @@ using Sytazo.EasiNote.Foundation.Attributes;
 using Sytazo.EasiNote.Foundation.Interface;
 using Sytazo.EasiNote.Foundation.Services;
 using Sytazo.Paint;
-using Sytazo.Paint.Api;
-using Sytazo.Paint.Extensions;
 
 namespace Sytazo.EasiNote.FunctionDraw
 {
@@ -32,8 +30,8 @@ namespace Sytazo.EasiNote.FunctionDraw
             // The control is centred on the slide, then moved 1 to 299 px right and 1 to 99 px
             // down, so controls added one after another rarely cover each other exactly. On a
             // 1920-wide slide, X ranges from 436 to 734.
-            control.ThisTranslateTransform.X = center.X - Width / 2 + _ran.Next(1, 300);
-            control.ThisTranslateTransform.Y = center.Y - Height/2 + _ran.Next(1, 100);
+            control.Location = new Point(center.X - Width / 2 + _ran.Next(1, 300),
+                                         center.Y - Height/2 + _ran.Next(1, 100));
             ServiceManager.BoardService.AddElementSmartly(control);
             // Selector mode is set first, so the selection below is made in that mode.
             ServiceManager.BoardService.CurrentMode = Modes.Selector;  //切换至选择模式

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Shapes;
-using Sytazo.Windows.Histories;
+using Sytazo.Documents;
 
 namespace Sytazo.EasiNote.FunctionDraw.Utils_
 {
