@@ -1,0 +1,44 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Sytazo.EasiNote.FunctionDraw;
+using Sytazo.EasiNote.Utils;
+
+namespace Sytazo.Examples
+{
+    /// <summary>
+    /// The function plotter's sampling (027): checks a C# expression of X as the math keyboard's OK does, then
+    /// samples it over [min, max] at the interval, as the coordinate system does before drawing; "-" marks a break.
+    /// </summary>
+    public static class FunctionDrawExample
+    {
+        public static int Run(string[] args)
+        {
+            if (args.Length != 1 && args.Length != 4)
+            {
+                Console.WriteLine("usage: funcdraw <expression of X> [min max interval], e.g. funcdraw \"MathCompute.Sin(X)*2\" -3 3 0.5");
+                return 2;
+            }
+            if (!args[0].CanCompile())
+            {
+                Console.WriteLine("the expression does not compile");
+                return 1;
+            }
+            var numbers = args.Skip(1).Select(a => double.Parse(a, CultureInfo.InvariantCulture)).ToArray();
+            var calculating = new Calculating
+            {
+                Express = args[0],
+                MinValueX = numbers.Length > 0 ? numbers[0] : -5,
+                MaxVauleX = numbers.Length > 0 ? numbers[1] : 5,
+                Interval = numbers.Length > 0 ? numbers[2] : 0.5,
+                MinValueY = -10,
+                MaxValueY = 10
+            };
+            foreach (var point in calculating.CalculatAction())
+            {
+                Console.WriteLine(point.IsBreak ? "-" : point.ToString());
+            }
+            return 0;
+        }
+    }
+}
