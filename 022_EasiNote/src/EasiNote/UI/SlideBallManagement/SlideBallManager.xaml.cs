@@ -24,7 +24,7 @@ using Sytazo.EasiNote.Foundation.Services;
 using Sytazo.EasiNote.Foundation.Models;
 using Sytazo.EasiNote.UI.SlideBallManagement.Views;
 using Sytazo.EasiNote.Utils;
-using Sytazo.Paint.Extensions;
+using Sytazo.Paint;
 using Sytazo.Windows;
 using Sytazo.Windows.Environments;
 using Sytazo.Windows.Trees;

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using Sytazo.Windows;
+using Win32 = Sytazo.Windows.Native.Win32;
 
 namespace Sytazo.EasiNote.UI.SlideBallManagement.Views
 {
