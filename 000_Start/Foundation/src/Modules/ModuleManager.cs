@@ -37,12 +37,12 @@ namespace Sytazo.EasiNote.Foundation
         }
 
         /// <summary>
-        /// The program's own assembly and every dll in its folder (where the plug-in assemblies are put).
+        /// The program's own assembly and every dll in its folder (where the plug-in assemblies are put), by name.
         /// </summary>
         public static ComposablePartCatalog CreateCatalog(System.Reflection.Assembly program, string folder)
         {
             var catalog = new AggregateCatalog(new AssemblyCatalog(program));
-            foreach (var file in Directory.GetFiles(folder, "*.dll"))
+            foreach (var file in Directory.GetFiles(folder, "*.dll").OrderBy(file => file, StringComparer.OrdinalIgnoreCase))
             {
                 try
                 {
