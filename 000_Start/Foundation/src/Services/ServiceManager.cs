@@ -15,7 +15,10 @@ namespace Sytazo.EasiNote.Foundation.Services
 
         public static SlideService SlideService { get; private set; }
 
-        public static ISelectorFrameService SelectorFrameService { get; private set; }
+        /// <summary>
+        /// Set by the program's selection module, which the modules that add to the bar depend on.
+        /// </summary>
+        public static ISelectorFrameService SelectorFrameService { get; set; }
 
         public static CommandService CommandService { get; } = new CommandService();
 
@@ -36,7 +39,6 @@ namespace Sytazo.EasiNote.Foundation.Services
             new BoardEventHelper(board, boardService).Register();
             BoardService = boardService;
             SlideService = new SlideService(board.Slides);
-            SelectorFrameService = new SelectorFrameService(boardService);
         }
 
         /// <summary>
