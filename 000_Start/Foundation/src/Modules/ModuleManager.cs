@@ -50,10 +50,10 @@ namespace Sytazo.EasiNote.Foundation
                     _ = assemblyCatalog.Parts.Count();
                     catalog.Catalogs.Add(assemblyCatalog);
                 }
-                catch (Exception exception) when (exception is BadImageFormatException || exception is FileLoadException
-                                                  || exception is System.Reflection.ReflectionTypeLoadException)
+                catch (Exception exception) when (exception is BadImageFormatException || exception is IOException
+                                                  || exception is TypeLoadException || exception is System.Reflection.ReflectionTypeLoadException)
                 {
-                    // Not a .NET assembly, or one whose types cannot be loaded here: it holds no plug-in.
+                    // Not a .NET assembly, or one whose types or references cannot be loaded here: it holds no plug-in.
                 }
             }
             return catalog;
