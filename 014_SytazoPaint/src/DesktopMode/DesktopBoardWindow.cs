@@ -83,7 +83,7 @@ namespace Sytazo.Paint.DesktopMode
 
         public void CleanInk()
         {
-            InkBoard.CurrentSlide.RemoveAll<Ink>();
+            InkBoard.CurrentSlide.RemoveAll<Inks.Ink>();
         }
 
         public void Undo()

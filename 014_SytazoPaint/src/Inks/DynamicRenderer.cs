@@ -18,9 +18,7 @@ using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Internal.Ink;
 using Sytazo.Paint.Inks.Visual_;
-using Sytazo.Paint.Layer_;
 using Sytazo.Paint.Settings;
-using Sytazo.Paint.Stroke_;
 using Sytazo.Threading;
 
 namespace Sytazo.Paint.Inks
@@ -1709,7 +1707,7 @@ namespace Sytazo.Paint.Inks
 
                     if (stylusPointCollection != null)
                     {
-                        StrokeVisual visual;
+                        Visual_.StrokeVisual visual;
 
                         if (_isOverload)
                         {
@@ -1717,7 +1715,7 @@ namespace Sytazo.Paint.Inks
                         }
                         else
                         {
-                            visual = new StrokeVisual(strokeInfo.FillSolidColorBrush,
+                            visual = new Visual_.StrokeVisual(strokeInfo.FillSolidColorBrush,
                                 strokeInfo.DrawingAttributes,
                                 stylusPointCollection);
                         }
@@ -1742,10 +1740,10 @@ namespace Sytazo.Paint.Inks
                 RenderPackets(stylusPointCollectionInfo);
             }
 
-            protected virtual StrokeVisual CreateStrokeVisual(StrokeInfo strokeInfo,
+            protected virtual Visual_.StrokeVisual CreateStrokeVisual(StrokeInfo strokeInfo,
                 StylusPointCollection stylusPointCollection)
             {
-                return new StrokeVisual(strokeInfo.FillSolidColorBrush,
+                return new Visual_.StrokeVisual(strokeInfo.FillSolidColorBrush,
                     strokeInfo.DrawingAttributes,
                     stylusPointCollection);
             }

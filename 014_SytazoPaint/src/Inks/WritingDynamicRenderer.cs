@@ -10,7 +10,7 @@ namespace Sytazo.Paint.Inks
     /// <summary>
     /// 输入动态渲染器
     /// </summary>
-    internal class WritingDynamicRenderer : DynamicRenderer
+    internal class WritingDynamicRenderer : System.Windows.Input.StylusPlugIns.DynamicRenderer
     {
         public WritingDynamicRenderer(WritingMode writingMode)
         {

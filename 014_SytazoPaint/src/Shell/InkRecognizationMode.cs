@@ -26,7 +26,7 @@ namespace Sytazo.Paint.Shell
     /// </summary>
     public class InkRecognizationMode : SoftPenInputFromBoardWritingMode
     {
-        private readonly List<Ink> _toRecognizationInks = new List<Ink>();
+        private readonly List<Inks.Ink> _toRecognizationInks = new List<Inks.Ink>();
 
         private InkBoardSettings _inkBoardSetting;
 
@@ -64,7 +64,7 @@ namespace Sytazo.Paint.Shell
 
         protected override Element StrokeSynchronizerToElement(StrokeSynchronizer synchronizer)
         {
-            Ink ink = base.StrokeSynchronizerToElement(synchronizer) as Ink;
+            Inks.Ink ink = base.StrokeSynchronizerToElement(synchronizer) as Inks.Ink;
             // Every finished stroke joins the pending batch until the timer fires.
             _toRecognizationInks.Add(ink);
             return ink;

@@ -95,7 +95,7 @@ namespace Sytazo.Paint.Shell
             strokes.Save(fs);
 
             // Ink now will have the strokes
-            Ink ink = new Ink();
+            Microsoft.Ink.Ink ink = new Microsoft.Ink.Ink();
             ink.Load(fs.ToArray());
 
             var r = new Recognizers();

@@ -1,7 +1,7 @@
 using System.Windows.Media;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Inks.Ink;
+using static Sytazo.Paint.Inks.Ink;
 
 namespace Sytazo.Paint.Inks.Visual_;
 

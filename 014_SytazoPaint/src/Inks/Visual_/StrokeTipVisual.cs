@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Sytazo.Paint.Inks.Ink;
+using static Sytazo.Paint.Inks.Ink;
 using Sytazo.Internal.Ink;
 using InkDrawingAttributes = System.Windows.Ink.DrawingAttributes;
 

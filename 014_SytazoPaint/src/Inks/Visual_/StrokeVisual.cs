@@ -1,6 +1,6 @@
 using System.Windows.Input;
 using System.Windows.Media;
-using Sytazo.Paint.Inks.Ink;
+using static Sytazo.Paint.Inks.Ink;
 using Sytazo.Internal.Ink;
 using InkDrawingAttributes = System.Windows.Ink.DrawingAttributes;
 using InkStroke = System.Windows.Ink.Stroke;

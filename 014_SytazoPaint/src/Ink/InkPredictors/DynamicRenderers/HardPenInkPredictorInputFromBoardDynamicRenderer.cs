@@ -1,4 +1,4 @@
-using Sytazo.Paint.Inks.DynamicRenderer;
+using static Sytazo.Paint.Inks.DynamicRenderer;
 using Sytazo.Paint.Settings;
 using Sytazo.Paint.Inks;
 

@@ -1,4 +1,4 @@
-using Sytazo.Paint.Inks.DynamicRenderer;
+using static Sytazo.Paint.Inks.DynamicRenderer;
 using System.Linq;
 using Prediction;
 using Sytazo.Diagnostics.Annotations;

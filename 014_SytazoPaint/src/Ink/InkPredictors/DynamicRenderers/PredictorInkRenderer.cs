@@ -1,4 +1,4 @@
-using Sytazo.Paint.Inks.DynamicRenderer;
+using static Sytazo.Paint.Inks.DynamicRenderer;
 using Sytazo.Paint.Inks.Visual_;
 using Prediction;
 using System.Windows.Input;

@@ -1,5 +1,5 @@
 using Sytazo.Paint.Inks;
-using Sytazo.Paint.Inks.DynamicRenderer;
+using static Sytazo.Paint.Inks.DynamicRenderer;
 using Sytazo.Paint.Settings;
 
 namespace Sytazo.Paint.Ink.InkPredictors.DynamicRenderers

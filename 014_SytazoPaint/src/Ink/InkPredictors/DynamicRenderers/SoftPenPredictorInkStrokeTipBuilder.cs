@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows.Input;
 using Sytazo.Paint.Inks;
-using Sytazo.Paint.Inks.DynamicRenderer;
+using static Sytazo.Paint.Inks.DynamicRenderer;
 using Prediction;
 
 namespace Sytazo.Paint.Ink.InkPredictors.DynamicRenderers

@@ -5,7 +5,7 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint.Inks.DynamicRenderer;
+using static Sytazo.Paint.Inks.DynamicRenderer;
 using Sytazo.Paint.Inks.Visual_;
 using DynamicPressureFactorDynamicRenderer =
     Sytazo.Paint.Inks.HighPrecision.Inking.DynamicPressureFactorInputFromBoardWritingMode.DynamicPressureFactorDynamicRenderer;

@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Interop;
-using Sytazo.Paint.Inks.InkTracer;
+using static Sytazo.Paint.Inks.InkTracer;
 
 namespace Sytazo.Paint.Inks.Hardware.SmartPen;
 

@@ -271,7 +271,7 @@ public class HighPrecisionInputFromBoardWritingMode : DynamicPressureFactorInput
             m_InkStrokeRender = inkStrokeRender;
         }
 
-        protected override StrokeVisual CreateStrokeVisual(
+        protected override Visual_.StrokeVisual CreateStrokeVisual(
             DynamicRenderer.StrokeInfo strokeInfo,
             StylusPointCollection stylusPointCollection)
         {
@@ -284,7 +284,7 @@ public class HighPrecisionInputFromBoardWritingMode : DynamicPressureFactorInput
         private InkStrokeRender InkStrokeRender => m_InkStrokeRender;
     }
 
-    private class HighPrecisionStrokeVisual : StrokeVisual
+    private class HighPrecisionStrokeVisual : Visual_.StrokeVisual
     {
         private readonly DrawingAttributes m_DrawingAttributes;
         private readonly Brush? m_Brush;

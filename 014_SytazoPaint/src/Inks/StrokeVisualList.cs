@@ -1,0 +1,42 @@
+using System.Windows.Media;
+using StrokeVisual = Sytazo.Paint.Inks.Visual_.StrokeVisual;
+
+namespace Sytazo.Paint.Inks
+{
+    /// <summary>
+    /// 一笔湿笔迹已经画出的分段与正在画的笔尖，在笔迹所在的线程里读写
+    /// </summary>
+    public class StrokeVisualList
+    {
+        private readonly List<StrokeVisual> _strokeVisuals = new List<StrokeVisual>();
+
+        public int Count => _strokeVisuals.Count;
+
+        public IReadOnlyList<StrokeVisual> StrokeVisuals => _strokeVisuals;
+
+        /// <summary>
+        /// 笔尖，尚未成为分段的最后那些点
+        /// </summary>
+        public DrawingVisual StrokeTipVisual { get; set; }
+
+        public void AddLast(StrokeVisual strokeVisual)
+        {
+            _strokeVisuals.Add(strokeVisual);
+        }
+
+        /// <summary>
+        /// 笔迹干燥后要从容器里移除的全部可视对象：各分段加上笔尖
+        /// </summary>
+        public List<DrawingVisual> GetDryingDrawVisual()
+        {
+            var visuals = new List<DrawingVisual>(_strokeVisuals.Count + 1);
+            visuals.AddRange(_strokeVisuals);
+            if (StrokeTipVisual != null)
+            {
+                visuals.Add(StrokeTipVisual);
+            }
+
+            return visuals;
+        }
+    }
+}
