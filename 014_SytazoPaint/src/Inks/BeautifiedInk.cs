@@ -37,7 +37,7 @@ internal class BeautifiedInk : Ink, IElementSaveInfo, ISavable<BeautifiedInkSave
             this.Children.Add(_pathInk);
         }
 
-        ElementSaveInfoProvider = this.GetElementSaveInfoProvider();
+        ElementSaveInfoProvider = this.GetElementSaveInfoProvider<BeautifiedInkSaveInfo>();
     }
 
     /// <summary>
@@ -45,7 +45,7 @@ internal class BeautifiedInk : Ink, IElementSaveInfo, ISavable<BeautifiedInkSave
     /// </summary>
     public BeautifiedInk()
     {
-        ElementSaveInfoProvider = this.GetElementSaveInfoProvider();
+        ElementSaveInfoProvider = this.GetElementSaveInfoProvider<BeautifiedInkSaveInfo>();
     }
 
     private bool HasStartPoint { get; set; }

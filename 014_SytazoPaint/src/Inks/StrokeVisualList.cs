@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using StrokeVisual = Sytazo.Paint.Inks.Visual_.StrokeVisual;
 
 namespace Sytazo.Paint.Inks
 {
@@ -8,18 +7,18 @@ namespace Sytazo.Paint.Inks
     /// </summary>
     public class StrokeVisualList
     {
-        private readonly List<StrokeVisual> _strokeVisuals = new List<StrokeVisual>();
+        private readonly List<Visual_.StrokeVisual> _strokeVisuals = new List<Visual_.StrokeVisual>();
 
         public int Count => _strokeVisuals.Count;
 
-        public IReadOnlyList<StrokeVisual> StrokeVisuals => _strokeVisuals;
+        public IReadOnlyList<Visual_.StrokeVisual> StrokeVisuals => _strokeVisuals;
 
         /// <summary>
         /// 笔尖，尚未成为分段的最后那些点
         /// </summary>
         public DrawingVisual StrokeTipVisual { get; set; }
 
-        public void AddLast(StrokeVisual strokeVisual)
+        public void AddLast(Visual_.StrokeVisual strokeVisual)
         {
             _strokeVisuals.Add(strokeVisual);
         }

@@ -1,5 +1,7 @@
 using System.Collections.Immutable;
 using System.Windows;
+using Sytazo.Paint.Inks.Shapes;
+using Sytazo.Windows.Mathematics.Geometries;
 
 namespace Sytazo.Paint.Inks;
 
@@ -52,7 +54,7 @@ internal class WidthBeautifier
                 pointWithWidth = new PointWithWidth(value[0]);
                 // TryAdd keeps the existing unit if a second down arrives for the same stroke id,
                 // but the returned width point still comes from the new unit.
-                _unitDictionary.TryAdd(inputPoint.StrokeId, value);
+                if (!_unitDictionary.ContainsKey(inputPoint.StrokeId)) _unitDictionary.Add(inputPoint.StrokeId, value);
                 return (Array.Empty<OutPoint>(), Array.Empty<OutPoint>(), false);
             }
             case PointerStatus.PointerStatusMove:
@@ -70,7 +72,7 @@ internal class WidthBeautifier
             {
                 // Removing on the up point means the unit is dropped even when its final add_point
                 // returns nothing.
-                var unitExist = _unitDictionary.Remove(inputPoint.StrokeId, out var unit);
+                var unitExist = _unitDictionary.TryGetValue(inputPoint.StrokeId, out var unit) && _unitDictionary.Remove(inputPoint.StrokeId);
                 if (!unitExist)
                 {
                     pointWithWidth = default;

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Operations;
 using Sytazo.Paint.Inks;
-using Sytazo.Paint.Inks.InkSynchronizer;
+using static Sytazo.Paint.Inks.InkSynchronizer;
 using Sytazo.Paint.Settings;
 using Sytazo.Windows.Mathematics.Geometries;
 using Sytazo.Windows.Mathematics.StdLib;

@@ -3,10 +3,8 @@ using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Settings;
 using Sytazo.Windows.Input;
 using System.Windows;
-using Sytazo.Paint.Inking.Settings;
 using System.Windows.Input;
 using System.Windows.Ink;
-using Sytazo.Paint.Inking;
 using Sytazo.Windows;
 using System.Linq;
 

@@ -5,13 +5,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
-using Sytazo.Paint.Inputs;
 using Sytazo.Paint.Inks.HighPrecision.Elements;
 using Sytazo.Paint.Inks.PointToGeometry;
 using Sytazo.Paint.Inks.Visual_;
 using Sytazo.Paint.Settings;
-using Sytazo.Paint.Inking;
-using Sytazo.Paint.Inking.Settings;
 using Board = Sytazo.Paint.Framework.Board;
 
 namespace Sytazo.Paint.Inks.HighPrecision.Inking;
