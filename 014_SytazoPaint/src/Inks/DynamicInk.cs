@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Ink;
 
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Canvas;
 using Sytazo.Paint.Settings;
 
 namespace Sytazo.Paint.Inks

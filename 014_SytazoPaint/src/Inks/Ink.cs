@@ -14,7 +14,6 @@ using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Inks.Storage;
 using Sytazo.Storage;
 using Sytazo.Windows.Mathematics.Geometries;
-using Sytazo.Windows.UI.Experimental.Input;
 
 using System.ComponentModel;
 

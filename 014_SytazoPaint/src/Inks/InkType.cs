@@ -33,6 +33,16 @@ namespace Sytazo.Paint.Inks
         /// <summary>
         /// 其它
         /// </summary>
-        Others
+        Others,
+
+        /// <summary>
+        /// 没有笔
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// 平滑的普通笔迹（高精度书写）
+        /// </summary>
+        SmoothPen,
     }
 }

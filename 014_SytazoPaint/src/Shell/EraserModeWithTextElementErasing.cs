@@ -3,7 +3,6 @@ using Sytazo.Documents;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Operations;
 using Sytazo.Paint.Inks;
-using Sytazo.Windows.Extensions;
 using Sytazo.Windows.Input;
 using Sytazo.Windows.Media;
 

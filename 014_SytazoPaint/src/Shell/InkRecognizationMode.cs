@@ -11,11 +11,7 @@ using Sytazo.Paint.Inks;
 using static Sytazo.Paint.Inks.InkSynchronizer;
 using Sytazo.Paint.Settings;
 using Sytazo.Windows.Mathematics.Geometries;
-using Sytazo.Windows.Mathematics.StdLib;
-using Sytazo.Windows.Settings;
-using Sytazo.Windows.Settings.ViewModels;
 using Sytazo.Windows.Media;
-using Sytazo.Windows.Mathematics.Geometries.Algorithms;
 using Sytazo.Paint.Framework.Settings;
 
 namespace Sytazo.Paint.Shell
@@ -171,7 +167,7 @@ namespace Sytazo.Paint.Shell
         private Point GetFirstCharPosition(Rect bounds, int fontSize)
         {
             // Snaps the first character to a grid: X to multiples of wide, Y to multiples of
-            // capHeight. Because ToNegativeInfinity floors, adding wide / 2 (integer division, 12
+            // capHeight. Because the rounding floors, adding wide / 2 (integer division, 12
             // for 25) rounds X to the nearest column. For example, with font 100, left 230 gives
             // 280, which floors to 200, and centre Y 300 gives 300 / 130 = 2.3, which floors to
             // 260.
@@ -179,8 +175,8 @@ namespace Sytazo.Paint.Shell
             var left = bounds.Left + wide / 2;
             var middle = Geometry2D.Center(bounds).Y;
 
-            var normalizeLeft = Math.Round(left / wide, 0, MidpointRounding.ToNegativeInfinity) * wide;
-            var normalizeMiddle = Math.Round(middle / capHeight, 0, MidpointRounding.ToNegativeInfinity) * capHeight;
+            var normalizeLeft = Math.Floor(left / wide) * wide;
+            var normalizeMiddle = Math.Floor(middle / capHeight) * capHeight;
             return new Point
             {
                 X = normalizeLeft,

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Ink;
 using System.Windows.Media;
-using Sytazo.Windows.Mathematics.StdLib;
 
 
 namespace Sytazo.Paint.Shell

@@ -1,4 +1,3 @@
-using Sytazo.Windows.Mathematics.Algebras;
 using Sytazo.Windows.Mathematics.Geometries;
 
 namespace Sytazo.Paint.Shell

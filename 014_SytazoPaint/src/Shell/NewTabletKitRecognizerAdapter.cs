@@ -4,7 +4,6 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 using Sytazo.Core;
-using Sytazo.Windows.Mathematics.Algebras;
 using Sytazo.Windows.Mathematics.Geometries;
 
 namespace Sytazo.Paint.Shell

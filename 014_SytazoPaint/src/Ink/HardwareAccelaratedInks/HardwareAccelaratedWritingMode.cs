@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input.StylusPlugIns;
 using Sytazo.Diagnostics.Trace;
-using Sytazo.Paint.Extensions;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks;

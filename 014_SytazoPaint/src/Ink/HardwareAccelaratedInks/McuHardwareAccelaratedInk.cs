@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Sytazo.Paint.Extensions;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Settings;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Controllers;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Settings;
 using Sytazo.Windows.Input;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Sytazo.Paint.Inks.InkAPI;
 using Sytazo.Windows.Mathematics;
 
 namespace Sytazo.Paint.Inks.Hardware;

@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
-using Sytazo.Paint.Framework.AutomationSupport;
-using Sytazo.Paint.Modules.Classroom.ComponentMode;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Settings;
-using Sytazo.Paint.Modules.Sign;
 
 namespace Sytazo.Paint.Inks.Highlighter;
 

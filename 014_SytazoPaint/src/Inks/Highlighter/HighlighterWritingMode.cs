@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Sytazo.Paint.Settings;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
-using InkSynchronizer = Sytazo.Windows.Ink.Synchronization.InkSynchronizer;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;

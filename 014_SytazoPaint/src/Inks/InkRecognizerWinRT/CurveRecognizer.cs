@@ -117,7 +117,7 @@ internal static class CurveRecognizer
 
         // Maps projected length 20..500 onto 0..1. For example, length 260 gives 0.5, so the
         // allowed maximum error is 3.5 + 10.5 × 0.5 = 8.75. Longer strokes get looser tolerances.
-        double strokeProgress = Math.Clamp((projectedLength - MinAcceptedLength) / (MaxAcceptedLength - MinAcceptedLength), 0, 1);
+        double strokeProgress = Math.Max(0, Math.Min(1, (projectedLength - MinAcceptedLength) / (MaxAcceptedLength - MinAcceptedLength)));
         double maximumAllowedPerpendicularError = Lerp(3.5, 14, strokeProgress);
         double maximumAllowedRmsPerpendicularError = Lerp(2, 7, strokeProgress);
         double maximumPathLengthRatio = Lerp(1.12, 1.25, strokeProgress);
@@ -157,7 +157,7 @@ internal static class CurveRecognizer
         {
             // Stops at the first non-finite point, so the centroid and covariance are never
             // computed from NaN or infinity.
-            if (!double.IsFinite(point.X) || !double.IsFinite(point.Y))
+            if (double.IsNaN(point.X) || double.IsInfinity(point.X) || double.IsNaN(point.Y) || double.IsInfinity(point.Y))
             {
                 return new List<Point>();
             }

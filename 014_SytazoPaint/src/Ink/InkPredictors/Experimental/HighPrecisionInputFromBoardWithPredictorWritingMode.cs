@@ -91,7 +91,7 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
                         _predictTimestamps.RemoveAt(0);
                     }
 
-                    var lastChars = strokeTipCollection.TakeLast(averageCount).ToList();
+                    var lastChars = strokeTipCollection.Skip(Math.Max(0, strokeTipCollection.Count - averageCount)).ToList();
                     // With fewer than 5 real points nothing is predicted.
                     if (lastChars.Count < averageCount)
                     {

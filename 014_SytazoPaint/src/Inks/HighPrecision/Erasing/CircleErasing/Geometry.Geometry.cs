@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using Sytazo.Paint.Framework;
-using Sytazo.Windows.Mathematics.Geometry;
 
 namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CircleErasing
 {
