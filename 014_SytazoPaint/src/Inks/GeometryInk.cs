@@ -8,6 +8,10 @@ using Geometry = System.Windows.Media.Geometry;
 using PathGeometry = System.Windows.Media.PathGeometry;
 using Point = System.Windows.Point;
 using Transform = System.Windows.Media.Transform;
+using Brush = System.Windows.Media.Brush;
+using Matrix = System.Windows.Media.Matrix;
+using Rect = System.Windows.Rect;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Inks
 {

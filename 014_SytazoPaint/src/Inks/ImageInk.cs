@@ -7,6 +7,8 @@ using Sytazo.Storage.Standard;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Geometry = System.Windows.Media.Geometry;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Inks
 {

@@ -16,6 +16,8 @@ using Sytazo.Storage;
 using Sytazo.Windows.Mathematics.Geometries;
 
 using System.ComponentModel;
+using Expression = System.Linq.Expressions.Expression;
+using LineSegment = System.Windows.Media.LineSegment;
 
 namespace Sytazo.Paint.Inks
 {

@@ -1,6 +1,5 @@
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework;
-using Microsoft.Xaml.Behaviors;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -171,6 +171,13 @@ public static class PointExtensions
     /// </summary>
     /// <param name="points"></param>
     /// <returns></returns>
+    public static PathGeometry GeneratePathGeometry(params Point[] points) => GeneratePathGeometry((IList<Point>) points);
+
+    /// <summary>
+    /// 转换面数据结构为Geometry数据结构
+    /// </summary>
+    /// <param name="points"></param>
+    /// <returns></returns>
     public static PathGeometry GeneratePathGeometry(IList<Point> points)
     {
         // Needs at least one point; the figure is closed, so the last point joins back to the

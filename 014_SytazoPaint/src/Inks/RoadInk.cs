@@ -6,6 +6,8 @@ using Sytazo.Storage.Standard;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using Geometry = System.Windows.Media.Geometry;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Inks
 {

@@ -11,6 +11,13 @@ using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 using Color = System.Windows.Media.Color;
 using Geometry2D = Sytazo.Windows.Mathematics.Geometries.Geometry2D;
+using Brush = System.Windows.Media.Brush;
+using Geometry = System.Windows.Media.Geometry;
+using Matrix = System.Windows.Media.Matrix;
+using Point = System.Windows.Point;
+using Rect = System.Windows.Rect;
+using Size = System.Windows.Size;
+using StylusPoint = System.Windows.Input.StylusPoint;
 
 namespace Sytazo.Paint.Inks.Highlighter
 {

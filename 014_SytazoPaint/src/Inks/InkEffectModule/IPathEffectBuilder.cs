@@ -12,7 +12,7 @@ namespace Sytazo.Paint.Inks.InkEffectModule
         /// <summary>
         /// 创建发光效果的Path获得一个“列表<Path>”和一个围绕发光效果的边框
         /// </summary>
-        (List<Path>, Rect) Create(IEnumerable<Ink> inks, out Rect? originMainPathBounds);
+        (List<Path> paths, Rect containerRect) Create(IEnumerable<Ink> inks, out Rect? originMainPathBounds);
 
 
         /// <summary>

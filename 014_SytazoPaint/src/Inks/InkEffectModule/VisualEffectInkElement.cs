@@ -25,7 +25,7 @@ namespace Sytazo.Paint.Inks.InkEffectModule
 		{
 			// The save-info provider is fetched once here so every constructor path, including the
 			// parameterless one used before SetSaveInfo, has it.
-			m_ElementSaveInfoProvider = GetElementSaveInfoProvider<VisualEffectInkElementSaveInfo>();
+			m_ElementSaveInfoProvider = this.GetElementSaveInfoProvider<VisualEffectInkElementSaveInfo>();
 			IsErasable = true;
 			m_PathList = null;
 			m_InkList = null;

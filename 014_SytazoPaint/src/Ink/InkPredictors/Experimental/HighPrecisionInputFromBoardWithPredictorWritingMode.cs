@@ -7,8 +7,6 @@ using System.Windows.Input;
 using Sytazo.Diagnostics.Annotations;
 using static Sytazo.Paint.Inks.DynamicRenderer;
 using Sytazo.Paint.Inks.Visual_;
-using DynamicPressureFactorDynamicRenderer =
-    Sytazo.Paint.Inks.HighPrecision.Inking.DynamicPressureFactorInputFromBoardWritingMode.DynamicPressureFactorDynamicRenderer;
 
 namespace Sytazo.Paint.Ink.InkPredictors.Experimental
 {
