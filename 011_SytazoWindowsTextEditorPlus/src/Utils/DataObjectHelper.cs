@@ -17,6 +17,7 @@ using Sytazo.Windows.TextEditorPlus.Extensions.SupportedExtChars;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Windows.TextEditorPlus.Utils.Paste;
 using IDataObject = System.Windows.Forms.IDataObject;
+using Path = System.IO.Path;
 
 namespace Sytazo.Windows.TextEditorPlus.Utils
 {
@@ -35,7 +36,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
         /// </summary>
         /// <param name="textArea">The text area.</param>
         /// <returns>System.Windows.DataObject.</returns>
-        public static System.Windows.DataObject CreateDataObjectFromSelection(TextArea textArea)
+        public static System.Windows.DataObject CreateDataObjectFromSelection(this TextArea textArea)
         {
             var dataObj = new System.Windows.DataObject();
             var segment = textArea.DocumentManager.Selection.ToSegment();

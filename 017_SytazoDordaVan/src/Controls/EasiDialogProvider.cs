@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Sytazo.GurnetUI.Controls;
 using Sytazo.GurnetUI.EasiNote;
 using Sytazo.IO;
-using Sytazo.Paint.Framework;
 using Sytazo.Windows;
 using Sytazo.Windows.Notifications;
 using Sytazo.Windows.Threading;
@@ -35,6 +34,13 @@ public class EasiDialogProvider : DialogProvider, IEasiDialogProvider, IDisposab
     public EasiDialogProvider(IMessageBoxShow messageBoxShow)
     {
         this.MessageBoxShow = messageBoxShow;
+    }
+
+    /// <summary>
+    /// Shows content dialogs as modal windows of their owners.
+    /// </summary>
+    public EasiDialogProvider() : this(new ContentDialogMessageBoxShow())
+    {
     }
 
     /// <summary>
