@@ -7,6 +7,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
     using System.Windows.Media;
     using Api;
     using Sytazo.Linq;
+    using Sytazo.Mathematics;
     using Document;
     using Extensions;
     using Storage;
@@ -38,9 +39,9 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
 
                 // This check runs after the auto-number mapping. When the marker char is a known
                 // one, it overrides any style derived from the auto number.
-                if (MarkerStyleExtension.MarkerCharDic.ContainsValue(markerProperty.MarkerChar?.ToText()))
+                if (TextContext.MarkerStringDic.ContainsValue(markerProperty.MarkerChar?.ToText()))
                 {
-                    markerStyle = MarkerStyleExtension.MarkerCharDic
+                    markerStyle = TextContext.MarkerStringDic
                         .FirstOrDefault(x => x.Value.Equals(markerProperty.MarkerChar.ToText())).Key;
                 }
             }
