@@ -14,9 +14,10 @@ using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Inks.Storage;
 using Sytazo.Storage;
 using Sytazo.Windows.Mathematics.Geometries;
-using Sytazo.Windows.UI.Experimental.Input;
 
 using System.ComponentModel;
+using Expression = System.Linq.Expressions.Expression;
+using LineSegment = System.Windows.Media.LineSegment;
 
 namespace Sytazo.Paint.Inks
 {
