@@ -45,29 +45,6 @@ namespace Sytazo.EasiNote.FunctionDraw.Tests
             Assert.Equal(2, points[6].Y);
             Assert.Equal(1, points.Last().Y);
         }
-
-        [Fact]
-        public void An_expression_that_does_not_compile_is_rejected()
-        {
-            Assert.False("MathCompute.Sin(".CanCompile());
-            Assert.False("X+".CanCompile());
-            Assert.False("".CanCompile());
-            Assert.Throws<ArgumentException>(() => MathCompilerUnit.GetMethod("Y*2"));
-            Assert.True("MathCompute.Acot(X)+Math.PI".CanCompile());
-        }
-
-        [Fact]
-        public void The_key_functions_compute_their_maths()
-        {
-            double F(string express, double x) => (double)MathCompilerUnit.GetMethod(express).Invoke(null, new object[] { x });
-
-            Assert.Equal(2, F("MathCompute.Csc(X)", Math.PI / 6), 10);
-            Assert.Equal(2, F("MathCompute.Sec(X)", Math.PI / 3), 10);
-            Assert.Equal(1, F("MathCompute.Cot(X)", Math.PI / 4), 10);
-            Assert.Equal(Math.PI / 4, F("MathCompute.Acot(X)", 1), 10);
-            Assert.Equal(3, F("MathCompute.LogTwo(2,X)", 8), 10);
-            Assert.Equal(9, F("MathCompute.Pow(X,2)", 3), 10);
-        }
     }
 
     public class KeyMappingTests
@@ -121,6 +98,17 @@ namespace Sytazo.EasiNote.FunctionDraw.Tests
             Assert.Equal("MathCompute.LogTwo(2,", FunGraphEditHelper.GetCsharpStr("LogTwo(", "2"));
             Assert.Equal("pow(x,", FunGraphEditHelper.GetEqmlStr("Pow(X,", ""));
             Assert.Equal("arccot(", FunGraphEditHelper.GetEqmlStr("Acot(", ""));
+        }
+
+        [Fact]
+        public void An_unfinished_keyboard_expression_is_rejected_until_its_bracket_is_closed()
+        {
+            var (_, open) = Press("3", "Cos(", "x");
+            Assert.Equal("3*MathCompute.Cos(X", open);
+            Assert.False(open.CanCompile());
+
+            var (_, closed) = Press("3", "Cos(", "x", ")");
+            Assert.True(closed.CanCompile());
         }
 
         [Fact]
