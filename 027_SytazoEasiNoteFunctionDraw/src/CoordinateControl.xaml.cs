@@ -696,9 +696,17 @@ namespace Sytazo.EasiNote.FunctionDraw
         }
 
         /// <summary>
-        /// The element's bounds on its parent are the box around the arm ends.
+        /// The element's bounds on its parent are the box around the arm ends, moved to its location.
         /// </summary>
-        Rect ITransformedBounds.TransformedBounds => GetCustomizedBounds((IInputElement)VisualParent);
+        Rect ITransformedBounds.TransformedBounds
+        {
+            get
+            {
+                var bounds = GetCustomizedBounds(this);
+                bounds.Offset((Vector)Location);
+                return bounds;
+            }
+        }
 
         public Rect GetCustomizedBounds(IInputElement relativeTo)
         {
