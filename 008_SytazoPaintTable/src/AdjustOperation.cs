@@ -57,7 +57,7 @@ namespace Sytazo.Paint.Table
         /// </summary>
         protected override void OnRedo()
         {
-            if (type == TableAdaptationType.ColumnWidth)
+            if (type == TableAdaptationType.Width)
             {
                 table.TableAdaptation.AdjustByColumnWidth();
             }

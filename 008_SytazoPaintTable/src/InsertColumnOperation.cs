@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Sytazo.Paint.Shell.Framework.Interfaces;
 
 using static Sytazo.Paint.Table.TableDataExtension;
 using static Sytazo.Paint.Table.TableExtension;

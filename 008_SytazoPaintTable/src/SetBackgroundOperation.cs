@@ -5,7 +5,6 @@ using System.Windows.Media;
 
 using Sytazo.Linq;
 using Sytazo.Paint.Framework.Operations;
-using Sytazo.Paint.Shell.Framework.Interfaces;
 
 using static Sytazo.Paint.Table.TableDataExtension;
 

@@ -1,4 +1,3 @@
-using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Framework.Operations;
 using System.Collections.Generic;
 using System.Windows.Media;

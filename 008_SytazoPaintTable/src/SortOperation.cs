@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Framework.Operations;
 
 namespace Sytazo.Paint.Table

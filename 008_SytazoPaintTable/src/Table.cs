@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Extension.Application;
 using Sytazo.Paint.Table.Extensions;
 
 namespace Sytazo.Paint.Table

@@ -17,6 +17,7 @@ using Sytazo.Windows.TextEditorPlus;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Windows.TextEditorPlus.Utils;
+using Sytazo.Windows.TextEditorPlus.Utils.CaretPosition;
 using Brush = System.Windows.Media.Brush;
 using Size = System.Windows.Size;
 using StdBrush = Sytazo.Storage.Standard.Brush;
@@ -92,8 +93,8 @@ namespace Sytazo.Paint.Table
             CellEditor.IsEditable = false;
             // The editor starts read-only, and this limits it to the read-only hyperlink and drag
             // features until editing begins.
-            CellEditor.CurrentFeature.Exclusive(Features.HyperlinkMouseHotReadOnlyFeature,
-                Features.DragTextReadOnlyFeature);
+            CellEditor.CurrentFeature.Exclusive(Sytazo.Windows.TextEditorPlus.Document.Features.HyperlinkMouseHotReadOnlyFeature,
+                Sytazo.Windows.TextEditorPlus.Document.Features.DragTextReadOnlyFeature);
             Row = row;
             Column = column;
             CellEditor.Margin = new Thickness(hPadding / 2, vPadding / 2, hPadding / 2, vPadding / 2);
@@ -1059,7 +1060,7 @@ namespace Sytazo.Paint.Table
             // editor is read-only. Otherwise the editor moves the caret.
             var position = CellEditor.LegacyApi.GetSpecialCaretPositionByCaretOffset();
             //证明光标是在第一行且在头部,或者光标只读
-            if (position.HasFlag(CaretPosition.SpecialCaretPosition.TopStart) || !CellEditor.IsEditable)
+            if (position.HasFlag(SpecialCaretPosition.DocumentStart) || !CellEditor.IsEditable)
             {
                 e.Handled = true;
                 RaiseEvent(new SelectionChangedRoutedEventArgs(CellSelectionChangedEvent, this)
@@ -1073,7 +1074,7 @@ namespace Sytazo.Paint.Table
         {
             var position = CellEditor.LegacyApi.GetSpecialCaretPositionByCaretOffset();
             //证明光标是在末尾行在最末尾,或者光标只读
-            if (position.HasFlag(CaretPosition.SpecialCaretPosition.BottomEnd) || !CellEditor.IsEditable)
+            if (position.HasFlag(SpecialCaretPosition.DocumentEnd) || !CellEditor.IsEditable)
             {
                 e.Handled = true;
 
@@ -1088,8 +1089,8 @@ namespace Sytazo.Paint.Table
         {
             var position = CellEditor.LegacyApi.GetSpecialCaretPositionByCaretOffset();
             //证明光标是在第一行,或者光标只读
-            if (position.HasFlag(CaretPosition.SpecialCaretPosition.TopStart) ||
-                position.HasFlag(CaretPosition.SpecialCaretPosition.TopEnd) ||
+            if (position.HasFlag(SpecialCaretPosition.DocumentStart) ||
+                position.HasFlag(SpecialCaretPosition.DocumentTop) ||
                 !CellEditor.IsEditable)
             {
                 e.Handled = true;
@@ -1104,8 +1105,8 @@ namespace Sytazo.Paint.Table
         {
             var position = CellEditor.LegacyApi.GetSpecialCaretPositionByCaretOffset();
             //证明光标是在最下一行,或者光标只读
-            if (position.HasFlag(CaretPosition.SpecialCaretPosition.BottomStart) ||
-                position.HasFlag(CaretPosition.SpecialCaretPosition.BottomEnd) ||
+            if (position.HasFlag(SpecialCaretPosition.DocumentBottom) ||
+                position.HasFlag(SpecialCaretPosition.DocumentEnd) ||
                 !CellEditor.IsEditable)
             {
                 e.Handled = true;

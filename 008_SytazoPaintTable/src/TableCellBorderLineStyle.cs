@@ -352,7 +352,7 @@ namespace Sytazo.Paint.Table
             // written.
             if (!object.Equals(this.Stroke, null))
             {
-                saveInfo.Foreground = (Storage.Standard.Brush)this.Stroke;
+                saveInfo.Foreground = (Sytazo.Storage.Standard.Brush)this.Stroke;
             }
             if (object.Equals(this.Thickness, null))
             {

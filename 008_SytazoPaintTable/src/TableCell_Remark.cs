@@ -88,7 +88,7 @@ namespace Sytazo.Paint.Table
             
             //备注的附加操作需要在备注链接Table之后创建
             //调用Table的备注新增方法进行附加创建
-            this.RaiseAddRemarkEvent();
+            TableCellAttachedRoutedEventExtension.RaiseAddRemarkEvent(this);
 
         }
 

@@ -43,7 +43,7 @@ namespace Sytazo.Paint.Table
         /// 背景色
         /// </summary>
         [SaveInfoMember("Background", Description = "背景")]
-        public Storage.Standard.Brush Background { get; set; }
+        public Sytazo.Storage.Standard.Brush Background { get; set; }
 
         /// <summary>
         /// 是否可擦除
@@ -124,7 +124,7 @@ namespace Sytazo.Paint.Table
         /// 线条颜色
         /// </summary>
         [SaveInfoMember("Foreground", Description = "轮廓颜色")]
-        public Storage.Standard.Brush Foreground { get; set; }
+        public Sytazo.Storage.Standard.Brush Foreground { get; set; }
 
         /// <summary>
         /// 虚线类型
@@ -144,7 +144,7 @@ namespace Sytazo.Paint.Table
         /// 方格内留白
         /// </summary>
         [SaveInfoMember("TextMargin", Description = "表格单元格文本框边距")]
-        public Storage.Standard.Thickness TextMargin { get; set; }
+        public Sytazo.Storage.Standard.Thickness TextMargin { get; set; }
     }
 
     /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,12 +9,12 @@ using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls.Texts;
 using Sytazo.Paint.Framework.Operations;
 using Sytazo.Paint.Framework.Settings;
-using Sytazo.Paint.Shell.Settings;
-using Sytazo.Paint.Table.Extension;
 using Sytazo.Windows.TextEditorPlus.Document;
+using Sytazo.Windows.Localization;
 using Sytazo.Windows.TextEditorPlus.Editing;
 using static Sytazo.Windows.Localization.Lang;
 using ApplicationCommands = System.Windows.Input.ApplicationCommands;
+using TextEditor = Sytazo.Windows.TextEditorPlus.TextEditor;
 
 namespace Sytazo.Paint.Table
 {
@@ -28,6 +30,19 @@ namespace Sytazo.Paint.Table
 		private readonly Lazy<ITracer?> _tracer;
 
 		private ITracer? Tracer => _tracer?.Value;
+
+		static TableContextMenu()
+		{
+			// 遮盖菜单项的文字；与菜单的其他文字一样是中文，放在不变语言下，任何界面语言都能找到
+			Sources.Add(new DictionaryLanguageSource
+			{
+				[CultureInfo.InvariantCulture] = new Dictionary<string, string>
+				{
+					["Lang.Table.AddCover"] = "遮盖",
+					["Lang.Table.RemoveCover"] = "取消遮盖"
+				}
+			});
+		}
 
 		public TableContextMenu(ITableElement table)
 		{
@@ -184,7 +199,7 @@ namespace Sytazo.Paint.Table
 		{
 			// 只有编辑器有将只读的超链接单元格编辑的能力，才显示超链接功能的菜单，否则将全部选项隐藏
 			if (!editor.CurrentFeature
-			           .HasFeature(Features.ChangeHyperlinkReadOnlyFeature))
+			           .HasFeature(Sytazo.Windows.TextEditorPlus.Document.Features.ChangeHyperlinkReadOnlyFeature))
 			{
 				return;
 			}

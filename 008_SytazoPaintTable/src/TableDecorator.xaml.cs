@@ -425,7 +425,7 @@ public partial class TableDecorator : UserControl
     {
         // The cursor is created once and reused. Setting UseDefaultCursors to false and marking
         // the event handled keeps WPF from replacing it.
-        _currentCursor ??= CustomCursors.GetCursor(CursorStyle.DragDrop);
+        _currentCursor ??= CustomCursors.GetCursor(CursorStyle.Grasp_Pressed);
         Mouse.SetCursor(_currentCursor);
         e.UseDefaultCursors = false;
         e.Handled = true;

@@ -1,16 +1,12 @@
 using Sytazo.Documents;
-using Sytazo.IO.cc;
-using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls.Texts;
 using Sytazo.Paint.Framework.Operations;
 using Sytazo.Paint.Framework.Settings;
-using Sytazo.Paint.Shell;
 using Sytazo.Paint.Table.Extensions;
 using Sytazo.Paint.Table.Utils;
 using Sytazo.Storage;
-using Sytazo.Storage.Ofd;
 using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.TextEditorPlus;
 using System;
@@ -22,11 +18,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Sytazo.Paint.Table.Select;
-using Sytazo.Paint.Table.Entity;
-using Sytazo.Paint.Table.Entity.CellEntity;
-using Sytazo.Paint.Table.Core;
-using Sytazo.Paint.Table.Ofd;
 using Sytazo.Windows.Controls;
 using Win32 = Sytazo.Windows.Native.Win32;
 
@@ -627,7 +618,7 @@ namespace Sytazo.Paint.Table
             if (adorners != null && adorners.Contains(this.Adorner))
             {
                 //表格在隐藏后会重复添加Adorner
-                GetSettings<TraceSettings>().Tracer.Trace(new ArgumentException($"重复添加Adorner：isAdornerRemoved{this.isAdornerRemoved}," +
+                this.GetSettings<TraceSettings>().Tracer.Trace(new ArgumentException($"重复添加Adorner：isAdornerRemoved{this.isAdornerRemoved}," +
                     $"选中次数:{this.selectionCounts.Item1},取消选中次数：{this.selectionCounts.Item2}"));
                 return;
             }
@@ -1548,7 +1539,7 @@ namespace Sytazo.Paint.Table
         }
         #endregion
         #region IPermittedTransform
-        PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.Transform | PermittedTransforms.Rotate | PermittedTransforms.Flip;
+        PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.FreeTransform | PermittedTransforms.Rotate | PermittedTransforms.FlippingFlag;
         #endregion
 
         #region Record remark
@@ -1652,15 +1643,15 @@ namespace Sytazo.Paint.Table
                 var width = index == 0 ? this.ColumnWidths[index] : this.ColumnWidths[index - 1];
                 width = width < CellHPadding ? CellHPadding : width;
                 // An index past the last column appends on the right, e.g. with 3 columns, index 3
-                // inserts InRight.
-                operation = this.InsertColumnWithOperation(index + 1, width, index < ColumnWidths.Count ? CellPosition.InLeft : CellPosition.InRight);
+                // inserts Right.
+                operation = this.InsertColumnWithOperation(index + 1, width, index < ColumnWidths.Count ? CellPosition.Left : CellPosition.Right);
             }
             else
             {
                 var index = this.GetRowIndexByPosition(position);
                 // Row heights are copied the same way but without a padding floor.
                 var height = index == 0 ? this.RowHeights[index] : this.RowHeights[index - 1];
-                operation = this.InsertRowWithOperation(index + 1, height, index < RowHeights.Count ? CellPosition.InTop : CellPosition.InBottom);
+                operation = this.InsertRowWithOperation(index + 1, height, index < RowHeights.Count ? CellPosition.Top : CellPosition.Bottom);
             }
 
             this.SetDecoratorItemStateBySelectedCells(this.SelectedCells);
@@ -1676,12 +1667,12 @@ namespace Sytazo.Paint.Table
             {
                 // Bar positions map to 0-based indices. Clamping lets a click past the edge select
                 // the last row or column.
-                int colIndex = Math.Clamp(this.GetColumnIndexByPosition(position), 0, this.ColumnCount - 1);
+                int colIndex = Math.Max(0, Math.Min(this.GetColumnIndexByPosition(position), this.ColumnCount - 1));
                 this.SelectCellsByColumn(colIndex);
             }
             else
             {
-                int rowIndex = Math.Clamp(this.GetRowIndexByPosition(position), 0, this.RowCount - 1);
+                int rowIndex = Math.Max(0, Math.Min(this.GetRowIndexByPosition(position), this.RowCount - 1));
                 this.SelectCellsByRow(rowIndex);
             }
         }
@@ -1964,7 +1955,7 @@ namespace Sytazo.Paint.Table
             {
                 // Shift records the bounds of the current selection for later moves. With no
                 // selection the bounds are a default IndexRect.
-                this.SelectedIndexRect = this.SelectedCells.Count == 0 ? new IndexRect() : this.GetCellsIndexBound(this.SelectedCells);
+                this.SelectedIndexRect = this.SelectedCells.Count == 0 ? new IndexRect() : this.SelectedCells.GetCellsIndexBound();
             }
         }
 

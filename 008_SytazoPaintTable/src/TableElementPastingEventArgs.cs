@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Shell.Extensions;
 
 namespace Sytazo.Paint.Table;
 

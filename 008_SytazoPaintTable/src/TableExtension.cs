@@ -1,6 +1,5 @@
 #nullable enable
 using Sytazo.Documents;
-using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -17,9 +16,6 @@ using Sytazo.Storage;
 using Sytazo.Windows.TextEditorPlus;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Storage;
-using Sytazo.Windows.TextEditorPlus.Storage.Text;
-using Sytazo.Windows.TextEditorPlus.Storage.Text.Text.Serializer;
-using Sytazo.Windows.TextEditorPlus.Utils.Text;
 
 namespace Sytazo.Paint.Table
 {
@@ -874,9 +870,8 @@ namespace Sytazo.Paint.Table
 
         public static void SetTableSkinByType(this TableElement table, TableSkinType type)
         {
-            // Going through save info builds a new skin rather than reusing the resource instance.
-            // FindResource throws when no resource has that key.
-            var skin = ((TableSkin) table.FindResource($"Table.Skin.{type}")).ToSaveInfo().ToTableSkin();
+            // The factory builds a new skin on every call, so tables never share one.
+            var skin = TableSkinFactory.GeTableSkinFromType(type);
             skin.TableSkinType = type;
             table.Skin = skin;
         }

@@ -20,14 +20,14 @@ public static class TableService
     /// <summary>
     ///     调整行宽的自定义鼠标样式
     /// </summary>
-    public static Cursor VDragCursor => vdragCursor ??= CustomCursors.GetCursor(CursorStyle.VDrag);
+    public static Cursor VDragCursor => vdragCursor ??= CustomCursors.GetCursor(CursorStyle.NS_S);
 
     private static Cursor vdragCursor;
 
     /// <summary>
     ///     调整列宽的自定义鼠标样式
     /// </summary>
-    public static Cursor HDragCursor => hdragCursor ??= CustomCursors.GetCursor(CursorStyle.HDrag);
+    public static Cursor HDragCursor => hdragCursor ??= CustomCursors.GetCursor(CursorStyle.WE_S);
 
     private static Cursor hdragCursor;
 

@@ -6,7 +6,7 @@ namespace Sytazo.Paint.Table
     public enum TableSkinType
     {
         /// <summary>
-        /// Member order sets the numeric values. None is last, not zero, so default(TableSkinType)
+        /// Member order sets the numeric values. None is not zero, so default(TableSkinType)
         /// is Gray.
         /// </summary>
         Gray,
@@ -15,5 +15,7 @@ namespace Sytazo.Paint.Table
         Yellow,
         Dark,
         None,
+        DarkBlue,
+        DataLoader,
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Sytazo.Paint.Framework.Extension.Application;
 
 namespace Sytazo.Paint.Table.Extensions
 {

@@ -3,7 +3,7 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// Empty marker attribute, sealed so no other attribute derives from it.
     /// </summary>
-    sealed class EmbeddedAttribute : System.Attribute
+    sealed partial class EmbeddedAttribute : System.Attribute
     {
     }
 }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 
 namespace Sytazo.Paint.Table
 {
@@ -50,6 +51,14 @@ namespace Sytazo.Paint.Table
             }
 
             this._behaviour = behaviour;
+        }
+
+        /// <summary>
+        /// 排序后按钮淡入，提示排序已生效
+        /// </summary>
+        public void BeginOpacityAnimation()
+        {
+            this.BeginAnimation(OpacityProperty, new DoubleAnimation(0, 1, TimeSpan.FromSeconds(0.3)));
         }
     }
 }

@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using Sytazo.Windows.TextEditor.Storage;
+using Sytazo.Windows.TextEditorPlus.Storage;
 
 namespace Sytazo.Paint.Table
 {
     internal class MergeCellOperation : IMergeCellOperator
     {
-        private readonly TableElement _owner;
+        private readonly ITableElement _owner;
 
-        public MergeCellOperation(TableElement table)
+        public MergeCellOperation(ITableElement table)
         {
             _owner = table;
         }
@@ -40,7 +39,7 @@ namespace Sytazo.Paint.Table
         {
             IndexRect rect = GetCellsIndexBound(cells);
             TableCell startMergeCell = _owner.TableCells[rect.Top - 1][rect.Left - 1];
-            RichTextSaveInfo resultContent = startMergeCell.CellEditor.RichText;
+            RichTextSaveInfo resultContent = startMergeCell.CellEditor.GetRichText();
             for (int i = rect.Top - 1; i < rect.Bottom - 1; i++)
             {
                 for (int j = rect.Left - 1; j < rect.Right - 1; j++)
@@ -48,7 +47,7 @@ namespace Sytazo.Paint.Table
                     TableCell tableCell = _owner.TableCells[i][j];
                     if (!Equals(startMergeCell, tableCell) && !tableCell.HorizonMerged && !tableCell.VerticalMerged)
                     {
-                        resultContent = resultContent.Add(tableCell.CellEditor.RichText);
+                        resultContent = resultContent.Add(tableCell.CellEditor.GetRichText());
                     }
                     if (i > rect.Top - 1)
                     {
@@ -61,16 +60,16 @@ namespace Sytazo.Paint.Table
                     }
                     tableCell.ColumnSpan = rect.Right - j - 1;
 
-                    if (!Equals(tableCell, startMergeCell) && _owner.CellGrid.Children.Contains(tableCell))
+                    if (!Equals(tableCell, startMergeCell) && _owner.IsCellExistAtVisualTree(tableCell))
                     {
-                        _owner.CellGrid.Children.Remove(tableCell);
+                        _owner.RemoveCellFromVisualTree(tableCell);
                         tableCell.CellEditor.Text = "";
                     }
                 }
             }
             _owner.UpdateCellLayout(startMergeCell, true);
-            startMergeCell.CellEditor.RichText = resultContent;
-            _owner.Splits.RefreshSplit();
+            startMergeCell.CellEditor.SetRichText(resultContent);
+            _owner.UpdateTableBorder();
             _owner.SelectCell(startMergeCell);
         }
 
@@ -104,12 +103,13 @@ namespace Sytazo.Paint.Table
         #endregion
 
         #region 取消合并单元格
-        public bool CanDemerge(TableCell cell)
+        public bool CanUnmerge(List<TableCell> cells)
         {
-            return !cell.HorizonMerged && !cell.VerticalMerged && (cell.RowSpan > 1 || cell.ColumnSpan > 1);
+            // Unmerging runs on every given cell; it is offered when at least one of them is a merge.
+            return cells.Any(cell => !cell.HorizonMerged && !cell.VerticalMerged && (cell.RowSpan > 1 || cell.ColumnSpan > 1));
         }
 
-        public void DemergeCell(TableCell cell)
+        public void UnmergeCell(TableCell cell)
         {
             int rowMax = cell.Row + cell.RowSpan - 1;
             int columnMax = cell.Column + cell.ColumnSpan - 1;
@@ -123,10 +123,7 @@ namespace Sytazo.Paint.Table
                     newCell.RowSpan = 1;
                     newCell.ColumnSpan = 1;
                     _owner.UpdateCellLayout(newCell, false);
-                    if (!_owner.CellGrid.Children.Contains(newCell))
-                    {
-                        _owner.CellGrid.Children.Add(newCell);
-                    }
+                    _owner.AddCellToVisualTree(newCell);
                 }
             }
 
@@ -135,27 +132,36 @@ namespace Sytazo.Paint.Table
                 _owner.TableCells[i][cell.Column - 1].RefreshLayout();
             }
 
-            _owner.Splits.RefreshSplit();
+            _owner.UpdateTableBorder();
             _owner.SelectCell(cell);
         }
         #endregion
-        public class IndexRect
+    }
+
+    /// <summary>
+    /// 单元格区域的行列范围：Left 与 Top 为起始列与行（从 1 开始），Right 与 Bottom 为结束后的一列与一行。
+    /// 无参构造的各项为 0，表示没有区域。
+    /// </summary>
+    public class IndexRect
+    {
+        public int Left { get; }
+
+        public int Top { get; }
+
+        public int Right { get; }
+
+        public int Bottom { get; }
+
+        public IndexRect()
         {
-            public int Left { get; }
+        }
 
-            public int Top { get; }
-
-            public int Right { get; }
-
-            public int Bottom { get; }
-
-            public IndexRect(int left, int top, int right, int bottom)
-            {
-                Left = left;
-                Top = top;
-                Right = right;
-                Bottom = bottom;
-            }
+        public IndexRect(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
         }
     }
 }

@@ -2,51 +2,53 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Sytazo.Documents;
-using Sytazo.Windows.TextEditor.Storage;
-using Sytazo.Windows.TextEditor.Utils;
 
 namespace Sytazo.Paint.Table
 {
     internal class CellOperation : ICellEventOperator
     {
-        private readonly TableElement _owner;
+        private readonly ITableElement _owner;
+        private readonly UIElement _element;
 
-        public CellOperation(TableElement owner)
+        public CellOperation(ITableElement owner)
         {
             _owner = owner;
-            _owner.AddHandler(Windows.TextEditor.Rendering.TextView.OnTextVerticalAlignmentChangedEvent, new ValueChangedRoutedEventHandler<TextVerticalAlignment>(
-                OnTextEditorVerticalAlignChanged));
-        }
-
-        private void OnTextEditorVerticalAlignChanged(object sender, ValueChangedRoutedEventArgs<TextVerticalAlignment> e)
-        {
-            _owner.SelectedCells.ForEach(x => x.SetVerticalAlignment(e.NewValue));
+            _element = owner.ToElement();
         }
 
         public void AddListener()
         {
-            _owner.AddHandler(TableCell.CellSelectedEvent, new RoutedEventHandler(Cell_Selected));
-            _owner.AddHandler(TableCell.CellClickedEvent, new EventHandler<CellRoutedEventArgs>(CellService_CellClick));
+            _element.AddHandler(TableCell.CellSelectedEvent, new RoutedEventHandler(Cell_Selected));
+            _element.AddHandler(TableCell.CellClickedEvent, new EventHandler<CellRoutedEventArgs>(CellService_CellClick));
 
             if (_owner.IsDisplaying)
             {
                 return;
             }
-            _owner.AddHandler(TableCell.ContentSizeChangingEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanging));
-            _owner.AddHandler(TableCell.ContentSizeChangedEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanged));
-            _owner.AddHandler(TableCell.ContentChangedEvent, new EventHandler<ContentChangedRoutedEventArgs>(CellService_ContentChanged));
-            _owner.AddHandler(TableCell.CellSelectionChangedEvent, new EventHandler<SelectionChangedRoutedEventArgs>(CellService_CellSelectionChanged));
+            _element.AddHandler(TableCell.ContentSizeChangingEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanging));
+            _element.AddHandler(TableCell.ContentSizeChangedEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanged));
+            _element.AddHandler(TableCell.ContentChangedEvent, new EventHandler<ContentChangedRoutedEventArgs>(CellService_ContentChanged));
+            _element.AddHandler(TableCell.CellSelectionChangedEvent, new EventHandler<SelectionChangedRoutedEventArgs>(CellService_CellSelectionChanged));
+            _element.AddHandler(TableCell.DeleteCellContentEvent, new RoutedEventHandler(Cell_DeleteContent));
         }
 
         public void RemoveListener()
         {
-            _owner.RemoveHandler(TableCell.CellSelectedEvent, new RoutedEventHandler(Cell_Selected));
-            _owner.RemoveHandler(TableCell.ContentSizeChangingEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanging));
-            _owner.RemoveHandler(TableCell.ContentSizeChangedEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanged));
-            _owner.RemoveHandler(TableCell.ContentChangedEvent, new EventHandler<ContentChangedRoutedEventArgs>(CellService_ContentChanged));
-            _owner.RemoveHandler(TableCell.CellSelectionChangedEvent, new EventHandler<SelectionChangedRoutedEventArgs>(CellService_CellSelectionChanged));
-            _owner.RemoveHandler(TableCell.CellClickedEvent, new EventHandler<CellRoutedEventArgs>(CellService_CellClick));
+            _element.RemoveHandler(TableCell.CellSelectedEvent, new RoutedEventHandler(Cell_Selected));
+            _element.RemoveHandler(TableCell.ContentSizeChangingEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanging));
+            _element.RemoveHandler(TableCell.ContentSizeChangedEvent, new EventHandler<ContentSizeChangedRoutedEventArgs>(CellService_ContentSizeChanged));
+            _element.RemoveHandler(TableCell.ContentChangedEvent, new EventHandler<ContentChangedRoutedEventArgs>(CellService_ContentChanged));
+            _element.RemoveHandler(TableCell.CellSelectionChangedEvent, new EventHandler<SelectionChangedRoutedEventArgs>(CellService_CellSelectionChanged));
+            _element.RemoveHandler(TableCell.CellClickedEvent, new EventHandler<CellRoutedEventArgs>(CellService_CellClick));
+            _element.RemoveHandler(TableCell.DeleteCellContentEvent, new RoutedEventHandler(Cell_DeleteContent));
+        }
+
+        private void Cell_DeleteContent(object sender, RoutedEventArgs e)
+        {
+            // Delete or Backspace on cells that are not being edited clears the text of every selected cell, as one undo step.
+            var operation = new DeleteCellContentOperation(_owner.ToElement(), _owner.SelectedCells.ToDictionary(x => x, x => x.CellEditor.GetRichText()));
+            operation.Redo();
+            _owner.GetUndoRedo()?.Insert(operation);
         }
 
         private void CellService_ContentChanged(object sender, ContentChangedRoutedEventArgs e)
@@ -80,11 +82,11 @@ namespace Sytazo.Paint.Table
             _owner.GetUndoRedo()?.Insert(new ContentSizeChangedOperation(_owner, cell, e));
             if (e.RowData != null)
             {
-                UpdateLayoutByRowHeightChanged(e.RowData.Item1, e.RowData.Item2, false);
+                UpdateLayoutByRowHeightChanged(e.RowData.Value.Row, e.RowData.Value.Offset, false);
             }
             else if (e.ColumnData != null)
             {
-                UpdateLayoutByColumnWidthChanged(e.ColumnData.Item1, e.ColumnData.Item2);
+                UpdateLayoutByColumnWidthChanged(e.ColumnData.Value.Column, e.ColumnData.Value.Offset);
             }
         }
 
@@ -100,42 +102,26 @@ namespace Sytazo.Paint.Table
             }
             double newHeight = Math.Max(minHeight, _owner.RowHeights[row - 1] + offset);
             offset = newHeight - _owner.RowHeights[row - 1];
-            _owner.Height += offset;
             _owner.RowHeights[row - 1] = newHeight;
-
-            for (int i = row - 1; i < _owner.Rows; i++)
+            _owner.ArrangeTableCells();
+            if (!textChanged)
             {
-                foreach (TableCell cell in _owner.TableCells[i])
-                {
-                    if (i == row - 1)
-                    {
-                        if (cell.VerticalMerged)
-                        {
-                            _owner.FindVerticalMergeStartCell(cell.Row, cell.Column).Height += offset;
-                        }
-                        cell.Height += offset;
-                        if (!textChanged)
-                        {
-                            cell.MinHeight = cell.Height;
-                        }
-                    }
-                    else
-                    {
-                        cell.Margin = new Thickness(cell.Margin.Left, cell.Margin.Top + offset, 0, 0);
-                    }
-                }
+                // A dragged row keeps its new height as the least its cells shrink to.
+                _owner.TableCells[row - 1].ForEach(cell => cell.MinHeight = cell.Height);
             }
-            _owner.Splits.RefreshSplit();
+
+            _owner.UpdateTableBorder();
             _owner.ShowFocusRectangle(true);
             if (notSure)
             {
-                _owner.Location = new Point(_owner.Location.X, _owner.Location.Y - offset);
+                var element = _owner.ToElement();
+                element.Location = new Point(element.Location.X, element.Location.Y - offset);
             }
         }
 
         private void UpdateLayoutByColumnWidthChanged(int column, double offset)
         {
-            double minWidth = _owner.GetColumnMinWidth(column) + 24;
+            double minWidth = _owner.GetColumnMinWidth(column) + _owner.CellHPadding;
             bool notSure = false;
             if (column == 0)
             {
@@ -146,40 +132,14 @@ namespace Sytazo.Paint.Table
 
             double newWidth = Math.Max(minWidth, _owner.ColumnWidths[column - 1] + offset);
             offset = newWidth - _owner.ColumnWidths[column - 1];
-            _owner.Width += offset;
-            _owner.ColumnWidths[column - 1] += offset;
-
-            for (int i = column - 1; i < _owner.Columns; i++)
-            {
-                for (int j = 0; j < _owner.Rows; j++)
-                {
-                    TableCell cell = _owner.TableCells[j][i];
-                    if (i == column - 1)
-                    {
-                        if (cell.HorizonMerged)
-                        {
-                            TableCell cell2 = _owner.FindHorizonMergeStartCell(cell.Row, cell.Column);
-                            if (!cell2.VerticalMerged)
-                            {
-                                cell2.CellWidth += offset;
-                            }
-                        }
-                        else if (!cell.VerticalMerged)
-                        {
-                            cell.CellWidth += offset;
-                        }
-                    }
-                    else
-                    {
-                        cell.Margin = new Thickness(cell.Margin.Left + offset, cell.Margin.Top, 0, 0);
-                    }
-                }
-            }
-            _owner.Splits.RefreshSplit();
+            _owner.ColumnWidths[column - 1] = newWidth;
+            _owner.ArrangeTableCells();
+            _owner.UpdateTableBorder();
             _owner.ShowFocusRectangle(true);
             if (notSure)
             {
-                _owner.Location = new Point(_owner.Location.X - offset, _owner.Location.Y);
+                var element = _owner.ToElement();
+                element.Location = new Point(element.Location.X - offset, element.Location.Y);
             }
         }
 
@@ -187,17 +147,17 @@ namespace Sytazo.Paint.Table
         {
             if (e.RowData != null)
             {
-                double offset = e.RowData.Item2;
-                int row = e.RowData.Item1;
+                double offset = e.RowData.Value.Offset;
+                int row = e.RowData.Value.Row;
                 offset = GetCorrectRowOffset(row, offset);
-                _owner.Adorner.DrawRowSplitLine(row, offset, _owner.Width, _owner.RowHeights, _owner.Skin);
+                _owner.Adorner.DrawRowSplitLine(row, offset, _owner.TableSize.Width, _owner.RowHeights);
             }
             else if (e.ColumnData != null)
             {
-                double offset = e.ColumnData.Item2;
-                int column = e.ColumnData.Item1;
+                double offset = e.ColumnData.Value.Offset;
+                int column = e.ColumnData.Value.Column;
                 offset = GetCorrectColumnOffset(column, offset);
-                _owner.Adorner.DrawColumnSplitLine(column, offset, _owner.Height, _owner.ColumnWidths, _owner.Skin);
+                _owner.Adorner.DrawColumnSplitLine(column, offset, _owner.TableSize.Height, _owner.ColumnWidths);
             }
         }
 
@@ -303,15 +263,15 @@ namespace Sytazo.Paint.Table
             }
             if (newColumn < 1)
             {
-                newColumn = _owner.Columns;
+                newColumn = _owner.ColumnCount;
                 newRow -= selectedCell.ColumnSpan;
             }
-            else if (newColumn > _owner.Columns)
+            else if (newColumn > _owner.ColumnCount)
             {
                 newColumn = 1;
                 newRow += selectedCell.RowSpan;
             }
-            if (newRow > _owner.Rows || newRow < 1)
+            if (newRow > _owner.RowCount || newRow < 1)
             {
                 return;
             }
@@ -334,15 +294,6 @@ namespace Sytazo.Paint.Table
             if (cell.IsErasable)
             {
                 cell.IsErasable = false;
-                return;
-            }
-            var link = cell.CellEditor.TextArea.HyperlinkManager.GetHyperlink(e.ClickPoint);
-            if (link != null)
-            {
-                cell.RaiseEvent(new HyperLinkRoutedEventArgs(TableCell.JumpToHyperLinkEvent)
-                {
-                    Hyperlink = link
-                });
                 return;
             }
             if (cell.Row != 1 || !_owner.ContainHeader)
