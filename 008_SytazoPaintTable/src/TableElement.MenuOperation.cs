@@ -1,3 +1,5 @@
+using System.Windows.Controls;
+
 namespace Sytazo.Paint.Table
 {
     internal class MenuOperation : IMenuOperator
@@ -13,11 +15,8 @@ namespace Sytazo.Paint.Table
 
         public void SetContextMenu()
         {
-            if (_owner.SelectedCells.Count > 0)
-            {
-                _customMenu.RefreshMenuItem();
-            }
-
+            // The items follow the selection each time the menu is set.
+            _customMenu.RefreshMenuItem();
             _owner.ToFrameworkElement().ContextMenu = _owner.SelectedCells.Count < 1 ? null : _customMenu;
         }
     }
