@@ -119,9 +119,9 @@ namespace Sytazo.Paint
         private void OnCurrentSlideChanging(object sender, RoutedPropertyChangedEventArgs<Slide> e)
         {
             // Recorded before the switch, while the scale can still be compared with the old
-            // slide's fit factor. Fit mode means Width fitting, or Auto with the scale within 0.01
+            // slide's fit factor. Fit mode means AutoFit fitting, or ResizeFit with the scale within 0.01
             // of the fit factor.
-            this._fitMode = _board.ContentFitting == FittingMode.Width || (_board.ContentFitting == FittingMode.Auto && Nearly.Equals(_board.ContentScale, _board.Viewbox.AutoFitScaleFactor, 0.01));
+            this._fitMode = _board.ContentFitting == FittingMode.AutoFit || (_board.ContentFitting == FittingMode.ResizeFit && Nearly.Equals(_board.ContentScale, _board.Viewbox.AutoFitScaleFactor, 0.01));
         }
 
         private void OnCurrentSlideChanged(object sender, RoutedPropertyChangedEventArgs<Slide> e)
@@ -133,8 +133,8 @@ namespace Sytazo.Paint
             {
                 _board.ContentScale = _board.Viewbox.AutoFitScaleFactor;
                 _board.ContentOffset = _board.Viewbox.AutoFitCenterOffset;
-                // Switched to Width fitting so the next slide change fits again.
-                _board.ContentFitting = FittingMode.Width;
+                // Switched to AutoFit fitting so the next slide change fits again.
+                _board.ContentFitting = FittingMode.AutoFit;
             }
             else
             {

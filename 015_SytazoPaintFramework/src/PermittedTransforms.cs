@@ -64,6 +64,16 @@ namespace Sytazo.Paint.Framework
         Rotate = 1 << 1,
 
         /// <summary>
+        /// 左右两个中点的变形。
+        /// </summary>
+        HorizontalCenterScale = LeftCenterScale | RightCenterScale,
+
+        /// <summary>
+        /// 上下两个中点的变形。
+        /// </summary>
+        VerticalCenterScale = TopCenterScale | BottomCenterScale,
+
+        /// <summary>
         /// 四个角的变形。
         /// </summary>
         CornerScale = 0x0f << 8,
@@ -130,6 +140,36 @@ namespace Sytazo.Paint.Framework
         /// 翻转
         /// </summary>
         FlippingFlag = 0x03 << 24,
+
+        /// <summary>
+        /// 可平移及四角缩放。
+        /// </summary>
+        TranslateAndScale = Translate | CornerScale,
+
+        /// <summary>
+        /// 可翻转，默认等比例缩放。
+        /// </summary>
+        FlippingWithRatio = FlippingFlag | FixedRatioByDefaultFlag,
+
+        /// <summary>
+        /// 可被橡皮裁剪。
+        /// </summary>
+        EraserClip = 1 << 26,
+
+        /// <summary>
+        /// 可还原。
+        /// </summary>
+        CanBeRestored = 1 << 27,
+
+        /// <summary>
+        /// 可斜切（含旋转子元素的组合不能单向缩放时给出）。
+        /// </summary>
+        CanSkew = 1 << 28,
+
+        /// <summary>
+        /// 三维变换。
+        /// </summary>
+        ThreeDimensionedMask = 1 << 29,
 
         /// <summary>
         /// 自由渲染变换

@@ -82,19 +82,19 @@ namespace Sytazo.Paint.Features
                 // Clones must be on the slide before the transform starts, so the drag moves the
                 // copies and not the originals.
                 this.CurrentSlide.Add(elements);
-                this.transformer.StartTransform(elements, TransformBehavior.OneStep);
+                this.transformer.StartTransform(elements, TransformBehavior.Translate);
                 // Records the addition so undoing the transaction removes the clones.
                 provider.Insert(new AddElementsOperation(this.CurrentSlide, elements));
                 this.clonedElements = elements;
             }
             else
             {
-                // Without the Move permission no transform starts, and delta calls still go to the
+                // Without the Translate permission no transform starts, and delta calls still go to the
                 // transformer.
                 var selected = e.Element.GetPermittedTransform();
-                if (selected.HasFlag(PermittedTransforms.Move))
+                if (selected.HasFlag(PermittedTransforms.Translate))
                 {
-                    this.transformer.StartTransform(e.Element, TransformBehavior.OneStep);
+                    this.transformer.StartTransform(e.Element, TransformBehavior.Translate);
                 }
             }
         }

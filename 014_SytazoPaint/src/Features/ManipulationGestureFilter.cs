@@ -175,7 +175,7 @@ public class ManipulationGestureFilter : ActiveModeFilter, IAttachedSetting<Mani
 			.Any(x => x is null);
 
 	private bool IsAnyTouchPointOnElement(IEnumerable<IManipulator> manipulators)
-		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide), level: ElementHitTestLevel.Truth))
+		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide), level: ElementHitTestLevel.Always))
 			.Any(x => x is not null);
 
 	private bool IsAnyTouchPointOnSelectionBox(IEnumerable<IManipulator> manipulators)

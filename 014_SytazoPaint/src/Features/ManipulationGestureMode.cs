@@ -170,10 +170,10 @@ public class ManipulationGestureMode : Mode, IModeSwitching
 		var element = elementInfo.Element;
 		var permitedTransforms = elementInfo.PermittedTransforms;
 
-		var isScaleAllowed = permitedTransforms.HasFlag(PermittedTransforms.Scale) ||
-							 permitedTransforms.HasFlag(PermittedTransforms.Size);
+		var isScaleAllowed = permitedTransforms.HasFlag(PermittedTransforms.CornerScale) ||
+							 permitedTransforms.HasFlag(PermittedTransforms.ScaleTransform);
 		var isRotateAllowed = permitedTransforms.HasFlag(PermittedTransforms.Rotate) ||
-							  permitedTransforms.HasFlag(PermittedTransforms.Turn);
+							  permitedTransforms.HasFlag(PermittedTransforms.RotateTransform);
 
 		if (!elementInfo.HasRotatingStarted)
 		{
@@ -257,7 +257,7 @@ public class ManipulationGestureMode : Mode, IModeSwitching
 		{
 			var uniqueElementUnderManipulators = manipulators
 				.Select(x => x.GetPosition(board.CurrentSlide))
-				.Select(p => board.CurrentSlide.HitElement(p, level: ElementHitTestLevel.Truth))
+				.Select(p => board.CurrentSlide.HitElement(p, level: ElementHitTestLevel.Always))
 				.Where(x => x is not null)
 				.Distinct().ToArray();
 

@@ -101,9 +101,9 @@ public static class SlideLocation
             var newScaleX = newScale;
             var newScaleY = newScale;
             var newOffset = board.ContentOffset / scaleRatio;
-            // ScaleToBounds stretches each axis separately, so scale and offset are normalized per
+            // Stretch stretches each axis separately, so scale and offset are normalized per
             // axis instead of by the uniform ratio.
-            if (board.ContentFitting == FittingMode.ScaleToBounds)
+            if (board.ContentFitting == FittingMode.Stretch)
             {
                 newScaleX = board.ContentScaleX / scaleRatioX;
                 newScaleY = board.ContentScaleY / scaleRatioY;
@@ -128,7 +128,7 @@ public static class SlideLocation
                 // Each stored or initial value is multiplied by the same ratio it was divided by
                 // when saved, which reverses the normalization.
                 board.ContentScale = (double)board.GetValue(InitSlideScaleProperty) * scaleRatio;
-                if (board.ContentFitting == FittingMode.ScaleToBounds)
+                if (board.ContentFitting == FittingMode.Stretch)
                 {
                     board.ContentScaleX = (double)board.GetValue(InitSlideScaleXProperty) * scaleRatioX;
                     board.ContentScaleY = (double)board.GetValue(InitSlideScaleYProperty) * scaleRatioY;
@@ -137,7 +137,7 @@ public static class SlideLocation
                 }
                 else
                 {
-                    // Outside ScaleToBounds both axes follow the uniform scale.
+                    // Outside Stretch both axes follow the uniform scale.
                     board.ContentScaleX = board.ContentScale;
                     board.ContentScaleY = board.ContentScale;
                     board.ContentOffset = (Vector)board.GetValue(InitSlideOffsetProperty) * scaleRatio;
@@ -146,11 +146,11 @@ public static class SlideLocation
             else
             {
                 board.ContentScale = scale.Value * scaleRatio;
-                if (board.ContentFitting == FittingMode.ScaleToBounds)
+                if (board.ContentFitting == FittingMode.Stretch)
                 {
                     board.ContentScaleX = (double)e.NewValue.GetValue(SlideScaleXProperty) * scaleRatioX;
                     board.ContentScaleY = (double)e.NewValue.GetValue(SlideScaleYProperty) * scaleRatioY;
-                    // The offset is stored per axis in ScaleToBounds mode, so it is also restored
+                    // The offset is stored per axis in Stretch mode, so it is also restored
                     // per axis.
                     var offset = (Vector)e.NewValue.GetValue(SlideOffsetProperty);
                     board.ContentOffset = new Vector(offset.X * scaleRatioX, offset.Y * scaleRatioY);

@@ -269,10 +269,10 @@ namespace Sytazo.Paint.FlashPlayer
         /// <summary>
         /// 允许的行为
         /// </summary>
-        public PermittedTransforms PermittedTransform => PermittedTransforms.CanRotate
-                                                       | PermittedTransforms.CanResize
-                                                       | PermittedTransforms.CanMove
-                                                       | PermittedTransforms.CanTransform
+        public PermittedTransforms PermittedTransform => PermittedTransforms.Rotate
+                                                       | PermittedTransforms.FullScale
+                                                       | PermittedTransforms.Translate
+                                                       | PermittedTransforms.RenderTransform
                                                        | PermittedTransforms.CanBeRestored;
     }
 

@@ -74,14 +74,14 @@ public static class PictureOutlineGenerator
     /// <param name="dashStyle"></param>
     private static DoubleCollection SetDashStyle(LineType dashStyle)
     {
-        // Both DashDot and LongDashDot map to their own collections; any unknown value falls back
+        // Both DotDash and LongDash map to their own collections; any unknown value falls back
         // to a solid line.
         return dashStyle switch
         {
             LineType.Normal => DashCollection.Normal,
-            LineType.Dashes => DashCollection.Dash,
-            LineType.DashDot => DashCollection.DotDash,
-            LineType.LongDashDot => DashCollection.LongDash,
+            LineType.Dash => DashCollection.Dash,
+            LineType.DotDash => DashCollection.DotDash,
+            LineType.LongDash => DashCollection.LongDash,
             _ => DashCollection.Normal,
         };
     }

@@ -232,7 +232,7 @@ internal class BeautifiedInk : Ink, IElementSaveInfo, ISavable<BeautifiedInkSave
                 var ink = new BeautifiedInk(temp)
                 {
                 };
-                LevelManager.SetInitializedLevelProperties(ink, new InitializedLevelProperties(this, InsertAction.Erase));
+                LevelManager.SetInitializedLevelProperties(ink, new InitializedLevelProperties(this, InsertAction.After));
                 if (HasStartPoint && temp.StylusPoints[0] == InnerStroke.StylusPoints[0])
                 {
                     ink.HasStartPoint = true;

@@ -18,7 +18,7 @@ namespace Sytazo.Paint.Inks
     /// <summary>
     /// 矢量图形表示的墨迹
     /// </summary>
-    [Sytazo.Paint.Framework.Transform(PermittedTransforms.Standard)]
+    [Sytazo.Paint.Framework.Transform(PermittedTransforms.Default)]
     public class GeometryInk : Element, ITransformSensitive, IEraseSensitive, IInk, IPermittedTransform
     {
         /// <summary>
@@ -287,7 +287,7 @@ namespace Sytazo.Paint.Inks
 
         #endregion
 
-        PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.Standard;
+        PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.Default;
     }
 
     internal static class MathMatrix

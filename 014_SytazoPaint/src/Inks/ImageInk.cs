@@ -15,7 +15,7 @@ namespace Sytazo.Paint.Inks
     /// <summary>
     /// 图片画笔
     /// </summary>
-    [Transform(PermittedTransforms.Standard | PermittedTransforms.Stretch)]
+    [Transform(PermittedTransforms.Default | PermittedTransforms.CenterScale)]
     public sealed class ImageInk : Element, ISavable<ImageInkSaveInfo>, IInk, IPermittedTransform
     {
         // 当前绘制的图片路径
@@ -109,6 +109,6 @@ namespace Sytazo.Paint.Inks
         #endregion
 
         PermittedTransforms IPermittedTransform.PermittedTransform =>
-            PermittedTransforms.Standard | PermittedTransforms.Stretch;
+            PermittedTransforms.Default | PermittedTransforms.CenterScale;
     }
 }

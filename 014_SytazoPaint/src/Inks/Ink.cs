@@ -24,7 +24,7 @@ namespace Sytazo.Paint.Inks
     /// <summary>
     /// 笔迹类,用于封装 StrokeCollection 中的单个墨迹
     /// </summary>
-    [TransformAttribute(PermittedTransforms.AllTransforms)]
+    [TransformAttribute(PermittedTransforms.FreeRenderTransform)]
     [DebuggerDisplay("points = {InnerStroke.StylusPoints.Count}, id = {GetHashCode()}")]
     public class Ink : Element, ISavable<InkSaveInfo>, ITransformSensitive, ITransformedBounds, IErasableInk, ISplitErasableInk, IPermittedTransform
     {
@@ -274,7 +274,7 @@ namespace Sytazo.Paint.Inks
         }
         #endregion 笔迹属性
 
-        public PermittedTransforms PermittedTransform => PermittedTransforms.AllTransforms;
+        public PermittedTransforms PermittedTransform => PermittedTransforms.FreeRenderTransform;
 
         #region StrokeFunctor
 
@@ -546,7 +546,7 @@ namespace Sytazo.Paint.Inks
             => TempInkContainer.Distinct().Select(temp =>
             {
                 var newInk = CreateNewInkOnErased(temp);
-                LevelManager.SetInitializedLevelProperties(newInk, new InitializedLevelProperties(this, InsertAction.ToUpper));
+                LevelManager.SetInitializedLevelProperties(newInk, new InitializedLevelProperties(this, InsertAction.After));
                 return newInk;
             }).ToList();
         protected virtual Element CreateNewInkOnErased(Stroke stroke)

@@ -13,7 +13,7 @@ namespace Sytazo.Paint.Media
 		/// <summary>
 		/// Matches the Transform attribute on the class, so every transform is allowed.
 		/// </summary>
-		PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.All;
+		PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.FreeRenderTransform;
 
 		#endregion IPermittedTransform
 	}

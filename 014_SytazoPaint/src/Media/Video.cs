@@ -26,7 +26,7 @@ namespace Sytazo.Paint.Media
     /// <summary>
     /// 提供视频播放控件
     /// </summary>
-    [Transform(PermittedTransforms.All)]
+    [Transform(PermittedTransforms.FreeRenderTransform)]
     public sealed partial class Video : MediaBase, IMedia, ISavable<VideoSaveInfo>, IPermittedTransform
     {
         #region private properties

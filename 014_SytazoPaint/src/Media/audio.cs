@@ -454,8 +454,8 @@ public sealed class Audio : MediaBase, IMedia, ISavable<AudioSaveInfo>, IPermitt
 
     #endregion
 
-    PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.CanTransform
-                                                                | PermittedTransforms.CanMove
-                                                                | PermittedTransforms.CanRotate
+    PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.RenderTransform
+                                                                | PermittedTransforms.Translate
+                                                                | PermittedTransforms.Rotate
                                                                 | PermittedTransforms.CanBeRestored;
 }

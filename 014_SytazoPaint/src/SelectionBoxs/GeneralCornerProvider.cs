@@ -32,7 +32,7 @@ namespace Sytazo.Paint.SelectionBoxs
                 BorderBrush = Brushes.Transparent,
                 BorderThickness = new Thickness(0)
             };
-            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.SelectionBoxRotate);
+            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.Rotate);
             return corner;
         }
 
@@ -93,7 +93,7 @@ namespace Sytazo.Paint.SelectionBoxs
                 Margin = new Thickness(-5, -5, 0, -5),
                 SnapsToDevicePixels = true
             };
-            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.ElementRotateOrigin);
+            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.ChangeRotateOrigin);
             return corner;
         }
 

@@ -123,10 +123,10 @@ namespace Sytazo.Paint.UI
         /// </summary>
         public PermittedTransforms PermittedTransform => this.permittedTransforms ?? (this.LayoutType switch
         {
-            LayoutType.Default => PermittedTransforms.Move | PermittedTransforms.Size | PermittedTransforms.Transform | PermittedTransforms.Rotate,
-            LayoutType.Grid => PermittedTransforms.Move | PermittedTransforms.Size | PermittedTransforms.Transform,
-            LayoutType.StackPanel => PermittedTransforms.Move | PermittedTransforms.Size | PermittedTransforms.Transform,
-            _ => PermittedTransforms.Move | PermittedTransforms.Size
+            LayoutType.Default => PermittedTransforms.Translate | PermittedTransforms.FullScale | PermittedTransforms.RenderTransform | PermittedTransforms.Rotate,
+            LayoutType.Grid => PermittedTransforms.Translate | PermittedTransforms.FullScale | PermittedTransforms.RenderTransform,
+            LayoutType.StackPanel => PermittedTransforms.Translate | PermittedTransforms.FullScale | PermittedTransforms.RenderTransform,
+            _ => PermittedTransforms.Translate | PermittedTransforms.FullScale
         });
 
         /// <summary>

@@ -238,7 +238,7 @@ namespace Sytazo.Paint.Features.Elements
                 // Any rotated child makes independent-axis resizing impossible for the whole
                 // group. Resize flags are removed and skew is granted instead.
                 if (_actualInternalElements.Any(x => !Nearly.Equals(x.Rotation, 0d)))
-                    permittedTransforms = (permittedTransforms & ~PermittedTransforms.ResizeMask) |
+                    permittedTransforms = (permittedTransforms & ~PermittedTransforms.CenterScale) |
                                           PermittedTransforms.CanSkew;
 
                 // If any single child allows 3D transforms, the group allows them too, although
@@ -1258,7 +1258,7 @@ namespace Sytazo.Paint.Features.Elements
                 _actualInternalElements.ForEach(element => { element.SetIsGroupInnerSelected(false); });
 
             // 多个元素同时操作的时候，子元素产生的选择框需要隐藏
-            if (args.PrimaryBehavior == TransformBehavior.Scale &&
+            if (args.PrimaryBehavior == TransformBehavior.Manipulate &&
                 !args.TransformingElements.Contains(this))
                 _actualInternalElements.ForEach(e => { SetInnerSelectionVisiblity(e, false); });
         }

@@ -164,8 +164,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // scaling and rotating. Plain and combined permission flags each count.
             IsFrameLocked = GetFrameLockState(elements);
             PermittedTransforms permittedTransforms = elements.GetPermittedTransform();
-            CanScale = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.Scale) || permittedTransforms.HasFlag(PermittedTransforms.CombinedScale));
-            CanRotate = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.Rotate) || permittedTransforms.HasFlag(PermittedTransforms.CombinedRotate));
+            CanScale = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.CornerScale) || permittedTransforms.HasFlag(PermittedTransforms.ScaleTransform));
+            CanRotate = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.Rotate) || permittedTransforms.HasFlag(PermittedTransforms.RotateTransform));
         }
 
         private void SetElementEnabled()
@@ -406,10 +406,10 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void SetRenderBehavior()
         {
-            SelectionBoxBehavior.SetRenderBehavior(PART_LeftTopCorner, TransformBehavior.LeftTopScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.LeftBottomScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.RightBottomScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.RightTopScale);
+            SelectionBoxBehavior.SetRenderBehavior(PART_LeftTopCorner, TransformBehavior.ScaleTopLeft);
+            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.ScaleBottomLeft);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.ScaleBottomRight);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.ScaleTopRight);
             SelectionBoxBehavior.SetRenderBehavior(PART_RotateCorner, TransformBehavior.Rotate);
         }
 

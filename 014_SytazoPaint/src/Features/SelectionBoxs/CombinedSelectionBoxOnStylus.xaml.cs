@@ -139,11 +139,11 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             IsFrameLocked = GetFrameLockState(elements);
             PermittedTransforms transform = elements.GetPermittedTransform();
             // Scaling is allowed by either scale flag. Rotating is allowed by Rotate or
-            // ManipulateWithScaleTransform.
-            CanScale = !IsFrameLocked && (transform.HasFlag(PermittedTransforms.Scale) ||
-                                             transform.HasFlag(PermittedTransforms.ScaleWithAutoAdjustTextFontSize));
+            // RotateTransform.
+            CanScale = !IsFrameLocked && (transform.HasFlag(PermittedTransforms.CornerScale) ||
+                                             transform.HasFlag(PermittedTransforms.ScaleTransform));
             CanRotate = !IsFrameLocked && (transform.HasFlag(PermittedTransforms.Rotate) ||
-                                              transform.HasFlag(PermittedTransforms.ManipulateWithScaleTransform));
+                                              transform.HasFlag(PermittedTransforms.RotateTransform));
         }
 
         private void SetElementEnabled()
@@ -181,11 +181,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // Negative margins of half the 15-unit size centre the marker on its top-left anchor
             // point. Its 0..15 area maps to -7.5..7.5.
             changeRotateOriginCorner.Margin = new Thickness(-7.5, -7.5, -7.5, -7.5);
-            // The marker follows size and scale changes the same way the scale corners do.
-            SelectionBoxBehavior.SetRenderBehavior(changeRotateOriginCorner, TransformBehavior.Height |
-                                                                             TransformBehavior.Width |
-                                                                             TransformBehavior.XScale |
-                                                                             TransformBehavior.YScale);
+            SelectionBoxBehavior.SetRenderBehavior(changeRotateOriginCorner, TransformBehavior.ChangeRotateOrigin);
             return changeRotateOriginCorner;
         }
         #endregion
@@ -442,13 +438,11 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         /// </summary>
         private void SetRenderBehavior()
         {
-            // Each corner reacts to a different part of the transform. The right-top and
-            // left-bottom corners also scale with the selection.
-            SelectionBoxBehavior.SetRenderBehavior(PART_LeftTopCorner, TransformBehavior.Height);
-            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.Width | TransformBehavior.XScale | TransformBehavior.YScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.Width);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.Height | TransformBehavior.XScale | TransformBehavior.YScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RotateCorner, TransformBehavior.XScale | TransformBehavior.YScale);
+            SelectionBoxBehavior.SetRenderBehavior(PART_LeftTopCorner, TransformBehavior.ScaleTopLeft);
+            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.ScaleBottomLeft);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.ScaleBottomRight);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.ScaleTopRight);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RotateCorner, TransformBehavior.Rotate);
         }
 
         private void ResetRenderBehavior()

@@ -95,11 +95,11 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             }
             var transforms = elements.GetPermittedTransform();
             // HasFlag with a multi-bit mask is true only when every bit of the mask is set.
-            var hasScale = transforms.HasFlag(PermittedTransforms.ScaleContainsBottomAndRight);
-            var hasCornerScale = transforms.HasFlag(PermittedTransforms.ScaleCornerMask)
-                                 && !transforms.HasFlag(PermittedTransforms.DisableCornerScaleOnly);
-            var hasRotate = transforms.HasFlag(PermittedTransforms.RotateCenter);
-            var hasMove = transforms.HasFlag(PermittedTransforms.Move);
+            var hasScale = transforms.HasFlag(PermittedTransforms.CornerScale);
+            var hasCornerScale = transforms.HasFlag(PermittedTransforms.CenterScale)
+                                 && !transforms.HasFlag(PermittedTransforms.FixedRatioFlag);
+            var hasRotate = transforms.HasFlag(PermittedTransforms.Rotate);
+            var hasMove = transforms.HasFlag(PermittedTransforms.Translate);
             SetTemplatePartVisibility(_cornerScalePanel, hasScale);
             SetTemplatePartVisibility(_centerScalePanel, hasCornerScale);
             SetTemplatePartVisibility(_translateHandle, hasMove);

@@ -250,10 +250,10 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             _rotationLine = GeneralCornerProvider.GetRotationLine();
             _rotateCorner = GeneralCornerProvider.GetRotateCorner();
             _frameLine = GetFrameLine();
-            _scaleTopLeftCorner = CreateCorner(TransformBehavior.LeftTop);
-            _scaleTopRightCorner = CreateCorner(TransformBehavior.RightTop);
-            _scaleBottomLeftCorner = CreateCorner(TransformBehavior.LeftBottom);
-            _scaleBottomRightCorner = CreateCorner(TransformBehavior.RightBottom);
+            _scaleTopLeftCorner = CreateCorner(TransformBehavior.ScaleTopLeft);
+            _scaleTopRightCorner = CreateCorner(TransformBehavior.ScaleTopRight);
+            _scaleBottomLeftCorner = CreateCorner(TransformBehavior.ScaleBottomLeft);
+            _scaleBottomRightCorner = CreateCorner(TransformBehavior.ScaleBottomRight);
             // Children are drawn in the order they are added, so the handles drawn later sit above
             // the frame line and the rotation line.
             Children.Add(_rotationLine);
@@ -267,10 +267,10 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void AddCenterCorners()
         {
-            _centerBottomCorner = CreateCorner(TransformBehavior.CenterBottom);
-            _centerLeftCorner = CreateCorner(TransformBehavior.CenterLeft);
-            _centerRightCorner = CreateCorner(TransformBehavior.CenterRight);
-            _centerTopCorner = CreateCorner(TransformBehavior.CenterTop);
+            _centerBottomCorner = CreateCorner(TransformBehavior.ScaleBottomCenter);
+            _centerLeftCorner = CreateCorner(TransformBehavior.ScaleLeftCenter);
+            _centerRightCorner = CreateCorner(TransformBehavior.ScaleRightCenter);
+            _centerTopCorner = CreateCorner(TransformBehavior.ScaleTopCenter);
             Children.Add(_centerBottomCorner);
             Children.Add(_centerLeftCorner);
             Children.Add(_centerRightCorner);
@@ -350,44 +350,44 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             SelectionBoxCorner corner = new SelectionBoxCorner();
             switch (behavior)
             {
-                case TransformBehavior.CenterLeft:
+                case TransformBehavior.ScaleLeftCenter:
                     corner.HorizontalAlignment = HorizontalAlignment.Left;
                     corner.VerticalAlignment = VerticalAlignment.Center;
                     // The angles go clockwise from 0 at the top edge, in 45-degree steps, matching
                     // each handle's position on the frame.
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(270));
                     break;
-                case TransformBehavior.LeftTop:
+                case TransformBehavior.ScaleTopLeft:
                     corner.HorizontalAlignment = HorizontalAlignment.Left;
                     corner.VerticalAlignment = VerticalAlignment.Top;
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(315));
                     break;
-                case TransformBehavior.CenterTop:
+                case TransformBehavior.ScaleTopCenter:
                     corner.HorizontalAlignment = HorizontalAlignment.Center;
                     corner.VerticalAlignment = VerticalAlignment.Top;
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(0));
                     break;
-                case TransformBehavior.RightTop:
+                case TransformBehavior.ScaleTopRight:
                     corner.HorizontalAlignment = HorizontalAlignment.Right;
                     corner.VerticalAlignment = VerticalAlignment.Top;
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(45));
                     break;
-                case TransformBehavior.CenterRight:
+                case TransformBehavior.ScaleRightCenter:
                     corner.HorizontalAlignment = HorizontalAlignment.Right;
                     corner.VerticalAlignment = VerticalAlignment.Center;
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(90));
                     break;
-                case TransformBehavior.RightBottom:
+                case TransformBehavior.ScaleBottomRight:
                     corner.HorizontalAlignment = HorizontalAlignment.Right;
                     corner.VerticalAlignment = VerticalAlignment.Bottom;
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(135));
                     break;
-                case TransformBehavior.CenterBottom:
+                case TransformBehavior.ScaleBottomCenter:
                     corner.HorizontalAlignment = HorizontalAlignment.Center;
                     corner.VerticalAlignment = VerticalAlignment.Bottom;
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(180));
                     break;
-                case TransformBehavior.LeftBottom:
+                case TransformBehavior.ScaleBottomLeft:
                     corner.HorizontalAlignment = HorizontalAlignment.Left;
                     corner.VerticalAlignment = VerticalAlignment.Bottom;
                     ScaleCornerRotationCursorSensor.SetAngle(corner, new ScaleCornerRotationCursorSensor(225));
@@ -421,11 +421,11 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             if (elements == null || elements.Count <= 0) return;
             // 检查所有图元意图，只有所有图元均允许其变化时才允许界面显示
             PermittedTransforms permit = elements.GetPermittedTransform();
-            CanScale = permit.HasFlag(PermittedTransforms.Scale);
+            CanScale = permit.HasFlag(PermittedTransforms.CornerScale);
             CanHorizontalCenterScale = permit.HasFlag(PermittedTransforms.HorizontalCenterScale)
-                                       && !permit.HasFlag(PermittedTransforms.NoCenterScale);
+                                       && !permit.HasFlag(PermittedTransforms.FixedRatioFlag);
             CanVerticalCenterScale = permit.HasFlag(PermittedTransforms.VerticalCenterScale)
-                                     && !permit.HasFlag(PermittedTransforms.NoCenterScale);
+                                     && !permit.HasFlag(PermittedTransforms.FixedRatioFlag);
             CanRotate = permit.HasFlag(PermittedTransforms.Rotate);
             CanTranslate = permit.HasFlag(PermittedTransforms.Translate);
             // Only the first selected element decides whether the rotation-origin handle may be

@@ -147,14 +147,14 @@ public class ScaleCornerRotationCursorSensor : DependencyObject
     /// </summary>
     private static readonly Cursor[] _cursors =
     {
-        CustomCursors.GetCursor(CursorStyle.SizeNWSE),
-        CustomCursors.GetCursor(CursorStyle.SizeNS),
-        CustomCursors.GetCursor(CursorStyle.SizeNESW),
-        CustomCursors.GetCursor(CursorStyle.SizeWE),
-        CustomCursors.GetCursor(CursorStyle.SizeNWSE),
-        CustomCursors.GetCursor(CursorStyle.SizeNS),
-        CustomCursors.GetCursor(CursorStyle.SizeNESW),
-        CustomCursors.GetCursor(CursorStyle.SizeWE),
+        CustomCursors.GetCursor(CursorStyle.NWSE),
+        CustomCursors.GetCursor(CursorStyle.NS),
+        CustomCursors.GetCursor(CursorStyle.NESW),
+        CustomCursors.GetCursor(CursorStyle.WE),
+        CustomCursors.GetCursor(CursorStyle.NWSE),
+        CustomCursors.GetCursor(CursorStyle.NS),
+        CustomCursors.GetCursor(CursorStyle.NESW),
+        CustomCursors.GetCursor(CursorStyle.WE),
         CustomCursors.GetCursor(CursorStyle.Rotate)
     };
 

@@ -73,14 +73,14 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             }
 
                 break;
-            case TransformBehavior.NorthWest:
-            case TransformBehavior.North:
-            case TransformBehavior.NorthEast:
-            case TransformBehavior.West:
-            case TransformBehavior.East:
-            case TransformBehavior.SouthWest:
-            case TransformBehavior.South:
-            case TransformBehavior.SouthEast:
+            case TransformBehavior.ScaleTopLeft:
+            case TransformBehavior.ScaleTopCenter:
+            case TransformBehavior.ScaleTopRight:
+            case TransformBehavior.ScaleLeftCenter:
+            case TransformBehavior.ScaleRightCenter:
+            case TransformBehavior.ScaleBottomLeft:
+            case TransformBehavior.ScaleBottomCenter:
+            case TransformBehavior.ScaleBottomRight:
                 {
                     // All eight edge and corner handles share one scale action; the grabbed
                     // direction is passed in so it knows which sides move.
@@ -88,8 +88,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                     break;
                 }
 
-            // Only CenterSouthEast maps to the rotation-center handle.
-            case TransformBehavior.CenterSouthEast:
+            // Only ChangeRotateOrigin maps to the rotation-center handle.
+            case TransformBehavior.ChangeRotateOrigin:
                 collection.Add(new SelectionBoxChangeOriginAction());
                 break;
             }
@@ -126,15 +126,15 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
             switch (newValue)
             {
-            case TransformBehavior.NorthWest:
-            case TransformBehavior.North:
-            case TransformBehavior.NorthEast:
-            case TransformBehavior.West:
+            case TransformBehavior.ScaleTopLeft:
+            case TransformBehavior.ScaleTopCenter:
+            case TransformBehavior.ScaleTopRight:
+            case TransformBehavior.ScaleLeftCenter:
             case TransformBehavior.Translate:
-            case TransformBehavior.East:
-            case TransformBehavior.SouthWest:
-            case TransformBehavior.South:
-            case TransformBehavior.SouthEast:
+            case TransformBehavior.ScaleRightCenter:
+            case TransformBehavior.ScaleBottomLeft:
+            case TransformBehavior.ScaleBottomCenter:
+            case TransformBehavior.ScaleBottomRight:
                 {
                     collection.Add(new SelectionBoxTransformAction() {Behavior = newValue});
                     break;
@@ -146,7 +146,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             }
 
                 break;
-            case TransformBehavior.CenterSouthEast:
+            case TransformBehavior.ChangeRotateOrigin:
                 collection.Add(new SelectionBoxChangeOriginAction());
                 break;
             }

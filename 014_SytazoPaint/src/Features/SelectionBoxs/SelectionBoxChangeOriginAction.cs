@@ -41,7 +41,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             m_frameworkElement = (FrameworkElement) AssociatedObject;
             m_frameworkElement.Loaded += OnLoaded;
             m_frameworkElement.Unloaded += OnUnloaded;
-            m_frameworkElement.Cursor = CustomCursors.GetCursor(CursorStyle.Resize);
+            m_frameworkElement.Cursor = CustomCursors.GetCursor(CursorStyle.Origin);
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)

@@ -33,7 +33,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // Starts a preview transform; CompleteTransform(false) commits it and
             // CompleteTransform(true) on cancel rolls it back.
             Transformer = Transformer.GetTransformer(CurrentSlide);
-            Transformer.StartTransform(SelectionOperator, TransformBehavior.Rotate, TransformStepKind.Preview, false);
+            Transformer.StartTransform(SelectionOperator, TransformBehavior.Rotate, TransformStepKind.RelativeToOrigin, false);
 
             var element = SelectedElements.First();
             var visualOriginPoint = element.Bounds.GetVisualOriginPoint(element.Rotation,

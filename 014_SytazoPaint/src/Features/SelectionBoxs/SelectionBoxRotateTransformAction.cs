@@ -44,8 +44,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // throws after StartTransform has already run.
             transformer = Transformer.GetTransformer(CurrentSlide);
             transformer.StartTransform(
-                SelectionOperator, TransformBehavior.Rotation,
-                TransformStepKind.Relative, false);
+                SelectionOperator, TransformBehavior.Rotate,
+                TransformStepKind.RelativeToLastStep, false);
 
             // 开始对图形进行变换。
             adapter = SelectionBoxTransformAction.GetAdapter(AssociatedObject);
@@ -58,7 +58,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 new TransformRoutedEventArgs(Transformer.TransformStartedEvent,
                                              CurrentSlide,
                                              SelectedElements,
-                                             TransformBehavior.Rotation));
+                                             TransformBehavior.Rotate));
 
             // Default pivot is the selection bounds center; only a single element with a visible
             // custom rotation center overrides it.

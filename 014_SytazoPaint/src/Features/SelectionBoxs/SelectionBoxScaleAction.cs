@@ -33,7 +33,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         private void OnDragStarted(object sender, DeviceInputDragEventArgs e)
         {
             transformer = Transformer.GetTransformer(CurrentSlide);
-            transformer.StartTransform(SelectionOperator, SelectionBoxBehavior, TransformStepKind.Relative, false);
+            transformer.StartTransform(SelectionOperator, SelectionBoxBehavior, TransformStepKind.RelativeToOrigin, false);
         }
 
 

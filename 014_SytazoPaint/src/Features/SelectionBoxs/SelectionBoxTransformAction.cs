@@ -82,13 +82,13 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
             var nonStrokeMediaWithRenderOption =
                 SelectedElements.Select(x => x.GetPermittedTransform())
-                                .Any(x => x.HasFlag(PermittedTransforms.NonStrokeMedias));
+                                .Any(x => x.HasFlag(PermittedTransforms.ScaleTransform));
             // True only when every selected element is rotated by more than 1e-05.
             var allRotated = SelectedElements.All(x => !Nearly.Equals(x.Rotation, 0, 1e-05));
-            _scalePermitted = permitted.HasFlag(PermittedTransforms.ScaleAllTransform) ||
-                              permitted.HasFlag(PermittedTransforms.NonStrokeMedias);
+            _scalePermitted = permitted.HasFlag(PermittedTransforms.FullScale) ||
+                              permitted.HasFlag(PermittedTransforms.ScaleTransform);
             // The direct transformer path is used only if scaling is permitted, no element reports
-            // NonStrokeMedias itself, and not all elements are rotated.
+            // ScaleTransform itself, and not all elements are rotated.
             _onlyNonStrokeMedias = _scalePermitted && !(nonStrokeMediaWithRenderOption || allRotated);
             // Disabled element transform in the first element's settings also forces the direct
             // path, regardless of the checks above.
@@ -105,7 +105,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
 
             transformer = Transformer.GetTransformer(CurrentSlide);
-            transformer.StartTransform(SelectionOperator, Behavior, TransformStepKind.Relative, false);
+            transformer.StartTransform(SelectionOperator, Behavior, TransformStepKind.RelativeToOrigin, false);
 
             // 开始对图形进行变换。
             adapter = GetAdapter(AssociatedObject);

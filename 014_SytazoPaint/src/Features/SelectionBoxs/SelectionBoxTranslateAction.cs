@@ -69,7 +69,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         private void OnDragStarted(object sender, DeviceInputDragEventArgs e)
         {
             _transformer = Transformer.GetTransformer(CurrentSlide);
-            _transformer.StartTransform(SelectionOperator, TransformBehavior.MoveCenter);
+            _transformer.StartTransform(SelectionOperator, TransformBehavior.Translate);
             // On touch, cancels any board menu action on the same element so the menu does not act
             // alongside the drag.
             if (e.Type == DeviceType.Touch)

@@ -22,8 +22,8 @@ using StylusPoint = System.Windows.Input.StylusPoint;
 namespace Sytazo.Paint.Inks.Highlighter
 {
     [Obsolete("这个类还没完成，现在在克隆移动蒙层橡皮还有坑")]
-    [Transform(PermittedTransforms.ScaleY | PermittedTransforms.ScaleX | PermittedTransforms.Move |
-               PermittedTransforms.Reset | PermittedTransforms.Rotation | PermittedTransforms.EraserClip)]
+    [Transform(PermittedTransforms.VerticalCenterScale | PermittedTransforms.HorizontalCenterScale | PermittedTransforms.Translate |
+               PermittedTransforms.CanBeRestored | PermittedTransforms.Rotate | PermittedTransforms.EraserClip)]
     internal class HighlighterInk2 : Element, IInk, IEraseSensitive, ITransformedBounds
     {
         private bool m_isCreatedWithStrke;
@@ -404,7 +404,7 @@ namespace Sytazo.Paint.Inks.Highlighter
     /// The highlighter ink shown on the board. Drawing is delegated to a child renderer that is
     /// rebuilt whenever the stroke changes.
     /// </summary>
-    [Transform(PermittedTransforms.DefaultTransform | PermittedTransforms.Rotation | PermittedTransforms.EraserClip)]
+    [Transform(PermittedTransforms.Default | PermittedTransforms.Rotate | PermittedTransforms.EraserClip)]
     public class HighlighterInk : Element, IInk, ISavable<HighlighterInkSaveInfo>, IPermittedTransform
     {
         private const string HighlighterInKKey = "HighlighterInk";
@@ -504,8 +504,8 @@ namespace Sytazo.Paint.Inks.Highlighter
         }
 
         /// <inheritdoc />
-        PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.DefaultTransform |
-                                                                      PermittedTransforms.Rotation |
+        PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.Default |
+                                                                      PermittedTransforms.Rotate |
                                                                       PermittedTransforms.EraserClip;
 
         /// <inheritdoc />

@@ -148,8 +148,8 @@ namespace Sytazo.Paint.Inks.InkEffectModule
 		public PermittedTransforms PermittedTransform =>
 			PermittedTransforms.Translate |
 			PermittedTransforms.Rotate |
-			PermittedTransforms.Rotate90 |
-			PermittedTransforms.FlipDiagonal;
+			PermittedTransforms.RotateTransform |
+			PermittedTransforms.FlippingFlag;
 
 		/// <summary>
 		/// Brushes are cast to the storage brush type; a null dash array is saved as an empty list

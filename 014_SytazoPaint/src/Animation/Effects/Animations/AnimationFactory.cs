@@ -228,7 +228,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations {
                         if (InnerDisappearanceAnimations.Any(x => x.Key == key)) {
                             category = AnimationCategory.Disappearance;
                         } else {
-                            category = AnimationCategory.Emphise;
+                            category = AnimationCategory.Emphasis;
                         }
                     }
                 }

@@ -40,9 +40,9 @@ public class BlindAnimation : DirectAnimation
 		}
 	}
 
-	private AnimationEffect effect = AnimationEffect.AppearAfter;
+	private AnimationEffect effect = AnimationEffect.In;
 
-	private AnimationDirection direction = AnimationDirection.UpDown;
+	private AnimationDirection direction = AnimationDirection.Horizontal;
 
 	private Brush currentOpacityMask;
 
@@ -90,8 +90,8 @@ public class BlindAnimation : DirectAnimation
 		};
 		switch (Effect)
 		{
-			case AnimationEffect.AppearAfter:
-				// AppearAfter starts with white at 0 and transparent at 0.1, so each stripe is 10%
+			case AnimationEffect.In:
+				// In starts with white at 0 and transparent at 0.1, so each stripe is 10%
 				// of the bounding box and SpreadMethod.Repeat tiles it into ten blinds.
 				c1.Offset = 0;
 				c2.Offset = 0.1;
@@ -99,8 +99,8 @@ public class BlindAnimation : DirectAnimation
 				// two stops never swap order at the start.
 				a1.BeginTime = TimeSpan.FromMilliseconds(20);
 				break;
-			case AnimationEffect.DisappearAfter:
-				// DisappearAfter reverses the stops so the stripes shrink instead of grow, with
+			case AnimationEffect.Out:
+				// Out reverses the stops so the stripes shrink instead of grow, with
 				// the delay moved to the other stop.
 				c1.Offset = 0.1;
 				c2.Offset = 0;
@@ -110,13 +110,13 @@ public class BlindAnimation : DirectAnimation
 
 		switch (Direction)
 		{
-			case AnimationDirection.UpDown:
+			case AnimationDirection.Horizontal:
 				// EndPoint at 0.1 matches the stop spacing, giving ten horizontal stripes;
-				// LeftRight gives ten vertical ones.
+				// Vertical gives ten vertical ones.
 				lg.StartPoint = new(0, 0);
 				lg.EndPoint = new(0, 0.1);
 				break;
-			case AnimationDirection.LeftRight:
+			case AnimationDirection.Vertical:
 				lg.StartPoint = new(0, 0);
 				lg.EndPoint = new(0.1, 0);
 				break;

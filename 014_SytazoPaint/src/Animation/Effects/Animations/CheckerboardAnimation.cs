@@ -71,7 +71,7 @@ public class CheckerboardAnimation : DirectAnimation
         var toDefaultRect3 = new Rect(1, 1, 1, 1);
 
         //效果默认是从无到有
-        if (Effect == AnimationEffect.ZoomOut)
+        if (Effect == AnimationEffect.Out)
         {
             fromDefaultRect1 = new Rect(0, 0, 2, 1);
             fromDefaultRect2 = new Rect(0, 1, 1, 1);
@@ -91,7 +91,7 @@ public class CheckerboardAnimation : DirectAnimation
             toDefaultRect2 = new Rect(1, 0, 1, 1);
             toDefaultRect3 = new Rect(1, 1, 1, 1);
             //从有到无
-            if(Effect == AnimationEffect.ZoomOut)
+            if(Effect == AnimationEffect.Out)
             {
                 fromDefaultRect1 = new Rect(0, 0, 1, 2);
                 fromDefaultRect2 = new Rect(1, 0, 1, 1);
@@ -157,7 +157,7 @@ public class CheckerboardAnimation : DirectAnimation
             DecelerationRatio = DecelerationRatio
         };
         //从有到无
-        if (Effect == AnimationEffect.ZoomOut)
+        if (Effect == AnimationEffect.Out)
         {
             storyboard2.BeginTime = TimeSpan.FromSeconds(0);
             storyboard3.BeginTime = TimeSpan.FromSeconds(sec / 2);

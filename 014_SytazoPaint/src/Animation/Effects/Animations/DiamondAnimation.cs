@@ -37,7 +37,7 @@ public class DiamondAnimation : DirectAnimation
 		}
 	}
 
-	private AnimationEffect effect = AnimationEffect.AppearAfter;
+	private AnimationEffect effect = AnimationEffect.In;
 
 	private Size diamondSize = new(15, 15);
 
@@ -88,8 +88,8 @@ public class DiamondAnimation : DirectAnimation
 			Duration = Duration,
 			AccelerationRatio = AccelerationRatio,
 			DecelerationRatio = DecelerationRatio,
-			From = Effect == AnimationEffect.AppearAfter ? 90 : 0,
-			To = Effect == AnimationEffect.AppearAfter ? 0 : 90,
+			From = Effect == AnimationEffect.In ? 90 : 0,
+			To = Effect == AnimationEffect.In ? 0 : 90,
 		};
 
 		Storyboard.SetTarget(a2, Owner);

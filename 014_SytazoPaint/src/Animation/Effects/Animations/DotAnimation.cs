@@ -37,7 +37,7 @@ public class DotAnimation : DirectAnimation
 		}
 	}
 
-	private AnimationEffect effect = AnimationEffect.AppearAfter;
+	private AnimationEffect effect = AnimationEffect.In;
 	private Size dotSize = new(30, 30);
 	private Brush currentOpacityMask;
 
@@ -85,12 +85,12 @@ public class DotAnimation : DirectAnimation
 		};
 		currentOpacityMask = Owner.OpacityMask;
 		Owner.OpacityMask = drawing;
-		// AppearAfter goes from a 3 by 3 view, where the dot looks small, to a 0.02 square centred
+		// In goes from a 3 by 3 view, where the dot looks small, to a 0.02 square centred
 		// on 0.5, where the dot's white core fills the tile.
-		var bigRect = Effect == AnimationEffect.AppearAfter ? new Rect(-1, -1, 3, 3) : new Rect(0.49, 0.49, 0.02, 0.02);
-		// DisappearAfter swaps From and To; the centre 0.49 plus half of 0.02 keeps the tiny view
+		var bigRect = Effect == AnimationEffect.In ? new Rect(-1, -1, 3, 3) : new Rect(0.49, 0.49, 0.02, 0.02);
+		// Out swaps From and To; the centre 0.49 plus half of 0.02 keeps the tiny view
 		// centred at 0.5.
-		var smallRect = Effect == AnimationEffect.AppearAfter ? new Rect(0.49, 0.49, 0.02, 0.02) : new Rect(-1, -1, 3, 3);
+		var smallRect = Effect == AnimationEffect.In ? new Rect(0.49, 0.49, 0.02, 0.02) : new Rect(-1, -1, 3, 3);
 		var a1 = new RectAnimation
 		{
 			Duration = Duration,

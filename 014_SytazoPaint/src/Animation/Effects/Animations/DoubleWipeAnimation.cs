@@ -26,7 +26,7 @@ public class DoubleWipeAnimation : DirectAnimation
 		}
 	}
 
-	private AnimationEffect effect = AnimationEffect.AppearAfter;
+	private AnimationEffect effect = AnimationEffect.In;
 
 	private Brush currentOpacityMask;
 
@@ -104,19 +104,19 @@ public class DoubleWipeAnimation : DirectAnimation
 			AccelerationRatio = AccelerationRatio,
 			DecelerationRatio = DecelerationRatio,
 		};
-		// An Effect other than AppearAfter or DisappearAfter leaves From and To unset, so the
+		// An Effect other than In or Out leaves From and To unset, so the
 		// angles do not change.
 		switch (Effect)
 		{
-			case AnimationEffect.AppearAfter:
-				// AppearAfter rotates both gradients from 0 to -45 degrees together;
-				// DisappearAfter runs the same range backwards.
+			case AnimationEffect.In:
+				// In rotates both gradients from 0 to -45 degrees together;
+				// Out runs the same range backwards.
 				a1.From = 0;
 				a1.To = -45;
 				a2.From = 0;
 				a2.To = -45;
 				break;
-			case AnimationEffect.DisappearAfter:
+			case AnimationEffect.Out:
 				a1.From = -45;
 				a1.To = 0;
 				a2.From = -45;

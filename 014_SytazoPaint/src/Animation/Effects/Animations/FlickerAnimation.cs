@@ -11,7 +11,7 @@ public class FlickerAnimation : MagnitudeAnimation
     {
         get
         {
-            // Normal and any other value use 200 ms per fade, Strong uses 100 ms.
+            // Medium and any other value use 200 ms per fade, Strong uses 100 ms.
             return Magnitude switch
             {
                 AnimationMagnitude.Weak => TimeSpan.FromMilliseconds(OnceWeakMilliseconds),
@@ -33,10 +33,10 @@ public class FlickerAnimation : MagnitudeAnimation
             {
                 case AnimationMagnitude.Weak:
                     // Each repeat is one fade out and back, so it takes two flicker durations;
-                    // 2000 ms at Normal gives 2000/200/2 = 5 flickers. Results below 1 become 1.
+                    // 2000 ms at Medium gives 2000/200/2 = 5 flickers. Results below 1 become 1.
                     value = Duration.TotalMilliseconds / OnceWeakMilliseconds / 2;
                     break;
-                case AnimationMagnitude.Normal:
+                case AnimationMagnitude.Medium:
                     value = Duration.TotalMilliseconds / 200d / 2;
                     break;
                 case AnimationMagnitude.Strong:

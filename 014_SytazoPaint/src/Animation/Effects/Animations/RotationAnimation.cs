@@ -19,7 +19,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         /// <summary>
         /// 中心点.
         /// </summary>
-        [AnimationProperty(Sytazo.Paint.Framework.Animations.AnimationProperty.RotationCenter)]
+        [AnimationProperty(AnimationProperty.RotationCenter)]
         public Point RotationCenter
         {
             get { return rotationCenter; }
@@ -53,7 +53,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         /// <summary>
         /// 结束角度.
         /// </summary>
-        [AnimationProperty(Sytazo.Paint.Framework.Animations.AnimationProperty.RotationAngle)]
+        [AnimationProperty(AnimationProperty.RotationAngle)]
         public double EndAngle
         {
             get { return endAngle; }

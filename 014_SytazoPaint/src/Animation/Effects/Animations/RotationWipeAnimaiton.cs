@@ -26,7 +26,7 @@ public class RotationWipeAnimaiton : DirectAnimation
 		}
 	}
 
-	private AnimationEffect effect = AnimationEffect.AppearAfter;
+	private AnimationEffect effect = AnimationEffect.In;
 
 	private Brush currentOpacityMask;
 
@@ -67,13 +67,13 @@ public class RotationWipeAnimaiton : DirectAnimation
 		// Any other Effect value leaves From and To unset, so the angle does not change.
 		switch (Effect)
 		{
-			// AppearAfter rotates from 0 to -90 degrees about the top-left corner; DisappearAfter
+			// In rotates from 0 to -90 degrees about the top-left corner; Out
 			// runs from -90 back to 0.
-			case AnimationEffect.AppearAfter:
+			case AnimationEffect.In:
 				a2.From = 0;
 				a2.To = -90;
 				break;
-			case AnimationEffect.DisappearAfter:
+			case AnimationEffect.Out:
 				a2.From = -90;
 				a2.To = 0;
 				break;

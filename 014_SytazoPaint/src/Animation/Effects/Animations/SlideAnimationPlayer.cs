@@ -93,7 +93,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         #region Method
 
         /// <summary>
-        /// Resets every element to its pre-animation look. Elements with an Appear animation start
+        /// Resets every element to its pre-animation look. Elements with an Appearance animation start
         /// hidden and ignore hits, and all others start visible. If a position is already set, the
         /// elements are then replayed up to currentIndex so that resuming keeps the earlier
         /// progress.
@@ -106,7 +106,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             {
                 Framework.Animations.IAnimation animation = animations[i];
                 UIElement element = animations[i].Owner;
-                bool disappear = animation.GetAnimationType() == AnimationCategory.Appear;
+                bool disappear = animation.GetAnimationType() == AnimationCategory.Appearance;
                 element.IsHitTestVisible = !disappear;
                 element.Visibility = disappear ? Visibility.Hidden : Visibility.Visible;
                 animation.IsHideOwnerInBeginTime = disappear;
@@ -157,11 +157,11 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
                 switch (animation.GetAnimationType())
                 {
-                    case AnimationCategory.Appear:
+                    case AnimationCategory.Appearance:
                         element.IsHitTestVisible = true;
                         element.Visibility = Visibility.Visible;
                         break;
-                    case AnimationCategory.Disappear:
+                    case AnimationCategory.Disappearance:
                         element.IsHitTestVisible = false;
                         element.Visibility = Visibility.Hidden;
                         break;
@@ -244,7 +244,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
                     animationState.BackToPreparingState();
                 }
                 AnimationBackToPrepareFromPlay?.Invoke(ani);
-                if (ani.GetAnimationType() == AnimationCategory.Appear)
+                if (ani.GetAnimationType() == AnimationCategory.Appearance)
                 {
                     ani.Owner.Visibility = Visibility.Hidden;
                     ani.Owner.IsHitTestVisible = false;
@@ -267,10 +267,10 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         protected virtual bool OnAnimationCompleted(IAnimation animation)
         {
             AnimationCategory animationType = animation.GetAnimationType();
-            // A finished Disappear hides its owner and leaves it unclickable. Any other kind is
+            // A finished Disappearance hides its owner and leaves it unclickable. Any other kind is
             // set to its played state and becomes clickable again, since PlayAnimation had turned
             // hit testing off while it ran.
-            if (animationType == AnimationCategory.Disappear)
+            if (animationType == AnimationCategory.Disappearance)
             {
                 animation.Owner.Visibility = Visibility.Hidden;
             }
@@ -379,9 +379,9 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
         /// <summary>
         /// Splits the animations from index onward into groups that run one after another. The walk
-        /// stops at the second OnClick trigger, so a call returns at most one click's worth. For
-        /// OnClick, WithPrevious, AfterPrevious, WithPrevious it returns [[a0,a1],[a2,a3]]. A
-        /// leading WithPrevious or AfterPrevious opens its own group. A trigger value that matches
+        /// stops at the second Click trigger, so a call returns at most one click's worth. For
+        /// Click, Before, After, Before it returns [[a0,a1],[a2,a3]]. A
+        /// leading Before or After opens its own group. A trigger value that matches
         /// no case ends the walk.
         /// </summary>
         private void GetNextPlayingList(ICollection<List<IAnimation>> list, int index)
@@ -393,7 +393,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
             switch (trigger)
             {
-                case AnimationTrigger.OnClick:
+                case AnimationTrigger.Click:
                     // 如果有，就需要立即返回
                     if (last == null)
                     {
@@ -403,7 +403,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
                         break;
                     }
                     return;
-                case AnimationTrigger.WithPrevious:
+                case AnimationTrigger.Before:
                     if (last == null)
                     {
                         list.Add(new List<IAnimation>() { animation });
@@ -414,7 +414,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
                     }
                     GetNextPlayingList(list, ++index);
                     break;
-                case AnimationTrigger.AfterPrevious:
+                case AnimationTrigger.After:
                     list.Add(new List<IAnimation>() { animation });
                     GetNextPlayingList(list, ++index);
                     break;
@@ -423,8 +423,8 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
         /// <summary>
         /// Walks back from index and collects the animations of the last played step, newest first.
-        /// It stops after adding an OnClick animation or when index drops below zero, so a leading
-        /// chain with no OnClick returns everything down to index 0.
+        /// It stops after adding a Click animation or when index drops below zero, so a leading
+        /// chain with no Click returns everything down to index 0.
         /// </summary>
         private void GetLastPlayedAnimations(ICollection<IAnimation> animations, int index)
         {
@@ -433,11 +433,11 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             AnimationTrigger trigger = animation.GetTrigger();
             switch (trigger)
             {
-                case AnimationTrigger.OnClick:
+                case AnimationTrigger.Click:
                     animations.Add(animation);
                     return;
-                case AnimationTrigger.WithPrevious:
-                case AnimationTrigger.AfterPrevious:
+                case AnimationTrigger.Before:
+                case AnimationTrigger.After:
                     animations.Add(animation);
                     GetLastPlayedAnimations(animations, --index);
                     return;
@@ -481,7 +481,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             animation.Completed -= Animation_Completed;
             animation.Completed += Animation_Completed;
             // The owner ignores hits while it plays, and it is made visible first so that an
-            // Appear animation can be seen from its first frame.
+            // Appearance animation can be seen from its first frame.
             animation.Owner.IsHitTestVisible = false;
             animation.Owner.Visibility = Visibility.Visible;
 
@@ -495,7 +495,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
                 }
 
                 // 重载
-                if (animation.GetAnimationType() == AnimationCategory.Appear)
+                if (animation.GetAnimationType() == AnimationCategory.Appearance)
                 {
                     element.ReloadElement(ReloadMode.All);
                 }

@@ -105,7 +105,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
 
                 // A show animation must start hidden and anything else starts visible, to match
                 // the state before it first played.
-                owner.Visibility = item.GetAnimationType() == AnimationCategory.Show ? Visibility.Hidden : Visibility.Visible;
+                owner.Visibility = item.GetAnimationType() == AnimationCategory.Appearance ? Visibility.Hidden : Visibility.Visible;
             }
         }
 
@@ -151,7 +151,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
             IAnimation animate = _animates[i];
             var owner = animate.Owner;
 
-            bool isShow = animate.GetAnimationType() == AnimationCategory.Show;
+            bool isShow = animate.GetAnimationType() == AnimationCategory.Appearance;
 
             // Disable hit test and hide or show animate element.
             owner.IsHitTestVisible = !isShow;
@@ -180,7 +180,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
         {
             var owner = animate.Owner;
 
-            bool isHide = animate.GetAnimationType() == AnimationCategory.Hide;
+            bool isHide = animate.GetAnimationType() == AnimationCategory.Disappearance;
 
             owner.IsHitTestVisible = !isHide;
             owner.Visibility = isHide ? Visibility.Hidden : Visibility.Visible;
@@ -250,7 +250,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
         {
             // A click-trigger animation starts a step only when the queue is empty, so a second
             // one ends the walk and waits for the next Play.
-            case AnimationTrigger.PreClick:
+            case AnimationTrigger.Click:
                 if (list.LastOrDefault() == null)
                 {
                     list.Add(new List<IAnimation>() { animation });
@@ -262,7 +262,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
                 return;
             // An animation triggered after the previous item joins the last step, or starts the
             // first step if none exists.
-            case AnimationTrigger.PreItem:
+            case AnimationTrigger.Before:
                 if (list.LastOrDefault() == null)
                 {
                     list.Add(new List<IAnimation>() { animation });
@@ -275,8 +275,8 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
                 // Cache next level animate.
                 GetNextPlayingList(list, ++index);
                 return;
-            // A With animation always opens a new step and starts after the one before it.
-            case AnimationTrigger.With:
+            // An After animation always opens a new step and starts after the one before it.
+            case AnimationTrigger.After:
                 list.Add(new List<IAnimation>() { animation });
 
                 // Cache next level animate.
@@ -304,7 +304,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
             Slide.AppendUnselect(element);
 
             // "Appear" animate need hide it between preparing state and first play state.
-            if (animation.GetAnimationType() == AnimationCategory.Show)
+            if (animation.GetAnimationType() == AnimationCategory.Appearance)
             {
                 // Fix temp: Show animation prevent to play.
                 element.ReloadElement();
@@ -366,7 +366,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
         // The animation is end played, don't need to back state to preparing.
         switch (animation.GetAnimationType())
         {
-            case AnimationCategory.Hide:
+            case AnimationCategory.Disappearance:
                 animation.Owner.Visibility = Visibility.Hidden;
                 break;
             default:

@@ -9,7 +9,7 @@ public class SlideEffectAnimation : EffectAnimation
 {
     #region Private Fields
 
-    private AnimationEffect _effect = AnimationEffect.ZoomIn;
+    private AnimationEffect _effect = AnimationEffect.In;
     private AnimationOrientation _orientation;
 
     #endregion Private Fields
@@ -90,33 +90,33 @@ public class SlideEffectAnimation : EffectAnimation
         var effect = (SlideInTransitionEffect)TransitionEffect;
         switch (Effect)
         {
-            // ZoomIn makes the old image transparent so the element slides in; ZoomOut makes Input
+            // In makes the old image transparent so the element slides in; Out makes Input
             // transparent so it slides out.
-            case AnimationEffect.ZoomIn:
+            case AnimationEffect.In:
                 TransitionEffect.OldImage = TransparentBrush;
                 break;
-            case AnimationEffect.ZoomOut:
+            case AnimationEffect.Out:
                 TransitionEffect.Input = TransparentBrush;
                 break;
         }
 
         switch (Orientation)
         {
-            case AnimationOrientation.ToLeft:
+            case AnimationOrientation.RightToLeft:
                 // Each orientation maps to the opposite named SlideDirection; the left-diagonal
                 // orientations use the vertical ones, and any other value keeps the effect's
                 // current direction.
                 effect.SlideDirection = SlideDirection.LeftToRight;
                 break;
-            case AnimationOrientation.ToRight:
+            case AnimationOrientation.LeftToRight:
                 effect.SlideDirection = SlideDirection.RightToLeft;
                 break;
-            case AnimationOrientation.ToTop:
-            case AnimationOrientation.ToTopLeft:
+            case AnimationOrientation.BottomToTop:
+            case AnimationOrientation.RightBottomToLeftTop:
                 effect.SlideDirection = SlideDirection.TopToBottom;
                 break;
-            case AnimationOrientation.ToBottom:
-            case AnimationOrientation.ToBottomLeft:
+            case AnimationOrientation.TopToBottom:
+            case AnimationOrientation.RightTopToLeftBottom:
                 effect.SlideDirection = SlideDirection.BottomToTop;
                 break;
         }

@@ -33,7 +33,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         /// <summary>
         /// 获取或设置播放方向.
         /// </summary>
-        [AnimationProperty(Sytazo.Paint.Framework.Animations.AnimationProperty.Orientation)]
+        [AnimationProperty(AnimationProperty.Orientation)]
         public AnimationOrientation Orientation
         {
             get { return orientation; }
@@ -96,15 +96,15 @@ namespace Sytazo.Paint.Animation.Effects.Animations
               
             switch (Effect)
             {
-               // Fill puts the white stop first, so the stop animated after the delay is opaque;
-               // Fade swaps the order. Any other Effect leaves the brush without stops, and the
+               // In puts the white stop first, so the stop animated after the delay is opaque;
+               // Out swaps the order. Any other Effect leaves the brush without stops, and the
                // offset paths below then have nothing to target.
-               case AnimationEffect.Fill:
+               case AnimationEffect.In:
                     watermarkMask.GradientStops.Add(openStop);
                     watermarkMask.GradientStops.Add(closeStop);
                     break;
 
-                case AnimationEffect.Fade:
+                case AnimationEffect.Out:
                     watermarkMask.GradientStops.Add(closeStop);
                     watermarkMask.GradientStops.Add(openStop);
                     break;
@@ -213,35 +213,35 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
             switch (Orientation)
             {
-                case AnimationOrientation.Down:
+                case AnimationOrientation.TopToBottom:
                     end = new Point(0, 1);
                     break;
 
-                case AnimationOrientation.Left:
+                case AnimationOrientation.RightToLeft:
                     start = new Point(1, 0);
                     end = new Point(0, 0);
                     break;
 
-                case AnimationOrientation.Up:
+                case AnimationOrientation.BottomToTop:
                     start = new Point(0, 1);
                     end = new Point(0, 0);
                     break;
 
-                case AnimationOrientation.LeftDown:
+                case AnimationOrientation.LeftTopToRightBottom:
                     end = new Point(1, 1);
                     break;
 
-                case AnimationOrientation.LeftUp:
+                case AnimationOrientation.RightTopToLeftBottom:
                     start = new Point(1, 0);
                     end = new Point(0, 1);
                     break;
 
-                case AnimationOrientation.RightDown:
+                case AnimationOrientation.RightBottomToLeftTop:
                     start = new Point(1, 1);
                     end = new Point(0, 0);
                     break;
 
-                case AnimationOrientation.RightUp:
+                case AnimationOrientation.LeftBottomToRightTop:
                     start = new Point(0, 1);
                     end = new Point(1, 0);
                     break;

@@ -10,8 +10,8 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
     /// <summary>
     /// 具有 3D 轴对齐包围盒的几何体.
     /// </summary>
-    [Transform(PermittedTransforms.Scale | PermittedTransforms.Translation | PermittedTransforms.Rotation |
-               PermittedTransforms.Mirror)]
+    [Transform(PermittedTransforms.CornerScale | PermittedTransforms.Translate | PermittedTransforms.Rotate |
+               PermittedTransforms.FlippingFlag)]
     public abstract class Geometry3DElement : Element, IPermittedTransform
     {
         #region 构造函数
@@ -430,6 +430,6 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         /// translation and rotation. This overrides the wider set from the class attribute, so
         /// changing ExpandType must re-run permission checks.
         /// </summary>
-        public PermittedTransforms PermittedTransform => this.ExpandType != 0 ? PermittedTransforms.Scale : PermittedTransforms.Scale | PermittedTransforms.Mirror | PermittedTransforms.Translation | PermittedTransforms.Rotation;
+        public PermittedTransforms PermittedTransform => this.ExpandType != 0 ? PermittedTransforms.CornerScale : PermittedTransforms.CornerScale | PermittedTransforms.FlippingFlag | PermittedTransforms.Translate | PermittedTransforms.Rotate;
     }
 }

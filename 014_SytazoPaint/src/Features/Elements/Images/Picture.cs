@@ -37,7 +37,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 	/// <summary>
 	/// 图片。
 	/// </summary>
-	[Transform(PermittedTransforms.TSR | PermittedTransforms.Flip | PermittedTransforms.Rotate | PermittedTransforms.Uniform)]
+	[Transform(PermittedTransforms.FreeTransform | PermittedTransforms.FlippingFlag | PermittedTransforms.Rotate | PermittedTransforms.FixedRatioByDefaultFlag)]
 	public sealed class Picture : MultimediaElement, ITransformSensitive, ISavable<PictureSaveInfo>, IMask, IElementInitialize, IPermittedTransform, IElementSaveInfo
 	{
 		private static PictureFactory pictureFactory = new PictureFactory();
@@ -747,7 +747,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 
 			// Rotation, scaling and border drags drop effects during the gesture; isMidSession
 			// also stops RefreshEffect from restoring them until completion.
-			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.BorderBegin || args.PrimaryBehavior == TransformBehavior.BorderEnd)
+			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.Manipulate || args.PrimaryBehavior == TransformBehavior.Manual)
 			{
 				ElementEffect?.RemoveEffect();
 			}
@@ -759,7 +759,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 			isMidSession = false;
 
 			// Effects are rebuilt once at the end of the same kinds of gesture that removed them.
-			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.BorderBegin || args.PrimaryBehavior == TransformBehavior.BorderEnd)
+			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.Manipulate || args.PrimaryBehavior == TransformBehavior.Manual)
 			{
 				ElementEffect?.SetEffect();
 			}
@@ -779,7 +779,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 
 		#region IPermittedTransform
 
-		PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.TSR | PermittedTransforms.Flip | PermittedTransforms.Rotate | PermittedTransforms.Uniform;
+		PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.FreeTransform | PermittedTransforms.FlippingFlag | PermittedTransforms.Rotate | PermittedTransforms.FixedRatioByDefaultFlag;
 
 		#endregion
 

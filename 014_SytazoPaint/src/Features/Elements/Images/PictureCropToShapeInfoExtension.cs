@@ -20,14 +20,14 @@ internal static class PictureCropToShapeInfoExtension
 
         cropToShapeInfo.Foreground = lineRahmenInfo.LineRahmenBrush;
         cropToShapeInfo.Thickness = lineRahmenInfo.LineRahmenThickness;
-        // DotDashFrame maps to Dotted, not Dot. Dot and Dotted both map back to DotDashFrame, so a
-        // round trip turns Dot into Dotted.
+        // DotDashFrame maps to DotDash, not LongDash. Both map back to DotDashFrame, so a
+        // round trip turns LongDash into DotDash.
         cropToShapeInfo.LineType = lineRahmenInfo.PictureRahmenType switch
         {
-            PictureRahmenType.DotDashFrame => global::Sytazo.Paint.Framework.LineType.Dotted,
+            PictureRahmenType.DotDashFrame => global::Sytazo.Paint.Framework.LineType.DotDash,
             PictureRahmenType.LongDashFrame => global::Sytazo.Paint.Framework.LineType.Dash,
-            PictureRahmenType.NormalFrame => global::Sytazo.Paint.Framework.LineType.Solid,
-            _ => global::Sytazo.Paint.Framework.LineType.Solid,
+            PictureRahmenType.NormalFrame => global::Sytazo.Paint.Framework.LineType.Normal,
+            _ => global::Sytazo.Paint.Framework.LineType.Normal,
         };
     }
 
@@ -35,9 +35,9 @@ internal static class PictureCropToShapeInfoExtension
     {
         PictureRahmenType pictureRahmenType = cropToShapeInfo.LineType switch
         {
-            global::Sytazo.Paint.Framework.LineType.Solid => PictureRahmenType.NormalFrame,
-            global::Sytazo.Paint.Framework.LineType.Dot => PictureRahmenType.DotDashFrame,
-            global::Sytazo.Paint.Framework.LineType.Dotted => PictureRahmenType.DotDashFrame,
+            global::Sytazo.Paint.Framework.LineType.Normal => PictureRahmenType.NormalFrame,
+            global::Sytazo.Paint.Framework.LineType.LongDash => PictureRahmenType.DotDashFrame,
+            global::Sytazo.Paint.Framework.LineType.DotDash => PictureRahmenType.DotDashFrame,
             global::Sytazo.Paint.Framework.LineType.Dash => PictureRahmenType.LongDashFrame,
             _ => PictureRahmenType.NormalFrame
         };

@@ -318,14 +318,14 @@ public class FreeShape : LineShapeBase
                         break;
                     case BezierSegment bezierSegment:
                         bezierInfos.BezierIndexList.Add(keyPoints.Count - 1);
-                        bezierInfos.BezierTypes.Add(BezierType.BezierCubic);
+                        bezierInfos.BezierTypes.Add(BezierType.Cubic);
                         keyPoints.Add(bezierSegment.Point1);
                         keyPoints.Add(bezierSegment.Point2);
                         keyPoints.Add(bezierSegment.Point3);
                         break;
                     case QuadraticBezierSegment quadraticBezierSegment:
                         bezierInfos.BezierIndexList.Add(keyPoints.Count - 1);
-                        bezierInfos.BezierTypes.Add(BezierType.BezierQuadratic);
+                        bezierInfos.BezierTypes.Add(BezierType.Quadratic);
                         keyPoints.Add(quadraticBezierSegment.Point1);
                         keyPoints.Add(quadraticBezierSegment.Point2);
                         break;
@@ -381,7 +381,7 @@ public class FreeShape : LineShapeBase
                 if (bezierInfos.BezierIndexList.Contains(i))
                 {
                     var indexBezier = bezierInfos.BezierIndexList.IndexOf(i);
-                    if (bezierInfos.BezierTypes[indexBezier] == BezierType.BezierQuadratic)
+                    if (bezierInfos.BezierTypes[indexBezier] == BezierType.Quadratic)
                     {
                         // When the last control point runs past the end of the list it wraps to
                         // the first key point, which closes the curve back on its start.

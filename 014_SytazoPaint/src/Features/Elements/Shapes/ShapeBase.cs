@@ -495,17 +495,17 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
                     StartArrow = ArrowType.Arrow;
                     EndArrow = ArrowType.Arrow;
                     break;
-                case LineType.DotDashStartArrow:
+                case LineType.StartDotArrow:
                     DashArray = DashCollection.Dash;
                     StartArrow = ArrowType.None;
                     EndArrow = ArrowType.Arrow;
                     break;
-                case LineType.DotDashEndArrow:
+                case LineType.EndDotArrow:
                     DashArray = DashCollection.Dash;
                     StartArrow = ArrowType.Arrow;
                     EndArrow = ArrowType.None;
                     break;
-                case LineType.DotDashDoubleArrow:
+                case LineType.DoubleDotArrow:
                     DashArray = DashCollection.Dash;
                     StartArrow = ArrowType.Arrow;
                     EndArrow = ArrowType.Arrow;
@@ -994,9 +994,9 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
                 case LineType.Dash:
                     return DashStyleType.Dash;
                 case LineType.DotDash:
-                case LineType.DotDashStartArrow:
-                case LineType.DotDashEndArrow:
-                case LineType.DotDashDoubleArrow:
+                case LineType.StartDotArrow:
+                case LineType.EndDotArrow:
+                case LineType.DoubleDotArrow:
                     return DashStyleType.DashDot;
                 case LineType.LongDash:
                     return DashStyleType.LargeDash;

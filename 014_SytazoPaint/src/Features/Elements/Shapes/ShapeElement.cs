@@ -1205,7 +1205,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
 
             // The stroke from the reference info is applied only to closed shapes, and a thickness
             // of 0.001 or less is ignored.
-            if (ShapeReferenceInfo.LineType != LineType.Line && _shapeBase.IsClosed)
+            if (ShapeReferenceInfo.LineType != LineType.None && _shapeBase.IsClosed)
             {
                 if (ShapeReferenceInfo.StrokeThickness > 0.001)
                 {
@@ -1731,8 +1731,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         #endregion
 
         /// <summary>
-        /// Translation is never allowed here; erasable shapes, fans and two-point shapes also lose
-        /// rotation, and all other shapes lose free x/y scaling.
+        /// Render translation is never allowed here; erasable shapes, fans and two-point shapes also lose
+        /// rotation, and all other shapes lose render scaling.
         /// </summary>
         public PermittedTransforms PermittedTransform
         {
@@ -1742,19 +1742,19 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                     || ShapeType == ShapeType.Fan)
                 {
                     return 
-                        PermittedTransforms.All 
-                            & ~PermittedTransforms.Translation
-                            & ~PermittedTransforms.Rotation;
+                        PermittedTransforms.FreeRenderTransform 
+                            & ~PermittedTransforms.TranslateTransform
+                            & ~PermittedTransforms.Rotate;
                 }
 
                 if (KeyPoints.Count == 2)
                 {
-                    return PermittedTransforms.All 
-                           & ~PermittedTransforms.Translation 
-                           & ~PermittedTransforms.Rotation;
+                    return PermittedTransforms.FreeRenderTransform 
+                           & ~PermittedTransforms.TranslateTransform 
+                           & ~PermittedTransforms.Rotate;
                 }
 
-                return PermittedTransforms.All & ~PermittedTransforms.Translation & ~PermittedTransforms.XyScaling;
+                return PermittedTransforms.FreeRenderTransform & ~PermittedTransforms.TranslateTransform & ~PermittedTransforms.ScaleTransform;
             }
         }
 
@@ -1798,8 +1798,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             _isTransforming = true;
             if (args.PrimaryBehavior.IsRotation()
                 || args.PrimaryBehavior.IsScaling()
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementPerspective
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementOuterShadow)
+                || args.PrimaryBehavior == TransformBehavior.Manipulate
+                || args.PrimaryBehavior == TransformBehavior.Manual)
             {
                 ElementEffect?.RemoveEffect();
             }
@@ -1815,8 +1815,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             _isTransforming = false;
             if (args.PrimaryBehavior.IsRotation()
                 || args.PrimaryBehavior.IsScaling()
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementPerspective
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementOuterShadow)
+                || args.PrimaryBehavior == TransformBehavior.Manipulate
+                || args.PrimaryBehavior == TransformBehavior.Manual)
             {
                 ElementEffect?.SetEffect();
             }

@@ -51,7 +51,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         /// </summary>
         public static LineType LineType
         {
-            // Starts as LineType.Auto and DashStyleType.None until a caller picks a style.
+            // Starts as LineType.None and DashStyleType.None until a caller picks a style.
             get => lineType;
             set => lineType = value;
         }
@@ -115,7 +115,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         private static Brush fill = null;
         private static double strokeThickness = double.NaN;
         private static Brush stroke = null;
-        private static LineType lineType = LineType.Auto;
+        private static LineType lineType = LineType.None;
         private static DashStyleType dashStyle = DashStyleType.None;
         private static double fontSize;
         private static Brush fontForeground;

@@ -295,7 +295,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             };
             (adorner.Child as Ellipse).Fill = BrushCreator.GetOrCreate("#FFF6AB00");
             (adorner.Child as Ellipse).Stroke = BrushCreator.GetOrCreate("#FFAD7900");
-            adorner.Cursor = CustomCursors.GetCursor(CursorStyle.PenTransformDot);
+            adorner.Cursor = CustomCursors.GetCursor(CursorStyle.DragNode);
             return adorner;
         }
 

@@ -87,13 +87,13 @@ namespace Sytazo.Paint.Features.Elements.Texts
         {
             switch (type)
             {
-                case BorderType.Solid:
+                case BorderType.Normal:
                     return BorderDashArray.Normal;
-                case BorderType.Dashed:
+                case BorderType.Dash:
                     return BorderDashArray.Dash;
-                case BorderType.DotDashed:
+                case BorderType.DotDash:
                     return BorderDashArray.DotDash;
-                case BorderType.LongDashed:
+                case BorderType.LongDash:
                     return BorderDashArray.LongDash;
                 default:
                     return null;

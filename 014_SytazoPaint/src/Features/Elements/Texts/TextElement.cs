@@ -486,13 +486,13 @@ namespace Sytazo.Paint.Features.Elements.Texts
                                                                          IsRightTransformBehavior(currentBehavior)) &&
                 TextEditor.ArrangingType != ArrangingType.Horizontal)
                 TextEditor.SizeToContent = SizeToContent.Manual;
-            // Grouped by precedence as ScaleLeft, ScaleTop, ScaleRight with horizontal text, or
-            // ScaleBottom with vertical text. For these, full auto-sizing is narrowed to Height
+            // Grouped by precedence as ScaleLeftCenter, ScaleTopCenter, ScaleRightCenter with horizontal text, or
+            // ScaleBottomCenter with vertical text. For these, full auto-sizing is narrowed to Height
             // mode so the dragged extent is not overwritten by the text's own width.
-            if (currentBehavior == TransformBehavior.ScaleLeft ||
-                (currentBehavior == TransformBehavior.ScaleRight && TextEditor.ArrangingType == ArrangingType.Horizontal ||
-                 (currentBehavior == TransformBehavior.ScaleTop ||
-                  (currentBehavior == TransformBehavior.ScaleBottom &&
+            if (currentBehavior == TransformBehavior.ScaleLeftCenter ||
+                (currentBehavior == TransformBehavior.ScaleRightCenter && TextEditor.ArrangingType == ArrangingType.Horizontal ||
+                 (currentBehavior == TransformBehavior.ScaleTopCenter ||
+                  (currentBehavior == TransformBehavior.ScaleBottomCenter &&
                    TextEditor.ArrangingType != ArrangingType.Horizontal))))
             {
                 if (TextEditor.SizeToContent == SizeToContent.WidthAndHeight)
@@ -539,10 +539,10 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private void TransformCompletedAdapter()
         {
-            // Moves and free or uniform scales keep the layout and need no reflow.
+            // Moves, manipulations and rotations keep the layout and need no reflow.
             if (currentBehavior == TransformBehavior.Translate ||
-                currentBehavior == TransformBehavior.Scale
-                || currentBehavior == TransformBehavior.ScaleUniform)
+                currentBehavior == TransformBehavior.Manipulate
+                || currentBehavior == TransformBehavior.Rotate)
                 return;
             if (TextEditor.ArrangingType == ArrangingType.Horizontal)
                 HorizontalTransformAdapter();
@@ -578,7 +578,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                 TextEditor.ForceRedraw();
                 var bottomThickness = hHeight + MarginThickness.Top + MarginThickness.Bottom;
                 if (currentBehavior == TransformBehavior.ScaleBottomLeft ||
-                    currentBehavior == TransformBehavior.ScaleBottom ||
+                    currentBehavior == TransformBehavior.ScaleBottomCenter ||
                     currentBehavior == TransformBehavior.ScaleBottomRight)
                 {
                     resetLocation = Location;
@@ -597,7 +597,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                 }
 
                 if (currentBehavior == TransformBehavior.ScaleTopLeft ||
-                    currentBehavior == TransformBehavior.ScaleTop ||
+                    currentBehavior == TransformBehavior.ScaleTopCenter ||
                     currentBehavior == TransformBehavior.ScaleTopRight)
                 {
                     // A top handle keeps the old bottom edge. Example: old bottom 300 and new
@@ -662,7 +662,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                 var resetX = Location.X;
                 var resetY = Location.Y;
                 if (currentBehavior == TransformBehavior.ScaleTopLeft
-                    || currentBehavior == TransformBehavior.ScaleLeft ||
+                    || currentBehavior == TransformBehavior.ScaleLeftCenter ||
                     currentBehavior == TransformBehavior.ScaleBottomLeft)
                 {
                     resetX = myOldRect.Right - resetWidth;
@@ -871,8 +871,8 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private static void OnBorderTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // NoBorder forces thickness 0. Other types keep the current thickness.
-            if (d is TextElement text && text.BorderType is BorderType.NoBorder)
+            // None forces thickness 0. Other types keep the current thickness.
+            if (d is TextElement text && text.BorderType is BorderType.None)
                 text.BorderThickness = 0;
         }
 
@@ -1192,7 +1192,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
         /// </summary>
         private bool IsBottomTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleBottom ||
+            if (behavior == TransformBehavior.ScaleBottomCenter ||
                 behavior == TransformBehavior.ScaleBottomLeft ||
                 behavior == TransformBehavior.ScaleBottomRight)
                 return true;
@@ -1201,7 +1201,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private bool IsTopTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleTop ||
+            if (behavior == TransformBehavior.ScaleTopCenter ||
                 behavior == TransformBehavior.ScaleTopRight ||
                 behavior == TransformBehavior.ScaleTopLeft)
                 return true;
@@ -1210,7 +1210,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private bool IsLeftTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleLeft ||
+            if (behavior == TransformBehavior.ScaleLeftCenter ||
                 behavior == TransformBehavior.ScaleTopLeft ||
                 behavior == TransformBehavior.ScaleBottomLeft)
                 return true;
@@ -1219,7 +1219,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private bool IsRightTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleRight ||
+            if (behavior == TransformBehavior.ScaleRightCenter ||
                 behavior == TransformBehavior.ScaleBottomRight ||
                 behavior == TransformBehavior.ScaleTopRight)
                 return true;

@@ -175,13 +175,13 @@ public class ElementManipulationAdapter : IElementManipulationAdapter
 
     /// <summary>
     /// Render transforms are used only when the board setting allows it and the element permits
-    /// Render; otherwise bounds and rotation are changed directly.
+    /// RenderTransform; otherwise bounds and rotation are changed directly.
     /// </summary>
     public static void ApplyElementTransform(Element element, Func<Rect, double, Tuple<Rect, double>> apply, Func<PermittedTransforms, Tuple<ManipulationDelta, Point>> applyRender)
     {
         var permitted = element.GetPermittedTransform();
         var settings = element.GetSettings<ElementBoardSettings>();
-        if (settings.IsElementTransformEnabled && permitted.HasFlag(PermittedTransforms.Render))
+        if (settings.IsElementTransformEnabled && permitted.HasFlag(PermittedTransforms.RenderTransform))
         {
             TransformElement(element, permitted, applyRender);
         }
@@ -218,11 +218,11 @@ public class ElementManipulationAdapter : IElementManipulationAdapter
 
         // Scale takes the new bounds whole; move alone keeps the old size and takes only the new
         // location.
-        if (permitted.HasFlag(PermittedTransforms.Scale))
+        if (permitted.HasFlag(PermittedTransforms.CornerScale))
         {
             element.Bounds = bounds;
         }
-        else if (permitted.HasFlag(PermittedTransforms.Move))
+        else if (permitted.HasFlag(PermittedTransforms.Translate))
         {
             element.Bounds = new Rect(bounds.Location, element.Bounds.Size);
         }

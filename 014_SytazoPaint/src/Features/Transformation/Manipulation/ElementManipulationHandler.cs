@@ -360,12 +360,12 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                 data.TouchingCount = touchingCount;
 
                 
-                var canScale = permitted.HasFlag(PermittedTransforms.MultiScale) ||
-                               permitted.HasFlag(PermittedTransforms.TouchingScale);
-                var canRotate = permitted.HasFlag(PermittedTransforms.MultiRotate) ||
-                                permitted.HasFlag(PermittedTransforms.TouchingRotate);
-                var canTranslate = permitted.HasFlag(PermittedTransforms.MultiTranslate) ||
-                                   permitted.HasFlag(PermittedTransforms.TouchingTranslate);
+                var canScale = permitted.HasFlag(PermittedTransforms.CornerScale) ||
+                               permitted.HasFlag(PermittedTransforms.ScaleTransform);
+                var canRotate = permitted.HasFlag(PermittedTransforms.Rotate) ||
+                                permitted.HasFlag(PermittedTransforms.RotateTransform);
+                var canTranslate = permitted.HasFlag(PermittedTransforms.Translate) ||
+                                   permitted.HasFlag(PermittedTransforms.TranslateTransform);
                 
                 /*
                  * 当前页面可能会与绘制的初始页面不同

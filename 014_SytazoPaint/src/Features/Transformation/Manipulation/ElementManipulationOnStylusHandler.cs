@@ -805,12 +805,12 @@ public class ElementManipulationOnStylusHandler
             // This value is the number of active contacts, not a time.
             var timestamp = stylusPoints.Count;
             data.TouchingCount = timestamp;
-            var enableMovingShape = permitted.HasFlag(PermittedTransforms.MovingShape) ||
-                                    permitted.HasFlag(PermittedTransforms.QuadraticLine);
-            var enableRotation = permitted.HasFlag(PermittedTransforms.Rotation) ||
-                                 permitted.HasFlag(PermittedTransforms.Twist);
-            var enableScale = permitted.HasFlag(PermittedTransforms.Scale) ||
-                              permitted.HasFlag(PermittedTransforms.Expansion);
+            var enableMovingShape = permitted.HasFlag(PermittedTransforms.Translate) ||
+                                    permitted.HasFlag(PermittedTransforms.TranslateTransform);
+            var enableRotation = permitted.HasFlag(PermittedTransforms.Rotate) ||
+                                 permitted.HasFlag(PermittedTransforms.RotateTransform);
+            var enableScale = permitted.HasFlag(PermittedTransforms.CornerScale) ||
+                              permitted.HasFlag(PermittedTransforms.ScaleTransform);
             //获取页面，以共享宽高比缩放
             var scale = GetCurrentScale();
             var angle = e.Cumulative.Rotation * 180 / Math.PI;

@@ -15,5 +15,5 @@ public class BlindOutAnimation : BlindAnimation
         Initialize(); 
     }
 
-    private void Initialize() => Effect = Framework.Animations.AnimationEffect.OutAnimation;
+    private void Initialize() => Effect = Framework.Animations.AnimationEffect.Out;
 }

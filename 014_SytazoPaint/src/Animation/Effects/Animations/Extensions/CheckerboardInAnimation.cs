@@ -16,5 +16,5 @@ public class CheckerboardInAnimation : CheckerboardAnimation
         Initialize(); 
     }
 
-    private void Initialize() => Effect = Framework.Animations.AnimationEffect.InAnimation;
+    private void Initialize() => Effect = Framework.Animations.AnimationEffect.In;
 }

@@ -16,5 +16,5 @@ public class CheckerboardOutAnimation : CheckerboardAnimation
         Initialize();
     }
 
-    private void Initialize() => Effect = Framework.Animations.AnimationEffect.OutAnimation;
+    private void Initialize() => Effect = Framework.Animations.AnimationEffect.Out;
 }

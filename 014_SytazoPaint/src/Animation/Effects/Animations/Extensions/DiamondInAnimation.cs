@@ -3,7 +3,7 @@ using Sytazo.Paint.Framework.Animations;
 namespace Sytazo.Paint.Animation.Effects.Animations.Extensions;
 
 /// <summary>
-/// The diamond wrapped service for <see cref="AnimationEffect.InAnimation"/>
+/// The diamond wrapped service for <see cref="AnimationEffect.In"/>
 /// </summary>
 public class DiamondInAnimation : DiamondAnimation
 {
@@ -14,5 +14,5 @@ public class DiamondInAnimation : DiamondAnimation
 
     public DiamondInAnimation(global::System.Windows.UIElement owner) : base(owner) => Initialize();
 
-    private void Initialize() => Effect = Framework.Animations.AnimationEffect.InAnimation;
+    private void Initialize() => Effect = Framework.Animations.AnimationEffect.In;
 }

@@ -3,7 +3,7 @@ using Sytazo.Paint.Framework.Animations;
 namespace Sytazo.Paint.Animation.Effects.Animations.Extensions;
 
 /// <summary>
-/// The diamond wrapped service for <see cref="AnimationEffect.OutAnimation"/>
+/// The diamond wrapped service for <see cref="AnimationEffect.Out"/>
 /// </summary>
 public class DiamondOutAnimation : DiamondAnimation
 {
@@ -14,5 +14,5 @@ public class DiamondOutAnimation : DiamondAnimation
 
     public DiamondOutAnimation(global::System.Windows.UIElement owner) : base(owner) => Initialize();
 
-    private void Initialize() => Effect = Framework.Animations.AnimationEffect.OutAnimation;
+    private void Initialize() => Effect = Framework.Animations.AnimationEffect.Out;
 }

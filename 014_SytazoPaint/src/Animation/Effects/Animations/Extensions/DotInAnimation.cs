@@ -5,7 +5,7 @@ using Sytazo.Paint.Framework.Animations;
 namespace Sytazo.Paint.Animation.Effects.Animations.Extensions;
 
 /// <summary>
-/// Entrance variant of the dot animation; it differs from the base only by setting Effect to Forin.
+/// Entrance variant of the dot animation; it differs from the base only by setting Effect to In.
 /// </summary>
 public class DotInAnimation : DotAnimation
 {
@@ -24,7 +24,7 @@ public class DotInAnimation : DotAnimation
 
     private void Initialize()
     {
-        Effect = AnimationEffect.Forin;
+        Effect = AnimationEffect.In;
     }
 
     #endregion

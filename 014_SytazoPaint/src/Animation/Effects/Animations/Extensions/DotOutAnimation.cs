@@ -5,7 +5,7 @@ using Sytazo.Paint.Framework.Animations;
 namespace Sytazo.Paint.Animation.Effects.Animations.Extensions;
 
 /// <summary>
-/// Exit variant of the dot animation; it differs from the base only by setting Effect to Forout.
+/// Exit variant of the dot animation; it differs from the base only by setting Effect to Out.
 /// </summary>
 public class DotOutAnimation : DotAnimation
 {
@@ -24,7 +24,7 @@ public class DotOutAnimation : DotAnimation
 
     private void Initialize()
     {
-        Effect = AnimationEffect.Forout;
+        Effect = AnimationEffect.Out;
     }
 
     #endregion

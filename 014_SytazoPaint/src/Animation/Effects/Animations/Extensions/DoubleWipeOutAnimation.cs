@@ -5,7 +5,7 @@ using Sytazo.Paint.Framework.Animations;
 namespace Sytazo.Paint.Animation.Effects.Animations.Extensions;
 
 /// <summary>
-/// Exit double wipe; unlike the entrance variant it overrides Effect to Forout in both
+/// Exit double wipe; unlike the entrance variant it overrides Effect to Out in both
 /// constructors.
 /// </summary>
 public class DoubleWipeOutAnimation : DoubleWipeAnimation
@@ -25,7 +25,7 @@ public class DoubleWipeOutAnimation : DoubleWipeAnimation
 
     private void Initialize()
     {
-        Effect = AnimationEffect.Forout;
+        Effect = AnimationEffect.Out;
     }
 
     #endregion

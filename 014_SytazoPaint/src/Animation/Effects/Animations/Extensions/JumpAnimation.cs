@@ -92,13 +92,13 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         internal JumpAnimation()
         {
             MarginTolerance = new Thickness(25);
-            Orientation = AnimationOrientation.Left;
+            Orientation = AnimationOrientation.LeftToRight;
         }
 
         public JumpAnimation(Element owner) : base(owner)
         {
             MarginTolerance = new Thickness(25);
-            Orientation = AnimationOrientation.Left;
+            Orientation = AnimationOrientation.LeftToRight;
         }
 
         #endregion
@@ -325,13 +325,13 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 
                 switch (Orientation)
                 {
-                    case AnimationOrientation.Left:
+                    case AnimationOrientation.LeftToRight:
                         // Offsets are relative to the element's current position: this puts its
                         // right edge the margin beyond the parent's left edge.
                         StartPoint = new Point(0 - wallBounds.Left - wallBounds.Width - MarginTolerance.Left, 0);
                         Angle = GetAngle();
                         break;
-                    case AnimationOrientation.Right:
+                    case AnimationOrientation.RightToLeft:
                         // Puts the element's left edge the margin beyond the parent's right edge;
                         // the angle is negated so the lean matches the travel direction.
                         StartPoint = new Point(wallElement.ActualWidth - wallBounds.Left + MarginTolerance.Right, 0);
@@ -379,13 +379,13 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
                 var wallBounds = OwnerElement.TransformedBounds();
                 switch (Orientation)
                 {
-                    case AnimationOrientation.Left:
-                        // Leaving with Left orientation exits past the right edge; the mapping is
+                    case AnimationOrientation.LeftToRight:
+                        // Leaving with LeftToRight orientation exits past the right edge; the mapping is
                         // the reverse of JumpInAnimation.
                         EndPoint = new Point(wallElement.ActualWidth - wallBounds.Left + MarginTolerance.Right, 0);
                         Angle = GetAngle();
                         break;
-                    case AnimationOrientation.Right:
+                    case AnimationOrientation.RightToLeft:
                         EndPoint = new Point(0 - wallBounds.Left - wallBounds.Width - MarginTolerance.Left, 0);
                         Angle = -GetAngle();
                         break;

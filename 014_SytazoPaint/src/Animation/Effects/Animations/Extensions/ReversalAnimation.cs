@@ -100,9 +100,9 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
             {
                 switch (Magnitude)
                 {
-                    case AnimationMagnitude.Stronger:
+                    case AnimationMagnitude.Strong:
                         return TimeSpan.FromMilliseconds(800);
-                    case AnimationMagnitude.Weaker:
+                    case AnimationMagnitude.Weak:
                         return TimeSpan.FromMilliseconds(200);
                     default:
                         return TimeSpan.FromMilliseconds(OnceWeakMilliseconds);
@@ -123,16 +123,16 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
                 double times = 1;
                 switch (Magnitude)
                 {
-                    case AnimationMagnitude.Stronger:
+                    case AnimationMagnitude.Strong:
                         // Repeats are the total duration over a flip period and over 2. E.g. 2000
-                        // ms with Normal gives 2000/200/2 = 5. Results below 1 become 1; others
+                        // ms with Medium gives 2000/200/2 = 5. Results below 1 become 1; others
                         // are rounded.
                         times = Duration.TotalMilliseconds / OnceWeakMilliseconds / 2;
                         break;
-                    case AnimationMagnitude.Normal:
+                    case AnimationMagnitude.Medium:
                         times = Duration.TotalMilliseconds / 200 / 2;
                         break;
-                    case AnimationMagnitude.Weaker:
+                    case AnimationMagnitude.Weak:
                         times = Duration.TotalMilliseconds / 100 / 2;
                         break;
                 }

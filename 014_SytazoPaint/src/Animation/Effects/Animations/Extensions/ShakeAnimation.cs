@@ -21,7 +21,7 @@ public class ShakeAnimation : DirectAnimation
     /// <summary>
     /// 抖动强度
     /// </summary>
-    private AnimationMagnitude _magnitude = AnimationMagnitude.Mid;
+    private AnimationMagnitude _magnitude = AnimationMagnitude.Medium;
 
     /// <summary>
     /// 抖动强度
@@ -78,7 +78,7 @@ public class ShakeAnimation : DirectAnimation
                 case AnimationMagnitude.Weak:
                     durationRatio = 2;
                     break;
-                case AnimationMagnitude.Mid:
+                case AnimationMagnitude.Medium:
                     durationRatio = 1;
                     break;
                 case AnimationMagnitude.Strong:

@@ -26,7 +26,7 @@ public class SlideInEffectAnimation : SlideEffectAnimation
 
     private void Initialize()
     {
-        Effect = AnimationEffect.Forin;
+        Effect = AnimationEffect.In;
 
         AccelerationRatio = 1;
         DecelerationRatio = 0;

@@ -26,7 +26,7 @@ public class SlideOutEffectAnimation : SlideEffectAnimation
     
     private void Initialize()
     {
-        Effect = AnimationEffect.Forout;
+        Effect = AnimationEffect.Out;
 
         AccelerationRatio = 0;
         DecelerationRatio = 1;

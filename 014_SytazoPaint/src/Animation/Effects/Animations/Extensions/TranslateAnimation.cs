@@ -98,7 +98,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
             AccelerationRatio = 0;
             DecelerationRatio = 1;
             MarginTolerance = new Thickness(25);
-            Orientation = AnimationOrientation.Right;
+            Orientation = AnimationOrientation.RightToLeft;
         }
     }
 }

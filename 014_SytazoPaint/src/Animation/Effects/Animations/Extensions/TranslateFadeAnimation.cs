@@ -10,7 +10,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
     {
         protected readonly double DefaultDisplacement = 150;
 
-        private AnimationOrientation _orientation = AnimationOrientation.Down;
+        private AnimationOrientation _orientation = AnimationOrientation.BottomToTop;
 
         [AnimationProperty(AnimationProperty.Orientation)]
         public AnimationOrientation Orientation
@@ -45,7 +45,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 
         protected override void SetSaveInfoData(AnimationSaveInfo saveInfo)
         {
-            // Older saves without an orientation keep the current value, which defaults to Down.
+            // Older saves without an orientation keep the current value, which defaults to BottomToTop.
             if (saveInfo.Orientation.HasValue)
             {
                 Orientation = saveInfo.Orientation.Value;

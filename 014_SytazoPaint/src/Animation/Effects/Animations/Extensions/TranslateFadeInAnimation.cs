@@ -72,28 +72,28 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         }
         
         /// <summary>
-        /// The object starts displaced toward the chosen side and slides back, e.g. Left gives
-        /// (-150, 0) and a diagonal like RightUp gives (150, -150).
+        /// The object starts displaced toward the chosen side and slides back, e.g. LeftToRight gives
+        /// (-150, 0) and a diagonal like RightTopToLeftBottom gives (150, -150).
         /// </summary>
         private Point GetStartPoint()
         {
             switch (Orientation)
             {
-                case AnimationOrientation.Left:
+                case AnimationOrientation.LeftToRight:
                     return new Point(-DefaultDisplacement, 0);
-                case AnimationOrientation.Right:
+                case AnimationOrientation.RightToLeft:
                     return new Point(DefaultDisplacement, 0);
-                case AnimationOrientation.Up:
+                case AnimationOrientation.TopToBottom:
                     return new Point(0, -DefaultDisplacement);
-                case AnimationOrientation.Down:
+                case AnimationOrientation.BottomToTop:
                     return new Point(0, DefaultDisplacement);
-                case AnimationOrientation.LeftUp:
+                case AnimationOrientation.LeftTopToRightBottom:
                     return new Point(-DefaultDisplacement, -DefaultDisplacement);
-                case AnimationOrientation.LeftDown:
+                case AnimationOrientation.LeftBottomToRightTop:
                     return new Point(-DefaultDisplacement, DefaultDisplacement);
-                case AnimationOrientation.RightUp:
+                case AnimationOrientation.RightTopToLeftBottom:
                     return new Point(DefaultDisplacement, -DefaultDisplacement);
-                case AnimationOrientation.RightDown:
+                case AnimationOrientation.RightBottomToLeftTop:
                     return new Point(DefaultDisplacement, DefaultDisplacement);
                 default:
                     // Any value outside the eight directions throws, including during construction

@@ -70,29 +70,29 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         }
 
         /// <summary>
-        /// Signs are the mirror of the fade-in start point, e.g. Left exits to (150, 0) and Down to
+        /// Signs are the mirror of the fade-in start point, e.g. LeftToRight exits to (150, 0) and BottomToTop to
         /// (0, -150); the named side is where the object comes from, not where it goes.
         /// </summary>
         private Point GetEndPoint()
         {
             switch (Orientation)
             {
-                case AnimationOrientation.Left:
+                case AnimationOrientation.LeftToRight:
                     return new Point(DefaultDisplacement, 0);
-                case AnimationOrientation.Right:
+                case AnimationOrientation.RightToLeft:
                     return new Point(-DefaultDisplacement, 0);
-                case AnimationOrientation.Up:
+                case AnimationOrientation.TopToBottom:
                     return new Point(0, DefaultDisplacement);
-                case AnimationOrientation.Down:
+                case AnimationOrientation.BottomToTop:
                     return new Point(0, -DefaultDisplacement);
 
-                case AnimationOrientation.LeftUp:
+                case AnimationOrientation.LeftTopToRightBottom:
                     return new Point(DefaultDisplacement, DefaultDisplacement);
-                case AnimationOrientation.LeftDown:
+                case AnimationOrientation.LeftBottomToRightTop:
                     return new Point(DefaultDisplacement, -DefaultDisplacement);
-                case AnimationOrientation.RightUp:
+                case AnimationOrientation.RightTopToLeftBottom:
                     return new Point(-DefaultDisplacement, DefaultDisplacement);
-                case AnimationOrientation.RightDown:
+                case AnimationOrientation.RightBottomToLeftTop:
                     return new Point(-DefaultDisplacement, -DefaultDisplacement);
                 default:
                     // Unknown orientations throw here, just as on the fade-in side.

@@ -29,37 +29,37 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         protected override void InitializeStoryboard()
         {
             // StartPoint is an offset from the current position that places the element fully
-            // outside the parent plus the margin. For example, Right with parent width 800, left
+            // outside the parent plus the margin. For example, RightToLeft with parent width 800, left
             // 100 and margin 25 gives an X of 725.
             if (OwnerElement.Parent is FrameworkElement parent)
             {
                 var ownerBounds = OwnerElement.TransformedBounds();
                 switch (Orientation)
                 {
-                    case AnimationOrientation.Left:
+                    case AnimationOrientation.LeftToRight:
                         // Moves the element left by its own left edge plus its width plus the
                         // margin, so its right edge ends up 25 units past the left of the parent.
                         StartPoint = new Point(-ownerBounds.Left - ownerBounds.Width - MarginTolerance.Left, 0);
                         break;
-                    case AnimationOrientation.Right:
+                    case AnimationOrientation.RightToLeft:
                         StartPoint = new Point(parent.ActualWidth - ownerBounds.Left + MarginTolerance.Right, 0);
                         break;
-                    case AnimationOrientation.Up:
+                    case AnimationOrientation.TopToBottom:
                         StartPoint = new Point(0, -ownerBounds.Top - ownerBounds.Height - MarginTolerance.Top);
                         break;
-                    case AnimationOrientation.Down:
+                    case AnimationOrientation.BottomToTop:
                         StartPoint = new Point(0, parent.ActualHeight - ownerBounds.Top + MarginTolerance.Bottom);
                         break;
-                    case AnimationOrientation.LeftUp:
+                    case AnimationOrientation.LeftTopToRightBottom:
                         StartPoint = new Point(-ownerBounds.Left - ownerBounds.Width - MarginTolerance.Left, -ownerBounds.Top - ownerBounds.Height - MarginTolerance.Top);
                         break;
-                    case AnimationOrientation.RightUp:
+                    case AnimationOrientation.RightTopToLeftBottom:
                         StartPoint = new Point(parent.ActualWidth - ownerBounds.Left + MarginTolerance.Right, -ownerBounds.Top - ownerBounds.Height - MarginTolerance.Top);
                         break;
-                    case AnimationOrientation.RightDown:
+                    case AnimationOrientation.RightBottomToLeftTop:
                         StartPoint = new Point(parent.ActualWidth - ownerBounds.Left + MarginTolerance.Right, parent.ActualHeight - ownerBounds.Top + MarginTolerance.Bottom);
                         break;
-                    case AnimationOrientation.LeftDown:
+                    case AnimationOrientation.LeftBottomToRightTop:
                         StartPoint = new Point(-ownerBounds.Left - ownerBounds.Width - MarginTolerance.Left, parent.ActualHeight - ownerBounds.Top + MarginTolerance.Bottom);
                         break;
                     default:

@@ -28,7 +28,7 @@ public class TranslateOutAnimation : TranslateAnimation
     /// <inheritdoc />
     protected override void InitializeStoryboard()
     {
-        // EndPoint is the offset that carries the element fully outside the parent. Note that Left
+        // EndPoint is the offset that carries the element fully outside the parent. Note that LeftToRight
         // here exits toward the right edge, so each direction names where the motion comes from,
         // not where it goes.
         if (OwnerElement.Parent is FrameworkElement parent)
@@ -36,30 +36,30 @@ public class TranslateOutAnimation : TranslateAnimation
             var ownerBounds = OwnerElement.TransformedBounds();
             switch (Orientation)
             {
-                case AnimationOrientation.Left:
+                case AnimationOrientation.LeftToRight:
                     EndPoint = new Point(parent.ActualWidth - ownerBounds.Left + MarginTolerance.Right, 0);
                     break;
-                case AnimationOrientation.Right:
+                case AnimationOrientation.RightToLeft:
                     // Moving by -(left + width + margin) puts the right edge of the element 25
                     // units beyond the left of the parent.
                     EndPoint = new Point(-ownerBounds.Left - ownerBounds.Width - MarginTolerance.Left, 0);
                     break;
-                case AnimationOrientation.Up:
+                case AnimationOrientation.TopToBottom:
                     EndPoint = new Point(0, parent.ActualHeight - ownerBounds.Top + MarginTolerance.Bottom);
                     break;
-                case AnimationOrientation.Down:
+                case AnimationOrientation.BottomToTop:
                     EndPoint = new Point(0, -ownerBounds.Top - ownerBounds.Height - MarginTolerance.Top);
                     break;
-                case AnimationOrientation.LeftUp:
+                case AnimationOrientation.LeftTopToRightBottom:
                     EndPoint = new Point(parent.ActualWidth - ownerBounds.Left + MarginTolerance.Right, parent.ActualHeight - ownerBounds.Top + MarginTolerance.Bottom);
                     break;
-                case AnimationOrientation.RightUp:
+                case AnimationOrientation.RightTopToLeftBottom:
                     EndPoint = new Point(-ownerBounds.Left - ownerBounds.Width - MarginTolerance.Left, parent.ActualHeight - ownerBounds.Top + MarginTolerance.Bottom);
                     break;
-                case AnimationOrientation.RightDown:
+                case AnimationOrientation.RightBottomToLeftTop:
                     EndPoint = new Point(-ownerBounds.Left - ownerBounds.Width - MarginTolerance.Left, -ownerBounds.Top - ownerBounds.Height - MarginTolerance.Top);
                     break;
-                case AnimationOrientation.LeftDown:
+                case AnimationOrientation.LeftBottomToRightTop:
                     EndPoint = new Point(parent.ActualWidth - ownerBounds.Left + MarginTolerance.Right, -ownerBounds.Top - ownerBounds.Height - MarginTolerance.Top);
                     break;
                 default:

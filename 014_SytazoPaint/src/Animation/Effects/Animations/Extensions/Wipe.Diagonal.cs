@@ -67,13 +67,13 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         private void Initialize()
         {
             Effect = AnimationEffect.In;
-            Orientation = AnimationOrientation.Diagonal;
+            Orientation = AnimationOrientation.LeftTopToRightBottom;
 
             // Only elements that have a line adapter get a default sequence; for all other owners
             // Sequence stays null.
             if (Owner is Element element && GetElementLineAdapter(element) is not null)
             {
-                Sequence = AnimationSequence.All;
+                Sequence = AnimationSequence.AsOneObject;
             }
         }
 
@@ -147,10 +147,10 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 
             // For these pairs of text direction and wipe orientation, the parts are revealed in
             // reverse order so the sweep follows the wipe direction.
-            if (partialCollections.Direction == LayoutDirection.LeftToRight && Orientation == AnimationOrientation.RightTop
-                || partialCollections.Direction == LayoutDirection.RightToLeft && Orientation == AnimationOrientation.LeftTop
-                || partialCollections.Direction == LayoutDirection.BottomToTop && Orientation == AnimationOrientation.LeftBottom
-                || partialCollections.Direction == LayoutDirection.TopToBottom && Orientation == AnimationOrientation.RightBottom)
+            if (partialCollections.Direction == LayoutDirection.LeftToRight && Orientation == AnimationOrientation.RightTopToLeftBottom
+                || partialCollections.Direction == LayoutDirection.RightToLeft && Orientation == AnimationOrientation.LeftTopToRightBottom
+                || partialCollections.Direction == LayoutDirection.BottomToTop && Orientation == AnimationOrientation.LeftBottomToRightTop
+                || partialCollections.Direction == LayoutDirection.TopToBottom && Orientation == AnimationOrientation.RightBottomToLeftTop)
             {
                 rectList = rectList.ReverseAsEnumerable().ToList();
             }
@@ -237,7 +237,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
             var res = base.GetSaveInfoData();
 
             // A null Sequence saves as an empty string, which fails to parse on load and comes
-            // back as All.
+            // back as AsOneObject.
             res.AnimationSequence = Sequence.ToString();
 
             return res;
@@ -245,14 +245,14 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 
         protected override void SetSaveInfoData(AnimationSaveInfo saveInfo)
         {
-            // Any unparseable or missing value falls back to All.
+            // Any unparseable or missing value falls back to AsOneObject.
             if (Enum.TryParse(saveInfo.AnimationSequence, out AnimationSequence animationSequence))
             {
                 Sequence = animationSequence;
             }
             else
             {
-                Sequence = AnimationSequence.All;
+                Sequence = AnimationSequence.AsOneObject;
             }
 
             base.SetSaveInfoData(saveInfo);
@@ -283,7 +283,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         private void Initialize()
         {
             Effect = AnimationEffect.Out;
-            Orientation = AnimationOrientation.Diagonal;
+            Orientation = AnimationOrientation.LeftTopToRightBottom;
         }
     }
 }

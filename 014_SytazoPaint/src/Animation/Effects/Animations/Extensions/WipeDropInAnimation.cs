@@ -29,7 +29,7 @@ public class WipeDropInAnimation : ComposedAnimation {
             Bounciness = 3
         };
         wipeInAnimation = new DiagonalWipeInAnimation(owner) {
-            Orientation = AnimationOrientation.TopLeft,
+            Orientation = AnimationOrientation.LeftTopToRightBottom,
             AccelerationRatio = AccelerationRatio,
             DecelerationRatio = DecelerationRatio
         };

@@ -134,7 +134,7 @@ public class BoardZoomAnimator
 
 	/// <summary>
 	/// If the animation landed on the auto-fit scale from a different scale, with the offset within
-	/// 16 px of the auto-fit centre, the board switches to Restore fitting. Otherwise it commits
+	/// 16 px of the auto-fit centre, the board switches to AutoFit fitting. Otherwise it commits
 	/// the result and pulls any content that left the view back into sight.
 	/// </summary>
 	private void OnAnimateCompleted()
@@ -147,7 +147,7 @@ public class BoardZoomAnimator
 			if (Nearly.Equals(autoFitScale, _targetScale.Value, 1E-05) && !Nearly.Equals(_board.ContentScale, _targetScale.Value, 1E-05) && Nearly.Equals(animatingOffset, autoFitCenterOffset, 16.0))
 			{
 				ApplyAnimationResult();
-				_board.ContentFitting = FittingMode.Restore;
+				_board.ContentFitting = FittingMode.AutoFit;
 			}
 			else
 			{
