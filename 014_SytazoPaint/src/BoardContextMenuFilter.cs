@@ -9,7 +9,6 @@ using Sytazo.Paint.Features;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Framework;
 using Sytazo.Windows.Input;
-using Sytazo.Windows.Input.GestureTouches;
 
 namespace Sytazo.Paint
 {

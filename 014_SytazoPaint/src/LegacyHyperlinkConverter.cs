@@ -1,5 +1,6 @@
 using System.IO;
 using Sytazo.Storage.Standard;
+using Path = System.IO.Path;
 
 namespace Sytazo.Paint;
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Animation.Effects.Shaders.Transition;
-using Sytazo.Paint.Features.Framework.TransitionEffects;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;

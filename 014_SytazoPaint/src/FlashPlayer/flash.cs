@@ -10,6 +10,8 @@ using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 using Uri = System.Uri;
 using Standard = Sytazo.Storage.Standard;
+using Path = System.IO.Path;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.FlashPlayer
 {

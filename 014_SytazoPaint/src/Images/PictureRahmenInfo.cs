@@ -3,7 +3,6 @@ using System.Windows.Media;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Features.Elements.Images;
 using Sytazo.Windows.Mathematics;
-using Sytazo.Windows.Mathematics.Geometry;
 
 namespace Sytazo.Paint.Images
 {

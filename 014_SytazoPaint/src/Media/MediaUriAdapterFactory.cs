@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace Sytazo.Paint.Media;
 
-using Features.Elements;
 
 /// <summary>
 /// Uri适配器工厂，供Paint主程序初始化

@@ -22,7 +22,6 @@ using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Storage;
 using Sytazo.Windows;
-using Sytazo.Windows.ComponentModel;
 using Sytazo.Windows.Controls;
 using Sytazo.Windows.Input;
 using Sytazo.Windows.Mathematics;

@@ -3,7 +3,6 @@ using System.Windows;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Operations;
-using Sytazo.Paint.Framework.Slides.Backgrounds;
 
 namespace Sytazo.Paint.Features.Elements
 {

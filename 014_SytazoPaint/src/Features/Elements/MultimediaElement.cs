@@ -9,10 +9,8 @@ namespace Sytazo.Paint.Features.Elements
     using System.Windows.Automation.Peers;
     using Sytazo.IO;
     using Sytazo.Paint.Features.Automation.Peer;
-    using Sytazo.Paint.Features.Elements.Present;
     using Sytazo.Paint.Features.Storage;
     using Sytazo.Paint.Framework;
-    using Sytazo.Paint.Framework.Messages;
 
     public class MultimediaElement : Element
     {

@@ -1,16 +1,10 @@
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.App;
-using Sytazo.Paint.Framework.Commands;
 using Sytazo.Paint.Framework.Controls;
-using Sytazo.Paint.Framework.DataStructure;
-using Sytazo.Paint.Framework.RendingTarget;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Features.Actions;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Features.Transformation.Manipulation;
-using Sytazo.Paint.Utils;
-using Sytazo.Paint.Utils.Extensions;
 using Sytazo.Windows.Input;
 using System;
 using System.Collections.Generic;

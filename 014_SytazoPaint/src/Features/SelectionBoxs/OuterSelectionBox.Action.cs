@@ -13,10 +13,7 @@ using Sytazo.Diagnostics;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Operations;
-using Sytazo.Paint.Framework.Properties;
 using Sytazo.Paint.Framework.SelectionBoxs;
-using Sytazo.Paint.Framework.ToolBoxs;
-using Sytazo.Paint.Framework.Transformers;
 using Sytazo.Windows;
 using Sytazo.Windows.Input;
 

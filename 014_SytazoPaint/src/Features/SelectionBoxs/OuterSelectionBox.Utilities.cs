@@ -1,8 +1,6 @@
 using System.Windows;
 using Sytazo.Diagnostics;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Properties;
-using Sytazo.Paint.Framework.Transformers;
 using Sytazo.Windows;
 
 namespace Sytazo.Paint.Features.SelectionBoxs

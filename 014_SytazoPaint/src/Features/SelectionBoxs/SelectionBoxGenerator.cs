@@ -1,12 +1,9 @@
 using Sytazo.ComponentModel;
-using Sytazo.Compatibility;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Elements;
-using Sytazo.Paint.Framework.Fluent;
 using Sytazo.Paint.Framework.SelectionBoxs;
-using Sytazo.Paint.Framework.UndoSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.SelectionBoxs;
-using Sytazo.Paint.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

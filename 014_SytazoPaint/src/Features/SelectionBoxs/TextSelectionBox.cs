@@ -3,7 +3,6 @@ using Sytazo.Linq;
 using Sytazo.Paint.Features.Elements.Texts;
 using Sytazo.Paint.Features.SelectionBoxs;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Utilities;
 using System;
 using System.Linq;
 using System.Windows;

@@ -2,16 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Sytazo.Windows.Media;
-using Sytazo.Mcu.UI.Scheme;
-using Sytazo.Paint.Features.Elements.Slides;
-using Sytazo.Paint.Features.Operations;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Elements;
-using Sytazo.Paint.Framework.Geometries;
 using Sytazo.Paint.Framework.Settings;
-using Sytazo.Paint.Graphics.Primitives;
-using Sytazo.Paint.Framework.IO;
-using Sytazo.Paint.Framework.IO.Ext;
 
 namespace Sytazo.Paint.Features.Settings {
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Sytazo.Paint.Core.Graphics;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Elements;
 using Sytazo.Paint.Framework.Settings;

@@ -1,7 +1,6 @@
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using System;
-using Sytazo.Paint.Framework.Tools;
 using System.Windows;
 using System.Windows.Input;
 

@@ -10,6 +10,7 @@ using Sytazo.Paint.Media;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 using Sytazo.ComponentModel;
+using TimeSpan = System.TimeSpan;
 
 namespace Sytazo.Paint.Animation.Effects.Animations
 {

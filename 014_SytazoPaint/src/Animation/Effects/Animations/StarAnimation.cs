@@ -6,6 +6,9 @@ using System.Windows.Media.Imaging;
 using Sytazo.Paint.Framework.Animations;
 using Sytazo.Storage.Standard;
 using AnimationObject = Sytazo.Paint.Framework.Animations.Animation;
+using Brush = System.Windows.Media.Brush;
+using ImageBrush = System.Windows.Media.ImageBrush;
+using Uri = System.Uri;
 
 namespace Sytazo.Paint.Animation.Effects.Animations
 {

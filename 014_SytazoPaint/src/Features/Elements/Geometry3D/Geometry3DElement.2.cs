@@ -1,10 +1,7 @@
-using Sytazo.Paint.Application.Commands;
-using Sytazo.Paint.Features.ExpandElements;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Windows.Mathematics.Geometries;
-using Sytazo.Windows.MVVM.Services;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using Sytazo.Paint.Images;
-using Sytazo.Paint.ToolPresenter.FeaturePresenters.Base;
 
 namespace Sytazo.Paint.Features.Elements.Images
 {

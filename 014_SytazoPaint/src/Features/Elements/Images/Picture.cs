@@ -1,22 +1,12 @@
-using Sytazo.Core.Extensions;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.IO;
-using Sytazo.Paint.Features.Elements.UndoOperations;
-using Sytazo.Paint.Features.Elements.Visuals;
-using Sytazo.Paint.Features.Interaction;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Text;
-using Sytazo.Paint.HWRF;
 using Sytazo.Paint.Images;
 using Sytazo.Storage;
 using Sytazo.Windows.Controls;
-using Sytazo.Windows.Controls.Commands;
-using Sytazo.Windows.Controls.Primitives;
-using Sytazo.Windows.Controls.Primitives.IntersectionTesting;
 using Sytazo.Windows.Mathematics;
 
-using Sytazo.Windows.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -4,10 +4,10 @@ using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Features.Storage.SaveInfo;
-using Sytazo.Paint.Shell.Interface.Extensions;
 using Sytazo.Storage.Standard;
 using Brush = System.Windows.Media.Brush;
 using Geometry = Sytazo.Storage.Standard.Geometry;
+using Size = System.Windows.Size;
 using ShapePathCollection = System.Collections.Generic.IReadOnlyList<Sytazo.Paint.Features.Storage.SaveInfo.ShapePathSaveInfo>;
 
 namespace Sytazo.Paint.Features.Elements.Images;

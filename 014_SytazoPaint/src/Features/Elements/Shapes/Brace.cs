@@ -2,9 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
-using Sytazo.Paint.Services.Workspaces;
 using Sytazo.Storage.Standard;
 using Geometry = System.Windows.Media.Geometry;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Features.Elements.Shapes;
 

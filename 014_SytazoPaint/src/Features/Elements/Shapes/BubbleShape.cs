@@ -4,6 +4,7 @@ using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 using Geometry = System.Windows.Media.Geometry;
+using Point = System.Windows.Point;
 
 namespace Sytazo.Paint.Features.Elements.Shapes;
 

@@ -3,6 +3,8 @@ using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage.Standard;
+using Point = System.Windows.Point;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Elements.Shapes.Attributes;
 using Sytazo.Paint.Features.Elements.Shapes.MiniLanguages;
 using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage.Standard;
 using Sytazo.Windows.Mathematics;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Features.Elements.Shapes;
 

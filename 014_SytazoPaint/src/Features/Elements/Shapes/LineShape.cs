@@ -4,11 +4,12 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint.Features.Elements.Shapes.Attributes;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 using static Sytazo.Paint.Features.Elements.Shapes.Utils.ArrowHeadCalculator;
 using Geometry = System.Windows.Media.Geometry;
+using Point = System.Windows.Point;
+using Rect = System.Windows.Rect;
 
 namespace Sytazo.Paint.Features.Elements.Shapes;
 

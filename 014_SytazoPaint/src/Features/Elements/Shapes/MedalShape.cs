@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Elements.Shapes.Properties;
 using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Windows.Media;
 

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Elements.Text;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 using Geometry = System.Windows.Media.Geometry;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Features.Elements.Shapes {
 	/// <summary>

@@ -2,11 +2,15 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Elements.Text;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 using Geometry = System.Windows.Media.Geometry;
+using Brush = System.Windows.Media.Brush;
+using DashStyle = System.Windows.Media.DashStyle;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
+using Thickness = System.Windows.Thickness;
 
 namespace Sytazo.Paint.Features.Elements.Shapes {
 	/// <summary>

@@ -1,11 +1,13 @@
 using System.Windows;
 using System.Windows.Media;
 using System.Linq;
-using Sytazo.Paint.Features.Elements.Text;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 using Geometry = System.Windows.Media.Geometry;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
+using Thickness = System.Windows.Thickness;
 
 namespace Sytazo.Paint.Features.Elements.Shapes {
 	/// <summary>

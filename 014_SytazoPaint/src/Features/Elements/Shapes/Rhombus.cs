@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Elements.Text;
 
 namespace Sytazo.Paint.Features.Elements.Shapes {
 	/// <summary>

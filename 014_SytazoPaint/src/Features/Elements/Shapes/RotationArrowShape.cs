@@ -7,6 +7,8 @@ using Sytazo.Storage.Standard;
 using Sytazo.Paint.Framework;
 using Sytazo.Windows.Media;
 using Geometry = System.Windows.Media.Geometry;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Features.Elements.Shapes {
 

@@ -6,6 +6,8 @@ using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 using Sytazo.Paint.Framework;
 using Geometry = System.Windows.Media.Geometry;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Features.Elements.Shapes {
 

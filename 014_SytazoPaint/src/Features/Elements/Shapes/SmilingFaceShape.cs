@@ -4,9 +4,12 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
-using Sytazo.Paint.Shell.Utils.Converter;
 using Sytazo.Storage.Standard;
 using Geometry = Sytazo.Storage.Standard.Geometry;
+using Brush = System.Windows.Media.Brush;
+using DashStyle = System.Windows.Media.DashStyle;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

@@ -6,6 +6,9 @@ using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 using Geometry = Sytazo.Storage.Standard.Geometry;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
+using Thickness = System.Windows.Thickness;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

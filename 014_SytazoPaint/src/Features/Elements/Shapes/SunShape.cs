@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
+using Point = System.Windows.Point;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

@@ -5,6 +5,9 @@ using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
+using Thickness = System.Windows.Thickness;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

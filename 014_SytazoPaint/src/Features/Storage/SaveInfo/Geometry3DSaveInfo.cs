@@ -5,6 +5,7 @@ using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 
 using Size3D = Sytazo.Storage.Standard.Size3D;
+using TimeSpan = Sytazo.Storage.Standard.TimeSpan;
 
 namespace Sytazo.Paint.Features.Storage.SaveInfo
 {

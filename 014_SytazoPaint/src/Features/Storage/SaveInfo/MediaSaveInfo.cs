@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
-using Sytazo.Paint.Features.Documents.DocumentStorage;
-using Sytazo.Paint.Features.Elements.Media;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 

@@ -2,6 +2,7 @@
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
+using Uri = Sytazo.Storage.Standard.Uri;
 namespace Sytazo.Paint.Features.Storage.SaveInfo {
     /// <summary>
     /// 幻灯片动画扩展存档数据
