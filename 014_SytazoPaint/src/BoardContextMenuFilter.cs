@@ -149,7 +149,7 @@ namespace Sytazo.Paint
         private void ShowBoardMenu()
         {
             // A locked slide never shows the board menu.
-            if (CurrentSlide.GetIsSlideLock()) {
+            if (SlideHelper.GetIsSlideLock(CurrentSlide)) {
                 return;
             }
             var menu = CurrentSlide.GetBoardContextMenuProvider()?.GetContextMenu();

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using Sytazo.Paint.Features.Controls.Navigation.AttractiveSpotTranslator;
 using Sytazo.Paint.Framework;
+using Sytazo.Windows;
 
 namespace Sytazo.Paint
 {
@@ -26,7 +27,7 @@ namespace Sytazo.Paint
 
         private readonly BoardZoomAnimator _boardZoomAnimator;
         private readonly double[] _scaleLevels;
-        private (bool isDpiScaleEnabled, Dpi dpi, double[] dpiScaledScaleLevels) _dpiCache;
+        private (bool isDpiScaleEnabled, ScreenDpiInfo dpi, double[] dpiScaledScaleLevels) _dpiCache;
 
 
         public BoardWheelZoomer(Board board, IEnumerable<double> scaleLevels, bool isDpiScaleEnabled = true)
@@ -52,10 +53,10 @@ namespace Sytazo.Paint
                 {
                     return _scaleLevels;
                 }
-                if (_dpiCache.dpi != Dpi.System)
+                if (_dpiCache.dpi != ScreenInfo.Dpi)
                 {
-                    _dpiCache.dpi = Dpi.System;
-                    _dpiCache.dpiScaledScaleLevels = _scaleLevels.Select(x => x / Dpi.System.FactorX).ToArray();
+                    _dpiCache.dpi = ScreenInfo.Dpi;
+                    _dpiCache.dpiScaledScaleLevels = _scaleLevels.Select(x => x / ScreenInfo.Dpi.FactorX).ToArray();
                 }
                 return _dpiCache.dpiScaledScaleLevels;
             }

@@ -11,7 +11,7 @@ namespace Sytazo.Paint;
 /// </summary>
 public static class LegacyHyperlinkConverter
 {
-    public static Storage.Standard.Hyperlink ConvertToLegacy(Hyperlink hyperlink)
+    public static Sytazo.Storage.Standard.Hyperlink ConvertToLegacy(Hyperlink hyperlink)
     {
         if (hyperlink.Protocol == "swaction")
         {
@@ -27,7 +27,7 @@ public static class LegacyHyperlinkConverter
     /// <summary>
     /// Any protocol other than http, https or file maps to null.
     /// </summary>
-    private static Storage.Standard.Hyperlink HyperlinkToStorageHyperlink(Hyperlink hyperlink)
+    private static Sytazo.Storage.Standard.Hyperlink HyperlinkToStorageHyperlink(Hyperlink hyperlink)
         => hyperlink.Protocol switch {
             "http" => new HttpLink(ExtractWebUrl(hyperlink)),
             "https" => new HttpLink(ExtractWebUrl(hyperlink)),
@@ -35,7 +35,7 @@ public static class LegacyHyperlinkConverter
             _ => null
         };
 
-    private static Storage.Standard.Hyperlink StringToHyperlink(string str, string value = "")
+    private static Sytazo.Storage.Standard.Hyperlink StringToHyperlink(string str, string value = "")
         => str switch {
             "SlideJump" => new SlideJumpLink(value),
             "InsertElement" => new InsertElementLink(value),

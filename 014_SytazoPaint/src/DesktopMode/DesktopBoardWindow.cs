@@ -35,7 +35,7 @@ namespace Sytazo.Paint.DesktopMode
             InkBoard.Slides[0].BackgroundInfo = new MediaBrushInfo(Brushes.Transparent);
             this.InkBoard = InkBoard;
             this.Content = InkBoard;
-            new Inks.Initializer().Initialize(InkBoard);
+            ((IPaintInitializer)new Inks.Initializer()).Initialize(InkBoard);
             // The default ink colour is an opaque red (242, 24, 24).
             SetInkColor(Color.FromRgb(242, 24, 24));
 
@@ -83,7 +83,7 @@ namespace Sytazo.Paint.DesktopMode
 
         public void CleanInk()
         {
-            InkBoard.CurrentSlide.RemoveAll<Ink>();
+            InkBoard.CurrentSlide.RemoveAll<Inks.Ink>();
         }
 
         public void Undo()

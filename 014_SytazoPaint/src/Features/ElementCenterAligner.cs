@@ -260,9 +260,9 @@ public class ElementCenterAligner : PositionAligner
         IntegerPreciseDouble dY = PreciseFactory.Create(alignToOffsetY);
 
         var result = new AlignResult(
-            xResult: new SingleAlignResult(dX.ToDouble(),
+            horizontal: new SingleAlignResult(dX.ToDouble(),
                                            alignedVerticalLines as IEnumerable<AlignmentData>),
-            yResult: new SingleAlignResult(dY.ToDouble(),
+            vertical: new SingleAlignResult(dY.ToDouble(),
                                            alignedHorizontalLines as IEnumerable<AlignmentData>));
 
         return result;

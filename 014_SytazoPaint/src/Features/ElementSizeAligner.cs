@@ -152,10 +152,10 @@ public class ElementSizeAligner : LengthAligner
         IntegerPreciseDouble dY = PreciseFactory.Create(yLength);
 
         var result = new AlignResult(
-            xResult: new SingleAlignResult(
+            horizontal: new SingleAlignResult(
                 dX.ToDouble(),
-                alignments: aligned_widths as System.Collections.Generic.IEnumerable<AlignmentData>),
-            yResult: new SingleAlignResult(
+                data: aligned_widths as System.Collections.Generic.IEnumerable<AlignmentData>),
+            vertical: new SingleAlignResult(
                 dY.ToDouble(),
                 aligned_heights as System.Collections.Generic.IEnumerable<AlignmentData>));
 

@@ -38,9 +38,9 @@ namespace Sytazo.Paint.Features
                         var result = SelectionRotateTransformer.FindNearestMinAngle(this.Element.Rotation);
                         // Snaps to the nearest preset angle only within 7 degrees; a larger gap
                         // keeps the free rotation.
-                        if (result.delta < 7)
+                        if (result.minOffset < 7)
                         {
-                            this.Element.Rotation = result.angle;
+                            this.Element.Rotation = result.nearestAngle;
                         }
                     }
                     this.Element.EndOperation();

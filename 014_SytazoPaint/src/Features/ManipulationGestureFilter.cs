@@ -171,7 +171,7 @@ public class ManipulationGestureFilter : ActiveModeFilter, IAttachedSetting<Mani
 	}
 
 	private bool IsAnyTouchPointOnSlide(IEnumerable<IManipulator> manipulators)
-		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide), isInFreezeMode: false))
+		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide)))
 			.Any(x => x is null);
 
 	private bool IsAnyTouchPointOnElement(IEnumerable<IManipulator> manipulators)

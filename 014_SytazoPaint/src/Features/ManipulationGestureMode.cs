@@ -180,7 +180,8 @@ public class ManipulationGestureMode : Mode, IModeSwitching
 			// Rotation stays blocked until the cumulative angle first passes the threshold; after
 			// that it remains allowed for the rest of the session.
 			elementInfo.HasRotatingStarted = SelectionRotateTransformer.IsRotationBigEnough(
-				e.CumulativeManipulation.Rotation);
+				e.CumulativeManipulation.Rotation,
+				element.GetSettings<ThresholdBoardSettings>()?.ManipulationRotateThreshold ?? 1);
 		}
 
 		//轻微旋转启动时间长，会导致元素位置错误。

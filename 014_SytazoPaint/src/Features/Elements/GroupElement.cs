@@ -1249,7 +1249,7 @@ namespace Sytazo.Paint.Features.Elements
             // 操作之前预先调用GetTransformMinimumSize，将之前引擎运算的最小尺寸保存下来
             // 这里主要是为了解决使用命中测试确定最小尺寸导致实际绘制和命中测试范围不符合的问题
             SetValue(TransformHelper.TransformMinimumSizeProperty, GetTransformMinimumSize());
-            _actualInternalElements.ForEach(e => ((e as ITransformSensitive)?.TransformStarted(args)));
+            _actualInternalElements.ForEach(e => (e as ITransformSensitive)?.TransformStarted(args));
             SelectionBoxGenerator?.HideSelectionBox(this);
             // 多个元素同时旋转的时候，子元素进入编辑模式需要退出编辑操作，退出编辑模式操作的不仅仅选中时只允许单选
             // 这是为了修复这种情况：操作一个编辑了文字的组合框的时候，由于编辑文字的组合框子元素总有一部分没有退出编辑模式。导致暴露出退出编辑模式

@@ -132,7 +132,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 return;
             }
 
-            var pt = _selectedElement.Bounds.GetVisualOriginPoint(_selectedElement.Rotation,
+            var pt = Sytazo.Paint.Framework.ElementExtensions.GetVisualOriginPoint(_selectedElement.Bounds, _selectedElement.Rotation,
                 _selectedElement.LogicalOriginPoint);
             // GetVisualOriginPoint returns fractions of the bounds, so they are scaled to pixels
             // before translating into the operator's space.
@@ -241,7 +241,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         {
             // Divides by the bounds size; zero width or height gives infinity or NaN.
             var pt = new Point(elementOrigin.X / element.Bounds.Width, elementOrigin.Y / element.Bounds.Height);
-            pt = element.Bounds.GetLogicalOriginPoint(element.Rotation, pt);
+            pt = Sytazo.Paint.Framework.ElementExtensions.GetLogicalOriginPoint(element.Bounds, element.Rotation, pt);
             return pt;
         }
 

@@ -36,7 +36,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             Transformer.StartTransform(SelectionOperator, TransformBehavior.Rotate, TransformStepKind.Preview, false);
 
             var element = SelectedElements.First();
-            var visualOriginPoint = element.Bounds.GetVisualOriginPoint(element.Rotation,
+            var visualOriginPoint = Sytazo.Paint.Framework.ElementExtensions.GetVisualOriginPoint(element.Bounds, element.Rotation,
                 element.LogicalOriginPoint);
             var point = new Point(element.Bounds.Width * visualOriginPoint.X,
                 element.Bounds.Height * visualOriginPoint.Y);

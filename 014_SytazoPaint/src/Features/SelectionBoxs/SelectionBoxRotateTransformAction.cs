@@ -58,7 +58,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 new TransformRoutedEventArgs(Transformer.TransformStartedEvent,
                                              CurrentSlide,
                                              SelectedElements,
-                                             TransformBehavior.Rotation));
+                                             TransformBehavior.Rotation, TransformBehavior.Rotation));
 
             // Default pivot is the selection bounds center; only a single element with a visible
             // custom rotation center overrides it.
@@ -70,7 +70,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 var element = SelectedElements.First();
                 // The result is a fraction of the element size, so it is scaled by width and
                 // height to get a point in element coordinates before translating to the slide.
-                var canvasCenter = element.Bounds.GetVisualOriginPoint(element.Rotation, element.LogicalOriginPoint);
+                var canvasCenter = Sytazo.Paint.Framework.ElementExtensions.GetVisualOriginPoint(element.Bounds, element.Rotation, element.LogicalOriginPoint);
                 var localCenter = new Point(element.Bounds.Width * canvasCenter.X,
                                             element.Bounds.Height * canvasCenter.Y);
 
@@ -145,7 +145,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // element gives (0.5, 0.5).
             var newOrigin = new Point(inElementPoint.X / element.Bounds.Width,
                                       inElementPoint.Y / element.Bounds.Height);
-            element.LogicalOriginPoint = element.Bounds.GetLogicalOriginPoint(element.Rotation, newOrigin);
+            element.LogicalOriginPoint = Sytazo.Paint.Framework.ElementExtensions.GetLogicalOriginPoint(element.Bounds, element.Rotation, newOrigin);
         }
 
         private void AddAdorner(Point p)

@@ -116,7 +116,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
             adapter.NotifyStarted(new TransformRoutedEventArgs(Transformer.TransformStartedEvent,
                                                                CurrentSlide, SelectedElements,
-                                                               Behavior));
+                                                               Behavior, Behavior));
 
             // bounds is the fixed reference for the whole drag; _oldBounds follows the previous
             // delta so each step applies only the incremental scale.

@@ -20,6 +20,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         private Transformer _transformer;
         private bool _isDefaultCursor;
 
+        private new FrameworkElement AssociatedObject => (FrameworkElement)base.AssociatedObject;
+
         /// <inheritdoc />
         internal SelectionBoxTranslateAction()
         {
@@ -74,7 +76,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // alongside the drag.
             if (e.Type == DeviceType.Touch)
             {
-                var boardMenuAction = this.AssociatedObject.GetDeviceActions().OfType<BoardMenuAction>().FirstOrDefault();
+                var boardMenuAction = DeviceInput.GetDeviceActions(this.AssociatedObject).OfType<BoardMenuAction>().FirstOrDefault();
                 boardMenuAction?.Cancel();
             }
         }

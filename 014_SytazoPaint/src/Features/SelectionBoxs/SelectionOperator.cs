@@ -26,7 +26,7 @@ internal sealed class SelectionOperator : FrameworkElement, ISelectionOperator, 
         // and receive input through this element.
         uiElementCollection = new UIElementCollection(this, this)
         {
-            box
+            (UIElement)box
         };
         HorizontalAlignment = HorizontalAlignment.Left;
         VerticalAlignment = VerticalAlignment.Top;

@@ -193,7 +193,7 @@ public class SingleSelectionBoxGenerator : ISelectionBoxGenerator
             RaiseSelectionChanged(selectOperator, selectOperator.Box, EmptyList);
             // Cleared before removal so the box no longer refers to an operator that has left the
             // layer.
-            selectOperator.Box.ClearValue(OwnerOperatorProperty);
+            ((DependencyObject)selectOperator.Box).ClearValue(OwnerOperatorProperty);
 
             if (selectOperator is Visual visual)
             {

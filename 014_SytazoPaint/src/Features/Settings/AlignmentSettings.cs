@@ -14,7 +14,7 @@ namespace Sytazo.Paint.Features.Settings {
         public Pen Pen {
             // Built lazily with a DPI-rounded 1-unit thickness and frozen. Setting null makes the
             // next read rebuild this default.
-            get => _pen ??= new Pen(BrushCreator.GetOrCreate("#FF79AC2E"), 1d.GetRoundDpiScaledThickness()) {
+            get => _pen ??= new Pen(BrushCreator.GetOrCreate("#FF79AC2E"), SnapDrawingExtensions.GetRoundDpiScaledThickness(1d)) {
                 StartLineCap = PenLineCap.Square,
                 EndLineCap = PenLineCap.Square,
             }.MakeFreeze();

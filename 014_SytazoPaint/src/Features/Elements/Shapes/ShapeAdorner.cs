@@ -760,7 +760,7 @@ public class ShapeAdorner : Adorner
                 // 16 with corners at the intersection, +16 along the leg, the rotated direction
                 // times 16, and their sum.
                 Point point1 = intersection.Value + lengthMax * 16;
-                Vector rotateVector = lengthMax.GetRotateVector(90);
+                Vector rotateVector = GeometryCalculatorExtensions.GetRotateVector(lengthMax, 90);
                 Point point2 = intersection.Value + rotateVector * 16;
                 Point point3 = point2 + lengthMax * 16;
                 drawingContext.DrawLine(pen1, intersection.Value, point1);

@@ -890,7 +890,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
             // reapply it.
             if (IsMirror) {
                 if (shapeSaveInfo.Effects == null) {
-                    shapeSaveInfo.Effects = new();
+                    shapeSaveInfo.Effects = new List<EffectSaveInfo>();
                 }
 
                 shapeSaveInfo.Effects.Add(new MirrorSaveInfo());

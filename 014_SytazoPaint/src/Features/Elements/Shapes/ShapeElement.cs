@@ -24,6 +24,7 @@ using Sytazo.Windows.TextEditorPlus.Api;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Paint.Features.Elements.Geometry3D;
+using EffectSaveInfo = Sytazo.Paint.Framework.EffectSaveInfo;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

@@ -582,7 +582,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                     {
                         var diffY = myOldRect.Height / 2d - bottomThickness / 2d;
                         var groupCenter = myOldRect.Center();
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetLocation = new Point(realCenter.X - Width / 2d, realCenter.Y - bottomThickness / 2d);
                     }
@@ -601,7 +601,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                         var groupCenter = myOldRect.Center();
                         // Rotation - 180 flips the vector, so the bottom edge stays fixed instead
                         // of the top.
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation - 180);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation - 180);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetLocation = new Point(realCenter.X - Width / 2d, realCenter.Y - bottomThickness / 2d);
                     }
@@ -662,7 +662,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                     {
                         var diffY = myOldRect.Width / 2d - resetWidth / 2d;
                         var groupCenter = myOldRect.Center();
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation - 180);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation - 180);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetX = realCenter.X - resetWidth / 2d;
                         resetY = realCenter.Y - Height / 2d;

@@ -12,6 +12,6 @@ namespace Sytazo.Paint.Features.Storage.Extensions
         /// </summary>
         /// <param name="saveInfo">存储信息</param>
         /// <returns>返回 true 支持</returns>
-        bool IsMatch(SaveInfo saveInfo);
+        bool IsMatch(Sytazo.Storage.SaveInfo saveInfo);
     }
 }

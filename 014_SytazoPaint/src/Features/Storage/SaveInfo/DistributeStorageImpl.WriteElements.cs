@@ -14,6 +14,8 @@ using Sytazo.Windows.TextEditorPlus.Storage;
 #pragma warning disable CS1587 // XML comment is not placed on a valid language element
 namespace Sytazo.Paint.Features.Storage.SaveInfo
 {
+    using Standard = Sytazo.Storage.Standard;
+
     /// <summary>
     /// Geometry3DElement 表面 相关存储信息
     /// </summary>

@@ -6,6 +6,8 @@ using Sytazo.Storage;
 
 namespace Sytazo.Paint.Features.Storage.SaveInfo
 {
+    using Standard = Sytazo.Storage.Standard;
+
     #region 音视频相关
 
     /// <summary>

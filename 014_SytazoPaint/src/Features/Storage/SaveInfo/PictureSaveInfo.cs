@@ -7,6 +7,8 @@ using Sytazo.Storage;
 
 namespace Sytazo.Paint.Features.Storage.SaveInfo
 {
+    using Standard = Sytazo.Storage.Standard;
+
     /// <summary>
     /// 图片对象专用的存储信息
     /// </summary>
