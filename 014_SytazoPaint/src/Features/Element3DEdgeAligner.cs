@@ -258,7 +258,7 @@ namespace Sytazo.Paint.Features
             var sData = new EdgeAlignmentData(sStart, sEnd, sType);
             var mData = new EdgeAlignmentData(mStart, mEnd, mType);
 
-            return (distance, new(sData, mData));
+            return (distance, new EdgeAlignDatum(sData, mData));
         }
     }
 

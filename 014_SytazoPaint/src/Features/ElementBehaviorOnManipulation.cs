@@ -19,4 +19,10 @@ public enum ElementBehaviorOnManipulation
     /// 拖拽幻灯片
     /// </summary>
     SlideManipulation = 2,
+
+    /// <summary>
+    /// Drags the slide when no finger is on an element; a gesture that starts on an element is left
+    /// to the element.
+    /// </summary>
+    Auto = 3,
 }

@@ -1,7 +1,6 @@
 using Sytazo.Paint.Features;
 using Sytazo.Paint.Features.SelectionBoxs;
 using Sytazo.Paint.Framework;
-using Microsoft.Xaml.Behaviors;
 using Sytazo.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;

@@ -228,7 +228,7 @@ namespace Sytazo.Paint.UI
             {
                 foreach (var paintTextEditor in paintTextEditors.GetContainsTextEditors())
                 {
-                    paintTextEditor.CurrentFeature.Exclusive(Features.EditText);
+                    paintTextEditor.CurrentFeature.Exclusive(Sytazo.Windows.TextEditorPlus.Document.Features.EditText);
                 }
             }
         }

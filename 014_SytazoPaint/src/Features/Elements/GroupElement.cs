@@ -20,6 +20,7 @@ using Sytazo.Paint.Framework.Elements;
 using Sytazo.Paint.Framework.GeometryMath;
 using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Framework.SelectionBoxs;
+using Sytazo.Paint.Framework.Settings;
 using Sytazo.Storage;
 using Sytazo.Windows;
 using Sytazo.Windows.Controls;
@@ -1154,7 +1155,7 @@ namespace Sytazo.Paint.Features.Elements
             //    而当继续向上搜索时会先发现碎片的第一个组合元素是 PathElement（即手绘线），然后才是 GroupElement。
             //    此时返回的命中结果是 PathElement
             var inner = CurrentSlide.HitElement(e.Position);
-            inner = this.FindDirectChild(inner);
+            inner = ElementGroupExtensions.FindDirectChild(this, inner);
 
             if (inner == null)
                 return;

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Sytazo.Paint.Features.Elements.Shapes;
 using Sytazo.Paint.Framework;
 using Sytazo.Windows.Input;
-using MouseDevice = Sytazo.Windows.Input.MouseDevice;
 
 namespace Sytazo.Paint.Features.SelectionBoxs
 {

@@ -122,4 +122,16 @@ public class TextSelectionBox : GeneralSelectionBox, ISelectionTransformStyle, I
     void ITransformSensitive.TransformCompleted(TransformRoutedEventArgs args)
     {
     }
+
+    void ISelectionTransformStyle.TransformStarted(TransformRoutedEventArgs args)
+    {
+    }
+
+    void ISelectionTransformStyle.TransformDelta(TransformRoutedEventArgs args)
+    {
+    }
+
+    void ISelectionTransformStyle.TransformCompleted(TransformRoutedEventArgs args)
+    {
+    }
 }

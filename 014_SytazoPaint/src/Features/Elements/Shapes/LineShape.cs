@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
-using static Sytazo.Paint.Features.Elements.Shapes.Utils.ArrowHeadCalculator;
 using Geometry = System.Windows.Media.Geometry;
 using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;

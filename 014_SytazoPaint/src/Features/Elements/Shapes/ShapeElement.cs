@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Sytazo.ComponentModel;
+using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Framework;
@@ -1138,7 +1139,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         {
             // An unknown type is built first by the custom builder and then from the saved path
             // string; it throws when neither works.
-            if (shapeType == ShapeType.Unknown)
+            if (shapeType == ShapeType.UnKnown)
             {
                 //若注入的 ICustomShapeBuilder 可以根据 ShapeSaveInfo 构建一个自定义形状
                 //或者 通过 ShapeSaveInfo 获取到的 Path 字符串不为空
@@ -1215,7 +1216,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 }
             }
 
-            if (ShapeReferenceInfo.DashStyle!= CustomDashStle.None && _shapeBase.IsClosed)
+            if (ShapeReferenceInfo.DashStyle!= DashStyleType.None && _shapeBase.IsClosed)
             {
                 if (ShapeReferenceInfo.StrokeThickness > 0.001)
                 {
@@ -1587,7 +1588,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 }
                 else if (Shape is ShapeFromStream shapeFromStream)
                 {
-                    if (ShapeType == ShapeType.Unknown)
+                    if (ShapeType == ShapeType.UnKnown)
                     {
                         shapeFromStream.SizeForUnkownShape = new Size(width, height); 
                     }
@@ -1821,7 +1822,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             {
 
                 // Element 的 OriginPoint 属性代表几何中心，需要给形状进行偏移变换，也就是变换 Element 的时候也要变换 OriginPoint 属性。
-                var originPointStart = ShapeElementHelper.GetOriginPoint(this);
+                var originPointStart = Framework.ShapeElementHelper.GetOriginPoint(this);
                 OriginPointAtSlideCoordinate = TranslatePoint(originPointStart, OwnerSlide);
             }
 
@@ -1921,7 +1922,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         private LinePoints GetLinePoints()
         {
 
-            Point origin = ShapeElementHelper.GetOriginPoint(this);
+            Point origin = Framework.ShapeElementHelper.GetOriginPoint(this);
 
             Point start = Shape.TranslatePoint(KeyPoints[0], this);
             Point end = Shape.TranslatePoint(KeyPoints[1], this);

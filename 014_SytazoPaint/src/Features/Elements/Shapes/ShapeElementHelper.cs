@@ -4,8 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Diagnostics.Annotations;
+using Sytazo.Paint.Framework;
 
-namespace Sytazo.Paint.Shapes
+namespace Sytazo.Paint.Features.Elements.Shapes
 {
     public static class ShapeElementHelper
     {
@@ -394,7 +395,7 @@ namespace Sytazo.Paint.Shapes
         /// <returns>是否线条类型</returns>
         public static bool IsLine(ShapeType type)
         {
-            return type == ShapeType.StraightLine
+            return type == ShapeType.Line
                 || type == ShapeType.LineArrowEnd
                 || type == ShapeType.LineArrowStartEnd
                 || type == ShapeType.DashLine;
@@ -421,12 +422,26 @@ namespace Sytazo.Paint.Shapes
 
         public static bool CheckPointOnGeometry(Geometry geometry, Point p, double thickness)
         {
-            var area = geometry.GetWidenedPathGeometry(new Pen(Brushes.White, 4 + thickness));
+            return CheckPointOnGeometry(geometry, p, new Pen(Brushes.White, 4 + thickness));
+        }
+
+        /// <summary>
+        /// The point hits when it lies in the geometry widened by the given pen.
+        /// </summary>
+        private static bool CheckPointOnGeometry(Geometry geometry, Point p, Pen pen)
+        {
+            var area = geometry.GetWidenedPathGeometry(pen);
             return area.FillContains(p);
         }
 
-        public static int GetPreIndex(ShapeElement element, Point p)
+        /// <summary>
+        /// The segments are hit with the given pen's caps and joins, widened as
+        /// <see cref="CheckPointOnGeometry(Geometry, Point, double)"/> widens them.
+        /// </summary>
+        public static int GetPreIndex(ShapeElement element, Point p, Pen pen)
         {
+            pen.Brush ??= Brushes.White;
+            pen.Thickness = 4 + element.Shape.StrokeThickness;
             var geometries = element.KeyPoints;
             int i = 0;
             while (i < geometries.Count)
@@ -448,7 +463,7 @@ namespace Sytazo.Paint.Shapes
                     i++;
                 }
 
-                if (CheckPointOnGeometry(geo, p, element.StrokeThickness))
+                if (CheckPointOnGeometry(geo, p, pen))
                 {
                     return preIndex;
                 }
@@ -493,6 +508,39 @@ namespace Sytazo.Paint.Shapes
         public static Point Rotate(this Point point, Point origin, double angle)
         {
             return GetRotateVector(point - origin, angle) + origin;
+        }
+
+        /// <summary>
+        /// Clamps the value into [min, max]; the minimum wins when the range is empty.
+        /// </summary>
+        public static double GetValueBetweenMinAndMax(double value, double min, double max)
+        {
+            return Math.Max(min, Math.Min(max, value));
+        }
+
+        /// <summary>
+        /// The union of all the geometries, so outline and hit tests take them as one area.
+        /// </summary>
+        public static Geometry GetCombinedGeometry(List<Geometry> geometries)
+        {
+            Geometry combined = Geometry.Empty;
+            foreach (var geometry in geometries.Where(g => g != null))
+            {
+                combined = Geometry.Combine(combined, geometry, GeometryCombineMode.Union, null);
+            }
+
+            return combined;
+        }
+
+        /// <summary>
+        /// The point where the ray from the ellipse centre through the given point meets the
+        /// ellipse of the given radii. The centre itself gives the centre back.
+        /// </summary>
+        public static Point GetLineAndEllipseInteractionPoint(Point point, Point center, Size radius)
+        {
+            var v = point - center;
+            var scale = Math.Sqrt(v.X * v.X / (radius.Width * radius.Width) + v.Y * v.Y / (radius.Height * radius.Height));
+            return scale > 0 ? center + v / scale : center;
         }
 
         /// <summary>

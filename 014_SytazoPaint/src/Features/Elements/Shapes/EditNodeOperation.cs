@@ -1,8 +1,8 @@
 using System.Windows;
 using Sytazo.Documents;
-using Sytazo.Paint.Actions;
+using Sytazo.Paint.Framework;
 
-namespace Sytazo.Paint.Shapes
+namespace Sytazo.Paint.Features.Elements.Shapes
 {
     /// <summary>
     /// 编辑线条节点操作

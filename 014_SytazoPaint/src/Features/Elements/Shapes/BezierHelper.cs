@@ -1,11 +1,12 @@
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Documents;
+using Sytazo.Paint.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-namespace Sytazo.Paint.Shapes
+namespace Sytazo.Paint.Features.Elements.Shapes
 {
     /// <summary>
     /// 线条顶点
