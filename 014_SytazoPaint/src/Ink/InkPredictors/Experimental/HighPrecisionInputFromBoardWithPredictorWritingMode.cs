@@ -5,7 +5,7 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint.Inks.DynamicRenderer;
+using static Sytazo.Paint.Inks.DynamicRenderer;
 using Sytazo.Paint.Inks.Visual_;
 using DynamicPressureFactorDynamicRenderer =
     Sytazo.Paint.Inks.HighPrecision.Inking.DynamicPressureFactorInputFromBoardWritingMode.DynamicPressureFactorDynamicRenderer;
@@ -91,7 +91,7 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
                         _predictTimestamps.RemoveAt(0);
                     }
 
-                    var lastChars = strokeTipCollection.TakeLast(averageCount).ToList();
+                    var lastChars = strokeTipCollection.Skip(Math.Max(0, strokeTipCollection.Count - averageCount)).ToList();
                     // With fewer than 5 real points nothing is predicted.
                     if (lastChars.Count < averageCount)
                     {
