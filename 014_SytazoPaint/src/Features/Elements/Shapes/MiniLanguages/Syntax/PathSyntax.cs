@@ -97,7 +97,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes.MiniLanguages.Syntax
 
                 if (stop || atLast)
                 {
-                    var span = originalText.AsSpan(parsingIndex, scanLength);
+                    var span = originalText.Substring(parsingIndex, scanLength);
                     // A run that does not parse reads as 0 instead of failing. A sign does not
                     // start a new number, so "1-2" is one token and gives 0.
                     var value = double.TryParse(span, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? result : 0;
