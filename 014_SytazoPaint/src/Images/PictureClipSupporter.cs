@@ -1,7 +1,9 @@
 using System.Windows;
+using Sytazo.Paint.Features.Elements.Images;
 using Sytazo.Storage.Standard;
-using Sytazo.Mathematics;
-using Sytazo.Utility;
+using Sytazo.Windows.Mathematics.Geometries;
+using Point = System.Windows.Point;
+using Rect = System.Windows.Rect;
 
 namespace Sytazo.Paint.Images
 {
