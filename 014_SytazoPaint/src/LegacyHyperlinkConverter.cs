@@ -54,7 +54,7 @@ public static class LegacyHyperlinkConverter
             case InsertElementLink insertElementLink:
                 return new Hyperlink($"swaction://InsertElement?Name={insertElementLink.Name}");
             case HttpLink httpLink:
-                return new Hyperlink(httpLink.EscapedUrl);
+                return new Hyperlink(httpLink.Url);
             case FileLink fileLink:
                 return new Hyperlink($"file://{fileLink.FilePath}");
             default:
@@ -101,7 +101,7 @@ public static class LegacyHyperlinkConverter
         {
             // A drive path read from a file URI arrives as "/C:/a.txt". The leading slash is
             // stripped to give "C:/a.txt". Paths without a volume separator keep the slash.
-            if (contentPart.Contains(Path.VolumeSeparatorChar) && contentPart[0] == Path.AltDirectorySeparatorChar)
+            if (contentPart.IndexOf(Path.VolumeSeparatorChar) >= 0 && contentPart[0] == Path.AltDirectorySeparatorChar)
             {
                 contentPart = contentPart[1..];
             }
