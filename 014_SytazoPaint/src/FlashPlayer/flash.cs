@@ -9,12 +9,13 @@ using Sytazo.Paint.Media;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 using Uri = System.Uri;
-using Standard = Sytazo.Storage.Standard;
 using Path = System.IO.Path;
 using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.FlashPlayer
 {
+    using Standard = Sytazo.Storage.Standard;
+
     /// <summary>
     /// Flash
     /// </summary>

@@ -18,7 +18,12 @@ namespace Sytazo.Paint.Media
         /// </summary>
         Stop,
         Play,
-        Pause
+        Pause,
+
+        /// <summary>
+        /// Not played yet since the media was set.
+        /// </summary>
+        Init
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Sytazo.Paint.Features.Elements;
 
 namespace Sytazo.Paint.Media;
 

@@ -1,3 +1,4 @@
+using NAudio;
 using NAudio.Wave;
 using System;
 using System.Runtime.InteropServices;

@@ -5,15 +5,16 @@ using System.Threading.Tasks;
 using System.Windows;
 
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Logging;
+using Sytazo.IO;
 using Sytazo.MediaUtility;
 using Sytazo.Paint.Features.Elements;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
-
-using Standard = Sytazo.Storage.Standard;
+using Sytazo.Storage;
 
 namespace Sytazo.Paint.Media;
+
+using Standard = Sytazo.Storage.Standard;
 
 /// <summary>
 /// 音频文件类(语音)
@@ -276,14 +277,14 @@ public sealed class Audio : MediaBase, IMedia, ISavable<AudioSaveInfo>, IPermitt
             // The probe runs on a worker thread; Duration is set after the await, back on the
             // calling context.
             var (mediaInfo, err) = await Task.Run(() => (MediaUtil.GetAudioInfoByProcess(Source.OriginalString, out var state), state));
-            if (err == OpenState.Done && mediaInfo != null)
+            if (err == OpenState.Succeed && mediaInfo != null)
             {
                 Duration = mediaInfo.Duration;
             }
         }
         catch (Exception ex)
         {
-            Logger.LogError(ex);
+            Log.Error(ex);
         }
     }
 

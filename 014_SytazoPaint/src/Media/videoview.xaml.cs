@@ -22,6 +22,8 @@ public partial class VideoView
         _video = video ?? throw new ArgumentNullException(nameof(video));
 
         InitializeComponent();
+        // Bindings in the view resolve against the Video itself.
+        DataContext = video;
     }
 
     private void PlayButton_OnClick(object sender, RoutedEventArgs e)

@@ -1,16 +1,17 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
+using Sytazo.Windows.Media;
+using Sytazo.Windows.Media.Controls;
 
-namespace Sytazo.Paint.Medias
+namespace Sytazo.Paint.Media
 {
     /// <summary>
     /// 媒体适配器
     /// </summary>
-    public class MediaElementAdapter : IMediaAdapter
+    public class MediaElementAdapter : IMediaAdapter, IAudioMediaAdapter
     {
-        private readonly MediaElement _mediaPlayer;
+        private readonly MediaUriElement _mediaPlayer;
         private bool _mute;
         private double _volume;
 
@@ -19,38 +20,30 @@ namespace Sytazo.Paint.Medias
         /// </summary>
         public MediaElementAdapter()
         {
-            // Manual LoadedBehavior is what lets Play, Pause and Stop drive the element. Manual
-            // UnloadedBehavior keeps media open when the element leaves the visual tree, so Close
-            // must be called to release it. Fill ignores aspect ratio.
-            _mediaPlayer = new MediaElement
-            {
-                UnloadedBehavior = MediaState.Manual,
-                Stretch = Stretch.Fill,
-                LoadedBehavior = MediaState.Manual
-            };
+            // The element plays whether or not it is in the visual tree, so Close must be called
+            // to release the media. It draws the video over its whole size.
+            _mediaPlayer = new MediaUriElement();
             _mediaPlayer.MediaOpened += Media_Opened;
             _mediaPlayer.MediaEnded += (s, e) => { OnEnded(); };
             _mediaPlayer.MediaFailed += (s, e) =>
             {
-                OnFailed(new MediaFailedArgs(e.ErrorException.Message));
+                OnFailed(new MediaFailedEventArgs(MediaErrorCode.OpenMediaFailed, e.Exception));
             };
+            _mediaPlayer.StartRendered += (s, e) => OnStartRendered();
         }
 
-        private void Media_Opened(object sender, RoutedEventArgs e)
+        private void Media_Opened(object sender, EventArgs e)
         {
             NaturalVideoHeight = _mediaPlayer.NaturalVideoHeight;
             NaturalVideoWidth = _mediaPlayer.NaturalVideoWidth;
-            // When NaturalDuration has no TimeSpan, Duration keeps its previous value, which may
-            // belong to earlier media.
-            if (_mediaPlayer.NaturalDuration.HasTimeSpan)
+            // When the media has no length, Duration keeps its previous value, which may belong to
+            // earlier media.
+            if (_mediaPlayer.MediaDuration > TimeSpan.Zero)
             {
-                Duration = _mediaPlayer.NaturalDuration.TimeSpan;
+                Duration = _mediaPlayer.MediaDuration;
             }
 
             OnOpened();
-            // StartRendered is raised right after Opened, when the media opens, not when the first
-            // frame plays.
-            OnStartRendered();
         }
         
         /// <summary>
@@ -65,15 +58,20 @@ namespace Sytazo.Paint.Medias
         /// <summary>
         /// 获取预览Wpf UI控件
         /// </summary>
-        public UIElement Element => _mediaPlayer;
+        public FrameworkElement Element => _mediaPlayer;
+
+        /// <summary>
+        /// The element always fills its size; the value is kept for callers that read it back.
+        /// </summary>
+        public Stretch Stretch { get; set; } = Stretch.Fill;
 
         /// <summary>
         /// 获取或设置视频播放位置
         /// </summary>  
         public TimeSpan Position
         {
-            get => _mediaPlayer.Position;
-            set => _mediaPlayer.Position = value;
+            get => _mediaPlayer.MediaPosition;
+            set => _mediaPlayer.MediaPosition = value;
         }
 
         /// <summary>
@@ -175,7 +173,7 @@ namespace Sytazo.Paint.Medias
         /// <summary>
         /// 播放失败时触发
         /// </summary>
-        public event EventHandler<MediaFailedArgs> Failed;
+        public event EventHandler<MediaFailedEventArgs> Failed;
 
         protected virtual void OnEnded()
         {
@@ -187,7 +185,7 @@ namespace Sytazo.Paint.Medias
             Opened?.Invoke(this, EventArgs.Empty);
         }
 
-        protected virtual void OnFailed(MediaFailedArgs e)
+        protected virtual void OnFailed(MediaFailedEventArgs e)
         {
             Failed?.Invoke(this, e);
         }

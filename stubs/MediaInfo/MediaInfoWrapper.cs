@@ -1,0 +1,29 @@
+// Stand-in for MediaInfoWrapper, the wrapper over the native MediaInfo library, which cannot be had here.
+// It finds no streams in any file, so 014's video falls back to 024's media helper for its size and length.
+using System;
+
+namespace MediaInfo
+{
+    public class MediaInfoWrapper
+    {
+        public MediaInfoWrapper(string filePath, object logger)
+        {
+            FilePath = filePath;
+        }
+
+        public string FilePath { get; }
+
+        public bool HasVideo => false;
+
+        public VideoStream BestVideoStream => null;
+    }
+
+    public class VideoStream
+    {
+        public TimeSpan Duration { get; set; }
+
+        public int Width { get; set; }
+
+        public int Height { get; set; }
+    }
+}
