@@ -200,6 +200,14 @@ namespace Sytazo.Paint.Animation.Effects.Animations {
         }
 
         /// <summary>
+        /// 创建指定键对应的、尚无所有者的新的动画实例（用于从存档恢复，所有者随后设置）。
+        /// </summary>
+        /// <param name="key">动画的键。</param>
+        public virtual IAnimation CreateNewAnimation(string key) {
+            return CreateNewAnimation(key, null, null);
+        }
+
+        /// <summary>
         /// 创建指定键及动画类目对应的新的动画实例。
         /// </summary>
         /// <param name="key">动画的键。</param>
@@ -217,7 +225,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations {
             }
             // The type must have a public constructor that takes the owner. Otherwise Activator
             // throws.
-            var animation = Activator.CreateInstance(type, owner) as IAnimation;
+            var animation = (owner == null ? Activator.CreateInstance(type, true) : Activator.CreateInstance(type, owner)) as IAnimation;
             if (animation != null) {
                 // When no category is given it is inferred: entrance is checked first, then exit,
                 // and anything else counts as emphasis.

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media.Animation;
 using Sytazo.Paint.Framework.Animations;
-using AnimationObject = Sytazo.Paint.Framework.Animations.Animation;
 
 namespace Sytazo.Paint.Animation.Effects.Animations
 {

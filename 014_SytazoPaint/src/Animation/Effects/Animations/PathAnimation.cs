@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Animations;
-using AnimationObject = Sytazo.Paint.Framework.Animations.Animation;
 
 namespace Sytazo.Paint.Animation.Effects.Animations
 {

@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Animations;
 using Point = System.Windows.Point;
-using AnimationObject = Sytazo.Paint.Framework.Animations.Animation;
 
 namespace Sytazo.Paint.Animation.Effects.Animations
 {

@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Animations;
-using AnimationObject = Sytazo.Paint.Framework.Animations.Animation;
 using Point = System.Windows.Point;
 
 namespace Sytazo.Paint.Animation.Effects.Animations
@@ -19,7 +18,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         /// <summary>
         /// 中心点.
         /// </summary>
-        [AnimationProperty(Sytazo.Paint.Framework.Animations.AnimationProperty.RotationCenter)]
+        [AnimationProperty(AnimationProperty.RotationCenter)]
         public Point RotationCenter
         {
             get { return rotationCenter; }
@@ -53,7 +52,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         /// <summary>
         /// 结束角度.
         /// </summary>
-        [AnimationProperty(Sytazo.Paint.Framework.Animations.AnimationProperty.RotationAngle)]
+        [AnimationProperty(AnimationProperty.RotationAngle)]
         public double EndAngle
         {
             get { return endAngle; }

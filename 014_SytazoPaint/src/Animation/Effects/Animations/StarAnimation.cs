@@ -5,7 +5,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Sytazo.Paint.Framework.Animations;
 using Sytazo.Storage.Standard;
-using AnimationObject = Sytazo.Paint.Framework.Animations.Animation;
 using Brush = System.Windows.Media.Brush;
 using ImageBrush = System.Windows.Media.ImageBrush;
 using Uri = System.Uri;

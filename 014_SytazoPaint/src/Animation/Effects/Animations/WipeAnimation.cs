@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Sytazo.Paint.Framework.Animations;
-using AnimationObject = Sytazo.Paint.Framework.Animations.Animation;
 
 namespace Sytazo.Paint.Animation.Effects.Animations
 {
@@ -33,7 +32,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         /// <summary>
         /// 获取或设置播放方向.
         /// </summary>
-        [AnimationProperty(Sytazo.Paint.Framework.Animations.AnimationProperty.Orientation)]
+        [AnimationProperty(AnimationProperty.Orientation)]
         public AnimationOrientation Orientation
         {
             get { return orientation; }

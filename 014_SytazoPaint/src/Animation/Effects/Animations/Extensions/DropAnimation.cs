@@ -5,7 +5,7 @@ using Sytazo.Paint.Framework;
 
 namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 {
-    public class DropAnimation : Framework.Animations.DirectAnimation
+    public class DropAnimation : DirectAnimation
     {
         /// <summary>
         /// 保存当前 Owner 的 RenderTransform

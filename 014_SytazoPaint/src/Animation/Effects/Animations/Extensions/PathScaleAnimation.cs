@@ -155,6 +155,18 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 
         #region Utility
 
+        /// <summary>
+        /// Replaces the figures of <see cref="Path"/> with those of the path data, in the element's
+        /// own units; no data leaves the path as it is.
+        /// </summary>
+        protected void UpdatePath(string pathData)
+        {
+            if (!string.IsNullOrEmpty(pathData))
+            {
+                _path.Figures = PathFigureCollection.Parse(pathData);
+            }
+        }
+
         private static bool Validate(Size size)
         {
             return size.Width >= 0 && size.Height >= 0;
