@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 
-namespace Sytazo.Paint.Geometry3D {
+namespace Sytazo.Paint.Features.Elements.Geometry3D {
     /// <summary>
     /// 圆柱体的构造器。
     /// 规定，圆柱体的形心在坐标原点上。
@@ -164,12 +164,12 @@ namespace Sytazo.Paint.Geometry3D {
             // 通过位置顺序的索引连成上下表面的边。
             Model3DGroup linesGroup1 = new Model3DGroup();
             for (int i = 0; i < TopPointIndexes.Count - 1; i++) {
-                linesGroup1.Children.Add(CreateLine(TopPointIndexes[i], TopPointIndexes[i + 1], thickness));
+                linesGroup1.Children.Add(CreateLine(TopPointIndexes[i], TopPointIndexes[i + 1], thickness, TopRimGroup));
             }
             model3DGroup.Children.Add(linesGroup1);
             Model3DGroup linesGroup2 = new Model3DGroup();
             for (int i = 0; i < BottomPointIndexes.Count - 1; i++) {
-                linesGroup2.Children.Add(CreateLine(BottomPointIndexes[i], BottomPointIndexes[i + 1], thickness));
+                linesGroup2.Children.Add(CreateLine(BottomPointIndexes[i], BottomPointIndexes[i + 1], thickness, BottomRimGroup));
             }
             model3DGroup.Children.Add(linesGroup2);
 
@@ -193,7 +193,7 @@ namespace Sytazo.Paint.Geometry3D {
                 Point3D point3D2 = Positions[GetCorrespondingIndex(turingIndex1.Value)];
                 model3DGroup.Children.Add(new Model3DGroup {
                     Children = new Model3DCollection {
-                        CreateVisibleLine(point3D1, point3D2, thickness)
+                        CreateVisibleLine(point3D1, point3D2, thickness, SilhouetteGroup)
                     }
                 });
 
@@ -201,7 +201,7 @@ namespace Sytazo.Paint.Geometry3D {
                 point3D2 = Positions[GetCorrespondingIndex(turingIndex2.Value)];
                 model3DGroup.Children.Add(new Model3DGroup {
                     Children = new Model3DCollection {
-                        CreateVisibleLine(point3D1, point3D2, thickness)
+                        CreateVisibleLine(point3D1, point3D2, thickness, SilhouetteGroup)
                     }
                 });
             }
@@ -215,10 +215,10 @@ namespace Sytazo.Paint.Geometry3D {
         public override IList<Line3DProjection> ToLines() {
             List<Line3DProjection> lines = new List<Line3DProjection>();
             for (int i = 0; i < TopPointIndexes.Count - 1; i++) {
-                lines.Add(CreateLine3DProjection(TopPointIndexes[i], TopPointIndexes[i + 1]));
+                lines.Add(CreateLine3DProjection(TopPointIndexes[i], TopPointIndexes[i + 1], TopRimGroup));
             }
             for (int i = 0; i < BottomPointIndexes.Count - 1; i++) {
-                lines.Add(CreateLine3DProjection(BottomPointIndexes[i], BottomPointIndexes[i + 1]));
+                lines.Add(CreateLine3DProjection(BottomPointIndexes[i], BottomPointIndexes[i + 1], BottomRimGroup));
             }
 
             // 视觉方向上的两条直线。
@@ -226,12 +226,35 @@ namespace Sytazo.Paint.Geometry3D {
             int? turingIndex1 = indexes.Item1;
             int? turingIndex2 = indexes.Item2;
             if (turingIndex1.HasValue && turingIndex2.HasValue) {
-                lines.Add(CreateLine3DProjection(turingIndex1.Value, GetCorrespondingIndex(turingIndex1.Value), true));
-                lines.Add(CreateLine3DProjection(turingIndex2.Value, GetCorrespondingIndex(turingIndex2.Value), true));
+                lines.Add(CreateLine3DProjection(turingIndex1.Value, GetCorrespondingIndex(turingIndex1.Value), SilhouetteGroup, true));
+                lines.Add(CreateLine3DProjection(turingIndex2.Value, GetCorrespondingIndex(turingIndex2.Value), SilhouetteGroup, true));
             }
 
             return lines;
         }
+
+        /// <summary>
+        /// The top and the bottom faces; the curved side is no plane.
+        /// </summary>
+        public override IList<Plane3DProjection> ToPlanes() {
+            return new List<Plane3DProjection> {
+                CreateCirclePlane(TopPoints, TopCenter),
+                CreateCirclePlane(BottomPoints.Reverse().ToList(), BottomCenter)
+            };
+        }
+
+        /// <summary>
+        /// A round face through its rim, whose normal follows the winding of the rim.
+        /// </summary>
+        internal Plane3DProjection CreateCirclePlane(IList<Point3D> rim, Point3D center) {
+            var normal = Vector3D.CrossProduct(rim[1] - rim[0], rim[2] - rim[0]);
+            var direction = TransformToScreen(Center + normal) - TransformToScreen(Center);
+            return new Plane3DProjection(normal, direction, center, TransformToScreen(center), rim.Select(TransformToScreen));
+        }
+
+        private const int TopRimGroup = 1;
+        private const int BottomRimGroup = 2;
+        private const int SilhouetteGroup = 3;
 
         protected override void UpdatePositionVisibles() {
             base.UpdatePositionVisibles();

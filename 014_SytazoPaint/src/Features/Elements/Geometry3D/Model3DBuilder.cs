@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 
-namespace Sytazo.Paint.Geometry3D
+namespace Sytazo.Paint.Features.Elements.Geometry3D
 {
     public static class Model3DBuilder
     {

@@ -1,6 +1,6 @@
 using System.Windows.Media.Media3D;
 
-namespace Sytazo.Paint.Geometry3D
+namespace Sytazo.Paint.Features.Elements.Geometry3D
 {
     public class Ray3D
     {

@@ -1,4 +1,4 @@
-namespace Sytazo.Paint.Geometry3D
+namespace Sytazo.Paint.Features.Elements.Geometry3D
 {
 	using System;
 	using System.Windows;
@@ -13,9 +13,9 @@ namespace Sytazo.Paint.Geometry3D
 	{
 		#region Events
 
-		public event EventHandler ManipulationStarted;
-		public event EventHandler ManipulationCompleted;
-		public event EventHandler ManipulationDelta;
+		public new event EventHandler<Manipulation3DEventArgs> ManipulationStarted;
+		public new event EventHandler<Manipulation3DEventArgs> ManipulationCompleted;
+		public new event EventHandler<Manipulation3DEventArgs> ManipulationDelta;
 
 		#endregion
 
@@ -45,38 +45,38 @@ namespace Sytazo.Paint.Geometry3D
 
 		protected virtual void OnDragStarted(DeviceDragEventArgs e)
 		{
-			ParentViewport = this.GetViewport3D();
+			ParentViewport = Visual3DHelper.GetViewport3D(this);
 			Camera = ParentViewport?.Camera as ProjectionCamera;
 
 			if (Camera != null)
 				HitPlaneNormal = Camera.LookDirection;
 
-			OnManipulationStarted();
+			OnManipulationStarted(new Manipulation3DEventArgs());
 		}
 
 		protected virtual void OnDragDelta(DeviceDragEventArgs e)
 		{
-			OnManipulationDelta();
+			OnManipulationDelta(new Manipulation3DEventArgs());
 		}
 
 		protected virtual void OnDragCompleted(DeviceDragEventArgs e)
 		{
-			OnManipulationCompleted();
+			OnManipulationCompleted(new Manipulation3DEventArgs());
 		}
 
-		protected void OnManipulationStarted()
+		protected void OnManipulationStarted(Manipulation3DEventArgs e)
 		{
-			ManipulationStarted?.Invoke(this, EventArgs.Empty);
+			ManipulationStarted?.Invoke(this, e);
 		}
 
-		protected void OnManipulationCompleted()
+		protected void OnManipulationCompleted(Manipulation3DEventArgs e)
 		{
-			ManipulationCompleted?.Invoke(this, EventArgs.Empty);
+			ManipulationCompleted?.Invoke(this, e);
 		}
 
-		protected void OnManipulationDelta()
+		protected void OnManipulationDelta(Manipulation3DEventArgs e)
 		{
-			ManipulationDelta?.Invoke(this, EventArgs.Empty);
+			ManipulationDelta?.Invoke(this, e);
 		}
 
 		protected Point? Project(Point3D point)
@@ -86,7 +86,7 @@ namespace Sytazo.Paint.Geometry3D
 
 		protected Point3D ToLocal(Point3D worldPoint)
 		{
-			var inverseWorldMatrix = this.GetWorldTransform();
+			var inverseWorldMatrix = Visual3DHelper.GetWorldTransform(this);
 			inverseWorldMatrix.Invert();
 
 			var wordToLocal = new MatrixTransform3D(inverseWorldMatrix);
@@ -103,7 +103,7 @@ namespace Sytazo.Paint.Geometry3D
 
 		protected Vector3D ToWorld(Vector3D localVector)
 		{
-			var localToWord = new MatrixTransform3D(this.GetWorldTransform());
+			var localToWord = new MatrixTransform3D(Visual3DHelper.GetWorldTransform(this));
 
 			return localToWord.Transform(localVector);
 		}

@@ -4,9 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using Sytazo.Core.cc.Controls;
-
-namespace Sytazo.Paint.Geometry3D
+namespace Sytazo.Paint.Features.Elements.Geometry3D
 {
     public static class LineModel3DBuilder
     {
@@ -76,6 +74,22 @@ namespace Sytazo.Paint.Geometry3D
             return (bool)element.GetValue(Line3DIsVisibleProperty);
         }
 
+        public static readonly DependencyProperty GroupIdProperty =
+            DependencyProperty.RegisterAttached("GroupId", typeof(int), typeof(LineModel3DBuilder), new PropertyMetadata(0));
+
+        /// <summary>
+        /// The group of edges a line belongs to, such as the rim of one face.
+        /// </summary>
+        public static void SetGroupId(DependencyObject element, int value)
+        {
+            element.SetValue(GroupIdProperty, value);
+        }
+
+        public static int GetGroupId(DependencyObject element)
+        {
+            return (int)element.GetValue(GroupIdProperty);
+        }
+
         public static Material DefaultVisibleMaterial = new DiffuseMaterial(Brushes.Black);
         public static Material DefaultInvisibleMaterial = new DiffuseMaterial(Brushes.LimeGreen);
 
@@ -93,6 +107,15 @@ namespace Sytazo.Paint.Geometry3D
                 Material = DefaultVisibleMaterial
             };
             return model;
+        }
+
+        /// <summary>
+        /// A straight edge of the given thickness on the screen whatever its depth.
+        /// </summary>
+        public static GeometryModel3D CreateConedLine3D(Point3D start, Point3D end, double thickness, Matrix3D visualToScreen,
+            Matrix3D screenToVisual)
+        {
+            return CreateLine3D(start, end, thickness, visualToScreen, screenToVisual);
         }
 
         public static GeometryModel3D CreateLine3D(IList<Point3D> points, double thickness, Matrix3D visualToScreen, Matrix3D screenToVisual)
@@ -139,7 +162,7 @@ namespace Sytazo.Paint.Geometry3D
 
                 var visible = linePoints.All(x =>
                     Viewport3DHelper.IsVertexVisible(Viewport3DHelper.GetViewport3DVisual(viewport), x,
-                        owner.TransformToAncestor(viewport)));
+                        new MatrixTransform3D(visualToScreen)));
                 model.Geometry = BuildMesh(linePoints, thickness, visualToScreen, screenToVisual);
                 model.Material = visible ? DefaultVisibleMaterial : DefaultInvisibleMaterial;
                 SetLine3DIsVisible(model.Geometry, visible);
@@ -199,7 +222,7 @@ namespace Sytazo.Paint.Geometry3D
         /// </summary>
         private static bool UpdateVisualScreenTransforms(Model3D model, Visual3D owner)
         {
-            var visualToScreen = owner.GetVisualToScreenTransform();
+            var visualToScreen = Visual3DHelper.GetVisualToScreenTransform(owner);
 
             if (visualToScreen == GetVisualToScreenTransform(model))
             {
