@@ -5,10 +5,12 @@ namespace Sytazo.Paint;
 /// <summary>
 /// The initializer collector that <see cref="PaintInitializationManager"/> looks up by name in the
 /// assemblies on the call stack: the framework's initializer first, then those of this assembly.
-/// A host whose own assembly creates the board declares the same class, or hands on to this one.
+/// It is found when this assembly creates the board (desktop mode); a host whose own assembly creates the
+/// board declares the same class there, listing these initializers (this one is internal, so the
+/// two names do not clash).
 /// </summary>
 // ReSharper disable once InconsistentNaming
-public class __PaintInitializerCollector__ : IPaintInitializerCollector
+internal class __PaintInitializerCollector__ : IPaintInitializerCollector
 {
     public IEnumerable<Func<IPaintInitializer>> Collect(IPaintInitializerCollectionContext context)
     {
