@@ -93,8 +93,8 @@ namespace Sytazo.Paint.Images
                 description.OutlineThickness = line.LineRahmenThickness;
                 description.OutlineType = rahmenInfo.PictureRahmenType switch
                 {
-                    PictureRahmenType.DotDashFrame => LineType.DashDot,
-                    PictureRahmenType.LongDashFrame => LineType.LongDashDot,
+                    PictureRahmenType.DotDashFrame => LineType.DotDash,
+                    PictureRahmenType.LongDashFrame => LineType.LongDash,
                     _ => LineType.Normal,
                 };
             }
@@ -144,8 +144,8 @@ namespace Sytazo.Paint.Images
                 OutlineThickness = cropToShapeInfo.Thickness,
                 OutlineType = cropToShapeInfo.ToLineRahmenInfo().PictureRahmenType switch
                 {
-                    PictureRahmenType.DotDashFrame => LineType.DashDot,
-                    PictureRahmenType.LongDashFrame => LineType.LongDashDot,
+                    PictureRahmenType.DotDashFrame => LineType.DotDash,
+                    PictureRahmenType.LongDashFrame => LineType.LongDash,
                     _ => LineType.Normal,
                 },
             }, outlineHost);

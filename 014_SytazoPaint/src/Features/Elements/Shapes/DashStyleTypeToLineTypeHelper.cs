@@ -26,14 +26,14 @@ internal static class DashStyleTypeToLineTypeHelper
             return lineType;
         }
 
-        // ShapeBase reads DotDashStartArrow as an arrow at the end only, and DotDashEndArrow as
+        // ShapeBase reads StartDotArrow as an arrow at the end only, and EndDotArrow as
         // one at the start only.
         bool solid = lineType is LineType.Normal or LineType.None;
         return (start, end) switch
         {
-            (true, true) => solid ? LineType.DoubleArrow : LineType.DotDashDoubleArrow,
-            (true, false) => solid ? LineType.StartArrow : LineType.DotDashEndArrow,
-            _ => solid ? LineType.EndArrow : LineType.DotDashStartArrow,
+            (true, true) => solid ? LineType.DoubleArrow : LineType.DoubleDotArrow,
+            (true, false) => solid ? LineType.StartArrow : LineType.EndDotArrow,
+            _ => solid ? LineType.EndArrow : LineType.StartDotArrow,
         };
     }
 }
