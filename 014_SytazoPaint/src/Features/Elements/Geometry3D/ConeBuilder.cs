@@ -153,6 +153,21 @@ public class ConeBuilder : GeometryBuilder
         };
     }
 
+    /// <summary>
+    /// The side cut into one triangle per rim step (apex and two neighbouring rim points), for
+    /// unfolding: each triangle turns down onto the base's plane on its own.
+    /// </summary>
+    public override Model3DGroup ToSideSlices()
+    {
+        var group = new Model3DGroup();
+        for (var i = 0; i < BottomPoints.Count - 1; i++)
+        {
+            group.Children.Add(SurfaceModel3DBuilder.CreateSurface(new[] { Apex, BottomPoints[i], BottomPoints[i + 1] }));
+        }
+
+        return group;
+    }
+
     protected override void UpdatePositionVisibles()
     {
         base.UpdatePositionVisibles();

@@ -256,6 +256,18 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D {
         private const int BottomRimGroup = 2;
         private const int SilhouetteGroup = 3;
 
+        /// <summary>
+        /// 侧面按圆周上相邻两点切成的矩形（底边在前，逆时针），展开时每块单独翻到底面所在的平面。
+        /// </summary>
+        public override Model3DGroup ToSideSlices() {
+            Model3DGroup group = new Model3DGroup();
+            for (int i = 0; i < TopPoints.Count - 1; i++) {
+                group.Children.Add(SurfaceModel3DBuilder.CreateSurface(new[] { BottomPoints[i], BottomPoints[i + 1], TopPoints[i + 1], TopPoints[i] }));
+            }
+
+            return group;
+        }
+
         protected override void UpdatePositionVisibles() {
             base.UpdatePositionVisibles();
             CorrectVisibiliesOnCircle(TopPointIndexes);

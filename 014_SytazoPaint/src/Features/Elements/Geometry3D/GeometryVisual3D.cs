@@ -194,6 +194,11 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         /// </summary>
         public Model3DGroup Surfaces { get; } = new();
 
+        /// <summary>
+        /// The faces seen from inside, one copy of each face in <see cref="Surfaces"/>, in the same order.
+        /// </summary>
+        public Model3DGroup BackSurfaces => _backSurfaces;
+
         #endregion Properties
 
         public static void SetSurfaceId(Model3D model, int value) => model.SetValue(SurfaceIdProperty, value);
@@ -290,7 +295,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         {
             if (GeometryBuilder != null && GeometryBuilder.Update(true))
             {
-                UpdateGeometryAndBounds();
+                UpdateProjection();
             }
         }
 
@@ -298,7 +303,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         {
             if (GeometryBuilder != null && GeometryBuilder.Update(false))
             {
-                UpdateGeometryAndBounds();
+                UpdateProjection();
             }
         }
 
@@ -496,6 +501,15 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         private void UpdateGeometryAndBounds()
         {
             UpdateSurfaces();
+            UpdateProjection();
+        }
+
+        /// <summary>
+        /// A new view changes the edges and bounds on screen but not the faces, which keep the
+        /// transforms an unfolding gives them.
+        /// </summary>
+        private void UpdateProjection()
+        {
             UpdateLines();
             if (GeometryBuilder != null)
             {
