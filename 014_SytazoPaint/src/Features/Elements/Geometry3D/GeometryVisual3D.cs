@@ -326,11 +326,12 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         }
 
         /// <summary>
-        /// The whole image over a four-cornered face, corner by corner in face order.
+        /// The whole image over a four-cornered face, corner by corner in face order: a side face
+        /// starts at its bottom left and runs counter-clockwise seen from outside, so the image stands upright.
         /// </summary>
         protected PointCollection GetRectTextureCoordinates()
         {
-            return new PointCollection { new Point(0, 0), new Point(1, 0), new Point(1, 1), new Point(0, 1) };
+            return new PointCollection { new Point(0, 1), new Point(1, 1), new Point(1, 0), new Point(0, 0) };
         }
 
         /// <summary>
