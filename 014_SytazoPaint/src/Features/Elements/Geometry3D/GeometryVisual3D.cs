@@ -194,6 +194,11 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         /// </summary>
         public Model3DGroup Surfaces { get; } = new();
 
+        /// <summary>
+        /// The faces seen from inside, one copy of each face in <see cref="Surfaces"/>, in the same order.
+        /// </summary>
+        public Model3DGroup BackSurfaces => _backSurfaces;
+
         #endregion Properties
 
         public static void SetSurfaceId(Model3D model, int value) => model.SetValue(SurfaceIdProperty, value);
@@ -290,7 +295,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         {
             if (GeometryBuilder != null && GeometryBuilder.Update(true))
             {
-                UpdateGeometryAndBounds();
+                UpdateProjection();
             }
         }
 
@@ -298,7 +303,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         {
             if (GeometryBuilder != null && GeometryBuilder.Update(false))
             {
-                UpdateGeometryAndBounds();
+                UpdateProjection();
             }
         }
 
@@ -321,11 +326,12 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         }
 
         /// <summary>
-        /// The whole image over a four-cornered face, corner by corner in face order.
+        /// The whole image over a four-cornered face, corner by corner in face order: a side face
+        /// starts at its bottom left and runs counter-clockwise seen from outside, so the image stands upright.
         /// </summary>
         protected PointCollection GetRectTextureCoordinates()
         {
-            return new PointCollection { new Point(0, 0), new Point(1, 0), new Point(1, 1), new Point(0, 1) };
+            return new PointCollection { new Point(0, 1), new Point(1, 1), new Point(1, 0), new Point(0, 0) };
         }
 
         /// <summary>
@@ -496,6 +502,15 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         private void UpdateGeometryAndBounds()
         {
             UpdateSurfaces();
+            UpdateProjection();
+        }
+
+        /// <summary>
+        /// A new view changes the edges and bounds on screen but not the faces, which keep the
+        /// transforms an unfolding gives them.
+        /// </summary>
+        private void UpdateProjection()
+        {
             UpdateLines();
             if (GeometryBuilder != null)
             {
