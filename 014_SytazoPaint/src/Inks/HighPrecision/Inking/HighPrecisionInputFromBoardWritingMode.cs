@@ -5,13 +5,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
-using Sytazo.Paint.Inputs;
 using Sytazo.Paint.Inks.HighPrecision.Elements;
 using Sytazo.Paint.Inks.PointToGeometry;
 using Sytazo.Paint.Inks.Visual_;
 using Sytazo.Paint.Settings;
-using Sytazo.Paint.Inking;
-using Sytazo.Paint.Inking.Settings;
 using Board = Sytazo.Paint.Framework.Board;
 
 namespace Sytazo.Paint.Inks.HighPrecision.Inking;
@@ -271,7 +268,7 @@ public class HighPrecisionInputFromBoardWritingMode : DynamicPressureFactorInput
             m_InkStrokeRender = inkStrokeRender;
         }
 
-        protected override StrokeVisual CreateStrokeVisual(
+        protected override Visual_.StrokeVisual CreateStrokeVisual(
             DynamicRenderer.StrokeInfo strokeInfo,
             StylusPointCollection stylusPointCollection)
         {
@@ -284,7 +281,7 @@ public class HighPrecisionInputFromBoardWritingMode : DynamicPressureFactorInput
         private InkStrokeRender InkStrokeRender => m_InkStrokeRender;
     }
 
-    private class HighPrecisionStrokeVisual : StrokeVisual
+    private class HighPrecisionStrokeVisual : Visual_.StrokeVisual
     {
         private readonly DrawingAttributes m_DrawingAttributes;
         private readonly Brush? m_Brush;
