@@ -9,7 +9,6 @@ using Sytazo.Paint.Features;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Framework;
 using Sytazo.Windows.Input;
-using Sytazo.Windows.Input.GestureTouches;
 
 namespace Sytazo.Paint
 {
@@ -150,7 +149,7 @@ namespace Sytazo.Paint
         private void ShowBoardMenu()
         {
             // A locked slide never shows the board menu.
-            if (CurrentSlide.GetIsSlideLock()) {
+            if (SlideHelper.GetIsSlideLock(CurrentSlide)) {
                 return;
             }
             var menu = CurrentSlide.GetBoardContextMenuProvider()?.GetContextMenu();

@@ -1,5 +1,6 @@
 using System.IO;
 using Sytazo.Storage.Standard;
+using Path = System.IO.Path;
 
 namespace Sytazo.Paint;
 
@@ -10,7 +11,7 @@ namespace Sytazo.Paint;
 /// </summary>
 public static class LegacyHyperlinkConverter
 {
-    public static Storage.Standard.Hyperlink ConvertToLegacy(Hyperlink hyperlink)
+    public static Sytazo.Storage.Standard.Hyperlink ConvertToLegacy(Hyperlink hyperlink)
     {
         if (hyperlink.Protocol == "swaction")
         {
@@ -26,7 +27,7 @@ public static class LegacyHyperlinkConverter
     /// <summary>
     /// Any protocol other than http, https or file maps to null.
     /// </summary>
-    private static Storage.Standard.Hyperlink HyperlinkToStorageHyperlink(Hyperlink hyperlink)
+    private static Sytazo.Storage.Standard.Hyperlink HyperlinkToStorageHyperlink(Hyperlink hyperlink)
         => hyperlink.Protocol switch {
             "http" => new HttpLink(ExtractWebUrl(hyperlink)),
             "https" => new HttpLink(ExtractWebUrl(hyperlink)),
@@ -34,7 +35,7 @@ public static class LegacyHyperlinkConverter
             _ => null
         };
 
-    private static Storage.Standard.Hyperlink StringToHyperlink(string str, string value = "")
+    private static Sytazo.Storage.Standard.Hyperlink StringToHyperlink(string str, string value = "")
         => str switch {
             "SlideJump" => new SlideJumpLink(value),
             "InsertElement" => new InsertElementLink(value),
@@ -53,7 +54,7 @@ public static class LegacyHyperlinkConverter
             case InsertElementLink insertElementLink:
                 return new Hyperlink($"swaction://InsertElement?Name={insertElementLink.Name}");
             case HttpLink httpLink:
-                return new Hyperlink(httpLink.EscapedUrl);
+                return new Hyperlink(httpLink.Url);
             case FileLink fileLink:
                 return new Hyperlink($"file://{fileLink.FilePath}");
             default:
@@ -100,7 +101,7 @@ public static class LegacyHyperlinkConverter
         {
             // A drive path read from a file URI arrives as "/C:/a.txt". The leading slash is
             // stripped to give "C:/a.txt". Paths without a volume separator keep the slash.
-            if (contentPart.Contains(Path.VolumeSeparatorChar) && contentPart[0] == Path.AltDirectorySeparatorChar)
+            if (contentPart.IndexOf(Path.VolumeSeparatorChar) >= 0 && contentPart[0] == Path.AltDirectorySeparatorChar)
             {
                 contentPart = contentPart[1..];
             }

@@ -171,11 +171,11 @@ public class ManipulationGestureFilter : ActiveModeFilter, IAttachedSetting<Mani
 	}
 
 	private bool IsAnyTouchPointOnSlide(IEnumerable<IManipulator> manipulators)
-		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide), isInFreezeMode: false))
+		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide)))
 			.Any(x => x is null);
 
 	private bool IsAnyTouchPointOnElement(IEnumerable<IManipulator> manipulators)
-		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide), level: ElementHitTestLevel.Truth))
+		=> manipulators.Select(x => CurrentSlide.HitElement(x.GetPosition(CurrentSlide), level: ElementHitTestLevel.Always))
 			.Any(x => x is not null);
 
 	private bool IsAnyTouchPointOnSelectionBox(IEnumerable<IManipulator> manipulators)

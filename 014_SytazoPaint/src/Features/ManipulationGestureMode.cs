@@ -170,17 +170,18 @@ public class ManipulationGestureMode : Mode, IModeSwitching
 		var element = elementInfo.Element;
 		var permitedTransforms = elementInfo.PermittedTransforms;
 
-		var isScaleAllowed = permitedTransforms.HasFlag(PermittedTransforms.Scale) ||
-							 permitedTransforms.HasFlag(PermittedTransforms.Size);
+		var isScaleAllowed = permitedTransforms.HasFlag(PermittedTransforms.CornerScale) ||
+							 permitedTransforms.HasFlag(PermittedTransforms.ScaleTransform);
 		var isRotateAllowed = permitedTransforms.HasFlag(PermittedTransforms.Rotate) ||
-							  permitedTransforms.HasFlag(PermittedTransforms.Turn);
+							  permitedTransforms.HasFlag(PermittedTransforms.RotateTransform);
 
 		if (!elementInfo.HasRotatingStarted)
 		{
 			// Rotation stays blocked until the cumulative angle first passes the threshold; after
 			// that it remains allowed for the rest of the session.
 			elementInfo.HasRotatingStarted = SelectionRotateTransformer.IsRotationBigEnough(
-				e.CumulativeManipulation.Rotation);
+				e.CumulativeManipulation.Rotation,
+				element.GetSettings<ThresholdBoardSettings>()?.ManipulationRotateThreshold ?? 1);
 		}
 
 		//轻微旋转启动时间长，会导致元素位置错误。
@@ -257,7 +258,7 @@ public class ManipulationGestureMode : Mode, IModeSwitching
 		{
 			var uniqueElementUnderManipulators = manipulators
 				.Select(x => x.GetPosition(board.CurrentSlide))
-				.Select(p => board.CurrentSlide.HitElement(p, level: ElementHitTestLevel.Truth))
+				.Select(p => board.CurrentSlide.HitElement(p, level: ElementHitTestLevel.Always))
 				.Where(x => x is not null)
 				.Distinct().ToArray();
 

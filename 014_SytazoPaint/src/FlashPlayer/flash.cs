@@ -9,10 +9,13 @@ using Sytazo.Paint.Media;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 using Uri = System.Uri;
-using Standard = Sytazo.Storage.Standard;
+using Path = System.IO.Path;
+using Size = System.Windows.Size;
 
 namespace Sytazo.Paint.FlashPlayer
 {
+    using Standard = Sytazo.Storage.Standard;
+
     /// <summary>
     /// Flash
     /// </summary>
@@ -269,10 +272,10 @@ namespace Sytazo.Paint.FlashPlayer
         /// <summary>
         /// 允许的行为
         /// </summary>
-        public PermittedTransforms PermittedTransform => PermittedTransforms.CanRotate
-                                                       | PermittedTransforms.CanResize
-                                                       | PermittedTransforms.CanMove
-                                                       | PermittedTransforms.CanTransform
+        public PermittedTransforms PermittedTransform => PermittedTransforms.Rotate
+                                                       | PermittedTransforms.FullScale
+                                                       | PermittedTransforms.Translate
+                                                       | PermittedTransforms.RenderTransform
                                                        | PermittedTransforms.CanBeRestored;
     }
 

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Sytazo.Storage;
-using Sytazo.Windows.Win32.Message;
-using Sytazo.Windows.Win32.Native.SwitchSource;
 using Point = System.Windows.Point;
 using System.ComponentModel.Design;
 using System.Timers;
@@ -15,7 +13,6 @@ using Sytazo.Paint.Features.Elements.Geometry3D;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Media.AV_;
-using Sytazo.Paint.Tools.ExtensionMethods;
 using Sytazo.Windows;
 using Sytazo.Windows.Controls;
 using Sytazo.Windows.Media;
@@ -26,7 +23,7 @@ namespace Sytazo.Paint.Media
     /// <summary>
     /// 提供视频播放控件
     /// </summary>
-    [Transform(PermittedTransforms.All)]
+    [Transform(PermittedTransforms.FreeRenderTransform)]
     public sealed partial class Video : MediaBase, IMedia, ISavable<VideoSaveInfo>, IPermittedTransform
     {
         #region private properties

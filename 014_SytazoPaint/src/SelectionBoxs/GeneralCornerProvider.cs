@@ -1,7 +1,6 @@
 using Sytazo.Paint.Features;
 using Sytazo.Paint.Features.SelectionBoxs;
 using Sytazo.Paint.Framework;
-using Microsoft.Xaml.Behaviors;
 using Sytazo.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
@@ -32,7 +31,7 @@ namespace Sytazo.Paint.SelectionBoxs
                 BorderBrush = Brushes.Transparent,
                 BorderThickness = new Thickness(0)
             };
-            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.SelectionBoxRotate);
+            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.Rotate);
             return corner;
         }
 
@@ -93,7 +92,7 @@ namespace Sytazo.Paint.SelectionBoxs
                 Margin = new Thickness(-5, -5, 0, -5),
                 SnapsToDevicePixels = true
             };
-            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.ElementRotateOrigin);
+            SelectionBoxBehavior.SetBehavior(corner, TransformBehavior.ChangeRotateOrigin);
             return corner;
         }
 

@@ -1,16 +1,10 @@
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.App;
-using Sytazo.Paint.Framework.Commands;
 using Sytazo.Paint.Framework.Controls;
-using Sytazo.Paint.Framework.DataStructure;
-using Sytazo.Paint.Framework.RendingTarget;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Features.Actions;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Features.Transformation.Manipulation;
-using Sytazo.Paint.Utils;
-using Sytazo.Paint.Utils.Extensions;
 using Sytazo.Windows.Input;
 using System;
 using System.Collections.Generic;
@@ -164,8 +158,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // scaling and rotating. Plain and combined permission flags each count.
             IsFrameLocked = GetFrameLockState(elements);
             PermittedTransforms permittedTransforms = elements.GetPermittedTransform();
-            CanScale = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.Scale) || permittedTransforms.HasFlag(PermittedTransforms.CombinedScale));
-            CanRotate = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.Rotate) || permittedTransforms.HasFlag(PermittedTransforms.CombinedRotate));
+            CanScale = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.CornerScale) || permittedTransforms.HasFlag(PermittedTransforms.ScaleTransform));
+            CanRotate = !IsFrameLocked && (permittedTransforms.HasFlag(PermittedTransforms.Rotate) || permittedTransforms.HasFlag(PermittedTransforms.RotateTransform));
         }
 
         private void SetElementEnabled()
@@ -406,10 +400,10 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void SetRenderBehavior()
         {
-            SelectionBoxBehavior.SetRenderBehavior(PART_LeftTopCorner, TransformBehavior.LeftTopScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.LeftBottomScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.RightBottomScale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.RightTopScale);
+            SelectionBoxBehavior.SetRenderBehavior(PART_LeftTopCorner, TransformBehavior.ScaleTopLeft);
+            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.ScaleBottomLeft);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.ScaleBottomRight);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.ScaleTopRight);
             SelectionBoxBehavior.SetRenderBehavior(PART_RotateCorner, TransformBehavior.Rotate);
         }
 

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Sytazo.Paint.Features.Elements.Shapes;
 using Sytazo.Paint.Framework;
 using Sytazo.Windows.Input;
-using MouseDevice = Sytazo.Windows.Input.MouseDevice;
 
 namespace Sytazo.Paint.Features.SelectionBoxs
 {
@@ -41,7 +40,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             m_frameworkElement = (FrameworkElement) AssociatedObject;
             m_frameworkElement.Loaded += OnLoaded;
             m_frameworkElement.Unloaded += OnUnloaded;
-            m_frameworkElement.Cursor = CustomCursors.GetCursor(CursorStyle.Resize);
+            m_frameworkElement.Cursor = CustomCursors.GetCursor(CursorStyle.Origin);
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
@@ -132,7 +131,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 return;
             }
 
-            var pt = _selectedElement.Bounds.GetVisualOriginPoint(_selectedElement.Rotation,
+            var pt = Sytazo.Paint.Framework.ElementExtensions.GetVisualOriginPoint(_selectedElement.Bounds, _selectedElement.Rotation,
                 _selectedElement.LogicalOriginPoint);
             // GetVisualOriginPoint returns fractions of the bounds, so they are scaled to pixels
             // before translating into the operator's space.
@@ -241,7 +240,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         {
             // Divides by the bounds size; zero width or height gives infinity or NaN.
             var pt = new Point(elementOrigin.X / element.Bounds.Width, elementOrigin.Y / element.Bounds.Height);
-            pt = element.Bounds.GetLogicalOriginPoint(element.Rotation, pt);
+            pt = Sytazo.Paint.Framework.ElementExtensions.GetLogicalOriginPoint(element.Bounds, element.Rotation, pt);
             return pt;
         }
 

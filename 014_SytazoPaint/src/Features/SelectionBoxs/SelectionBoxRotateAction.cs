@@ -33,10 +33,10 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             // Starts a preview transform; CompleteTransform(false) commits it and
             // CompleteTransform(true) on cancel rolls it back.
             Transformer = Transformer.GetTransformer(CurrentSlide);
-            Transformer.StartTransform(SelectionOperator, TransformBehavior.Rotate, TransformStepKind.Preview, false);
+            Transformer.StartTransform(SelectionOperator, TransformBehavior.Rotate, TransformStepKind.RelativeToOrigin, false);
 
             var element = SelectedElements.First();
-            var visualOriginPoint = element.Bounds.GetVisualOriginPoint(element.Rotation,
+            var visualOriginPoint = Sytazo.Paint.Framework.ElementExtensions.GetVisualOriginPoint(element.Bounds, element.Rotation,
                 element.LogicalOriginPoint);
             var point = new Point(element.Bounds.Width * visualOriginPoint.X,
                 element.Bounds.Height * visualOriginPoint.Y);

@@ -20,6 +20,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         private Transformer _transformer;
         private bool _isDefaultCursor;
 
+        private new FrameworkElement AssociatedObject => (FrameworkElement)base.AssociatedObject;
+
         /// <inheritdoc />
         internal SelectionBoxTranslateAction()
         {
@@ -69,12 +71,12 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         private void OnDragStarted(object sender, DeviceInputDragEventArgs e)
         {
             _transformer = Transformer.GetTransformer(CurrentSlide);
-            _transformer.StartTransform(SelectionOperator, TransformBehavior.MoveCenter);
+            _transformer.StartTransform(SelectionOperator, TransformBehavior.Translate);
             // On touch, cancels any board menu action on the same element so the menu does not act
             // alongside the drag.
             if (e.Type == DeviceType.Touch)
             {
-                var boardMenuAction = this.AssociatedObject.GetDeviceActions().OfType<BoardMenuAction>().FirstOrDefault();
+                var boardMenuAction = DeviceInput.GetDeviceActions(this.AssociatedObject).OfType<BoardMenuAction>().FirstOrDefault();
                 boardMenuAction?.Cancel();
             }
         }

@@ -1,22 +1,12 @@
-using Sytazo.Core.Extensions;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.IO;
-using Sytazo.Paint.Features.Elements.UndoOperations;
-using Sytazo.Paint.Features.Elements.Visuals;
-using Sytazo.Paint.Features.Interaction;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Text;
-using Sytazo.Paint.HWRF;
 using Sytazo.Paint.Images;
 using Sytazo.Storage;
 using Sytazo.Windows.Controls;
-using Sytazo.Windows.Controls.Commands;
-using Sytazo.Windows.Controls.Primitives;
-using Sytazo.Windows.Controls.Primitives.IntersectionTesting;
 using Sytazo.Windows.Mathematics;
 
-using Sytazo.Windows.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,7 +27,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 	/// <summary>
 	/// 图片。
 	/// </summary>
-	[Transform(PermittedTransforms.TSR | PermittedTransforms.Flip | PermittedTransforms.Rotate | PermittedTransforms.Uniform)]
+	[Transform(PermittedTransforms.FreeTransform | PermittedTransforms.FlippingFlag | PermittedTransforms.Rotate | PermittedTransforms.FixedRatioByDefaultFlag)]
 	public sealed class Picture : MultimediaElement, ITransformSensitive, ISavable<PictureSaveInfo>, IMask, IElementInitialize, IPermittedTransform, IElementSaveInfo
 	{
 		private static PictureFactory pictureFactory = new PictureFactory();
@@ -747,7 +737,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 
 			// Rotation, scaling and border drags drop effects during the gesture; isMidSession
 			// also stops RefreshEffect from restoring them until completion.
-			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.BorderBegin || args.PrimaryBehavior == TransformBehavior.BorderEnd)
+			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.Manipulate || args.PrimaryBehavior == TransformBehavior.Manual)
 			{
 				ElementEffect?.RemoveEffect();
 			}
@@ -759,7 +749,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 			isMidSession = false;
 
 			// Effects are rebuilt once at the end of the same kinds of gesture that removed them.
-			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.BorderBegin || args.PrimaryBehavior == TransformBehavior.BorderEnd)
+			if (args.PrimaryBehavior.IsRotation() || args.PrimaryBehavior.IsScaling() || args.PrimaryBehavior == TransformBehavior.Manipulate || args.PrimaryBehavior == TransformBehavior.Manual)
 			{
 				ElementEffect?.SetEffect();
 			}
@@ -779,7 +769,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 
 		#region IPermittedTransform
 
-		PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.TSR | PermittedTransforms.Flip | PermittedTransforms.Rotate | PermittedTransforms.Uniform;
+		PermittedTransforms IPermittedTransform.PermittedTransform => PermittedTransforms.FreeTransform | PermittedTransforms.FlippingFlag | PermittedTransforms.Rotate | PermittedTransforms.FixedRatioByDefaultFlag;
 
 		#endregion
 

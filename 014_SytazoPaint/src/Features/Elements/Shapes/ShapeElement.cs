@@ -9,19 +9,15 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Sytazo.ComponentModel;
-using Sytazo.MaterialCollect;
-using Sytazo.Paint.Features.Elements.Individual;
+using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls.Texts;
 using Sytazo.Paint.Framework.Input;
-using Sytazo.Paint.Framework.UndoRedo;
-using Sytazo.Paint.Framework.Windows.Core;
 using Sytazo.Storage;
 using Sytazo.Windows;
 using Sytazo.Windows.Controls;
-using Sytazo.Windows.Media.Extensions;
 using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.Mathematics.Geometries;
 using Sytazo.Windows.TextEditorPlus;
@@ -29,6 +25,7 @@ using Sytazo.Windows.TextEditorPlus.Api;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Paint.Features.Elements.Geometry3D;
+using EffectSaveInfo = Sytazo.Paint.Framework.EffectSaveInfo;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {
@@ -1142,7 +1139,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         {
             // An unknown type is built first by the custom builder and then from the saved path
             // string; it throws when neither works.
-            if (shapeType == ShapeType.Unknown)
+            if (shapeType == ShapeType.UnKnown)
             {
                 //若注入的 ICustomShapeBuilder 可以根据 ShapeSaveInfo 构建一个自定义形状
                 //或者 通过 ShapeSaveInfo 获取到的 Path 字符串不为空
@@ -1205,7 +1202,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
 
             // The stroke from the reference info is applied only to closed shapes, and a thickness
             // of 0.001 or less is ignored.
-            if (ShapeReferenceInfo.LineType != LineType.Line && _shapeBase.IsClosed)
+            if (ShapeReferenceInfo.LineType != LineType.None && _shapeBase.IsClosed)
             {
                 if (ShapeReferenceInfo.StrokeThickness > 0.001)
                 {
@@ -1219,7 +1216,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 }
             }
 
-            if (ShapeReferenceInfo.DashStyle!= CustomDashStle.None && _shapeBase.IsClosed)
+            if (ShapeReferenceInfo.DashStyle!= DashStyleType.None && _shapeBase.IsClosed)
             {
                 if (ShapeReferenceInfo.StrokeThickness > 0.001)
                 {
@@ -1591,7 +1588,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 }
                 else if (Shape is ShapeFromStream shapeFromStream)
                 {
-                    if (ShapeType == ShapeType.Unknown)
+                    if (ShapeType == ShapeType.UnKnown)
                     {
                         shapeFromStream.SizeForUnkownShape = new Size(width, height); 
                     }
@@ -1731,8 +1728,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         #endregion
 
         /// <summary>
-        /// Translation is never allowed here; erasable shapes, fans and two-point shapes also lose
-        /// rotation, and all other shapes lose free x/y scaling.
+        /// Render translation is never allowed here; erasable shapes, fans and two-point shapes also lose
+        /// rotation, and all other shapes lose render scaling.
         /// </summary>
         public PermittedTransforms PermittedTransform
         {
@@ -1742,19 +1739,19 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                     || ShapeType == ShapeType.Fan)
                 {
                     return 
-                        PermittedTransforms.All 
-                            & ~PermittedTransforms.Translation
-                            & ~PermittedTransforms.Rotation;
+                        PermittedTransforms.FreeRenderTransform 
+                            & ~PermittedTransforms.TranslateTransform
+                            & ~PermittedTransforms.Rotate;
                 }
 
                 if (KeyPoints.Count == 2)
                 {
-                    return PermittedTransforms.All 
-                           & ~PermittedTransforms.Translation 
-                           & ~PermittedTransforms.Rotation;
+                    return PermittedTransforms.FreeRenderTransform 
+                           & ~PermittedTransforms.TranslateTransform 
+                           & ~PermittedTransforms.Rotate;
                 }
 
-                return PermittedTransforms.All & ~PermittedTransforms.Translation & ~PermittedTransforms.XyScaling;
+                return PermittedTransforms.FreeRenderTransform & ~PermittedTransforms.TranslateTransform & ~PermittedTransforms.ScaleTransform;
             }
         }
 
@@ -1798,8 +1795,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             _isTransforming = true;
             if (args.PrimaryBehavior.IsRotation()
                 || args.PrimaryBehavior.IsScaling()
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementPerspective
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementOuterShadow)
+                || args.PrimaryBehavior == TransformBehavior.Manipulate
+                || args.PrimaryBehavior == TransformBehavior.Manual)
             {
                 ElementEffect?.RemoveEffect();
             }
@@ -1815,8 +1812,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             _isTransforming = false;
             if (args.PrimaryBehavior.IsRotation()
                 || args.PrimaryBehavior.IsScaling()
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementPerspective
-                || args.PrimaryBehavior == TransformBehavior.AdjustElementOuterShadow)
+                || args.PrimaryBehavior == TransformBehavior.Manipulate
+                || args.PrimaryBehavior == TransformBehavior.Manual)
             {
                 ElementEffect?.SetEffect();
             }
@@ -1825,7 +1822,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             {
 
                 // Element 的 OriginPoint 属性代表几何中心，需要给形状进行偏移变换，也就是变换 Element 的时候也要变换 OriginPoint 属性。
-                var originPointStart = ShapeElementHelper.GetOriginPoint(this);
+                var originPointStart = Framework.ShapeElementHelper.GetOriginPoint(this);
                 OriginPointAtSlideCoordinate = TranslatePoint(originPointStart, OwnerSlide);
             }
 
@@ -1925,7 +1922,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         private LinePoints GetLinePoints()
         {
 
-            Point origin = ShapeElementHelper.GetOriginPoint(this);
+            Point origin = Framework.ShapeElementHelper.GetOriginPoint(this);
 
             Point start = Shape.TranslatePoint(KeyPoints[0], this);
             Point end = Shape.TranslatePoint(KeyPoints[1], this);

@@ -5,14 +5,9 @@ using Sytazo.Paint.Framework.Controls.Texts;
 using Sytazo.Paint.Framework.GeometryMath;
 using Sytazo.Paint.Framework.Input;
 using Sytazo.Paint.Framework.Elements;
-using Sytazo.Paint.Framework.Property;
-using Sytazo.Paint.Framework.Resources;
 using Sytazo.Windows.Controls;
-using Sytazo.Windows.Controls.Shape;
-using Sytazo.Windows.Documents.TextFormatting;
 using Sytazo.Windows.Input;
 using Sytazo.Windows.Mathematics;
-using Sytazo.Windows.Mathematics.Core.Geometries;
 using Sytazo.Windows.Mathematics.Geometries;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Layout;
@@ -27,9 +22,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Sytazo.Paint.Framework.Diagnostics;
-using Sytazo.Paint.Framework.Extensions;
-using Sytazo.Paint.Framework.Mathematics;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Storage;
 
@@ -486,13 +478,13 @@ namespace Sytazo.Paint.Features.Elements.Texts
                                                                          IsRightTransformBehavior(currentBehavior)) &&
                 TextEditor.ArrangingType != ArrangingType.Horizontal)
                 TextEditor.SizeToContent = SizeToContent.Manual;
-            // Grouped by precedence as ScaleLeft, ScaleTop, ScaleRight with horizontal text, or
-            // ScaleBottom with vertical text. For these, full auto-sizing is narrowed to Height
+            // Grouped by precedence as ScaleLeftCenter, ScaleTopCenter, ScaleRightCenter with horizontal text, or
+            // ScaleBottomCenter with vertical text. For these, full auto-sizing is narrowed to Height
             // mode so the dragged extent is not overwritten by the text's own width.
-            if (currentBehavior == TransformBehavior.ScaleLeft ||
-                (currentBehavior == TransformBehavior.ScaleRight && TextEditor.ArrangingType == ArrangingType.Horizontal ||
-                 (currentBehavior == TransformBehavior.ScaleTop ||
-                  (currentBehavior == TransformBehavior.ScaleBottom &&
+            if (currentBehavior == TransformBehavior.ScaleLeftCenter ||
+                (currentBehavior == TransformBehavior.ScaleRightCenter && TextEditor.ArrangingType == ArrangingType.Horizontal ||
+                 (currentBehavior == TransformBehavior.ScaleTopCenter ||
+                  (currentBehavior == TransformBehavior.ScaleBottomCenter &&
                    TextEditor.ArrangingType != ArrangingType.Horizontal))))
             {
                 if (TextEditor.SizeToContent == SizeToContent.WidthAndHeight)
@@ -539,10 +531,10 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private void TransformCompletedAdapter()
         {
-            // Moves and free or uniform scales keep the layout and need no reflow.
+            // Moves, manipulations and rotations keep the layout and need no reflow.
             if (currentBehavior == TransformBehavior.Translate ||
-                currentBehavior == TransformBehavior.Scale
-                || currentBehavior == TransformBehavior.ScaleUniform)
+                currentBehavior == TransformBehavior.Manipulate
+                || currentBehavior == TransformBehavior.Rotate)
                 return;
             if (TextEditor.ArrangingType == ArrangingType.Horizontal)
                 HorizontalTransformAdapter();
@@ -578,7 +570,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                 TextEditor.ForceRedraw();
                 var bottomThickness = hHeight + MarginThickness.Top + MarginThickness.Bottom;
                 if (currentBehavior == TransformBehavior.ScaleBottomLeft ||
-                    currentBehavior == TransformBehavior.ScaleBottom ||
+                    currentBehavior == TransformBehavior.ScaleBottomCenter ||
                     currentBehavior == TransformBehavior.ScaleBottomRight)
                 {
                     resetLocation = Location;
@@ -590,14 +582,14 @@ namespace Sytazo.Paint.Features.Elements.Texts
                     {
                         var diffY = myOldRect.Height / 2d - bottomThickness / 2d;
                         var groupCenter = myOldRect.Center();
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetLocation = new Point(realCenter.X - Width / 2d, realCenter.Y - bottomThickness / 2d);
                     }
                 }
 
                 if (currentBehavior == TransformBehavior.ScaleTopLeft ||
-                    currentBehavior == TransformBehavior.ScaleTop ||
+                    currentBehavior == TransformBehavior.ScaleTopCenter ||
                     currentBehavior == TransformBehavior.ScaleTopRight)
                 {
                     // A top handle keeps the old bottom edge. Example: old bottom 300 and new
@@ -609,7 +601,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                         var groupCenter = myOldRect.Center();
                         // Rotation - 180 flips the vector, so the bottom edge stays fixed instead
                         // of the top.
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation - 180);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation - 180);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetLocation = new Point(realCenter.X - Width / 2d, realCenter.Y - bottomThickness / 2d);
                     }
@@ -662,7 +654,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                 var resetX = Location.X;
                 var resetY = Location.Y;
                 if (currentBehavior == TransformBehavior.ScaleTopLeft
-                    || currentBehavior == TransformBehavior.ScaleLeft ||
+                    || currentBehavior == TransformBehavior.ScaleLeftCenter ||
                     currentBehavior == TransformBehavior.ScaleBottomLeft)
                 {
                     resetX = myOldRect.Right - resetWidth;
@@ -670,7 +662,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                     {
                         var diffY = myOldRect.Width / 2d - resetWidth / 2d;
                         var groupCenter = myOldRect.Center();
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation - 180);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation - 180);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetX = realCenter.X - resetWidth / 2d;
                         resetY = realCenter.Y - Height / 2d;
@@ -871,8 +863,8 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private static void OnBorderTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // NoBorder forces thickness 0. Other types keep the current thickness.
-            if (d is TextElement text && text.BorderType is BorderType.NoBorder)
+            // None forces thickness 0. Other types keep the current thickness.
+            if (d is TextElement text && text.BorderType is BorderType.None)
                 text.BorderThickness = 0;
         }
 
@@ -1192,7 +1184,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
         /// </summary>
         private bool IsBottomTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleBottom ||
+            if (behavior == TransformBehavior.ScaleBottomCenter ||
                 behavior == TransformBehavior.ScaleBottomLeft ||
                 behavior == TransformBehavior.ScaleBottomRight)
                 return true;
@@ -1201,7 +1193,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private bool IsTopTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleTop ||
+            if (behavior == TransformBehavior.ScaleTopCenter ||
                 behavior == TransformBehavior.ScaleTopRight ||
                 behavior == TransformBehavior.ScaleTopLeft)
                 return true;
@@ -1210,7 +1202,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private bool IsLeftTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleLeft ||
+            if (behavior == TransformBehavior.ScaleLeftCenter ||
                 behavior == TransformBehavior.ScaleTopLeft ||
                 behavior == TransformBehavior.ScaleBottomLeft)
                 return true;
@@ -1219,7 +1211,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
 
         private bool IsRightTransformBehavior(TransformBehavior behavior)
         {
-            if (behavior == TransformBehavior.ScaleRight ||
+            if (behavior == TransformBehavior.ScaleRightCenter ||
                 behavior == TransformBehavior.ScaleBottomRight ||
                 behavior == TransformBehavior.ScaleTopRight)
                 return true;
