@@ -1,14 +1,23 @@
+using System;
+using System.Configuration;
 using System.IO;
 using System.Windows;
+using EasiNote.UI.SlideBallManagement;
+using Sytazo.EasiNote.Business.Services;
 using Sytazo.EasiNote.Foundation;
 using Sytazo.EasiNote.Foundation.Services;
 using Sytazo.IO;
+using Sytazo.Paint;
+using Sytazo.Paint.Features.Elements.Images;
+using Sytazo.Paint.Framework;
+using Sytazo.Paint.Media;
 using Sytazo.Platform;
 
 namespace Sytazo.Start
 {
     /// <summary>
-    /// The program's start: the licence check first, then the main window with the board, then the plug-ins.
+    /// The program's start: the licence check first, then the main window with the board (opening the document
+    /// named by the first argument), the plug-ins, the slide panel and the pipe hub.
     /// </summary>
     public partial class App : Application
     {
@@ -21,9 +30,17 @@ namespace Sytazo.Start
             AuthorizationService.UpdateActivationState();
             AuthorizationService.VerifyAuthorization();
 
+            // The save infos of the engine's elements, so that slides save and load.
+            SaveInfoProvider.Load(typeof(Board).Assembly);
+            SaveInfoProvider.Load(typeof(SaveInfoProvider).Assembly);
+
             var window = new MainWindow();
             MainWindow = window;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
+            if (e.Args.Length > 0)
+            {
+                window.Document.Open(window.Board, e.Args[0]);
+            }
             window.Show();
 
             // The plug-ins: the modules beside the program, in dependency order, and the utilities.
@@ -33,11 +50,43 @@ namespace Sytazo.Start
             {
                 modules.InitializeModules();
             }
-            catch (System.InvalidOperationException exception)
+            catch (InvalidOperationException exception)
             {
                 Log.Error(exception);
             }
             ServiceManager.ToolContainerService.AddUtilities(modules.GetUtilities());
+
+            // The slide panel, under the name its code hides it by.
+            ServiceManager.ToolContainerService.RegisterPanel("SlideBallManager", new SlideBallManager());
+            ServiceManager.ToolContainerService.ShowPanel("SlideBallManager");
+
+            JoinPipe(window);
+        }
+
+        /// <summary>
+        /// The board joins the pipe hub set in App.config as a whiteboard, is the active one while the main window
+        /// is, and carries out what the hub routes to it on the current slide.
+        /// </summary>
+        private void JoinPipe(Window window)
+        {
+            void OnBoard(Action action) => Dispatcher.Invoke(action);
+            var pipe = new WhiteboardPipeClient(
+                path => OnBoard(() => ServiceManager.BoardService.AddElementSmartly(new Picture(path))),
+                path => OnBoard(() => ServiceManager.BoardService.AddElementSmartly(new Video(path))),
+                () => OnBoard(() => ServiceManager.BoardService.GoToPreviousSlideSmartly()),
+                () => OnBoard(() => ServiceManager.BoardService.GoToNextSlideSmartly()));
+            if (!pipe.Join(ConfigurationManager.AppSettings["PipeHost"], int.Parse(ConfigurationManager.AppSettings["PipePort"])))
+            {
+                Log.Info("No pipe hub at " + ConfigurationManager.AppSettings["PipeHost"] + ":" + ConfigurationManager.AppSettings["PipePort"]);
+                return;
+            }
+            window.Activated += (s, e) => pipe.Activate();
+            window.Deactivated += (s, e) => pipe.Deactivate();
+            Exit += (s, e) => pipe.Leave();
+            if (window.IsActive)
+            {
+                pipe.Activate();
+            }
         }
     }
 }
