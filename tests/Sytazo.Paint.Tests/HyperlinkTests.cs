@@ -95,7 +95,8 @@ namespace Sytazo.Paint.Tests
             var file = Assert.IsType<FileLink>(LegacyHyperlinkConverter.ConvertToLegacy(new Hyperlink("file:///C:/docs/a.txt")));
 
             Assert.Equal("https://example.org/a?b=1", http.Url);
-            Assert.Equal("C:/docs/a.txt", file.FilePath);
+            // The slash is dropped when '/' is the platform's alternative separator (Windows; Mono without MONO_IOMAP).
+            Assert.Equal(System.IO.Path.AltDirectorySeparatorChar == '/' ? "C:/docs/a.txt" : "/C:/docs/a.txt", file.FilePath);
         }
 
         [Fact]
