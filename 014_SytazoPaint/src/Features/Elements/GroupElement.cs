@@ -20,9 +20,9 @@ using Sytazo.Paint.Framework.Elements;
 using Sytazo.Paint.Framework.GeometryMath;
 using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Framework.SelectionBoxs;
+using Sytazo.Paint.Framework.Settings;
 using Sytazo.Storage;
 using Sytazo.Windows;
-using Sytazo.Windows.ComponentModel;
 using Sytazo.Windows.Controls;
 using Sytazo.Windows.Input;
 using Sytazo.Windows.Mathematics;
@@ -1155,7 +1155,7 @@ namespace Sytazo.Paint.Features.Elements
             //    而当继续向上搜索时会先发现碎片的第一个组合元素是 PathElement（即手绘线），然后才是 GroupElement。
             //    此时返回的命中结果是 PathElement
             var inner = CurrentSlide.HitElement(e.Position);
-            inner = this.FindDirectChild(inner);
+            inner = ElementGroupExtensions.FindDirectChild(this, inner);
 
             if (inner == null)
                 return;
@@ -1250,7 +1250,7 @@ namespace Sytazo.Paint.Features.Elements
             // 操作之前预先调用GetTransformMinimumSize，将之前引擎运算的最小尺寸保存下来
             // 这里主要是为了解决使用命中测试确定最小尺寸导致实际绘制和命中测试范围不符合的问题
             SetValue(TransformHelper.TransformMinimumSizeProperty, GetTransformMinimumSize());
-            _actualInternalElements.ForEach(e => ((e as ITransformSensitive)?.TransformStarted(args)));
+            _actualInternalElements.ForEach(e => (e as ITransformSensitive)?.TransformStarted(args));
             SelectionBoxGenerator?.HideSelectionBox(this);
             // 多个元素同时旋转的时候，子元素进入编辑模式需要退出编辑操作，退出编辑模式操作的不仅仅选中时只允许单选
             // 这是为了修复这种情况：操作一个编辑了文字的组合框的时候，由于编辑文字的组合框子元素总有一部分没有退出编辑模式。导致暴露出退出编辑模式

@@ -3,7 +3,6 @@ using Sytazo.Linq;
 using Sytazo.Paint.Features.Elements.Texts;
 using Sytazo.Paint.Features.SelectionBoxs;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Utilities;
 using System;
 using System.Linq;
 using System.Windows;
@@ -121,6 +120,18 @@ public class TextSelectionBox : GeneralSelectionBox, ISelectionTransformStyle, I
     }
 
     void ITransformSensitive.TransformCompleted(TransformRoutedEventArgs args)
+    {
+    }
+
+    void ISelectionTransformStyle.TransformStarted(TransformRoutedEventArgs args)
+    {
+    }
+
+    void ISelectionTransformStyle.TransformDelta(TransformRoutedEventArgs args)
+    {
+    }
+
+    void ISelectionTransformStyle.TransformCompleted(TransformRoutedEventArgs args)
     {
     }
 }

@@ -5,14 +5,9 @@ using Sytazo.Paint.Framework.Controls.Texts;
 using Sytazo.Paint.Framework.GeometryMath;
 using Sytazo.Paint.Framework.Input;
 using Sytazo.Paint.Framework.Elements;
-using Sytazo.Paint.Framework.Property;
-using Sytazo.Paint.Framework.Resources;
 using Sytazo.Windows.Controls;
-using Sytazo.Windows.Controls.Shape;
-using Sytazo.Windows.Documents.TextFormatting;
 using Sytazo.Windows.Input;
 using Sytazo.Windows.Mathematics;
-using Sytazo.Windows.Mathematics.Core.Geometries;
 using Sytazo.Windows.Mathematics.Geometries;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Layout;
@@ -27,9 +22,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Sytazo.Paint.Framework.Diagnostics;
-using Sytazo.Paint.Framework.Extensions;
-using Sytazo.Paint.Framework.Mathematics;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Storage;
 
@@ -590,7 +582,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                     {
                         var diffY = myOldRect.Height / 2d - bottomThickness / 2d;
                         var groupCenter = myOldRect.Center();
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetLocation = new Point(realCenter.X - Width / 2d, realCenter.Y - bottomThickness / 2d);
                     }
@@ -609,7 +601,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                         var groupCenter = myOldRect.Center();
                         // Rotation - 180 flips the vector, so the bottom edge stays fixed instead
                         // of the top.
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation - 180);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation - 180);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetLocation = new Point(realCenter.X - Width / 2d, realCenter.Y - bottomThickness / 2d);
                     }
@@ -670,7 +662,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
                     {
                         var diffY = myOldRect.Width / 2d - resetWidth / 2d;
                         var groupCenter = myOldRect.Center();
-                        var rotateVector = new Vector(0, -1).GetRotateVector(Rotation - 180);
+                        var rotateVector = GeometryCalculatorExtensions.GetRotateVector(new Vector(0, -1), Rotation - 180);
                         var realCenter = rotateVector * diffY + groupCenter;
                         resetX = realCenter.X - resetWidth / 2d;
                         resetY = realCenter.Y - Height / 2d;

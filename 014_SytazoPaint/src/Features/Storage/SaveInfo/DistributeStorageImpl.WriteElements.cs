@@ -4,15 +4,9 @@ using System.Windows;
 using System.Windows.Threading;
 using Sytazo.Diagnostics;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Extensions;
-using Sytazo.Paint.Features.Documents.DocumentStorage;
 using Sytazo.Paint.Features.Elements;
 using Sytazo.Paint.Features.Elements.Geometry3D;
 using Sytazo.Paint.Features.Elements.Images;
-using Sytazo.Paint.Features.Elements.Media;
-using Sytazo.Paint.Features.Elements.Shape;
-using Sytazo.Paint.Features.Elements.Text;
-using Sytazo.Paint.Features.ShapesFactory;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Windows.TextEditorPlus.Storage;
@@ -20,6 +14,8 @@ using Sytazo.Windows.TextEditorPlus.Storage;
 #pragma warning disable CS1587 // XML comment is not placed on a valid language element
 namespace Sytazo.Paint.Features.Storage.SaveInfo
 {
+    using Standard = Sytazo.Storage.Standard;
+
     /// <summary>
     /// Geometry3DElement 表面 相关存储信息
     /// </summary>

@@ -1,13 +1,13 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
-using Sytazo.Paint.Features.Documents.DocumentStorage;
-using Sytazo.Paint.Features.Elements.Media;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 
 namespace Sytazo.Paint.Features.Storage.SaveInfo
 {
+    using Standard = Sytazo.Storage.Standard;
+
     #region 音视频相关
 
     /// <summary>
