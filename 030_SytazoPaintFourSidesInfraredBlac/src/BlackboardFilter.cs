@@ -29,6 +29,11 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK
         public Mode ActiveMode => ActiveModeController.ActiveMode;
 
         /// <summary>
+        /// This filter only watches input and never activates a mode of its own.
+        /// </summary>
+        protected override Mode GetTargetMode() => null;
+
+        /// <summary>
         /// Only IDs below 256 count as main-screen input; blackboard touch IDs are shifted up by
         /// MCUConnector.TouchPointIDOffset and so never set the flag.
         /// </summary>

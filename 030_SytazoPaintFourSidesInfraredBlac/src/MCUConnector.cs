@@ -1,5 +1,5 @@
 using Sytazo.Mcu;
-using Sytazo.Windows.Native.Win32;
+using Sytazo.Windows.Native;
 using Microsoft.Win32.SafeHandles;
 using System;
 using System.Collections.Generic;
