@@ -1,4 +1,5 @@
 using Sytazo.Paint.Framework;
+using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks;
 using Sytazo.Paint.Inks.FourSidesInfraredBlackboard;
 using Sytazo.Paint.Settings;
