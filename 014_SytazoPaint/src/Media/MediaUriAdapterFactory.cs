@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Sytazo.Paint.Features.Elements;
 
 namespace Sytazo.Paint.Media;
 
-using Features.Elements;
 
 /// <summary>
 /// Uri适配器工厂，供Paint主程序初始化

@@ -2,7 +2,6 @@ using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.SelectionBoxs;
-using Sytazo.Paint.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -194,7 +193,7 @@ public class SingleSelectionBoxGenerator : ISelectionBoxGenerator
             RaiseSelectionChanged(selectOperator, selectOperator.Box, EmptyList);
             // Cleared before removal so the box no longer refers to an operator that has left the
             // layer.
-            selectOperator.Box.ClearValue(OwnerOperatorProperty);
+            ((DependencyObject)selectOperator.Box).ClearValue(OwnerOperatorProperty);
 
             if (selectOperator is Visual visual)
             {
