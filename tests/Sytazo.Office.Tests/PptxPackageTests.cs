@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using Sytazo.EasiNote.Office.PowerPointAnalyser;
@@ -95,6 +96,38 @@ namespace Sytazo.Office.Tests
             Assert.Equal(new Dictionary<int, string> { { 1, "rId2" } }, OpenXmlAnalysis.ReadSlidePictures(slide));
             Assert.Equal(new Dictionary<int, string> { { 1, "1*rId3*rId4*Clip" }, { 2, "0*rId5*rId4*Sound 1" } },
                 OpenXmlAnalysis.ReadSlideMedias(slide));
+        }
+
+        [Fact]
+        public void TheDeckImportTakesEachEmbeddedMediaFromItsLinkUnderItsShapeName()
+        {
+            string work = Path.Combine(Path.GetTempPath(), "SytazoOfficeTests", Guid.NewGuid().ToString("N"));
+            string deck = BuildDeck(Path.Combine(work, "in"),
+                Entry("ppt/slides/slide1.xml", SlideXml),
+                Entry("ppt/slides/_rels/slide1.xml.rels", RelsXml),
+                Entry("ppt/media/my clip.mp4", "video"),
+                Entry("ppt/media/image2.png", "poster"),
+                Entry("ppt/media/media2.wav", "sound"));
+            string temp = Path.Combine(work, "temp");
+            Assert.True(ZipFileHelper.IsUnpackPptSuccess(deck, temp));
+
+            // The folders the import sets after unpacking (UnZipAndInitPath reads the program's temp folder, which
+            // needs WPF), then the media shapes of slide 1 in their order.
+            var analyser = new PowerPointAnalyser();
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            string root = string.Format("{0}\\deck\\ppt", temp);
+            typeof(PowerPointAnalyser).GetField("_mediaPath", flags).SetValue(analyser, root + "\\media");
+            typeof(PowerPointAnalyser).GetField("_slidesPath", flags).SetValue(analyser, root + "\\slides");
+            typeof(PowerPointAnalyser).GetField("_slideRelsPath", flags).SetValue(analyser, root + "\\slides\\_rels");
+            typeof(PowerPointAnalyser).GetField("_mediaOriginalNameCache", flags).SetValue(analyser, new Dictionary<string, string>());
+            MethodInfo media = typeof(PowerPointAnalyser).GetMethod("GetEmbeddedMediaFullPath", flags);
+
+            string clip = (string)media.Invoke(analyser, new object[] { 1 });
+            Assert.Equal("Clip.mp4", Path.GetFileName(clip));
+            Assert.Equal("video", File.ReadAllText(clip));
+            string sound = (string)media.Invoke(analyser, new object[] { 1 });
+            Assert.Equal("Sound 1.wav", Path.GetFileName(sound));
+            Assert.Equal("sound", File.ReadAllText(sound));
         }
 
         [Fact]

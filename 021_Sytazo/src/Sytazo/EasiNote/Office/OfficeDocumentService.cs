@@ -12,7 +12,6 @@ using Sytazo.Office.OfficeShow;
 using Sytazo.Office.OfficeShow.Mode;
 using Sytazo.Office.Util;
 using Sytazo.Windows;
-using Sytazo.Windows.Extensions;
 using Sytazo.Windows.Threading;
 using Sytazo.EasiNote.Controls;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -16,13 +17,11 @@ using Sytazo.Office.Interfaces;
 using Sytazo.Office.OfficeShow.Mode;
 using Sytazo.Office.Util;
 using Sytazo.Paint;
-using Sytazo.Paint.Extensions;
-using Sytazo.Paint.Histories;
-using Sytazo.Paint.Medias;
-using Sytazo.Paint.Texts;
+using Sytazo.Paint.Framework.Operations;
+using Media = Sytazo.Paint.Media.Video;
+using RichTextEditor = Sytazo.Paint.Features.Elements.Texts.TextElement;
 using Sytazo.Windows;
 using Sytazo.Windows.Controls;
-using Sytazo.Windows.Histories;
 using Sytazo.Windows.Media;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.VisualBasic.Devices;
@@ -32,9 +31,9 @@ using DataFormats = System.Windows.DataFormats;
 using File = System.IO.File;
 using Image = System.Windows.Controls.Image;
 using Keyboard = System.Windows.Input.Keyboard;
-using Slide = Sytazo.Paint.Slide;
+using Slide = Sytazo.Paint.Framework.Slide;
 using Shape = Microsoft.Office.Interop.PowerPoint.Shape;
-using Picture = Sytazo.Paint.Images.Picture;
+using Picture = Sytazo.Paint.Features.Elements.Images.Picture;
 using Brush = System.Windows.Media.Brush;
 using Point = System.Windows.Point;
 using Thread = System.Threading.Thread;
@@ -47,6 +46,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
     /// Imports a deck into new board slides through PowerPoint interop and the clipboard; embedded
     /// media are taken from the unzipped package.
     /// </summary>
+    [Export(typeof(IOfficeOperate))]
     public class PowerPointAnalyser : IOfficeOperate
     {
         /// <summary>
@@ -198,7 +198,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
 
                           var background = _powerPointInfo.GetSlideBackground(currentPage);
                           if (background != null)
-                              slide.Background = background;
+                              slide.BackgroundInfo = new Sytazo.Paint.Framework.MediaBrushInfo(background);
                       })
                   );
                 var boardSlide = ServiceManager.BoardService.CurrentSlide;
@@ -355,9 +355,9 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
               
                path = ImageOptimization.Optimization(path, ServiceManager.AppPathService.TempFolder);
                Picture picture = new Picture(path) { VerticalAlignment = VerticalAlignment.Top, HorizontalAlignment = HorizontalAlignment.Left };
-               picture.SetLayout(new Rect(propertys.Thickness.Left, propertys.Thickness.Top, propertys.Width, propertys.Height));
+               picture.Bounds = new Rect(propertys.Thickness.Left, propertys.Thickness.Top, propertys.Width, propertys.Height);
                slide.Add(picture);
-               ServiceManager.BoardService.UndoRedo.Insert(new AddElementsOperation(slide, picture, true));
+               ServiceManager.BoardService.UndoRedo.Insert(new AddElementsOperation(slide, picture));
            });
         }
 
@@ -385,7 +385,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                                   ImageOptimization.Optimization(bmp.AsResourceFilePath(),
                                                                  ServiceManager.AppPathService.TempFolder);
                               Picture picture = new Picture(file);
-                              picture.SetLayout(new Rect(propertys.Thickness.Left, propertys.Thickness.Top, propertys.Width, propertys.Height));
+                              picture.Bounds = new Rect(propertys.Thickness.Left, propertys.Thickness.Top, propertys.Width, propertys.Height);
                               slide.Add(picture);
                           }
                           );
@@ -396,11 +396,11 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                             // Tables are read from the clipboard's "PNG" format; a missing format
                             // throws and is rethrown below.
                             MemoryStream ms = (MemoryStream)System.Windows.Clipboard.GetData("PNG");
-                            var temp = ms.ToImageFile(Sytazo.Windows.Media.ImageFormat.Png);
+                            var temp = System.Windows.Media.Imaging.BitmapFrame.Create(ms).AsResourceFilePath();
                             //图表需要优化
                             var file = ImageOptimization.Optimization(temp, ServiceManager.AppPathService.TempFolder);
                             Picture picture = new Picture(file);
-                            picture.SetLayout(new Rect(propertys.Thickness.Left, propertys.Thickness.Top, propertys.Width, propertys.Height));
+                            picture.Bounds = new Rect(propertys.Thickness.Left, propertys.Thickness.Top, propertys.Width, propertys.Height);
                             slide.Add(picture);
                         });
                         
@@ -421,10 +421,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                                 // Width is fixed to the shape width so the text wraps as it did on
                                 // the slide.
                                 RichTextEditor editor = new RichTextEditor() { Width = propertys.Width };
-                                editor.Transform(new TransformDelta()
-                                {
-                                    Translation = new Vector(propertys.Thickness.Left, propertys.Thickness.Top)
-                                });
+                                editor.Location = new Point(propertys.Thickness.Left, propertys.Thickness.Top);
                                 RtfFormat.LoadFromRtf(editor, rtf);
                                 this.FormatRichTextElementContent(editor);
                                 slide.Add(editor);
@@ -483,11 +480,11 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                 _mediaUrlInfos = OpenXmlAnalysis.ReadSlideRels(slideRelXmlPath, "/media/");
             }
 
-            // Entries are '*'-separated. Field 2 is the key into the rels map and field 3 is the
-            // target file name. A missing key throws.
+            // Entries are '*'-separated. Field 1, the media link, is the key into the rels map (field
+            // 2 is the poster picture) and field 3 is the target file name. A missing key throws.
             var smallPicInfos = _mediaRelationInfos[_mediaIndex].Split('*');
             smallPicInfos[0].Equals("0");
-            var type = smallPicInfos[2];
+            var type = smallPicInfos[1];
             var url = _mediaUrlInfos[type];
             var temp = Path.GetFileName(url);
             var suffix = Path.GetExtension(temp);
@@ -547,10 +544,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
             try
             {
                 //新建一个Media对象
-                var media = new Media(localMediaPathWithOriginalName)
-                {
-                    DesiredVideoHeight = propertys.Height
-                };
+                var media = new Media(localMediaPathWithOriginalName);
 
                 media.Failed += (s, e) =>
                 {
@@ -570,11 +564,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                 var scaleX = propertys.Width  / media.Width;
                 var scaleY = propertys.Height / media.Height;
                 var scale = Math.Min(scaleX, scaleY);
-                var transformDeltaR = new TransformDelta { Scale = new Vector(scale, scale) };
-                // Translation is passed divided by the scale. For example, left 100 at scale 0.5
-                // is passed as 200.
-                transformDeltaR.Translation = new Vector(point.X / scale, point.Y / scale);
-                media.Transform(transformDeltaR);
+                media.Bounds = new Rect(point, new Size(media.Width * scale, media.Height * scale));
                 slide.Add(media);
             }
             catch (Exception)

@@ -1,5 +1,6 @@
 using System;
-using Sytazo.Paint.Texts;
+using Sytazo.Windows.TextEditorPlus.Utils;
+using RichTextEditor = Sytazo.Paint.Features.Elements.Texts.TextElement;
 
 namespace Sytazo.EasiNote.Office.PowerPointAnalyser
 {
@@ -21,7 +22,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                 rtf =
                     rtf.Substring(0,
                         rtf.LastIndexOf("}", StringComparison.Ordinal) + 1);
-            richTextBox.RichText = rtf;
+            richTextBox.TextEditor.SetRichText(rtf.ToFlowDocument().ToRichTextInfo());
         }
     }
 }
