@@ -352,7 +352,7 @@ namespace Sytazo.EasiNote.FunctionDraw
                 };
                 RootCanvas.Children.Add(path);
             }
-            // This replaces the null placeholder that AddGraph and SetObjectData insert.
+            // This replaces the null placeholder that AddGraph and SetSaveInfo insert.
             _dictionary[inputExpress] = paths;
         }
         private void InitColors()
@@ -561,7 +561,7 @@ namespace Sytazo.EasiNote.FunctionDraw
             var info = new MathCoordinateSaveInfo();
 
             // The absolute origin, CenterPoint plus this control's location, is saved.
-            // SetObjectData subtracts CenterPoint again, so centre (300,300) with translation
+            // SetSaveInfo subtracts CenterPoint again, so centre (300,300) with location
             // (40,-10) saves (340,290) and restores (40,-10).
             info.RenderTransformX = CenterPoint.X + Location.X;
             info.RenderTransformY = CenterPoint.Y + Location.Y;
