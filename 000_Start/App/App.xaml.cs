@@ -3,6 +3,7 @@ using System.Configuration;
 using System.IO;
 using System.Windows;
 using EasiNote.UI.SlideBallManagement;
+using Sytazo.DordaVan.Controls;
 using Sytazo.EasiNote.Business.Services;
 using Sytazo.EasiNote.Foundation;
 using Sytazo.EasiNote.Foundation.Services;
@@ -11,19 +12,24 @@ using Sytazo.Paint;
 using Sytazo.Paint.Features.Elements.Images;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Media;
+using Sytazo.Paint.Table;
 using Sytazo.Platform;
+using Sytazo.Storage;
 
 namespace Sytazo.Start
 {
     /// <summary>
     /// The program's start: the licence check first, then the main window with the board (opening the document
-    /// named by the first argument), the plug-ins, the slide panel and the pipe hub.
+    /// named by the first argument, and the blackboard input), the plug-ins, the slide panel and the pipe hub.
     /// </summary>
     public partial class App : Application
     {
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+
+            // The program's messages (Sytazo.Windows' dialog service, which Foundation's dialogs go through).
+            Sytazo.Windows.Notifications.DialogService.Current = new EasiDialogProvider();
 
             // The licence: an unactivated program offers activation (ActivationWindow) and then runs unactivated.
             AuthorizationService.CurrentClient = new DefaultAuthorizationClient();
@@ -33,14 +39,22 @@ namespace Sytazo.Start
             // The save infos of the engine's elements, so that slides save and load.
             SaveInfoProvider.Load(typeof(Board).Assembly);
             SaveInfoProvider.Load(typeof(SaveInfoProvider).Assembly);
+            SaveInfoProvider.Load(typeof(TableElement).Assembly);
 
             var window = new MainWindow();
             MainWindow = window;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
+
+            // The tables copy cells to a file of save infos in the temp folder and paste them back, parsed with the
+            // document's save infos.
+            TableService.SaveInfoParser = new XmlCompoundDocumentSaveInfoParser(window.Document.SaveInfoManager);
+            TableService.TempFolder = ServiceManager.AppPathService.TempFolder;
+
             if (e.Args.Length > 0)
             {
                 window.Document.Open(window.Board, e.Args[0]);
             }
+            window.StartBlackboard();
             window.Show();
 
             // The plug-ins: the modules beside the program, in dependency order, and the utilities.

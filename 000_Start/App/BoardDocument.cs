@@ -2,8 +2,10 @@ using System.IO;
 using System.Linq;
 using Sytazo.Paint;
 using Sytazo.Paint.Framework;
+using Sytazo.Paint.Table;
 using Sytazo.Storage;
 using Sytazo.Storage.Encryption;
+using Sytazo.Windows.TextEditorPlus.Storage;
 
 namespace Sytazo.Start
 {
@@ -20,13 +22,20 @@ namespace Sytazo.Start
 
         public BoardDocument()
         {
-            var manager = new SaveInfoManager();
-            manager.Load(typeof(Board).Assembly, typeof(DocumentStorageModel).Assembly);
+            var manager = SaveInfoManager = new SaveInfoManager();
+            manager.Load(typeof(Board).Assembly, typeof(RichTextSaveInfo).Assembly, typeof(DocumentStorageModel).Assembly,
+                typeof(TableElement).Assembly);
             var parsers = new SaveInfoParserManager();
             parsers.AddCurrentParser(Format, Version, new XmlCompoundDocumentSaveInfoParser(manager));
             _storage = new CompoundDocumentStorage<DocumentStorageModel, string>(parsers, new DocumentFileAdapter(),
                 new CompoundDocumentReferenceManager(), null, new FileContentParserManager(), null);
         }
+
+        /// <summary>
+        /// The save infos of the board's elements (015, the text of 011, 014 and the tables of 008), which the
+        /// document's parser reads and writes.
+        /// </summary>
+        public SaveInfoManager SaveInfoManager { get; }
 
         /// <summary>
         /// The file the board was opened from or last saved to; null for a new board.

@@ -1,9 +1,11 @@
+using System;
 using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
 using Sytazo.EasiNote.Foundation.Services;
 using Sytazo.EasiNote.Utils;
 using Sytazo.Paint;
+using Sytazo.Paint.FourSidesInfraredBlackboardSDK;
 using Sytazo.Paint.Framework;
 
 namespace Sytazo.Start
@@ -33,6 +35,39 @@ namespace Sytazo.Start
         public Board Board { get; }
 
         public BoardDocument Document { get; } = new BoardDocument();
+
+        private FourSidesInfraredBlackboardInputDataSource _blackboardSource;
+
+        private MCUConnector _connector;
+
+        /// <summary>
+        /// The four-sides infrared blackboard's panels write on the board, when its controller is present. Called
+        /// once any document is open: the input source reads the slide size once.
+        /// </summary>
+        public void StartBlackboard()
+        {
+            var blackboard = new Blackboard(Board);
+            var filter = new BlackboardFilter(blackboard);
+            Board.AddFilter(filter);
+            var source = _blackboardSource = new FourSidesInfraredBlackboardInputDataSource(blackboard, filter);
+            Board.Controller.AddDataSource(source);
+            source.Start();
+            _connector = new MCUConnector();
+            _connector.Touch += (s, e) => source.OnTouch(e);
+            if (!_connector.Start(MCUVersion.V2))
+            {
+                _connector.Start(MCUVersion.V1);
+            }
+        }
+
+        /// <summary>
+        /// Releases the blackboard contacts still held down.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            _blackboardSource?.Stop();
+            base.OnClosed(e);
+        }
 
         /// <summary>
         /// Saves the board to its document, or to a file chosen here when it has none yet.
