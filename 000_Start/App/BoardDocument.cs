@@ -24,7 +24,7 @@ namespace Sytazo.Start
         {
             var manager = SaveInfoManager = new SaveInfoManager();
             manager.Load(typeof(Board).Assembly, typeof(RichTextSaveInfo).Assembly, typeof(DocumentStorageModel).Assembly,
-                typeof(TableElement).Assembly);
+                typeof(TableElement).Assembly, typeof(Sytazo.EasiNote.FunctionDraw.MathCoordinateSaveInfo).Assembly);
             var parsers = new SaveInfoParserManager();
             parsers.AddCurrentParser(Format, Version, new XmlCompoundDocumentSaveInfoParser(manager));
             _storage = new CompoundDocumentStorage<DocumentStorageModel, string>(parsers, new DocumentFileAdapter(),

@@ -22,7 +22,8 @@ namespace Sytazo.Start
 
             // Created here, so that this assembly is on the call stack when the board collects its initializers.
             Board = new Board();
-            Host.Children.Insert(0, Board);
+            // Two adorner layers of the board's own: 027's coordinate system puts its handles two layers above its nearest.
+            Host.Children.Insert(0, new System.Windows.Documents.AdornerDecorator { Child = new System.Windows.Documents.AdornerDecorator { Child = Board } });
             ServiceManager.Initialize(Board);
             ServiceManager.ToolContainerService.PanelHost = PanelHost;
             ServiceManager.ToolContainerService.UtilitiesHost = UtilitiesHost;

@@ -27,6 +27,7 @@ namespace Sytazo.Examples
                 ["table"] = ("table <table.xml>: a saved table's grid: row heights, column widths, merged, covered and remarked cells (008)", TableExample.Run),
                 ["foundation"] = ("foundation modules <folder> | foundation plot <expression of X> <from> <to> <step>: the plug-in modules of a folder in the order the program initializes them, and the plotting keyboard's function of X (000_Start/Foundation)", FoundationExample.Run),
                 ["infrared"] = ("infrared <report file>: touch and button events of the four-sides infrared blackboard's 64-byte reports (hex, one a line), played through the device stand-in when no device is present (030)", InfraredBlackboardExample.Run),
+                ["funcdraw"] = ("funcdraw <expression of X> [min max interval]: checks a C# expression of X as the math keyboard's OK does and samples it as the coordinate system plots it (y in [-10, 10]; \"-\" is a break) (027)", FunctionDrawExample.Run),
                 ["log"] = ("log <folder> <debug|info|warn|error> <message>: configure file logging in a folder, write one entry, list the log files (009)", LogExample.Run),
                 ["pipe"] = ("pipe <picture file> [port]: start the pipe hub, connect a whiteboard and a companion, route an InsertPicture (013, 016, 025)", PipeExample.Run),
             };
