@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Sytazo.DordaVan.Controls;
+using Sytazo.Paint.Framework;
 using Sytazo.Windows;
 using Sytazo.Windows.Controls;
 using CW = Sytazo.Windows.Native.Win32.User32;
@@ -657,8 +658,9 @@ public static class PopupHelper
     private static void OnPopupPlacementTargetChanged(DependencyObject d,
         DependencyPropertyChangedEventArgs e)
     {
-        // Targets follow their window's move and resize. Without a window yet, they wait for one
-        // Loaded.
+        // Element targets follow their own BoundsChanged and SizeChanged and skip window tracking.
+        // Other targets follow their window's move and resize. Without a window yet, they wait for
+        // one Loaded.
         var pop = d as Popup;
         if (e.OldValue is DependencyObject oldElement)
         {
@@ -671,6 +673,15 @@ public static class PopupHelper
         FrameworkElement? frameworkElement = null;
         if (newElement != null)
         {
+            if (newElement is Element element)
+            {
+                element.BoundsChanged -= OnPopupPlacementTargetBoundsChanged;
+                element.BoundsChanged += OnPopupPlacementTargetBoundsChanged;
+                element.SizeChanged -= OnPopupPlacementTargetSizeChanged;
+                element.SizeChanged += OnPopupPlacementTargetSizeChanged;
+                return;
+            }
+
             var window = Window.GetWindow(newElement);
             if (window != null)
             {
@@ -701,6 +712,16 @@ public static class PopupHelper
         }
 
         void OnWindowSizeChanged(object sender, SizeChangedEventArgs args)
+        {
+            UpdatePopupPosition(pop);
+        }
+
+        void OnPopupPlacementTargetSizeChanged(object sender, SizeChangedEventArgs args)
+        {
+            UpdatePopupPosition(pop);
+        }
+
+        void OnPopupPlacementTargetBoundsChanged(object? sender, ValueChangedRoutedEventArgs<Rect> e)
         {
             UpdatePopupPosition(pop);
         }
