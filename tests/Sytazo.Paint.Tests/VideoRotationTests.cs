@@ -8,7 +8,7 @@ namespace Sytazo.Paint.Media.Tests;
 
 public class VideoRotationTests
 {
-    private static byte[] BigEndian(int value) => BitConverter.GetBytes(value).Reverse().ToArray();
+    private static byte[] BigEndian(int value) => Enumerable.Reverse(BitConverter.GetBytes(value)).ToArray();
 
     private static byte[] Box(string type, params byte[][] content)
     {
