@@ -5,9 +5,6 @@ using System.Threading.Tasks;
 using Sytazo.Composition;
 using Xunit;
 
-// Mono 6.8 crashes (SIGSEGV in native code) now and then when these test classes run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Sytazo.Core.Tests
 {
     public interface IDetectedService
