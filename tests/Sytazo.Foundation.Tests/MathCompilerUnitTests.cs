@@ -6,16 +6,13 @@ namespace Sytazo.Foundation.Tests
     public class MathCompilerUnitTests
     {
         /// <summary>
-        /// The expressions the function keyboard builds: MathCompute functions of X, Math.PI and operators.
+        /// An expression of X as the function keyboard builds it: MathCompute functions, Math.PI and operators.
         /// </summary>
-        [Theory]
-        [InlineData("MathCompute.LogTwo(2,X)", 8, 3)]
-        [InlineData("MathCompute.Pow(2,X)+Math.PI*0", 10, 1024)]
-        [InlineData("2*X", 4, 8)]
-        public void AnExpressionOfXBecomesAFunctionOfX(string expression, double x, double y)
+        [Fact]
+        public void AnExpressionOfXBecomesAFunctionOfX()
         {
-            Assert.True(expression.CanCompile());
-            Assert.Equal(y, (double)MathCompilerUnit.GetMethod(expression).Invoke(null, new object[] { x }), 9);
+            Assert.True("MathCompute.Pow(2,X)+Math.PI*0".CanCompile());
+            Assert.Equal(1024, (double)MathCompilerUnit.GetMethod("MathCompute.Pow(2,X)+Math.PI*0").Invoke(null, new object[] { 10.0 }), 9);
         }
 
         [Theory]

@@ -28,18 +28,12 @@ namespace Sytazo.EasiNote.Foundation.Models
 
     public class SelectorFrameBarItemClickArgs : EventArgs
     {
-        public SelectorFrameBarItemClickArgs(IList<Element> selectedElements, bool isChecked)
+        public SelectorFrameBarItemClickArgs(IList<Element> selectedElements)
         {
             SelectedElements = selectedElements;
-            IsChecked = isChecked;
         }
 
         public IList<Element> SelectedElements { get; }
-
-        /// <summary>
-        /// Whether a <see cref="SelectorFrameBarItem.CanCheck"/> button is pressed after the click.
-        /// </summary>
-        public bool IsChecked { get; }
     }
 
     public static class SelectedElementsExtensions

@@ -65,7 +65,7 @@ namespace Sytazo.EasiNote.Foundation
         /// </summary>
         /// <exception cref="InvalidOperationException">A module depends on a module that is not there, or modules
         /// depend on each other in a cycle.</exception>
-        public IList<Lazy<IModule, IModuleExport>> GetModules()
+        private IList<Lazy<IModule, IModuleExport>> GetModules()
         {
             var modules = _container.GetExports<IModule, IModuleExport>().ToList();
             var byName = new Dictionary<string, Lazy<IModule, IModuleExport>>();
@@ -106,17 +106,15 @@ namespace Sytazo.EasiNote.Foundation
         }
 
         /// <summary>
-        /// Creates and initializes every module, in dependency order; returns them in that order.
+        /// Creates and initializes every module, in dependency order.
         /// </summary>
-        public IList<IModule> InitializeModules()
+        /// <exception cref="InvalidOperationException">As <see cref="GetModules"/>; then no module is initialized.</exception>
+        public void InitializeModules()
         {
-            var initialized = new List<IModule>();
             foreach (var module in GetModules())
             {
                 module.Value.Initialize();
-                initialized.Add(module.Value);
             }
-            return initialized;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 namespace Sytazo.EasiNote.Foundation.Services
 {
@@ -9,23 +8,8 @@ namespace Sytazo.EasiNote.Foundation.Services
     public class AppConfigService
     {
         /// <summary>
-        /// The language of the program's texts (a culture name); setting another one switches
-        /// <see cref="Sytazo.Windows.Lang.Current"/> and raises <see cref="LanguageChanged"/>.
+        /// Raised with the culture name when the language of the program's texts changes.
         /// </summary>
-        public string Language
-        {
-            get => Sytazo.Windows.Lang.Current.Name;
-            set
-            {
-                if (value == Language)
-                {
-                    return;
-                }
-                Sytazo.Windows.Lang.Current = CultureInfo.GetCultureInfo(value);
-                LanguageChanged?.Invoke(value);
-            }
-        }
-
         public event Action<string> LanguageChanged;
     }
 }

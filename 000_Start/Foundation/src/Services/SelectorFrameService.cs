@@ -58,7 +58,7 @@ namespace Sytazo.EasiNote.Foundation.Services
         {
             var content = item.Icon is ImageSource image ? new Image { Source = image, Width = 32, Height = 32 } : item.Icon;
             ButtonBase button = item.CanCheck ? new ToggleButton { Content = content } : new Button { Content = content };
-            button.Click += (s, e) => item.Click?.Invoke(new SelectorFrameBarItemClickArgs(selected, (button as ToggleButton)?.IsChecked == true));
+            button.Click += (s, e) => item.Click?.Invoke(new SelectorFrameBarItemClickArgs(selected));
             return button;
         }
     }

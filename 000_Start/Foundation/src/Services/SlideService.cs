@@ -12,7 +12,7 @@ namespace Sytazo.EasiNote.Foundation.Services
     /// </summary>
     public class SlideService
     {
-        public static readonly SlideGroup DefaultGroup = new SlideGroup("Default", "Default");
+        private static readonly SlideGroup DefaultGroup = new SlideGroup("Default", "Default");
 
         private readonly SlideCollection _slides;
 

@@ -119,7 +119,7 @@ namespace Sytazo.EasiNote.Foundation.Services
         {
             foreach (var utility in utilities)
             {
-                var button = new Button { Content = Lang.Get(utility.Metadata.UtilitiesClass.Name), Tag = utility.Metadata.Type };
+                var button = new Button { Content = Lang.Get(utility.Metadata.UtilitiesClass.Name) };
                 button.Click += (s, e) => utility.Value.StartUp();
                 UtilitiesHost.Children.Add(button);
             }
