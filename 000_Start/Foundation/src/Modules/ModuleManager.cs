@@ -65,7 +65,7 @@ namespace Sytazo.EasiNote.Foundation
         /// </summary>
         /// <exception cref="InvalidOperationException">A module depends on a module that is not there, or modules
         /// depend on each other in a cycle.</exception>
-        private IList<Lazy<IModule, IModuleExport>> GetModules()
+        public IList<Lazy<IModule, IModuleExport>> GetModules()
         {
             var modules = _container.GetExports<IModule, IModuleExport>().ToList();
             var byName = new Dictionary<string, Lazy<IModule, IModuleExport>>();
