@@ -3,7 +3,7 @@ using System;
 namespace Sytazo
 {
     /// <summary>
-    /// 值改变事件的参数：旧值与新值。
+    /// Plain old and new value pair for ordinary events.
     /// </summary>
     public class ValueChangeEventArgs<T> : EventArgs
     {
@@ -13,9 +13,9 @@ namespace Sytazo
             NewValue = newValue;
         }
 
-        public T OldValue { get; }
+        public T OldValue { get; private set; }
 
-        public T NewValue { get; }
+        public T NewValue { get; private set; }
     }
 
     /// <summary>
