@@ -5,7 +5,5 @@ namespace Sytazo.IO;
 /// </summary>
 public static class LogService
 {
-    public static void WriteError(Exception exception) => Log.Error(exception);
-
     public static void WriteError(string message, Exception exception) => Log.Error(message, exception);
 }

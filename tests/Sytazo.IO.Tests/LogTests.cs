@@ -35,7 +35,7 @@ namespace Sytazo.IO.Tests
             Log.Info("info-line");
             Log.Warn("warn-line");
             Log.Error("error-line", new InvalidOperationException("boom"));
-            LogService.WriteError(new ArgumentException("bad"));
+            LogService.WriteError("legacy-line", new ArgumentException("bad"));
             await this.disposer.NotifyAndWaitLoggerDisposedAsync();
 
             var info = Read(folder, LoggerConfiguration.LastInfoLoggerFileName);
@@ -43,7 +43,7 @@ namespace Sytazo.IO.Tests
             Assert.Matches(@"^\[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d,\d{3}\]\[Info\]\[.*:\d+\] info-line\r\n$", info);
             Assert.Contains("[Warn]", message);
             Assert.Contains("error-line System.InvalidOperationException: boom", message);
-            Assert.Contains("System.ArgumentException: bad", message);
+            Assert.Contains("legacy-line System.ArgumentException: bad", message);
             Assert.DoesNotContain("info-line", message);
             Assert.DoesNotContain("debug-line", info + message);
             Assert.Equal("", Read(folder, LoggerConfiguration.AllFatalLoggerFileName));

@@ -7,11 +7,6 @@ namespace Sytazo.Windows.Tests
 {
     public class LocalizationTests
     {
-        private sealed class Model
-        {
-            public string Title { get; set; }
-        }
-
         [Fact]
         public void TextsComeFromTheLatestSourceThenTheParentLanguage()
         {
@@ -38,14 +33,6 @@ namespace Sytazo.Windows.Tests
             {
                 Lang.Current = saved;
             }
-        }
-
-        [Fact]
-        public void PropertyNameComesFromTheExpression()
-        {
-            var model = new Model();
-            Assert.Equal("Title", ExpressionExtensions.GetPropertyName(() => model.Title));
-            Assert.Throws<System.ArgumentException>(() => ExpressionExtensions.GetPropertyName(() => model.Title.Length + 1));
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sytazo.Windows.TextEditorPlus.Document;
@@ -117,15 +116,6 @@ namespace Sytazo.Windows.TextEditorPlus.Tests
             Assert.Equal(2, last.ParagraphNumber);
             Assert.Equal(3, last.StartOffset);
             Assert.Same(last, tree.GetParagraphNodeByNumber(2));
-        }
-
-        [Fact]
-        public void GetParagraphNodeByNumber_OutsideTheTreeThrows()
-        {
-            var tree = BuildTree();
-
-            Assert.Throws<ArgumentOutOfRangeException>(() => tree.GetParagraphNodeByNumber(0));
-            Assert.Throws<ArgumentOutOfRangeException>(() => tree.GetParagraphNodeByNumber(4));
         }
     }
 }

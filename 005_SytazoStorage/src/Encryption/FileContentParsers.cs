@@ -106,7 +106,7 @@ public class AesFileContentParser : IFileContentParser
 
     public AesFileContentParser(string password)
     {
-        _password = password ?? throw new ArgumentNullException(nameof(password));
+        _password = password;
     }
 
     public string Name => "Aes";

@@ -12,12 +12,6 @@ namespace Sytazo.Windows.Behaviors
     /// </summary>
     public class DragDropWindow : Window, IDisposable
     {
-        private const int GwlExStyle = -20;
-
-        private const int WsExTransparent = 0x20;
-
-        private const int WsExLayered = 0x80000;
-
         /// <param name="content">What the window shows.</param>
         /// <param name="isHitTestVisible">False lets the pointer, and so the drop, pass through the window to what
         /// lies under it.</param>
@@ -37,7 +31,8 @@ namespace Sytazo.Windows.Behaviors
                 SourceInitialized += (sender, args) =>
                 {
                     IntPtr handle = new WindowInteropHelper(this).Handle;
-                    Native.Win32.SetWindowLong(handle, GwlExStyle, Native.Win32.GetWindowLong(handle, GwlExStyle) | WsExLayered | WsExTransparent);
+                    Native.Win32.SetWindowLong(handle, Native.Win32.GWL_EXSTYLE,
+                        Native.Win32.GetWindowLong(handle, Native.Win32.GWL_EXSTYLE) | Native.Win32.WS_EX_LAYERED | Native.Win32.WS_EX_TRANSPARENT);
                 };
             }
         }

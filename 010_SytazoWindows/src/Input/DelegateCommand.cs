@@ -12,7 +12,7 @@ public class DelegateCommand : ICommand
 
     public DelegateCommand(Action execute, Func<bool>? canExecute = null)
     {
-        _execute = execute ?? throw new ArgumentNullException(nameof(execute));
+        _execute = execute;
         _canExecute = canExecute;
     }
 

@@ -9,7 +9,7 @@ public class DelegatedCommandBinding : CommandBinding
 {
     public DelegatedCommandBinding(ICommand command, ICommand delegatedCommand) : base(command)
     {
-        DelegatedCommand = delegatedCommand ?? throw new ArgumentNullException(nameof(delegatedCommand));
+        DelegatedCommand = delegatedCommand;
         Executed += (_, e) => DelegatedCommand.Execute(e.Parameter);
         CanExecute += (_, e) => e.CanExecute = DelegatedCommand.CanExecute(e.Parameter);
     }

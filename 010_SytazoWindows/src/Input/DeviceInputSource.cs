@@ -35,7 +35,7 @@ public class DeviceInputSource
     /// <param name="handledEventsToo">是否也处理已被标记为已处理的事件。</param>
     public DeviceInputSource(UIElement target, bool handledEventsToo)
     {
-        Target = target ?? throw new ArgumentNullException(nameof(target));
+        Target = target;
         _handledEventsToo = handledEventsToo;
     }
 

@@ -15,7 +15,7 @@ public sealed class MessageTouchDevice : TouchDevice
     /// </summary>
     public MessageTouchDevice(int id, Window window) : base(id)
     {
-        Window = window ?? throw new ArgumentNullException(nameof(window));
+        Window = window;
     }
 
     /// <summary>

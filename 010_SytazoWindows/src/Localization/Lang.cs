@@ -35,8 +35,8 @@ namespace Sytazo.Windows.Localization
 
         public Language(CultureInfo culture, ILanguageReader reader)
         {
-            Culture = culture ?? throw new ArgumentNullException(nameof(culture));
-            _reader = reader ?? throw new ArgumentNullException(nameof(reader));
+            Culture = culture;
+            _reader = reader;
         }
 
         public CultureInfo Culture { get; }

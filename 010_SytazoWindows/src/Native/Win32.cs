@@ -10,7 +10,6 @@ public static class Win32
 {
     public const int GWL_EXSTYLE = -20;
     public const int WS_EX_TRANSPARENT = 0x20;
-    public const int WS_EX_TOOLWINDOW = 0x80;
     public const int WS_EX_LAYERED = 0x80000;
     public const int WS_EX_NOACTIVATE = 0x8000000;
 

@@ -1,4 +1,5 @@
 using System.Windows.Interop;
+
 namespace Sytazo.Windows.Shell;
 
 using Win32 = Sytazo.Windows.Native.Win32;

@@ -21,7 +21,7 @@ public readonly struct DispatcherSwitcher : INotifyCompletion
 {
     private readonly Dispatcher _dispatcher;
 
-    public DispatcherSwitcher(Dispatcher dispatcher) => _dispatcher = dispatcher ?? throw new ArgumentNullException(nameof(dispatcher));
+    public DispatcherSwitcher(Dispatcher dispatcher) => _dispatcher = dispatcher;
 
     public DispatcherSwitcher GetAwaiter() => this;
 

@@ -14,7 +14,7 @@ public class DispatcherRequiring
 
     public DispatcherRequiring(Action action, DispatcherPriority priority)
     {
-        _action = action ?? throw new ArgumentNullException(nameof(action));
+        _action = action;
         _priority = priority;
         _dispatcher = Dispatcher.CurrentDispatcher;
     }

@@ -19,7 +19,7 @@ public class DispatcherTask
     /// </summary>
     public DispatcherTask(double delayInMilliseconds, Action action)
     {
-        _action = action ?? throw new ArgumentNullException(nameof(action));
+        _action = action;
         _delay = TimeSpan.FromMilliseconds(Math.Max(0, delayInMilliseconds));
         _dispatcher = Dispatcher.CurrentDispatcher;
     }

@@ -33,12 +33,6 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         /// </summary>
         public ParagraphNode GetParagraphNodeByNumber(int paragraphNumber)
         {
-            if (paragraphNumber < 1 || paragraphNumber > _nodes.Count)
-            {
-                throw new ArgumentOutOfRangeException(nameof(paragraphNumber),
-                    $"段落号 {paragraphNumber} 不在 1 到 {_nodes.Count} 之间");
-            }
-
             return _nodes[paragraphNumber - 1];
         }
 

@@ -16,7 +16,7 @@ namespace Sytazo.Cache
         /// <param name="threadSafe">是否允许多个线程同时读写。</param>
         public CachePool(Func<TKey, TValue> create, bool threadSafe = false)
         {
-            _create = create ?? throw new ArgumentNullException(nameof(create));
+            _create = create;
             _cache = threadSafe ? new ConcurrentDictionary<TKey, TValue>() : new Dictionary<TKey, TValue>();
         }
 

@@ -17,7 +17,7 @@ namespace Sytazo.Configuration
         /// <param name="filePath">配置文件的路径；文件不存在时从空配置开始。</param>
         public Configurator(string filePath)
         {
-            _filePath = filePath ?? throw new ArgumentNullException(nameof(filePath));
+            _filePath = filePath;
             if (!File.Exists(filePath)) return;
             foreach (var line in File.ReadAllLines(filePath))
             {
@@ -34,7 +34,6 @@ namespace Sytazo.Configuration
         /// </summary>
         public string Get(string key, string defaultValue)
         {
-            if (key == null) throw new ArgumentNullException(nameof(key));
             lock (_values)
             {
                 return _values.TryGetValue(key, out var value) ? value : defaultValue;
@@ -46,7 +45,6 @@ namespace Sytazo.Configuration
         /// </summary>
         public void Set(string key, string value)
         {
-            if (key == null) throw new ArgumentNullException(nameof(key));
             lock (_values)
             {
                 _values[key] = value;

@@ -10,7 +10,7 @@ namespace Sytazo.Documents
     {
         public CombinationOperation(IList<IOperation> operations)
         {
-            Operations = operations ?? throw new System.ArgumentNullException(nameof(operations));
+            Operations = operations;
         }
 
         public CombinationOperation(params IOperation[] operations) : this((IList<IOperation>) operations)

@@ -17,7 +17,7 @@ namespace Sytazo.Threading.Reentrancy
 
         public KeepLastReentrancyTask(Func<TParameter, Task<TReturn>> task)
         {
-            _task = task ?? throw new ArgumentNullException(nameof(task));
+            _task = task;
         }
 
         public Task<TReturn> InvokeAsync(TParameter parameter)

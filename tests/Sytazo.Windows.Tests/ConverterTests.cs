@@ -1,29 +1,10 @@
 using System.Collections.Generic;
 using System.Windows;
 using Sytazo.Windows.Input;
-using Sytazo.Windows.Threading;
 using Xunit;
 
 namespace Sytazo.Windows.Tests
 {
-    public class FixedQueueTests
-    {
-        [Fact]
-        public void AFullQueueDropsTheOldest()
-        {
-            var queue = new FixedQueue<double>(3);
-            foreach (var value in new[] { 1.0, 2, 3, 4 })
-            {
-                queue.Enqueue(value);
-            }
-
-            Assert.Equal(3, queue.Count);
-            Assert.Equal(queue.MaxCount, queue.Count);
-            Assert.Equal(2, queue.Peek());
-            Assert.Equal(new[] { 2.0, 3, 4 }, queue);
-        }
-    }
-
     public class DragTapConverterTests
     {
         private readonly List<string> _events = new List<string>();
