@@ -1,3 +1,4 @@
+using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Framework.Operations;
 
 

@@ -1,4 +1,5 @@
 using Sytazo.Documents;
+using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls.Texts;

@@ -1,5 +1,6 @@
 #nullable enable
 using Sytazo.Documents;
+using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

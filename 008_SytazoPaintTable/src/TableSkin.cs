@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
+using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Framework;
 using Brush = System.Windows.Media.Brush;
 

@@ -63,5 +63,16 @@ public enum DashStyleType
     /// <summary>
     /// 系统点点划线
     /// </summary>
-    SystemDashDotDot
+    SystemDashDotDot,
+
+    /// <summary>
+    /// 默认线型（表格线）
+    /// </summary>
+    Normal,
+
+    Stitche,
+
+    DotDash,
+
+    LongDash
 }
