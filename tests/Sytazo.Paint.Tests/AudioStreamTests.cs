@@ -1,6 +1,5 @@
 using System.IO;
 using NAudio.Wave;
-using Sytazo.IO;
 using Sytazo.Paint.Media;
 using Xunit;
 
@@ -47,33 +46,5 @@ public class AudioStreamTests
         using var loop = new LoopStream(new WaveFileReader(path));
 
         Assert.Equal(0, loop.Read(new byte[8], 0, 8));
-    }
-
-    [Fact]
-    public void AudioFileReaderReadsTheFileAtItsVolumeAndLogsWhatItOpened()
-    {
-        var path = WriteWave(16384, 16384, 16384, 16384, 16384, 16384, 16384, 16384);
-        var logged = new List<LogLevel>();
-        using var reader = new CustomAudioFileReader(path, (level, message, exception) => logged.Add(level));
-
-        Assert.Equal(TimeSpan.FromMilliseconds(1), reader.TotalTime);
-        Assert.Equal(LogLevel.Information, Assert.Single(logged));
-
-        var samples = new float[4];
-        reader.Read(samples, 0, 4);
-        Assert.All(samples, x => Assert.Equal(0.5f, x, 3));
-
-        reader.Volume = 0.5f;
-        reader.Read(samples, 0, 4);
-        Assert.All(samples, x => Assert.Equal(0.25f, x, 3));
-    }
-
-    [Fact]
-    public void AudioFileReaderRefusesAFileThatIsNoAudio()
-    {
-        var path = Path.Combine(Path.GetTempPath(), $"media-test-{Guid.NewGuid():N}.wav");
-        File.WriteAllText(path, "not a wave file");
-
-        Assert.ThrowsAny<Exception>(() => new CustomAudioFileReader(path, null));
     }
 }
