@@ -1,6 +1,6 @@
 // Stand-in for the QR-code login server that 026 Sytazo.Net's QrLogin2 calls (an outside sign-in
 // service). It listens on 127.0.0.1 only, over plain HTTP. The PC side: scan/qrcode issues a code
-// (a PNG plus the qrkey cookie), scan/pcCheckQrcode and scan/confirmStatus long-poll its state,
+// (a QR code PNG of the qrkey, drawn by QRCoder, plus the qrkey cookie), scan/pcCheckQrcode and scan/confirmStatus long-poll its state,
 // auth/checkToken trades the token for the user's record. The phone side, which a test or the
 // example drives: app/scan, app/confirm and app/cancel. Codes expire after CodeLifetime.
 using System.Collections.Concurrent;
@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
+using QRCoder;
 
 namespace Stubs;
 
@@ -61,7 +62,7 @@ public sealed class QrLoginServer : IAsyncDisposable
         var session = new Session(Convert.ToHexStringLower(RandomNumberGenerator.GetBytes(16)), oriSys, brand ?? string.Empty, DateTimeOffset.UtcNow);
         _sessions[session.Key] = session;
         context.Response.Cookies.Append("qrkey", session.Key, new CookieOptions { Path = "/", HttpOnly = true });
-        return Results.File(BarcodePng.Encode(session.Key), "image/png");
+        return Results.File(PngByteQRCodeHelper.GetQRCode(session.Key, QRCodeGenerator.ECCLevel.M, 4), "image/png");
     }
 
     private async Task<IResult> Check(HttpContext context)
