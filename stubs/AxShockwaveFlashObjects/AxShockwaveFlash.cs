@@ -11,11 +11,6 @@ namespace AxShockwaveFlashObjects
     public class _IShockwaveFlashEvents_OnReadyStateChangeEvent
     {
         public int newState;
-
-        public _IShockwaveFlashEvents_OnReadyStateChangeEvent(int newState)
-        {
-            this.newState = newState;
-        }
     }
 
     public class AxShockwaveFlash : Control

@@ -11,10 +11,7 @@ namespace DSOFramer
 {
     public enum dsoBorderStyle
     {
-        dsoBorderNone,
-        dsoBorderFlat,
-        dsoBorder3D,
-        dsoBorder3DThin
+        dsoBorderNone
     }
 }
 
@@ -22,15 +19,6 @@ namespace AxDSOFramer
 {
     public class _DFramerCtlEvents_OnDocumentOpenedEvent
     {
-        public _DFramerCtlEvents_OnDocumentOpenedEvent(string file, object document)
-        {
-            this.file = file;
-            this.document = document;
-        }
-
-        public string file;
-
-        public object document;
     }
 
     public delegate void _DFramerCtlEvents_OnDocumentOpenedEventHandler(object sender, _DFramerCtlEvents_OnDocumentOpenedEvent e);
@@ -39,11 +27,11 @@ namespace AxDSOFramer
     {
         public event _DFramerCtlEvents_OnDocumentOpenedEventHandler OnDocumentOpened;
 
-        public object ActiveDocument { get; private set; }
+        public object ActiveDocument { get; }
 
-        public bool IsDirty { get; private set; }
+        public bool IsDirty { get; }
 
-        public string DocumentFullName { get; private set; }
+        public string DocumentFullName { get; }
 
         public bool Menubar { get; set; }
 
@@ -73,9 +61,6 @@ namespace AxDSOFramer
 
         public void Close()
         {
-            ActiveDocument = null;
-            DocumentFullName = null;
-            IsDirty = false;
         }
 
         public void Activate()

@@ -1,7 +1,6 @@
 // Stand-in for the board MCU library (namespace EMR), which talks to the microcontroller of an
 // electromagnetic-pen board that draws ink in hardware. There is no such device here, so FindMcu reports
-// none and 014's HardwareAccelaratedInkProvider never picks the hardware ink; the writing calls only keep
-// the state a real board would.
+// none and 014's HardwareAccelaratedInkProvider never picks the hardware ink; the writing calls do nothing.
 using System.Windows.Media;
 
 namespace EMR
@@ -10,8 +9,6 @@ namespace EMR
     {
         /// <summary>Where the library would log; kept as given.</summary>
         public static object Tracer { get; set; }
-
-        public static bool IsWriting { get; private set; }
 
         /// <summary>No board MCU is attached.</summary>
         public static bool FindMcu() => false;
@@ -23,18 +20,15 @@ namespace EMR
         /// <summary>Without a board nothing draws in hardware, so the stroke is left to software.</summary>
         public static bool WritingStart(float thickness, Color color)
         {
-            IsWriting = false;
             return false;
         }
 
         public static void WritingStop(int wearTime)
         {
-            IsWriting = false;
         }
 
         public static void WritingExit()
         {
-            IsWriting = false;
         }
     }
 }

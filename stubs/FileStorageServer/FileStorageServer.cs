@@ -17,7 +17,7 @@ namespace Stubs;
 public sealed class FileStorageServer : IAsyncDisposable
 {
     /// <summary>Status the storage service answers when the key is taken.</summary>
-    public const int FileAlreadyExists = 614;
+    private const int FileAlreadyExists = 614;
 
     private readonly WebApplication _app;
     private readonly ConcurrentDictionary<string, byte[]> _blocks = new();
@@ -41,7 +41,7 @@ public sealed class FileStorageServer : IAsyncDisposable
     /// <summary>The folder whose files are served and where uploads are stored.</summary>
     public string Root { get; }
 
-    public string UploadToken { get; }
+    private string UploadToken { get; }
 
     /// <summary>http://127.0.0.1:port/</summary>
     public Uri BaseAddress { get; private set; }

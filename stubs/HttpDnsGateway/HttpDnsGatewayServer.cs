@@ -41,16 +41,14 @@ public sealed class HttpDnsGatewayServer : IAsyncDisposable
 
     public string AccessKey { get; }
     public string Secret { get; }
-    public string MonitorApiKey { get; }
-    public X509Certificate2 Certificate { get; }
+    private string MonitorApiKey { get; }
+    private X509Certificate2 Certificate { get; }
 
     /// <summary>https://127.0.0.1:port/</summary>
     public Uri BaseAddress { get; private set; }
 
     /// <summary>The hosts the gateway answers for, with their addresses of both families.</summary>
     public ConcurrentDictionary<string, IPAddress[]> Records { get; } = new(StringComparer.OrdinalIgnoreCase);
-
-    public int TimeToLive { get; set; } = 60;
 
     /// <summary>The monitoring reports received, as posted.</summary>
     public ConcurrentQueue<JsonNode> Reports { get; } = new();
@@ -109,7 +107,7 @@ public sealed class HttpDnsGatewayServer : IAsyncDisposable
         return Results.Json(new
         {
             r = addresses.Where(address => address.AddressFamily == family).Select(address => address.ToString()),
-            t = TimeToLive,
+            t = 60, // seconds the answer may be cached
             c = int.Parse(type, CultureInfo.InvariantCulture),
         });
     }

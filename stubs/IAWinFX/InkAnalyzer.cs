@@ -9,9 +9,7 @@ namespace System.Windows.Ink
 {
     public enum StrokeType
     {
-        Unspecified = 0,
         Writing = 1,
-        Drawing = 2,
     }
 
     public class AnalysisStatus
@@ -26,7 +24,7 @@ namespace System.Windows.Ink
 
     public class AnalysisAlternate
     {
-        public string RecognizedString { get; internal set; } = string.Empty;
+        public string RecognizedString { get; } = string.Empty;
     }
 
     public class AnalysisAlternateCollection : IEnumerable

@@ -8,10 +8,7 @@ namespace MediaInfo
     {
         public MediaInfoWrapper(string filePath, object logger)
         {
-            FilePath = filePath;
         }
-
-        public string FilePath { get; }
 
         public bool HasVideo => false;
 
@@ -20,10 +17,10 @@ namespace MediaInfo
 
     public class VideoStream
     {
-        public TimeSpan Duration { get; set; }
+        public TimeSpan Duration { get; }
 
-        public int Width { get; set; }
+        public int Width { get; }
 
-        public int Height { get; set; }
+        public int Height { get; }
     }
 }

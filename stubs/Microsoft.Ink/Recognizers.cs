@@ -12,16 +12,14 @@ namespace Microsoft.Ink
     {
         public Strokes Strokes { get; } = new Strokes();
 
-        /// <summary>Keeps the serialized ink; this stand-in does not decode it.</summary>
+        /// <summary>This stand-in does not decode the serialized ink.</summary>
         public void Load(byte[] inkData)
         {
-            Strokes.Data = inkData ?? throw new ArgumentNullException(nameof(inkData));
         }
     }
 
     public class Strokes
     {
-        internal byte[] Data { get; set; }
     }
 
     public class Recognizers

@@ -1,6 +1,6 @@
 // Stand-in for Prism's MEF module export (Microsoft.Practices.Prism.MefExtensions.Modularity) and its module
 // contract (Microsoft.Practices.Prism.Modularity.IModule): a module class is exported to MEF under IModule, with
-// its name, type and the names of the modules it depends on as export metadata. Ordering and initializing the
+// its name and the names of the modules it depends on as export metadata. Ordering and initializing the
 // modules is the host's work (Sytazo.Foundation's ModuleManager).
 using System;
 using System.ComponentModel.Composition;
@@ -24,8 +24,6 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
     {
         string ModuleName { get; }
 
-        Type ModuleType { get; }
-
         string[] DependsOnModuleNames { get; }
     }
 
@@ -37,20 +35,12 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
         /// The module is named after its type.
         /// </summary>
         public ModuleExportAttribute(Type moduleType)
-            : this(moduleType?.Name, moduleType)
-        {
-        }
-
-        public ModuleExportAttribute(string moduleName, Type moduleType)
             : base(typeof(IModule))
         {
-            ModuleName = moduleName ?? throw new ArgumentNullException(nameof(moduleName));
-            ModuleType = moduleType;
+            ModuleName = moduleType.Name;
         }
 
         public string ModuleName { get; }
-
-        public Type ModuleType { get; }
 
         /// <summary>
         /// Names of the modules to initialize before this one.

@@ -3,7 +3,6 @@
 // FastCreateShapeInkRecognizerMode use. It recognises nothing: after AnalyzeAsync the analysis root has no
 // drawing nodes, so no shape is created and the stroke stays ink.
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.UI.Input.Inking.Analysis;
@@ -41,20 +40,17 @@ namespace Windows.UI.Input.Inking
     {
         private static uint _lastId;
 
-        internal InkStroke(IReadOnlyList<Point> points)
+        internal InkStroke()
         {
             Id = ++_lastId;
-            Points = points;
         }
 
         public uint Id { get; }
-
-        internal IReadOnlyList<Point> Points { get; }
     }
 
     public class InkStrokeBuilder
     {
-        public InkStroke CreateStroke(IEnumerable<Point> points) => new InkStroke(points.ToList());
+        public InkStroke CreateStroke(IEnumerable<Point> points) => new InkStroke();
     }
 }
 
@@ -62,22 +58,12 @@ namespace Windows.UI.Input.Inking.Analysis
 {
     public enum InkAnalysisStrokeKind
     {
-        Auto = 0,
-        Writing = 1,
         Drawing = 2,
     }
 
     public enum InkAnalysisNodeKind
     {
-        UnclassifiedInk = 0,
-        Root = 1,
-        WritingRegion = 2,
-        Paragraph = 3,
-        Line = 4,
-        InkWord = 5,
-        InkBullet = 6,
         InkDrawing = 7,
-        ListItem = 8,
     }
 
     public enum InkAnalysisDrawingKind
@@ -125,26 +111,21 @@ namespace Windows.UI.Input.Inking.Analysis
         public IReadOnlyList<IInkAnalysisNode> FindNodes(InkAnalysisNodeKind nodeKind) => new IInkAnalysisNode[0];
     }
 
-    public enum InkAnalysisStatus
-    {
-        Updated = 0,
-        Unchanged = 1,
-    }
-
     public class InkAnalysisResult
     {
-        public InkAnalysisStatus Status { get; } = InkAnalysisStatus.Unchanged;
     }
 
     public class InkAnalyzer
     {
-        private readonly Dictionary<uint, InkAnalysisStrokeKind> _strokes = new Dictionary<uint, InkAnalysisStrokeKind>();
-
         public InkAnalysisRoot AnalysisRoot { get; } = new InkAnalysisRoot();
 
-        public void AddDataForStroke(Windows.UI.Input.Inking.InkStroke stroke) => _strokes[stroke.Id] = InkAnalysisStrokeKind.Auto;
+        public void AddDataForStroke(Windows.UI.Input.Inking.InkStroke stroke)
+        {
+        }
 
-        public void SetStrokeDataKind(uint strokeId, InkAnalysisStrokeKind strokeKind) => _strokes[strokeId] = strokeKind;
+        public void SetStrokeDataKind(uint strokeId, InkAnalysisStrokeKind strokeKind)
+        {
+        }
 
         public Task<InkAnalysisResult> AnalyzeAsync() => Task.FromResult(new InkAnalysisResult());
     }

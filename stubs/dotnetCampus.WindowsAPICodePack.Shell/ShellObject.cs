@@ -1,6 +1,6 @@
 // Host stand-in for the shell objects of the dotnetCampus.WindowsAPICodePack.Shell package (not served),
-// which wrap the Windows shell. The shell is not rebuilt: a shell object names its file, and its
-// thumbnail is empty (no picture), so callers fall back to showing none.
+// which wrap the Windows shell. The shell is not rebuilt: a shell object's thumbnail is empty (no
+// picture), so callers fall back to showing none.
 using System;
 using System.Windows.Media.Imaging;
 
@@ -11,17 +11,8 @@ namespace dotnetCampus.WindowsAPICodePack.Shell
     /// </summary>
     public partial class ShellObject : IDisposable
     {
-        internal ShellObject(string parsingName)
-        {
-            ParsingName = parsingName;
-            Thumbnail = new ShellThumbnail();
-        }
-
-        /// <summary>The path the object was made from.</summary>
-        public string ParsingName { get; }
-
         /// <summary>The shell's thumbnail of the object.</summary>
-        public ShellThumbnail Thumbnail { get; }
+        public ShellThumbnail Thumbnail { get; } = new ShellThumbnail();
 
         public void Dispose()
         {
@@ -35,12 +26,7 @@ namespace dotnetCampus.WindowsAPICodePack.Shell
     {
         public static ShellObject CreateShellObjectFromPath(string path)
         {
-            if (string.IsNullOrEmpty(path))
-            {
-                throw new ArgumentNullException(nameof(path));
-            }
-
-            return new ShellObject(path);
+            return new ShellObject();
         }
     }
 

@@ -52,11 +52,6 @@ namespace Microsoft.Xaml.Behaviors.Media
         }
 
         /// <summary>
-        /// A copy of this transition with its current settings.
-        /// </summary>
-        public new TransitionEffect CloneCurrentValue() => DeepCopy();
-
-        /// <summary>
         /// Makes a copy of this transition with its settings.
         /// </summary>
         protected abstract TransitionEffect DeepCopy();
