@@ -1,14 +1,9 @@
 namespace Sytazo.Pipe.Protocol
 {
     /// <summary>
-    /// A connected peer as the server sees it.
+    /// Marker of a connected peer as the server sees it; handlers are given it.
     /// </summary>
     public interface IMessageSession
     {
-        string SessionId { get; set; }
-
-        string RemoteIp { get; }
-
-        int RemotePort { get; }
     }
 }

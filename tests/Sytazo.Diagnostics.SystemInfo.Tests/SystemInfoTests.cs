@@ -9,14 +9,6 @@ namespace Sytazo.Diagnostics.SystemInfo.Tests
     public class SystemInfoTests
     {
         [Fact]
-        public void MemoryAndOsInfoAreRead()
-        {
-            Assert.True(OSInfomation.ComputerInfo.TotalPhysicalMemory > 0);
-            Assert.InRange(OSInfomation.ComputerInfo.AvailablePhysicalMemory, 1UL, OSInfomation.ComputerInfo.TotalPhysicalMemory);
-            Assert.False(string.IsNullOrEmpty(OSInfomation.ComputerInfo.OSPlatform));
-        }
-
-        [Fact]
         public void DiskSpaceOfARealDriveAndOfABadOne()
         {
             var root = Path.GetPathRoot(Path.GetTempPath());

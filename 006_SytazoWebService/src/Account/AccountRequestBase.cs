@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using System.Runtime.Serialization.Json;
+using Sytazo.Pipe;
 using Sytazo.Pipe.Http;
 
 namespace Sytazo.WebService.Account
@@ -37,12 +37,7 @@ namespace Sytazo.WebService.Account
 
         public override byte[] GetRequestData()
         {
-            var settings = new DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true };
-            using (var stream = new System.IO.MemoryStream())
-            {
-                new DataContractJsonSerializer(typeof(Dictionary<string, string>), settings).WriteObject(stream, Body.GetParameters());
-                return stream.ToArray();
-            }
+            return JsonUtility.Serialize(Body);
         }
     }
 
