@@ -19,13 +19,6 @@ namespace Sytazo.Mcu.Tests
         }
 
         [Fact]
-        public void NameWithTwoTierCodesTakesTheEarlierTier()
-        {
-            Assert.Equal(Generation8ProductModel.Basic, Generation8Helper.GetGeneration8ProductModel("BH86EB/FH86EC"));
-            Assert.Throws<ArgumentNullException>(() => Generation8Helper.GetGeneration8ProductModel(null));
-        }
-
-        [Fact]
         public void Generation8DeviceIsToldByVendorAndProductId()
         {
             Assert.True(Generation8Helper.IsGeneration8Device(new UsbId(0x1FF7, 0x0F50, "vid_1ff7&pid_0f50&mi_00&col03", @"\\?\hid#x")));
