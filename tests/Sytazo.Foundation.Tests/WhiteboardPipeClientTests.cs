@@ -64,9 +64,15 @@ namespace Sytazo.Foundation.Tests
                 Assert.Equal(expected, action);
             }
 
+            // The leave and the companion's messages come over different connections: ask until the hub has seen it.
             board.Leave();
-            companion.SendMessage(new NextSlideMessage());
-            Assert.True(codes.TryTake(out var afterLeave, 5000));
+            var afterLeave = "1";
+            for (var i = 0; i < 50 && afterLeave == "1"; i++)
+            {
+                companion.SendMessage(new NextSlideMessage());
+                Assert.True(codes.TryTake(out afterLeave, 5000));
+                System.Threading.Thread.Sleep(afterLeave == "1" ? 100 : 0);
+            }
             Assert.Equal("0", afterLeave);
         }
     }
