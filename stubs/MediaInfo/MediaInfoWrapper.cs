@@ -1,6 +1,8 @@
 // Stand-in for MediaInfoWrapper, the wrapper over the native MediaInfo library, which cannot be had here.
-// It finds no streams in any file, so 014's video falls back to 024's media helper for its size and length.
+// It hands on to the served TagLibSharp: a file in which TagLib finds a video gives its length and frame size;
+// one that TagLib cannot read has no streams, and 014's video falls back to 024's media helper.
 using System;
+using TagLib;
 
 namespace MediaInfo
 {
@@ -8,15 +10,39 @@ namespace MediaInfo
     {
         public MediaInfoWrapper(string filePath, object logger)
         {
+            try
+            {
+                using (var file = TagLib.File.Create(filePath))
+                {
+                    var properties = file.Properties;
+                    if ((properties.MediaTypes & MediaTypes.Video) != 0)
+                    {
+                        BestVideoStream = new VideoStream(properties.Duration, properties.VideoWidth, properties.VideoHeight);
+                    }
+                }
+            }
+            catch (UnsupportedFormatException)
+            {
+            }
+            catch (CorruptFileException)
+            {
+            }
         }
 
-        public bool HasVideo => false;
+        public bool HasVideo => BestVideoStream != null;
 
-        public VideoStream BestVideoStream => null;
+        public VideoStream BestVideoStream { get; }
     }
 
     public class VideoStream
     {
+        public VideoStream(TimeSpan duration, int width, int height)
+        {
+            Duration = duration;
+            Width = width;
+            Height = height;
+        }
+
         public TimeSpan Duration { get; }
 
         public int Width { get; }
