@@ -168,17 +168,8 @@ namespace Sytazo.Paint.Framework
 
         public void GoTo(int index) => GoTo(Slides[index]);
 
-        /// <exception cref="ArgumentException">The slide is not on this board.</exception>
         public void GoTo(Slide slide)
         {
-            if (slide == null)
-            {
-                throw new ArgumentNullException(nameof(slide));
-            }
-            if (!Slides.Contains(slide))
-            {
-                throw new ArgumentException("要前往的幻灯片不在此 Board 上，id=" + slide.Id, nameof(slide));
-            }
             ChangeCurrentSlide(slide, null);
         }
 

@@ -61,7 +61,6 @@ namespace Sytazo.Documents
 
         public void Insert(IOperation operation)
         {
-            if (operation == null) throw new ArgumentNullException(nameof(operation));
             if (_isUndoRedoing) return;
 
             // A committing transaction hands its TransactionOperation to the transaction that

@@ -30,7 +30,6 @@ public sealed class HttpDnsService : IAsyncDisposable
     /// <param name="httpClient">请求网关和上报端点的客户端；未提供时创建并释放私有实例。</param>
     public HttpDnsService(HttpDnsOptions options, HttpClient? httpClient = null)
     {
-        ArgumentNullException.ThrowIfNull(options);
         options.Validate();
         _options = options;
         _ownsHttpClient = httpClient is null;
@@ -52,8 +51,6 @@ public sealed class HttpDnsService : IAsyncDisposable
     /// </summary>
     public async ValueTask<HttpDnsResolution> ResolveAsync(DnsEndPoint endpoint, CancellationToken cancellationToken = default)
     {
-        ArgumentNullException.ThrowIfNull(endpoint);
-        ObjectDisposedException.ThrowIf(Volatile.Read(ref _disposed) != 0, this);
         var host = endpoint.Host.ToLowerInvariant();
         var ipv4 = endpoint.AddressFamily != AddressFamily.InterNetworkV6
             ? LookupAsync(host, AddressFamily.InterNetwork, cancellationToken)
@@ -82,8 +79,6 @@ public sealed class HttpDnsService : IAsyncDisposable
     /// <summary>按连接健康状况排列系统解析得到的地址。</summary>
     public HttpDnsResolution PrepareSystemAddresses(DnsEndPoint endpoint, IPAddress[] addresses)
     {
-        ArgumentNullException.ThrowIfNull(endpoint);
-        ArgumentNullException.ThrowIfNull(addresses);
         return _state.Resolve(
             endpoint,
             addresses.Where(address => address.AddressFamily == AddressFamily.InterNetwork).ToArray(),

@@ -35,11 +35,6 @@ namespace Sytazo.Internal.Ink
 
         public static StrokeNodeIterator GetIterator(StylusPointCollection stylusPoints, DrawingAttributes drawingAttributes)
         {
-            if (drawingAttributes == null)
-            {
-                throw new ArgumentNullException(nameof(drawingAttributes));
-            }
-
             return new StrokeNodeIterator(stylusPoints, CreateOperations(drawingAttributes), !drawingAttributes.IgnorePressure);
         }
 

@@ -27,11 +27,6 @@ namespace Sytazo.Internal.Ink
 
         public static StrokeNodeOperations CreateInstance(StylusShape stylusShape)
         {
-            if (stylusShape == null)
-            {
-                throw new ArgumentNullException(nameof(stylusShape));
-            }
-
             return stylusShape.Tip == StylusTip.Rectangle
                 ? new RectangleNodeOperations(stylusShape)
                 : new EllipticalNodeOperations(stylusShape);
