@@ -19,7 +19,7 @@ namespace Sytazo.Net.Examples
                 Console.WriteLine("usage: webservice <folder> [add <id> <name> <password>]");
                 return 2;
             }
-            var cache = new AccountCache(args[0], args[0]);
+            var cache = new AccountCache(args[0], AppContext.BaseDirectory);
             if (args.Length == 5)
             {
                 cache.Insert(new UserInfo { Key = "EasiUser", Id = args[2], Name = args[3], Password = args[4], LastTime = DateTime.Now.Ticks });

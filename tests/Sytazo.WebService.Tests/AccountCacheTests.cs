@@ -17,13 +17,18 @@ namespace Sytazo.WebService.Tests
             return folder;
         }
 
+        /// <summary>
+        /// The folder of the seed User.db that 006 ships (copied to the output).
+        /// </summary>
+        private static readonly string Seed = AppContext.BaseDirectory;
+
         private static UserInfo User(string id, long lastTime) =>
             new UserInfo { Key = "EasiUser", Id = id, Name = id + " name", Password = "pw of " + id, Photo = id + ".png", TokenId = "t-" + id, LastTime = lastTime };
 
         [Fact]
         public void SavedLoginsAreInsertedReadListedRenamedAndRemoved()
         {
-            var cache = new AccountCache(NewFolder(), NewFolder());
+            var cache = new AccountCache(NewFolder(), Seed);
             cache.Insert(User("ann", 100));
             cache.Insert(User("bob", 200));
 
@@ -49,7 +54,7 @@ namespace Sytazo.WebService.Tests
         public void StoredPasswordIsEncryptedAndDecryptsBack()
         {
             var folder = NewFolder();
-            new AccountCache(folder, NewFolder()).Insert(User("ann", 1));
+            new AccountCache(folder, Seed).Insert(User("ann", 1));
 
             using (var connection = new SQLiteConnection("Data Source=" + folder + "\\User.db"))
             {
@@ -64,7 +69,7 @@ namespace Sytazo.WebService.Tests
         public void ANewStoreIsSeededFromTheDefaultDatabaseAndThenKept()
         {
             var first = NewFolder();
-            new AccountCache(first, NewFolder()).Insert(User("ann", 1));
+            new AccountCache(first, Seed).Insert(User("ann", 1));
             var seed = NewFolder();
             File.Copy(first + "\\User.db", Path.Combine(seed, "User.db"));
 

@@ -27,17 +27,14 @@ namespace Sytazo.WebService.Account
         {
             // Built with a literal backslash, so the path is only well formed on Windows.
             var path = baseDir + "\\" + UserCacheName;
-            // First run seeds the store by copying the default database, if there is one; an existing
-            // file is never overwritten, so saved users survive restarts. A store without the table
-            // gets it.
-            var seed = Path.Combine(defaultDir, UserCacheName);
-            if (!File.Exists(path) && File.Exists(seed))
+            // First run seeds the store by copying the default database; an existing file is never
+            // overwritten, so saved users survive restarts.
+            if (!File.Exists(path))
             {
-                File.Copy(seed, path);
+                File.Copy(Path.Combine(defaultDir, UserCacheName), path);
             }
             
             _innerCache = new DBCache<UserDB>("Data Source=" + path);
-            _innerCache.Execute(db => { db.CreateTable<UserEntry>(tableOptions: TableOptions.CreateIfNotExists); });
         }
 
         /// <summary>
