@@ -125,6 +125,9 @@ namespace Briviro.Tests
             analytics.PostCacheData();
 
             Assert.Empty(Directory.GetFiles(AppPath.UserAnalyzeFolder));
+            // Dropped, not posted: the cached events never reach the server (the error may have gone when raised).
+            while (_server.Received.TryTake(out var post, 1000))
+                Assert.Empty(post.Json["body"]["event"]);
         }
 
         [Fact]

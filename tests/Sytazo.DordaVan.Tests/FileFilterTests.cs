@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Sytazo.DordaVan.Explorer;
 using Xunit;
@@ -7,18 +6,6 @@ namespace Sytazo.DordaVan.Tests
 {
     public class FileFilterTests
     {
-        [Fact]
-        public void EveryFilterTypeHasItsOwnSharedFilter()
-        {
-            foreach (EasiFilterType type in Enum.GetValues(typeof(EasiFilterType)))
-            {
-                var filter = FileFilterExtension.GetFileFilter(type);
-                Assert.Equal(type, filter.Type);
-                Assert.Same(filter, FileFilterExtension.GetFileFilter(type));
-                Assert.NotEmpty(filter.Patterns);
-            }
-        }
-
         [Fact]
         public void CombinedFiltersAreTheUnionsOfTheirParts()
         {

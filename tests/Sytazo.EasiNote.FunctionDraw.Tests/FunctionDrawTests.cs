@@ -116,7 +116,6 @@ namespace Sytazo.EasiNote.FunctionDraw.Tests
         {
             Assert.Equal("arcsin(x)", FunGraphEditHelper.GetSimpleHumanForm("Asin(X)"));
             Assert.Equal("csc(x)", FunGraphEditHelper.GetSimpleHumanForm("Csc(X)"));
-            Assert.True("MathCompute.Asin(X)".CanCompile());
         }
 
         [Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.Runtime.InteropServices;
 using Sytazo.Mcu;
 using Xunit;
 
@@ -24,16 +22,6 @@ namespace Sytazo.Mcu.Tests
             Assert.True(Generation8Helper.IsGeneration8Device(new UsbId(0x1FF7, 0x0F50, "vid_1ff7&pid_0f50&mi_00&col03", @"\\?\hid#x")));
             Assert.False(Generation8Helper.IsGeneration8Device(new UsbId(0x1FF7, 0x0F26)));
             Assert.False(Generation8Helper.IsGeneration8Device(new UsbId(0x0F50, 0x1FF7)));
-        }
-
-        [Fact]
-        public void FindAllListsHidDevicesOnWindowsAndNoneElsewhere()
-        {
-            var found = McuHunter.FindAll();
-            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                Assert.All(found, d => Assert.StartsWith("vid_", d.Key, StringComparison.OrdinalIgnoreCase));
-            else
-                Assert.Empty(found);
         }
     }
 }

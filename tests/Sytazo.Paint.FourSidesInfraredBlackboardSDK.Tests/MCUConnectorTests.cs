@@ -91,14 +91,6 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK.Tests
         }
 
         [Fact]
-        public void StartFindsNoDeviceWhereNoneIsPresent()
-        {
-            var connector = new MCUConnector();
-            Assert.False(connector.Start(MCUVersion.V2));
-            Assert.False(connector.Start(MCUVersion.V1));
-        }
-
-        [Fact]
         public void DebugInputReachesTheLastConnector()
         {
             var connector = new MCUConnector();

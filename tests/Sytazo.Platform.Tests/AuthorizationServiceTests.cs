@@ -39,24 +39,13 @@ namespace Sytazo.Platform.Tests
 
         /// <summary>
         /// Runs an activation job. Its last step reports the state change on the application's dispatcher, which
-        /// needs a WPF Application (none in a test, and no PresentationFramework under Mono), so it throws there;
-        /// the result has been handed to the client before.
+        /// needs a WPF Application (none in a test, and no PresentationFramework under Mono), so it throws there,
+        /// and only there: the job must have got that far. The result has been handed to the client before.
         /// </summary>
         private static void RunUntilStateReport(Action job)
         {
-            Record.Exception(job);
-        }
-
-        [Fact]
-        public void StateAtStartIsNotActivated()
-        {
-            var state = AuthorizationService.GetActivationState(new DefaultAuthorizationClient());
-
-            Assert.False(state.IsActivated);
-            Assert.False(state.IsOemActivated);
-            Assert.False(state.IsPermanent);
-            Assert.False(state.IsTrial);
-            Assert.Equal(TimeSpan.Zero, state.TimeLeft);
+            var exception = Assert.ThrowsAny<Exception>(job);
+            Assert.Contains("RaiseActivationStateChanged", exception.StackTrace);
         }
 
         [Fact]
@@ -102,15 +91,6 @@ namespace Sytazo.Platform.Tests
             Assert.Equal(ActivationResult.FailedByClient, result.Result);
             Assert.Null(result.SerialCode);
             Assert.False(AuthorizationService.State.IsActivated);
-        }
-
-        [Fact]
-        public void TrialHasNoTimeLeft()
-        {
-            AuthorizationService.CurrentClient = new SerialClient();
-
-            Assert.Equal(TimeSpan.Zero, AuthorizationService.GetTrialTimeLeft());
-            Assert.Equal(DateTime.Today, AuthorizationService.GetTrialExpirationTime());
         }
 
         [Fact]

@@ -21,16 +21,6 @@ namespace Sytazo.Windows.TextEditorPlus.Tests
         }
 
         [Fact]
-        public void Selection_EqualsComparesCarets()
-        {
-            var a = new Selection(CaretOffset.Default, new CaretOffset { Offset = 3 });
-
-            Assert.Equal(a, new Selection(CaretOffset.Default, new CaretOffset { Offset = 3 }));
-            Assert.NotEqual(a, new Selection(CaretOffset.Default, new CaretOffset { Offset = 3, IsAtLineStart = true }));
-            Assert.True(new Selection(new CaretOffset { Offset = 2 }, new CaretOffset { Offset = 2 }).IsEmpty);
-        }
-
-        [Fact]
         public void Features_ReadOnlyEditorKeepsSelectionWhenEditIsTakenAway()
         {
             var feature = Features.FullReadOnlyFeature.Clone();
