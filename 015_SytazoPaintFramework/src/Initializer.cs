@@ -8,8 +8,10 @@ namespace Sytazo.Paint.Framework
 
         void IPaintInitializer.Initialize(Board board)
         {
-            // Every board this initializer runs on gets an ExclusiveModeFilter.
+            // Every board this initializer runs on gets an ExclusiveModeFilter, and the click filter of its
+            // interactive buttons.
             board.AddFilter(new ExclusiveModeFilter());
+            board.AddFilter(new InteractiveButtonClickFilter());
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Sytazo.Paint.Framework.Controls
 {
     /// <summary>
     /// A button inside an element on a slide. It does not take input itself: the board's click
-    /// filter hit-tests it and calls <see cref="PerformClick"/>.
+    /// filter (<see cref="InteractiveButtonClickFilter"/>) hit-tests it and calls <see cref="PerformClick"/>.
     /// </summary>
     public class InteractiveButton : ContentControl
     {
