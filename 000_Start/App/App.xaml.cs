@@ -41,6 +41,10 @@ namespace Sytazo.Start
             SaveInfoProvider.Load(typeof(SaveInfoProvider).Assembly);
             SaveInfoProvider.Load(typeof(TableElement).Assembly);
 
+            // The media's controls: each audio's media bar, and the videos' play button (blank placeholder art).
+            Audio.SetMediaBarProxy(new MediaBarFactory());
+            Video.SetPlayButtonImageSource(new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Sytazo.Foundation;component/Resources/Images/Video.PlayButton.png")));
+
             var window = new MainWindow();
             MainWindow = window;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
