@@ -849,6 +849,9 @@ namespace EasiNote.UI.SlideBallManagement
                 _previewWindow = new PreviewWindow();
             }
             _previewWindow.Content = _previewElement;
+            // The window takes the thumbnail's size, which the zoom's Width and Height animations then grow.
+            _previewWindow.Width = item.ActualWidth;
+            _previewWindow.Height = item.ActualHeight;
             _previewWindow.Left = screenPoint.X * 96 / ScreenHelper.DpiX;
             _previewWindow.Top = screenPoint.Y * 96 / ScreenHelper.DpiY;
 

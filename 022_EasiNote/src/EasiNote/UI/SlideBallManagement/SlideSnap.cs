@@ -35,6 +35,14 @@ namespace EasiNote.UI.SlideBallManagement
                 Source = slideItem
             };
             BindingOperations.SetBinding(vb, VisualBrush.VisualProperty, binding);
+            // A slide that is not on screen (one never shown was never measured and arranged, and the brush would
+            // paint it blank) is laid out here at its own size.
+            if (slideItem.Content is FrameworkElement slide && VisualTreeHelper.GetParent(slide) == null)
+            {
+                var size = new Size(slide.Width, slide.Height);
+                slide.Measure(size);
+                slide.Arrange(new Rect(size));
+            }
             this.Background = vb;
 
             #endregion
