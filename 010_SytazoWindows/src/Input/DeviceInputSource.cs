@@ -5,6 +5,8 @@ namespace Sytazo.Windows.Input;
 /// <summary>
 ///     把一个元素上的鼠标、触摸和触控笔事件合并为与设备无关的按下、移动、抬起和悬停输入。
 ///     触摸和触控笔提升出来的鼠标事件会被忽略，因此每次输入只报告一次。
+///     触摸屏的触摸由触控笔事件报告（原始事件为 <see cref="StylusEventArgs" />，带原始触摸点，橡皮手势据此识别触摸面积），
+///     其提升出来的触摸事件被忽略；只有不经触控笔的触摸设备（如 <see cref="MessageTouchDevice" />）才由触摸事件报告。
 /// </summary>
 public class DeviceInputSource
 {
@@ -23,6 +25,7 @@ public class DeviceInputSource
     private const int MouseId = 1;
     private readonly bool _handledEventsToo;
     private readonly Dictionary<int, (DeviceType Type, DeviceButton Button, Point Position)> _inputs = new();
+    private readonly HashSet<int> _touchEventInputs = new();
     private EventHandler<DeviceInputEventArgs>? _down;
     private EventHandler<DeviceInputEventArgs>? _move;
     private EventHandler<DeviceInputEventArgs>? _up;
@@ -104,6 +107,7 @@ public class DeviceInputSource
     {
         _down = _move = _up = null;
         _inputs.Clear();
+        _touchEventInputs.Clear();
         if (!_isAttached)
         {
             return;
@@ -180,13 +184,13 @@ public class DeviceInputSource
 
     private void OnStylusDown(object sender, StylusDownEventArgs e)
     {
-        if (IsTouch(e) || _inputs.ContainsKey(e.StylusDevice.Id))
+        if (_inputs.ContainsKey(e.StylusDevice.Id))
         {
             return;
         }
 
         var button = e.Inverted ? DeviceButton.Eraser : IsBarrelPressed(e) ? DeviceButton.Right : DeviceButton.Left;
-        if (Down(e.StylusDevice.Id, DeviceType.Stylus, button, e.GetPosition(RelativeTo), e.GetStylusPoints(RelativeTo), e))
+        if (Down(e.StylusDevice.Id, IsTouch(e) ? DeviceType.Touch : DeviceType.Stylus, button, e.GetPosition(RelativeTo), e.GetStylusPoints(RelativeTo), e))
         {
             e.StylusDevice.Capture(Target);
         }
@@ -194,7 +198,7 @@ public class DeviceInputSource
 
     private void OnStylusMove(object sender, StylusEventArgs e)
     {
-        if (!IsTouch(e) && _inputs.TryGetValue(e.StylusDevice.Id, out var input))
+        if (_inputs.TryGetValue(e.StylusDevice.Id, out var input))
         {
             Move(e.StylusDevice.Id, input.Type, input.Button, e.GetPosition(RelativeTo), e.GetStylusPoints(RelativeTo), e);
         }
@@ -212,7 +216,7 @@ public class DeviceInputSource
 
     private void OnStylusUp(object sender, StylusEventArgs e)
     {
-        if (!IsTouch(e) && _inputs.ContainsKey(e.StylusDevice.Id))
+        if (_inputs.ContainsKey(e.StylusDevice.Id))
         {
             Up(e.StylusDevice.Id, e.GetPosition(RelativeTo), e.GetStylusPoints(RelativeTo), e, VirtualDeviceType.None);
             if (e.StylusDevice.Captured == Target)
@@ -232,13 +236,14 @@ public class DeviceInputSource
         var position = e.GetTouchPoint(RelativeTo).Position;
         if (Down(e.TouchDevice.Id, DeviceType.Touch, DeviceButton.Left, position, null, e))
         {
+            _touchEventInputs.Add(e.TouchDevice.Id);
             Target.CaptureTouch(e.TouchDevice);
         }
     }
 
     private void OnTouchMove(object sender, TouchEventArgs e)
     {
-        if (_inputs.TryGetValue(e.TouchDevice.Id, out var input))
+        if (_touchEventInputs.Contains(e.TouchDevice.Id) && _inputs.TryGetValue(e.TouchDevice.Id, out var input))
         {
             Move(e.TouchDevice.Id, input.Type, input.Button, e.GetTouchPoint(RelativeTo).Position, null, e);
         }
@@ -246,7 +251,7 @@ public class DeviceInputSource
 
     private void OnTouchUp(object sender, TouchEventArgs e)
     {
-        if (_inputs.ContainsKey(e.TouchDevice.Id))
+        if (_inputs.ContainsKey(e.TouchDevice.Id) && _touchEventInputs.Remove(e.TouchDevice.Id))
         {
             Up(e.TouchDevice.Id, e.GetTouchPoint(RelativeTo).Position, null, e, VirtualDeviceType.None);
             Target.ReleaseTouchCapture(e.TouchDevice);
@@ -255,7 +260,7 @@ public class DeviceInputSource
 
     private void OnLostTouchCapture(object sender, TouchEventArgs e)
     {
-        if (_inputs.TryGetValue(e.TouchDevice.Id, out var input))
+        if (_inputs.TryGetValue(e.TouchDevice.Id, out var input) && _touchEventInputs.Remove(e.TouchDevice.Id))
         {
             Up(e.TouchDevice.Id, input.Position, null, e, VirtualDeviceType.LostCapture);
         }
