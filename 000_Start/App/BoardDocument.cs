@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Sytazo.EasiNote.Foundation.Services;
 using Sytazo.Paint;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Table;
@@ -47,37 +50,57 @@ namespace Sytazo.Start
         /// </summary>
         public void Open(Board board, string fileName)
         {
-            var model = _storage.Open(Path.GetFullPath(fileName));
-            var slides = model.Slides.Select(info =>
+            try
             {
-                var slide = new Slide();
-                slide.SetSaveInfo(info);
-                return slide;
-            }).ToArray();
-            if (model.Board != null && model.Board.SlideWidth > 0 && model.Board.SlideHeight > 0)
-            {
-                board.SlideSize = new System.Windows.Size(model.Board.SlideWidth, model.Board.SlideHeight);
+                var model = _storage.Open(Path.GetFullPath(fileName));
+                var slides = InSavedOrder(model).Select(info =>
+                {
+                    var slide = new Slide();
+                    slide.SetSaveInfo(info);
+                    return slide;
+                }).ToArray();
+                if (model.Board != null && model.Board.SlideWidth > 0 && model.Board.SlideHeight > 0)
+                {
+                    board.SlideSize = new System.Windows.Size(model.Board.SlideWidth, model.Board.SlideHeight);
+                }
+                board.Clear(slides);
+                FileName = Path.GetFullPath(fileName);
             }
-            board.Clear(slides);
-            FileName = Path.GetFullPath(fileName);
+            catch (Exception exception) when (exception is StorageException || exception is IOException || exception is UnauthorizedAccessException)
+            {
+                ServiceManager.DialogService.Show(exception.Message, fileName);
+            }
         }
+
+        /// <summary>
+        /// The document's slides in the order the board saved their ids, not in the order the zip lists their files.
+        /// </summary>
+        public static IEnumerable<SlideSaveInfo> InSavedOrder(DocumentStorageModel model) =>
+            model.Slides.OrderBy(info => model.Board?.SlideIds.IndexOf(info.Id));
 
         public void SaveAs(Board board, string fileName)
         {
-            var model = new DocumentStorageModel
+            try
             {
-                Board = new BoardSaveInfo
+                var model = new DocumentStorageModel
                 {
-                    SlideWidth = board.SlideSize.Width,
-                    SlideHeight = board.SlideSize.Height,
-                    SlideIds = board.Slides.Select(slide => slide.Id).ToList(),
-                },
-                Slides = board.Slides.Select(slide => slide.GetSaveInfo()).ToList(),
-            };
-            model.Document.Name = Path.GetFileNameWithoutExtension(fileName);
-            model.Document.DocumentVersion = Version;
-            _storage.SaveAs(model, Path.GetFullPath(fileName));
-            FileName = Path.GetFullPath(fileName);
+                    Board = new BoardSaveInfo
+                    {
+                        SlideWidth = board.SlideSize.Width,
+                        SlideHeight = board.SlideSize.Height,
+                        SlideIds = board.Slides.Select(slide => slide.Id).ToList(),
+                    },
+                    Slides = board.Slides.Select(slide => slide.GetSaveInfo()).ToList(),
+                };
+                model.Document.Name = Path.GetFileNameWithoutExtension(fileName);
+                model.Document.DocumentVersion = Version;
+                _storage.SaveAs(model, Path.GetFullPath(fileName));
+                FileName = Path.GetFullPath(fileName);
+            }
+            catch (Exception exception) when (exception is StorageException || exception is IOException || exception is UnauthorizedAccessException)
+            {
+                ServiceManager.DialogService.Show(exception.Message, fileName);
+            }
         }
 
         /// <summary>

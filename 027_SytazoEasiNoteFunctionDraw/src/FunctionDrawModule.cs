@@ -30,9 +30,6 @@ namespace Sytazo.EasiNote.FunctionDraw
         /// </summary>
         public override void Initialize()
         {
-            // The coordinate system's element and save-info types, so a saved board can load it again.
-            SaveInfoProvider.Load(typeof(MathCoordinateControl).Assembly);
-
             //上下文工具栏
             ISelectorFrameService selectorFrameService = ServiceManager.SelectorFrameService;
 

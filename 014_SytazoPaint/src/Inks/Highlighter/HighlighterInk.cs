@@ -573,6 +573,7 @@ namespace Sytazo.Paint.Inks.Highlighter
         }
     }
 
+    [SaveInfoContract("HighlighterInk", Description = "荧光笔")]
     public class HighlighterInkSaveInfo : InkSaveInfo
     {
         private double m_highlighterOpacity;
