@@ -47,8 +47,8 @@ namespace Sytazo.Start
             ShutdownMode = ShutdownMode.OnMainWindowClose;
 
             // The tables copy cells to a file of save infos in the temp folder and paste them back, parsed with the
-            // document's save infos.
-            TableService.SaveInfoParser = new XmlCompoundDocumentSaveInfoParser(window.Document.SaveInfoManager);
+            // document's save infos, the runtime members (the cells' row and column) included.
+            TableService.SaveInfoParser = new XmlCompoundDocumentSaveInfoParser(window.Document.SaveInfoManager) { IsRuntime = true };
             TableService.TempFolder = ServiceManager.AppPathService.TempFolder;
 
             if (e.Args.Length > 0)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Remark;
 using Sytazo.Storage;
 using Xunit;
@@ -19,7 +20,7 @@ namespace Sytazo.Paint.Table.Tests
                      {
                          typeof(TableSaveInfo), typeof(TableSkinSaveInfo), typeof(RowSkinDetailSaveInfo), typeof(RowSaveInfo),
                          typeof(CellSaveInfo), typeof(RemarkSaveInfo), typeof(TableCellBoundsOutlineExtensionSaveInfo),
-                         typeof(TableCellOutlineSaveInfo)
+                         typeof(TableCellOutlineSaveInfo), typeof(ElementSaveInfoCollection)
                      })
             {
                 manager.TryRegisterType(type);
@@ -91,6 +92,26 @@ namespace Sytazo.Paint.Table.Tests
             var border = table.Rows[1].Cells[2].Extensions.OfType<TableCellBoundsOutlineExtensionSaveInfo>().Single();
             Assert.Equal((3d, "Dash"), (border.LeftOutline.Thickness, border.LeftOutline.LineType));
             Assert.Null(border.TopOutline);
+        }
+
+        /// <summary>
+        /// Copied cells go to the clipboard file and back through the parser the start sets: a paste places them by
+        /// their row and column, and tells the part of a table from a whole one.
+        /// </summary>
+        [Fact]
+        public void CopiedCellsKeepTheirPlaceThroughTheClipboardParser()
+        {
+            var parser = Parser();
+            parser.IsRuntime = true;
+            var copied = NewTable();
+            copied.IsWholeTable = false;
+
+            var text = parser.Deparse(new ElementSaveInfoCollection { Elements = new List<ElementSaveInfo> { copied } });
+            var pasted = (TableSaveInfo) ((ElementSaveInfoCollection) parser.Parse(text)).Elements.Single();
+
+            Assert.False(pasted.IsWholeTable);
+            Assert.Equal(new[] { (1, 1), (1, 2), (1, 3), (2, 1), (2, 2), (2, 3) },
+                pasted.Rows.SelectMany(row => row.Cells).Select(cell => (cell.Row, cell.Column)));
         }
 
         [Fact]
