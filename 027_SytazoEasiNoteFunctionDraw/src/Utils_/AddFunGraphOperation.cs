@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.Windows.Shapes;
-using Sytazo.Documents;
+using Sytazo.Paint.Framework.Operations;
 
 namespace Sytazo.EasiNote.FunctionDraw.Utils_
 {
     /// <summary>
     /// 添加了Graph的操作
     /// </summary>
-    public class AddFunGraphOperation : IOperation
+    public class AddFunGraphOperation : ElementOperationBase
     {
         private readonly MathCoordinateControl _mathCoordinateControl;
 
@@ -17,18 +17,18 @@ namespace Sytazo.EasiNote.FunctionDraw.Utils_
         /// The expression is the only key: Redo draws it again, and Undo removes the shapes stored
         /// under that text.
         /// </summary>
-        public AddFunGraphOperation(MathCoordinateControl mathCoordinateControl, string inputExpress)
+        public AddFunGraphOperation(MathCoordinateControl mathCoordinateControl, string inputExpress) : base(mathCoordinateControl)
         {
             _mathCoordinateControl = mathCoordinateControl;
             _inputExpress = inputExpress;
         }
 
-        public void Redo()
+        protected override void OnRedo()
         {
             _mathCoordinateControl.AddGraph(_inputExpress);
         }
 
-        public void Undo()
+        protected override void OnUndo()
         {
             _mathCoordinateControl.ClearShape(_inputExpress);
         }
@@ -38,24 +38,24 @@ namespace Sytazo.EasiNote.FunctionDraw.Utils_
     /// Undo redraws each graph from its expression key and does not reuse the stored paths. Graphs
     /// come back in the dictionary's enumeration order.
     /// </summary>
-    public class ClearAllFunGraphOperation : IOperation
+    public class ClearAllFunGraphOperation : ElementOperationBase
     {
         private readonly MathCoordinateControl _mathCoordinateControl;
 
         private readonly Dictionary<string,List<Path>> _pathListCollection;
 
-        public ClearAllFunGraphOperation(MathCoordinateControl mathCoordinateControl, Dictionary<string, List<Path>> pathListCollection)
+        public ClearAllFunGraphOperation(MathCoordinateControl mathCoordinateControl, Dictionary<string, List<Path>> pathListCollection) : base(mathCoordinateControl)
         {
             _mathCoordinateControl = mathCoordinateControl;
             _pathListCollection = pathListCollection;
         }
 
-        public void Redo()
+        protected override void OnRedo()
         {
             _mathCoordinateControl.ClearShapesSmartly();
         }
 
-        public void Undo()
+        protected override void OnUndo()
         {
             foreach (var s in _pathListCollection.Keys)
             {
