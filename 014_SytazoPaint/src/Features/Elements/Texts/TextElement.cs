@@ -802,7 +802,8 @@ namespace Sytazo.Paint.Features.Elements.Texts
                 // if restoring throws.
                 TextEditor.IsUndoRedoEnabled = false;
                 // The arranging type is set before sizes and rich text are applied.
-                TextEditor.ArrangingType = saveInfo.RichText.ArrangingType;
+                if (saveInfo.RichText != null)
+                    TextEditor.ArrangingType = saveInfo.RichText.ArrangingType;
                 Width = Math.Max(saveInfo.Width, 21);
                 Height = Math.Max(saveInfo.Height, 21);
                 Fill = (Brush) saveInfo.Fill;
