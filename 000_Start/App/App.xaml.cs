@@ -36,10 +36,11 @@ namespace Sytazo.Start
             AuthorizationService.UpdateActivationState();
             AuthorizationService.VerifyAuthorization();
 
-            // The save infos of the engine's elements, so that slides save and load.
+            // The save infos of the engine's elements and of 027's coordinate system, so that slides save and load.
             SaveInfoProvider.Load(typeof(Board).Assembly);
             SaveInfoProvider.Load(typeof(SaveInfoProvider).Assembly);
             SaveInfoProvider.Load(typeof(TableElement).Assembly);
+            SaveInfoProvider.Load(typeof(Sytazo.EasiNote.FunctionDraw.MathCoordinateControl).Assembly);
 
             // The media's controls: each audio's media bar, and the videos' play button (blank placeholder art).
             Audio.SetMediaBarProxy(new MediaBarFactory());
@@ -50,8 +51,8 @@ namespace Sytazo.Start
             ShutdownMode = ShutdownMode.OnMainWindowClose;
 
             // The tables copy cells to a file of save infos in the temp folder and paste them back, parsed with the
-            // document's save infos.
-            TableService.SaveInfoParser = new XmlCompoundDocumentSaveInfoParser(window.Document.SaveInfoManager);
+            // document's save infos, the runtime members (the cells' row and column) included.
+            TableService.SaveInfoParser = new XmlCompoundDocumentSaveInfoParser(window.Document.SaveInfoManager) { IsRuntime = true };
             TableService.TempFolder = ServiceManager.AppPathService.TempFolder;
 
             if (e.Args.Length > 0)
