@@ -19,12 +19,12 @@ internal static class Program
             case "httpdns" when args.Length == 5 && args[2].StartsWith("https://"):
                 return await ResolveAsync(args[1], new Uri(args[2]), args[3], args[4], null);
             case "httpdns" when args.Length >= 2:
-                await using (var gateway = await HttpDnsGatewayServer.StartAsync("example-key", "example-secret"))
+                await using (var gateway = await HttpDnsGatewayServer.StartAsync("example-key", "example-secret", MonitorApiKey))
                 {
                     if (args.Length > 2)
                         gateway.Records[args[1]] = args.Skip(2).Select(IPAddress.Parse).ToArray();
                     Console.WriteLine($"stand-in gateway {gateway.BaseAddress} knows {gateway.Records.Count} host(s)");
-                    return await ResolveAsync(args[1], gateway.BaseAddress, gateway.AccessKey, gateway.Secret, gateway.CreateTrustingHandler());
+                    return await ResolveAsync(args[1], gateway.BaseAddress, gateway.AccessKey, gateway.Secret, gateway.CreateTrustingHandler(), gateway);
                 }
             case "qrlogin" when args.Length == 2:
                 return await QrLoginAsync(args[1], null);
@@ -37,17 +37,29 @@ internal static class Program
                 }
             case "webservice":
                 return WebServiceExample.Run(args.Skip(1).ToArray());
+            case "download" when args.Length >= 3 && args.Length % 2 == 1:
+                return await FileTransferExample.DownloadAsync(args[1..]);
+            case "upload" when args.Length == 2:
+                return await FileTransferExample.UploadAsync(args[1]);
             default:
                 Console.WriteLine("usage: Sytazo.Net.Examples <command> [arguments]");
-                Console.WriteLine("  httpdns <host> [address ...]: resolve the host through a stand-in HttpDNS gateway that knows these addresses");
-                Console.WriteLine("  httpdns <host> <https gateway> <access key> <secret>: resolve the host through the given gateway");
+                Console.WriteLine("  httpdns <host> [address ...]: resolve the host through a stand-in HttpDNS gateway that knows these addresses, connect to it on 443 and show the monitoring reports");
+                Console.WriteLine("  httpdns <host> <https gateway> <access key> <secret>: resolve the host through the given gateway and connect to it on 443");
                 Console.WriteLine("  qrlogin [host]: QR login v2 against the given login host, or against a stand-in whose phone side confirms");
                 Console.WriteLine("  webservice <folder> [add <id> <name> <password>]: save a login in the folder's User.db, then list the saved logins");
+                Console.WriteLine("  download <file> <target> [<file> <target>]...: download files from a stand-in storage service, resuming an interrupted run");
+                Console.WriteLine("  upload <file>: upload the file in blocks to a stand-in storage service, which checks it");
                 return 2;
         }
     }
 
-    private static async Task<int> ResolveAsync(string host, Uri gateway, string accessKey, string secret, HttpMessageHandler? handler)
+    private const string MonitorApiKey = "example-monitor-key";
+
+    /// <summary>
+    /// Resolves the host, then connects to it on 443 through the connector, whose connection results are what the
+    /// monitoring reports carry; with the stand-in gateway, they go to its monitor endpoint, which checks them.
+    /// </summary>
+    private static async Task<int> ResolveAsync(string host, Uri gateway, string accessKey, string secret, HttpMessageHandler? handler, HttpDnsGatewayServer? standIn = null)
     {
         var options = new HttpDnsOptions
         {
@@ -56,7 +68,8 @@ internal static class Program
             AccessKey = accessKey,
             Secret = secret,
             Gateways = [gateway],
-            EnableMonitoring = false,
+            MonitorApiKey = standIn is null ? null : MonitorApiKey,
+            MonitorEndpoint = standIn is null ? null : new Uri(gateway, "/api/report/Sytazo.Net.Examples/"),
         };
         await using var service = new HttpDnsService(options, handler is null ? null : new HttpClient(handler));
         service.Error += (_, e) => Console.WriteLine($"error ({e.Operation}, {e.Gateway}): {e.Exception.Message}");
@@ -66,6 +79,29 @@ internal static class Program
             Console.WriteLine(resolution.Count == 0
                 ? $"{host}: no addresses (the gateway does not serve this host)"
                 : $"{host}: {string.Join(", ", resolution)}");
+            if (resolution.Count == 0)
+                return 0;
+            await using (var connector = new HttpDnsConnector(service))
+            using (var http = new HttpClient(new SocketsHttpHandler { ConnectCallback = connector.ConnectAsync }) { Timeout = TimeSpan.FromSeconds(10) })
+            {
+                try
+                {
+                    Console.WriteLine($"https://{host}/: {(int)(await http.GetAsync($"https://{host}/")).StatusCode}");
+                }
+                catch (Exception exception) when (exception is HttpRequestException or TaskCanceledException)
+                {
+                    Console.WriteLine($"https://{host}/: {exception.Message}");
+                }
+            }
+            if (standIn is null)
+                return 0;
+            // The monitor fetches its policy (flush every second), then reports; disposing sends what is left.
+            for (var i = 0; i < 100 && standIn.Reports.IsEmpty; i++)
+                await Task.Delay(50);
+            await service.DisposeAsync();
+            Console.WriteLine($"the stand-in gateway accepted {standIn.Reports.Count} monitoring report(s):");
+            foreach (var metric in standIn.Reports.SelectMany(report => report["m"]!.AsArray()))
+                Console.WriteLine($"  {metric!["l"]!["d"]} {metric["l"]!["i"]} {metric["v"]!.ToJsonString()}");
             return 0;
         }
         catch (Exception exception) when (exception is HttpRequestException or ArgumentException)
