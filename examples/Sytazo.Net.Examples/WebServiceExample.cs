@@ -23,9 +23,20 @@ namespace Sytazo.Net.Examples
             if (args.Length == 5)
             {
                 cache.Insert(new UserInfo { Key = "EasiUser", Id = args[2], Name = args[3], Password = args[4], LastTime = DateTime.Now.Ticks });
-                Console.WriteLine($"saved {args[2]}; its password reads back as \"{cache.GetById(args[2])?.Password}\"");
+                // The cache logs and swallows a database it cannot open; the login then does not read back.
+                if (cache.GetById(args[2]) is not { } saved)
+                {
+                    Console.WriteLine($"the login {args[2]} was not saved: {args[0]}'s User.db could not be opened");
+                    return 1;
+                }
+                Console.WriteLine($"saved {args[2]}; its password reads back as \"{saved.Password}\"");
             }
-            foreach (var user in cache.GetAllUserInfo())
+            if (cache.GetAllUserInfo() is not { } users)
+            {
+                Console.WriteLine($"{args[0]}'s User.db could not be read");
+                return 1;
+            }
+            foreach (var user in users)
                 Console.WriteLine($"{user.Id}\t{user.Name}");
             return 0;
         }
