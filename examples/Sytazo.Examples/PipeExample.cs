@@ -1,9 +1,10 @@
 using System;
 using System.IO;
-using System.Text;
+using System.Runtime.Serialization;
 using System.Threading;
 using Sytazo.EasiNote.Pipe;
 using Sytazo.EasiNote.Pipe.Messages;
+using Sytazo.Pipe;
 
 namespace Sytazo.Examples
 {
@@ -22,20 +23,30 @@ namespace Sytazo.Examples
 
             var board = Connect(port, "EasiNote");
             var done = new ManualResetEventSlim();
-            board.Register<InsertPictureMessage>((s, e) => { Console.WriteLine("whiteboard got InsertPicture " + e.Message.FilePath); done.Set(); });
+            var routed = false;
+            board.Register<InsertPictureMessage>((s, e) => { Console.WriteLine("whiteboard got InsertPicture " + e.Message.FilePath); routed = true; done.Set(); });
             Thread.Sleep(300);
 
             var companion = Connect(port, "VelsatecLink");
             companion.Register<ResponseMessage>((s, e) => { Console.WriteLine("companion got Response Code " + e.Message.Code); if (e.Message.Code != "1") done.Set(); });
             var picture = new InsertPictureMessage();
-            picture.FromBinary(Encoding.UTF8.GetBytes("{\"Paras\":[\"" + Path.GetFullPath(args[0]).Replace("\\", "\\\\") + "\"]}"));
+            picture.FromBinary(JsonUtility.Serialize(new Parameters { Paras = new[] { Path.GetFullPath(args[0]) } }));
             companion.SendMessage(picture);
 
-            if (!done.Wait(3000)) Console.WriteLine("nothing routed (is the file there?)");
+            done.Wait(3000);
+            if (!routed) Console.WriteLine("nothing routed (is the file there?)");
             companion.Close();
             board.Close();
             server.Close();
-            return 0;
+            return routed ? 0 : 1;
+        }
+
+        /// <summary>The body of a parameters message, as 025's ParametersMessage reads it.</summary>
+        [DataContract]
+        private sealed class Parameters
+        {
+            [DataMember(Name = "Paras")]
+            public string[] Paras;
         }
 
         private static ActionMessageClient Connect(int port, string appName)
