@@ -34,6 +34,12 @@ namespace Sytazo.Examples
                 MinValueY = -10,
                 MaxValueY = 10
             };
+            // As the coordinate settings' IntervalValueValidationRule: (0, 200]; at 0 or less the sampling never ends.
+            if (!(calculating.Interval > 0 && calculating.Interval <= 200))
+            {
+                Console.WriteLine("the interval must be more than 0 and at most 200");
+                return 2;
+            }
             foreach (var point in calculating.CalculatAction())
             {
                 Console.WriteLine(point.IsBreak ? "-" : point.ToString());

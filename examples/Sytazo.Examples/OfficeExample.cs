@@ -23,7 +23,7 @@ namespace Sytazo.Examples
                     Console.WriteLine("WPS presentation: " + (OfficeVerification.IsInstallWpsPpt() ? "installed" : "not installed"));
                     return 0;
                 case "pptx" when args.Length == 3:
-                    return Pptx(args[1], args[2]);
+                    return Pptx(args[1], Path.GetFullPath(args[2]));
                 default:
                     Console.WriteLine("usage: office detect | office pptx <deck.pptx> <temp folder>");
                     return 2;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Sytazo.Diagnostics.SystemInfo;
 
 namespace Sytazo.Examples
@@ -19,6 +20,9 @@ namespace Sytazo.Examples
             Console.WriteLine($"network: {sent.Count - 1} adapters, {sent.Take(sent.Count - 1).Sum():N0} bytes sent, {received.Take(received.Count - 1).Sum():N0} received");
             try
             {
+                // A counter's first reading is always 0: the second, a second later, is the use over that second.
+                OSInfomation.PerformanceInfo.GetCpuCurrentPerformanceValue();
+                Thread.Sleep(1000);
                 Console.WriteLine($"cpu: {OSInfomation.PerformanceInfo.GetCpuCurrentPerformanceValue():F1} %");
             }
             catch (InvalidOperationException e)
