@@ -5,9 +5,9 @@ using Sytazo.WebService.Account;
 namespace Sytazo.Net.Examples
 {
     /// <summary>
-    /// webservice &lt;folder&gt; [add &lt;id&gt; &lt;name&gt; &lt;password&gt;]: saves a login in the folder's User.db (created when
-    /// missing, the password DES-encrypted), then lists the saved logins, newest first. It needs a .NET (net10.0)
-    /// examples host: the net48 one cannot restore System.Data.SQLite's .NET Framework natives, and linq2db fails
+    /// webservice &lt;folder&gt; [add &lt;id&gt; &lt;name&gt; &lt;password&gt;]: saves a login in the folder's User.db (copied
+    /// from 006's empty seed when missing, the password DES-encrypted), then lists the saved logins, newest first. It
+    /// needs a .NET (net10.0) examples host: the net48 one cannot restore System.Data.SQLite's .NET Framework natives, and linq2db fails
     /// under Mono.
     /// </summary>
     internal static class WebServiceExample
@@ -19,7 +19,17 @@ namespace Sytazo.Net.Examples
                 Console.WriteLine("usage: webservice <folder> [add <id> <name> <password>]");
                 return 2;
             }
-            var cache = new AccountCache(args[0], AppContext.BaseDirectory);
+            AccountCache cache;
+            try
+            {
+                cache = new AccountCache(args[0], AppContext.BaseDirectory);
+            }
+            catch (IOException exception)
+            {
+                // The seed cannot be copied where the folder's User.db goes.
+                Console.WriteLine($"the login was not saved: {exception.Message}");
+                return 1;
+            }
             if (args.Length == 5)
             {
                 cache.Insert(new UserInfo { Key = "EasiUser", Id = args[2], Name = args[3], Password = args[4], LastTime = DateTime.Now.Ticks });
