@@ -118,15 +118,18 @@ namespace Sytazo.EasiNote.Office
             // Each failure result gets its own message. Success and any other value show nothing.
             switch (operateResult)
             {
+                case OfficePlayResult.IsInstallWps:
                 case OfficePlayResult.FailOffice2003:
                     ShowMessage(Lang.Get("OpenOfficeFileErrorWithWPS"), Lang.Get("OpenFileErrorTitle"), MessageBoxButton.OK);
                     break;
+                case OfficePlayResult.OfficeNotInstall:
                 case OfficePlayResult.None:
                     ShowMessage(Lang.Get("OpenOfficeFileError"), Lang.Get("OpenFileErrorTitle"), MessageBoxButton.OK);
                     break;
                 case OfficePlayResult.NonMatching:
                     ShowMessage(string.Format(Lang.Get("ImportOfficeFileWarn"), OfficeDocumentHelper.GetOfficeFileType((filePath))), Lang.Get("Warn_Title"), MessageBoxButton.OK);
                     break;
+                case OfficePlayResult.Error:
                 case OfficePlayResult.OfficeUnknownError:
                     ShowMessage(string.Format(Lang.Get("ImportOfficeUnknownError"), Path.GetExtension(filePath)), Lang.Get("OpenFileErrorTitle"), MessageBoxButton.OK);
                     break;

@@ -106,7 +106,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
             // This suffix check is case-sensitive, so ".PPTX" is rejected here.
             if (!filePath.EndsWith(".ppt") && !filePath.EndsWith(".pptx"))
             {
-                ServiceManager.DialogService.Show("Lang.Office.SupportPPTOnly");
+                ServiceManager.DialogService.Show(Lang.Get("Lang.Office.SupportPPTOnly"));
                 return false;
             }
             // Stored before the install check because the unzip step reads it later.
