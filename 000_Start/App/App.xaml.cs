@@ -28,6 +28,9 @@ namespace Sytazo.Start
         {
             base.OnStartup(e);
 
+            // The program's texts by key, which the parts show through Lang.
+            Sytazo.Windows.Lang.Sources.Add(ProgramTexts.Source);
+
             // The program's messages (Sytazo.Windows' dialog service, which Foundation's dialogs go through).
             Sytazo.Windows.Notifications.DialogService.Current = new EasiDialogProvider();
 
