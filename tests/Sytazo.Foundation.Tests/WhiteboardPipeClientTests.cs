@@ -49,6 +49,23 @@ namespace Sytazo.Foundation.Tests
             companion.Start();
             companion.SendMessage(new AppHandshakeMessage { AppName = "VelsatecLink" });
 
+            // The board's join and leave come over another connection than the companion's messages: the companion
+            // asks for the next slide until the hub answers as it does once it has seen them.
+            string AskUntil(string expected)
+            {
+                var answer = "";
+                for (var i = 0; i < 50 && answer != expected; i++)
+                {
+                    System.Threading.Thread.Sleep(i == 0 ? 0 : 100);
+                    companion.SendMessage(new NextSlideMessage());
+                    Assert.True(codes.TryTake(out answer, 5000));
+                }
+                return answer;
+            }
+            Assert.Equal("1", AskUntil("1"));
+            Assert.True(done.TryTake(out var first, 5000));
+            Assert.Equal("next", first);
+
             var picture = new InsertPictureMessage();
             picture.FromBinary(Encoding.UTF8.GetBytes("{\"Paras\":[\"" + _picture.Replace("\\", "\\\\") + "\"]}"));
             foreach (var message in new Sytazo.Pipe.Protocol.IMessage[] { picture, new NextSlideMessage(), new PreviousSlideMessage() })
@@ -64,16 +81,8 @@ namespace Sytazo.Foundation.Tests
                 Assert.Equal(expected, action);
             }
 
-            // The leave and the companion's messages come over different connections: ask until the hub has seen it.
             board.Leave();
-            var afterLeave = "1";
-            for (var i = 0; i < 50 && afterLeave == "1"; i++)
-            {
-                companion.SendMessage(new NextSlideMessage());
-                Assert.True(codes.TryTake(out afterLeave, 5000));
-                System.Threading.Thread.Sleep(afterLeave == "1" ? 100 : 0);
-            }
-            Assert.Equal("0", afterLeave);
+            Assert.Equal("0", AskUntil("0"));
         }
     }
 }
