@@ -13,7 +13,9 @@ namespace Sytazo.IPC.Tests
 {
     /// <summary>
     /// A server and its clients in this process over net.tcp on localhost. Clients are left open: on Mono a client's
-    /// Close waits a minute for the end of its session, and the server's Stop aborts them.
+    /// Close waits a minute for the end of its session, and the server's Stop aborts them. A client starts only once
+    /// the one before it is listed: Mono's host keeps its per-session service instances in a dictionary without a
+    /// lock, so two sessions opening at once can lose one of the two Connects.
     /// </summary>
     public sealed class IpcTests : IDisposable
     {
@@ -33,11 +35,12 @@ namespace Sytazo.IPC.Tests
 
         public void Dispose() => _server.Stop();
 
-        ClientService Connect(string id)
+        ClientService Connect(string id) => Connect(new ClientService(id));
+
+        ClientService Connect(ClientService client)
         {
-            var client = new ClientService(id);
             client.Start(_address, new NetTcpBinding());
-            Assert.True(SpinWait.SpinUntil(() => _server.ClientIDs.Contains(id), Wait));
+            Assert.True(SpinWait.SpinUntil(() => _server.ClientIDs.Contains(client.MessageFactory.SourceId), Wait));
             return client;
         }
 
@@ -130,10 +133,10 @@ namespace Sytazo.IPC.Tests
             var a = new ClientService("a");
             Assert.Equal(ServiceState.None, a.State);
             Assert.Throws<CommunicationException>(() => a.SendAsync(a.MessageFactory.GetNotifyServer("early")));
-            a.Start(_address, new NetTcpBinding());
+            Connect(a);
             var b = Connect("b");
             Assert.Equal(ServiceState.Opened, a.State);
-            Assert.True(SpinWait.SpinUntil(() => _server.ClientIDs.Count == 2, Wait));
+            Assert.Equal(2, _server.ClientIDs.Count);
             Assert.Throws<InvalidOperationException>(() => b.RequestAsync(b.MessageFactory.GetNotifyServer("not a request"), m => { }));
 
             Task.Run(() => a.Stop());
