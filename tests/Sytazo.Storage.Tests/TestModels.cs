@@ -111,7 +111,7 @@ namespace Sytazo.Storage.Tests
 
     public static class Documents
     {
-        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "Sytazo.Storage.Tests");
+        public static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "Sytazo.Storage.Tests")).FullName;
 
         public static SaveInfoManager Manager()
         {
@@ -126,7 +126,6 @@ namespace Sytazo.Storage.Tests
         {
             var parsers = new SaveInfoParserManager();
             parsers.AddCurrentParser("xml", "1.0", new XmlCompoundDocumentSaveInfoParser(Manager()));
-            Directory.CreateDirectory(Folder);
             return new CompoundDocumentStorage<TestDocumentModel, string>(parsers, adapter ?? new TestFileAdapter(),
                 new CompoundDocumentReferenceManager(), new CompoundDocumentStorageSetting { CachePath = Folder },
                 contentParsers, state);
