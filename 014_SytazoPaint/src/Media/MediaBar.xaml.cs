@@ -27,7 +27,7 @@ public partial class MediaBar
     /// <param name="media">the media the bar plays</param>
     public MediaBar([NotNull] IMedia media)
     {
-        _media = media ?? throw new ArgumentNullException(nameof(media));
+        _media = media;
 
         InitializeComponent();
         // Bindings in the bar (the slider's length) resolve against the media itself.
