@@ -100,7 +100,8 @@ namespace Sytazo.Pipe.Protocol.Tests
             client.Close();
             Assert.True(disconnected.TryTake(out var gone, 5000));
             Assert.Equal(sessionId, gone);
-            Assert.Empty(server.GetSessions());
+            // the server raises SessionDisconnected before it drops the session
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => !server.GetSessions().Any(), 5000));
             server.IsHeartbeat = false;
             server.Close();
         }
