@@ -57,7 +57,8 @@ namespace Sytazo.Start
                 new ElementAligner(), new SlideCenterAligner(), new SlideGridAligner(), new ElementSizeAligner(),
                 new SelfSizeAligner(), new Element3DEdgeAligner(), new Element3DPlaneAligner(),
             });
-            // A right click or a long press opens the board's or the element's own menu (e.g. 008's TableContextMenu).
+            // A right click or a long press opens the menu of an element that carries one (e.g. 008's TableContextMenu);
+            // 014's default provider gives none for the board or a plain selection.
             Board.AddFilter(new BoardContextMenuFilter());
             _transitions = new SlideTransitionPlayer(Board);
             Board.CurrentSlideChanged += OnCurrentSlideChanged;
