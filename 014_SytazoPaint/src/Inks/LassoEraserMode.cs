@@ -166,7 +166,7 @@ namespace Sytazo.Paint.Inks
 
         public static FrameworkElement MakeDefaultCursorElement(Size pointEraserSize)
         {
-            return null;
+            return EraserSettings.DefaultCreateEraserVisual(pointEraserSize);
         }
 
         private void UpdateEraserCursor()

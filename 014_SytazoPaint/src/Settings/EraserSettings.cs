@@ -49,7 +49,7 @@ public class EraserSettings: BoardFilterSettings
         return new Size(width, height);
     }
     
-    private FrameworkElement DefaultCreateEraserVisual(Size touchArea)
+    internal static FrameworkElement DefaultCreateEraserVisual(Size touchArea)
     {
         return new EraserView
         {
