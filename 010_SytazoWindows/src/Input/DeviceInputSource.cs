@@ -22,7 +22,7 @@ public class DeviceInputSource
 
     public static bool GetCanRespond(DependencyObject element) => (bool)element.GetValue(CanRespondProperty);
 
-    private const int MouseId = 1;
+    private const int MouseId = -1;
     private readonly bool _handledEventsToo;
     private readonly Dictionary<int, (DeviceType Type, DeviceButton Button, Point Position)> _inputs = new();
     private readonly HashSet<int> _touchEventInputs = new();
