@@ -9,23 +9,36 @@ using Win32 = Sytazo.Windows.Native.Win32;
 /// </summary>
 public class PerformanceDesktopTransparentWindow : Window
 {
+    /// <summary>
+    /// 接收输入时的背景：几乎但不完全透明。Windows 把完全透明像素上的输入交给下层窗口。
+    /// </summary>
+    private static readonly Brush NotHitThroughBackground = (Brush)new SolidColorBrush(Color.FromArgb(1, 0, 0, 0)).GetAsFrozen();
+
     public PerformanceDesktopTransparentWindow()
     {
         WindowStyle = WindowStyle.None;
         ResizeMode = ResizeMode.NoResize;
         AllowsTransparency = true;
-        Background = Brushes.Transparent;
+        Background = NotHitThroughBackground;
     }
 
     /// <summary>
     /// 让鼠标和触摸穿透窗口，到达下层窗口。
     /// </summary>
-    public void SetTransparentHitThrough() => SetExStyle(Win32.WS_EX_TRANSPARENT, true);
+    public void SetTransparentHitThrough()
+    {
+        Background = Brushes.Transparent;
+        SetExStyle(Win32.WS_EX_TRANSPARENT, true);
+    }
 
     /// <summary>
     /// 让窗口重新接收输入。
     /// </summary>
-    public void SetTransparentNotHitThrough() => SetExStyle(Win32.WS_EX_TRANSPARENT, false);
+    public void SetTransparentNotHitThrough()
+    {
+        Background = NotHitThroughBackground;
+        SetExStyle(Win32.WS_EX_TRANSPARENT, false);
+    }
 
     private void SetExStyle(int flag, bool on)
     {
