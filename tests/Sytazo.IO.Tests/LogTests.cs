@@ -48,11 +48,12 @@ namespace Sytazo.IO.Tests
             Assert.DoesNotContain("debug-line", info + message);
             Assert.Equal("", Read(folder, LoggerConfiguration.AllFatalLoggerFileName));
 
-            Configure(c => c.LogLevel = LogLevel.Error);
+            var errorsOnly = Configure(c => c.LogLevel = LogLevel.Error);
             Log.Info("quiet");
             Log.Error("loud");
             await this.disposer.NotifyAndWaitLoggerDisposedAsync();
-            Assert.DoesNotContain("quiet", Read(folder, LoggerConfiguration.AllInfoLoggerFileName));
+            Assert.Contains("loud", Read(errorsOnly, LoggerConfiguration.AllMessageLoggerFileName));
+            Assert.DoesNotContain("quiet", Read(errorsOnly, LoggerConfiguration.AllInfoLoggerFileName));
         }
 
         [Fact]
@@ -73,7 +74,7 @@ namespace Sytazo.IO.Tests
             Assert.DoesNotContain("first run", Read(folder, LoggerConfiguration.LastInfoLoggerFileName));
             Assert.Contains("second run", Read(folder, LoggerConfiguration.LastInfoLoggerFileName));
             var all = Read(folder, LoggerConfiguration.AllInfoLoggerFileName);
-            Assert.True(all.IndexOf("first run") < all.IndexOf("second run"));
+            Assert.Matches("(?s)first run.*second run", all);
             Assert.True(dispatched > 0);
         }
 
