@@ -75,7 +75,7 @@ namespace Sytazo.Start
         /// <summary>
         /// The document's slides in the order the board saved their ids, not in the order the zip lists their files.
         /// </summary>
-        public static IEnumerable<SlideSaveInfo> InSavedOrder(DocumentStorageModel model) =>
+        private static IEnumerable<SlideSaveInfo> InSavedOrder(DocumentStorageModel model) =>
             model.Slides.OrderBy(info => model.Board?.SlideIds.IndexOf(info.Id));
 
         public void SaveAs(Board board, string fileName)
