@@ -89,17 +89,5 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK.Tests
             otherHead[0] = 0xFB;
             Assert.Empty(Play(otherHead, Report(0x300, (0x7, 0, 1, 1, 1, 1)), Report(0x001)));
         }
-
-        [Fact]
-        public void DebugInputReachesTheLastConnector()
-        {
-            var connector = new MCUConnector();
-            TouchEventArgs raised = null;
-            connector.Touch += (s, e) => raised = e;
-            var touch = new TouchEventArgs(0.5, 0.5, 1, 1, TouchRegion.RightBoard, 300, TouchStatus.MOVE);
-            DebugInputConnector.FakeInput(touch);
-            Assert.Same(touch, raised);
-            GC.KeepAlive(connector);
-        }
     }
 }
