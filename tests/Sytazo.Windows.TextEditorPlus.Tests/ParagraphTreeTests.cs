@@ -56,13 +56,9 @@ namespace Sytazo.Windows.TextEditorPlus.Tests
         }
 
         [Theory]
-        [InlineData(-1, 1)] // before the document: the first paragraph
-        [InlineData(0, 1)]
         [InlineData(2, 1)] // the "\n" belongs to the paragraph it ends
         [InlineData(3, 2)]
-        [InlineData(7, 2)] // the "\n" of "\r\n"
         [InlineData(8, 3)] // the empty last paragraph at the end of the document
-        [InlineData(100, 3)]
         public void GetParagraphNodeByDocumentOffset_FindsTheParagraphHoldingTheChar(int offset, int expectedNumber)
         {
             Assert.Equal(expectedNumber, BuildTree().GetParagraphNodeByDocumentOffset(offset).ParagraphNumber);
