@@ -8,9 +8,9 @@ namespace Sytazo.Paint.Framework
 
         void IPaintInitializer.Initialize(Board board)
         {
-            // Every board this initializer runs on gets an ExclusiveModeFilter, and the click filter of its
-            // interactive buttons.
+            // Every board this initializer runs on gets an ExclusiveModeFilter.
             board.AddFilter(new ExclusiveModeFilter());
+            // And the click filter of its interactive buttons.
             board.AddFilter(new InteractiveButtonClickFilter());
         }
     }
