@@ -41,7 +41,7 @@ namespace Sytazo.Examples
             Console.WriteLine($"{filter.Type}: {string.Join(" ", filter.Patterns)}");
             foreach (var file in Directory.GetFiles(args[2]).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
             {
-                if (filter.Patterns.Contains(Path.GetExtension(file), StringComparer.OrdinalIgnoreCase))
+                if (Lets(filter, file))
                 {
                     Console.WriteLine(Path.GetFileName(file));
                 }
@@ -49,6 +49,10 @@ namespace Sytazo.Examples
 
             return 0;
         }
+
+        /// <summary>Whether the filter lets the file through: its extension, in any case, is one of the filter's.</summary>
+        internal static bool Lets(FileFilter filter, string file) =>
+            filter.Patterns.Contains(Path.GetExtension(file), StringComparer.OrdinalIgnoreCase);
     }
 
     /// <summary>
@@ -167,7 +171,7 @@ namespace Sytazo.Examples
                 {
                     explorer.ItemsSource = Directory.GetDirectories(path).Select(d => Item(new DirectoryInfo(d), FileType.Folder, 0))
                         .Concat(Directory.GetFiles(path)
-                            .Where(f => filter == null || filter.Patterns.Contains(Path.GetExtension(f), StringComparer.OrdinalIgnoreCase))
+                            .Where(f => filter == null || DordaVanExample.Lets(filter, f))
                             .Select(f => new FileInfo(f)).Select(f => Item(f, FileType.File, f.Length)))
                         .ToList();
                 }
