@@ -7,6 +7,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Sytazo.Linq;
+using Sytazo.Paint.Features.Transformation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Paint.SelectionBoxs;
@@ -77,6 +79,11 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         {
             Loaded += GeneralSelectionBox_Loaded;
             Unloaded += GeneralSelectionBox_Unloaded;
+            // The box takes keyboard focus when pressed; its keys go on to the selected elements.
+            PreviewKeyDown += (_, e) => SelectedElements.OfType<ISelectionKeyboardSensitive>().ForEach(x => x.OnPreviewKeyPress(e));
+            KeyDown += (_, e) => SelectedElements.OfType<ISelectionKeyboardSensitive>().ForEach(x => x.OnKeyPress(e));
+            PreviewKeyUp += (_, e) => SelectedElements.OfType<ISelectionKeyboardSensitive>().ForEach(x => x.OnPreviewKeyRelease(e));
+            KeyUp += (_, e) => SelectedElements.OfType<ISelectionKeyboardSensitive>().ForEach(x => x.OnKeyRelease(e));
             AddDefaultCorners();
             BindBoardContentScaleProperty();
         }
