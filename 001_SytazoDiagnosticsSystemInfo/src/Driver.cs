@@ -13,9 +13,9 @@ namespace Sytazo.Diagnostics.SystemInfo
         /// </summary>
         public long GetDiskAvailableFreeSpace(string driveDirectoryName)
         {
-            // long.MaxValue is returned when the drive is invalid, not ready or inaccessible,
+            // 0 is returned when the drive is invalid, not ready or inaccessible,
             // since all exceptions are swallowed.
-            long diskAvailableFreeSpace = long.MaxValue;
+            long diskAvailableFreeSpace = 0;
             try
             {
                 DriveInfo driveInfo = new DriveInfo(driveDirectoryName);
