@@ -69,9 +69,9 @@ namespace Sytazo.IPC.Framework
                     break;
 
                 case MessageType.Request:     // 请求消息
-                    // A request always gets a reply. If there is no processor for the Id, or its
-                    // Respond returns null, an empty response is built so the requester is not
-                    // left waiting.
+                    // A request gets a reply unless its responder throws. If there is no processor
+                    // for the Id, or its Respond returns null, an empty response is built so the
+                    // requester is not left waiting.
                     var requestItem = this._processor.GetProcessor(message.Header.Id)?.Respond(message) ??
                                        MessageFactory.GetRespond(message, "");
                     // The reply is sent asynchronously, so the dispatch does not block on the

@@ -16,9 +16,7 @@ namespace Sytazo.IPC.Framework
 
 		public Message Respond(Message message)
 		{
-			try { return this.RespondOverride(message); }
-			catch (Exception) { }
-			return null;
+			return this.RespondOverride(message);
 		}
 
 

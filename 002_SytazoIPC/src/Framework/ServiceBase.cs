@@ -115,7 +115,8 @@ namespace Sytazo.IPC.Framework
 			foreach (var item in this.Managers.Inspectors.Processors)
 				item.Process(message);
 
-			this.Managers.Dispatcher.Dispatch(message);
+			try { this.Managers.Dispatcher.Dispatch(message); }
+			catch (Exception ex) { this.OnErrorOccurred(new ErrorEventArgs(ErrorType.ProcessorError, message, ex)); }
 		}
 
 		#endregion
