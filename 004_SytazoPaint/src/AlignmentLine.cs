@@ -165,8 +165,11 @@ namespace Sytazo.Paint
                     return true;
 
                 case AlignmentPoint point:
+                    if (Math.Abs(Position - (Orientation == System.Windows.Controls.Orientation.Horizontal ? point.Point.Y : point.Point.X)) > threshold)
+                        return false;
+
                     Union(point.Point, threshold);
-                    break;
+                    return true;
             }
 
             return false;
