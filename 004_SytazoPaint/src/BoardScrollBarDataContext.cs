@@ -36,6 +36,8 @@ namespace Sytazo.Paint
 
         private Rect _childrenBounds;
 
+        private bool _isWatchingProperties;
+
         #endregion
 
         #region Constructors
@@ -50,15 +52,11 @@ namespace Sytazo.Paint
 
             watcher.Watch();
 
-            DependencyPropertyDescriptor
-                .FromProperty(Board.ContentScaleProperty, typeof(Board))
-                .AddValueChanged(board, OnScaleChanged);
-
-            DependencyPropertyDescriptor
-                .FromProperty(Board.ContentOffsetProperty, typeof(Board))
-                .AddValueChanged(board, OnOffsetChanged);
+            AttachPropertyHandlers();
 
             _board.SizeChanged += OnSizeChanged;
+            _board.Loaded += OnBoardLoaded;
+            _board.Unloaded += OnBoardUnloaded;
         }
 
         #endregion
@@ -90,9 +88,55 @@ namespace Sytazo.Paint
             _isStateUpdateRequired = false;
         }
 
+        private void AttachPropertyHandlers()
+        {
+            if (_isWatchingProperties)
+                return;
+
+            _isWatchingProperties = true;
+
+            DependencyPropertyDescriptor
+                .FromProperty(Board.ContentScaleProperty, typeof(Board))
+                .AddValueChanged(_board, OnScaleChanged);
+
+            DependencyPropertyDescriptor
+                .FromProperty(Board.ContentOffsetProperty, typeof(Board))
+                .AddValueChanged(_board, OnOffsetChanged);
+        }
+
+        private void DetachPropertyHandlers()
+        {
+            if (!_isWatchingProperties)
+                return;
+
+            _isWatchingProperties = false;
+
+            DependencyPropertyDescriptor
+                .FromProperty(Board.ContentScaleProperty, typeof(Board))
+                .RemoveValueChanged(_board, OnScaleChanged);
+
+            DependencyPropertyDescriptor
+                .FromProperty(Board.ContentOffsetProperty, typeof(Board))
+                .RemoveValueChanged(_board, OnOffsetChanged);
+        }
+
         #endregion
 
         #region Eventhandlers
+
+        private void OnBoardLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_isWatchingProperties)
+                return;
+
+            AttachPropertyHandlers();
+            InvalidateState();
+        }
+
+        private void OnBoardUnloaded(object sender, RoutedEventArgs e)
+        {
+            DetachPropertyHandlers();
+        }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
