@@ -63,6 +63,8 @@ namespace Sytazo.Paint
             FigureStrokeThickness = newState.FigureStrokeThickness;
             InkColor = newState.InkColor;
             InkThickness = newState.InkThickness;
+            EnLargeInkThickness = newState.EnLargeInkThickness;
+            InkType = newState.InkType;
             PointEraserSize = newState.PointEraserSize;
             AlignmentThreshold = newState.AlignmentThreshold;
             InkImage = newState.InkImage;
@@ -90,7 +92,7 @@ namespace Sytazo.Paint
         public BitmapImage InkImage {
             get { return _inkImage; }
             set {
-                if (value.Equals(_inkImage)) return;
+                if (Equals(value, _inkImage)) return;
                 _inkImage = value;
                 if (AttachedState != null) AttachedState.InkImage = _inkImage;
                 OnPropertyChanged();
