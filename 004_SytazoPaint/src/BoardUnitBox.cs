@@ -117,6 +117,8 @@ namespace Sytazo.Paint
                     return default(Size);
                 }
             }
+            if (InternalChild == null)
+                return default(Size);
             InternalChild.Measure(new Size(availableSize.Width * scale, availableSize.Height * scale));
             var size = InternalChild.DesiredSize;
             return new Size(size.Width / scale, size.Height / scale);
@@ -134,7 +136,8 @@ namespace Sytazo.Paint
                     return default(Size);
                 }
             }
-            InternalChild.Arrange(new Rect(0, 0, finalSize.Width * scale, finalSize.Height * scale));
+            if (InternalChild != null)
+                InternalChild.Arrange(new Rect(0, 0, finalSize.Width * scale, finalSize.Height * scale));
             return finalSize;
         }
 
