@@ -96,7 +96,7 @@ namespace Sytazo.Paint
 
         private static int HIWORD(IntPtr ptr)
         {
-            var val32 = ptr.ToInt32();
+            var val32 = unchecked((int) ptr.ToInt64());
             return ((val32 >> 16) & 0xFFFF);
         }
 
@@ -151,7 +151,8 @@ namespace Sytazo.Paint
             while (level > 0)
             {
                 --level;
-                newScale = _scaleLevels.FirstOrDefault(x => x - 0.01 > oldScale);
+                var prev = newScale;
+                newScale = _scaleLevels.FirstOrDefault(x => x - 0.01 > prev);
                 newScale = newScale > 0 ? newScale : _scaleLevels.Last();
                 if (oldScale < min && newScale > min)
                     newScale = min;
@@ -170,7 +171,8 @@ namespace Sytazo.Paint
             while (level > 0)
             {
                 --level;
-                newScale = _scaleLevels.LastOrDefault(x => x + 0.01 < oldScale);
+                var prev = newScale;
+                newScale = _scaleLevels.LastOrDefault(x => x + 0.01 < prev);
                 newScale = newScale > 0 ? newScale : _scaleLevels.First();
                 if (oldScale > min && newScale < min)
                     newScale = min;
