@@ -639,12 +639,12 @@ namespace Sytazo.Paint
                 double? toScale = ((DoubleAnimation) _storyboard.Children[0]).To;
                 if (toScale.HasValue && !Nearly.Equals(AnimatedScale, toScale.Value, 1E-5))
                 {
-                    _onScaleChanged?.Invoke(AnimatedScale);
+                    _onScaleChanged?.Invoke(toScale.Value);
                 }
                 Vector? toOffset = ((VectorAnimation) _storyboard.Children[1]).To;
                 if (toOffset.HasValue && !Nearly.Equals(AnimatedOffset, toOffset.Value, 1E-5))
                 {
-                    _onOffsetChanged?.Invoke(AnimatedOffset);
+                    _onOffsetChanged?.Invoke(toOffset.Value);
                 }
 
                 // 要求执行 OnCompleted
