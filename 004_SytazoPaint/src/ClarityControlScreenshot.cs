@@ -21,8 +21,8 @@ namespace Sytazo.Paint
         {
             //将Visual的大小转换到实际DPI
             var viewBounds = VisualTreeHelper.GetDescendantBounds(visual);
-            int width = (int)Math.Round(viewBounds.Width);
-            int height = (int)Math.Round(viewBounds.Height);
+            int width = (int)Math.Round(viewBounds.Width * Dpi.System.X / 96.0);
+            int height = (int)Math.Round(viewBounds.Height * Dpi.System.Y / 96.0);
             RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(width, height,//指定DPI图像的宽度高度
                                             Dpi.System.X, Dpi.System.Y,//当前DPI转换到实际DPI
                                             PixelFormats.Pbgra32);
