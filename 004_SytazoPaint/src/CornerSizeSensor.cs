@@ -75,6 +75,7 @@ namespace Sytazo.Paint
 
         private void Detach()
         {
+            TargetPanel.Loaded -= Panel_Loaded;
             Uninitialize();
         }
 
