@@ -48,6 +48,8 @@ namespace Sytazo.Paint
             _deviceEventSource.DeviceDown -= DeviceEventSourceDeviceDown;
             _deviceEventSource.DeviceMove -= DeviceEventSourceDeviceMove;
             _deviceEventSource.DeviceUp -= DeviceEventSourceDeviceUp;
+            _deviceEventSource.UnregisterEvents();
+            _deviceEventSource = null;
         }
         #endregion
         
