@@ -112,7 +112,7 @@ namespace Sytazo.Paint.Effects.Animations
 
                 this._category = value;
 
-                this.RaisePropertyChanged("AnimationType");
+                this.RaisePropertyChanged("AnimationCategory");
             }
         }
 
