@@ -17,6 +17,8 @@ namespace Sytazo.Paint.Effects.Animations
 
         private Brush _oldOpacityMask;
 
+        private bool _maskApplied;
+
         private Size _diamondSize = new Size(15, 15);
 
         /// <summary>
@@ -89,7 +91,11 @@ namespace Sytazo.Paint.Effects.Animations
                                 })
                         }
                 };
-            _oldOpacityMask = Owner.OpacityMask;
+            if (!_maskApplied)
+            {
+                _oldOpacityMask = Owner.OpacityMask;
+                _maskApplied = true;
+            }
             Owner.OpacityMask = drawingBrush;
             var animation = new DoubleAnimation
                             {
@@ -112,6 +118,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldOpacityMask;
+            _maskApplied = false;
             base.OnCompleted();
         }
 
