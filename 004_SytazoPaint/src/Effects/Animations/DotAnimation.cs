@@ -87,7 +87,11 @@ namespace Sytazo.Paint.Effects.Animations
                 }
             };
             
-            _oldOpacityMask = Owner.OpacityMask;
+            if (!_maskSaved)
+            {
+                _oldOpacityMask = Owner.OpacityMask;
+                _maskSaved = true;
+            }
             Owner.OpacityMask = brush;
 
             Rect viewStart = (Effect == AnimationEffect.Stretch) ? new Rect(-1.0, -1.0, 3.0, 3.0) : new Rect(0.49, 0.49, 0.02, 0.02);
@@ -115,6 +119,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldOpacityMask;
+            _maskSaved = false;
 
             base.OnCompleted();
         }
@@ -147,5 +152,6 @@ namespace Sytazo.Paint.Effects.Animations
         private AnimationEffect _effect;
         private Size _dotSize = new Size(30, 30);
         private Brush _oldOpacityMask;
+        private bool _maskSaved;
     }
 }
