@@ -48,7 +48,7 @@ namespace Sytazo.Paint.Effects.Animations
                     particlePosition.Offset(particlesCenter.X, particlesCenter.Y);
 
                     drawingContext.DrawEllipse(
-                        particle.ColorBrush, null,
+                        _brush.CloneCurrentValue(), null,
                         particlePosition,
                         particle.Size.Width, particle.Size.Height);
                 }
