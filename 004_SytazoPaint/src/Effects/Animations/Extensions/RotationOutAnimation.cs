@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Sytazo.Mathematics;
 
 namespace Sytazo.Paint.Effects.Animations.Extensions
 {
@@ -19,7 +20,7 @@ namespace Sytazo.Paint.Effects.Animations.Extensions
             if (element == null) {
                 throw new ArgumentException(@"Owner");
             }
-            RotationCenter = element.Location;
+            RotationCenter = Geometry2D.Center(element.Bounds);
             base.InitializeStoryboard();
         }
         private void Initialize()
