@@ -157,7 +157,7 @@ namespace Sytazo.Paint.Effects.Animations
 
             if (!this.IsPlaying)
             {
-                this._allAnimations = this.Slide.GetAnimations().ToList();
+                this._allAnimations = this.Slide.GetAnimations().Where(x => !x.HasTriggerSource()).ToList();
                 this.IsPlaying = true;
             }
 
