@@ -110,9 +110,9 @@ namespace Sytazo.Paint.Effects.Animations
                 animation.Owner.IsHitTestVisible = true;
                 animation.Owner.Visibility = Visibility.Visible;
             }
-            for (int i = 0; i <= _playingIndex && i < _allAnimations.Count; i++)
+            for (int i = 0; i <= _playingIndex && i < _satisfiedAnimations.Count; i++)
             {
-                (_allAnimations[i] as IAnimationState)?.BackToPreparingState();
+                (_satisfiedAnimations[i] as IAnimationState)?.BackToPreparingState();
             }
             IsPlaying = false;
             OnPlayingCompleted();
