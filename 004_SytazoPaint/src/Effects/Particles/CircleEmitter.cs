@@ -65,7 +65,7 @@ namespace Sytazo.Paint.Effects.Particles
                     var newVelocity = new Vector(destX, destY);
                     newVelocity.Normalize();
 
-                    particle.Velocity = new Vector(newVelocity.X * particle.Velocity.X, newVelocity.Y * particle.Velocity.Y);
+                    particle.Velocity = newVelocity * particle.Velocity.Length;
 
                     break;
             }
