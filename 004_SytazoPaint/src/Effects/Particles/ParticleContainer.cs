@@ -88,6 +88,7 @@ namespace Sytazo.Paint.Effects.Particles
         {
             // create particle engine.
             _particleEngine = CreateParticleEngine();
+            _startTicks = Environment.TickCount;
             _timer.Start();
         }
 
