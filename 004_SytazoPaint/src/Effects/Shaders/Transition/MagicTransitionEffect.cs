@@ -14,6 +14,10 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
 
         private SlideContentMapper _mapper;
 
+        private Slide _mappedOldSlide;
+
+        private Slide _mappedNewSlide;
+
         #endregion // Member variables
 
         #region  Properties
@@ -45,8 +49,10 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
                 return false;
             }
 
-            if (_mapper == null)
+            if (_mapper == null || !ReferenceEquals(_mappedOldSlide, OldSlide) || !ReferenceEquals(_mappedNewSlide, NewSlide))
             {
+                _mappedOldSlide = OldSlide;
+                _mappedNewSlide = NewSlide;
                 _mapper = new SlideContentMapper(OldSlide, NewSlide);
                 _mapper.Completed += (s, e) => OnCompleted();
             }
