@@ -11,7 +11,7 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
 
         public static readonly DependencyProperty TwistAmountProperty =
             DependencyProperty.Register(
-                "FuzzyAmount", typeof(double), typeof(SwirlTransitionEffect),
+                "TwistAmount", typeof(double), typeof(SwirlTransitionEffect),
                 new UIPropertyMetadata(Math.PI, PixelShaderConstantCallback(1)));
 
         #endregion
@@ -37,7 +37,7 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
         #region Properties
 
         /// <summary>
-        /// The FuzzyAmount Dependency Property.
+        /// The TwistAmount Dependency Property.
         /// </summary>
         [DesignerSerializationOptions(DesignerSerializationOption.SerializeAsAttribute)]
         public double TwistAmount
