@@ -65,6 +65,8 @@ namespace Sytazo.Paint
         {
 
             var host = _getHost(sender);
+            if (host == null)
+                return;
             if (!host.CanManipulate)
             {
                 //在手势操作期间，屏蔽掉鼠标转换的触摸事件。
@@ -235,7 +237,7 @@ namespace Sytazo.Paint
 
             if (Transformer.GetTransformer(CurrentSlide).IsTransforming)
             {
-                if (data.HasRotated)
+                if (data != null && data.HasRotated)
                 {
                     host.AlignAngle((originAngle, align) =>
                     {
