@@ -26,6 +26,16 @@ namespace Sytazo.Paint
             _innerCollection.RemoveAt(index);
         }
 
+        protected override void SetItem(int index, Element item) {
+            base.SetItem(index, item);
+            _innerCollection[index] = item;
+        }
+
+        protected override void ClearItems() {
+            base.ClearItems();
+            _innerCollection.Clear();
+        }
+
         internal bool ContainsId(string id) {
             return _innerCollection.Cast<Element>().Any(element => id.Equals(element.Id));
         }
