@@ -191,6 +191,7 @@ namespace Sytazo.Paint
           hitResult = null;
         }
         if ( ( element.IsHitTestVisible && GetIsHitTestVisible ( element ) ) == false && level == ElementHitTestLevel.Normal || element.IsVisible == false ) {
+          hitResult = null;
           return HitTestFilterBehavior.ContinueSkipSelfAndChildren;
         }
         if ( hitResult == null ) {
