@@ -84,9 +84,8 @@ namespace Sytazo.Paint
         
         /// <summary>
         /// When CloneElement returns null, as the base version does, the result is this same
-        /// instance with a new Id. The Id goes on the returned object, while the flag, animation
-        /// and Level resets below are applied to the instance Clone was called on; with the base
-        /// CloneElement these are one object.
+        /// instance with a new Id. The Id and the flag, animation and Level resets below are all
+        /// applied to the returned object; with the base CloneElement that is this instance.
         /// </summary>
         public ElementSaveInfo Clone()
         {
@@ -97,20 +96,20 @@ namespace Sytazo.Paint
             }
             clonedSaveInfo.Id = Guid.NewGuid().ToString();
 
-            IsLocked = false;
-            CanClone = false;
+            clonedSaveInfo.IsLocked = false;
+            clonedSaveInfo.CanClone = false;
 
-            if (Animations != null)
+            if (clonedSaveInfo.Animations != null)
             {
-                for (int i = 0; i < Animations.Count; i++)
+                for (int i = 0; i < clonedSaveInfo.Animations.Count; i++)
                 {
                     // Each animation gets a new Id in place, since AnimationSaveInfo.Clone returns
                     // the same instance.
-                    Animations[i] = Animations[i].Clone();
+                    clonedSaveInfo.Animations[i] = clonedSaveInfo.Animations[i].Clone();
                 }
             }
 
-            Level = 0;
+            clonedSaveInfo.Level = 0;
             return clonedSaveInfo;
         }
 
