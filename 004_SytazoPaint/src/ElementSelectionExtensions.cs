@@ -19,7 +19,7 @@ namespace Sytazo.Paint {
         ///     标识 ElementSelectionExtensions.CanSelect 附加属性。
         /// </summary>
         public static readonly DependencyProperty CanSelectProperty =
-            DependencyProperty.RegisterAttached("CanSelect", typeof (bool), typeof (ElementHitTester), new PropertyMetadata(true));
+            DependencyProperty.RegisterAttached("CanSelect", typeof (bool), typeof (ElementSelectionExtensions), new PropertyMetadata(true));
 
         /// <summary>
         ///     获取指定元素的可进行选择的特性值。
