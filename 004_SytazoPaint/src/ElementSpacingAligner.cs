@@ -79,6 +79,7 @@ namespace Sytazo.Paint
                         // 计算出左侧元素间的距离
                         if (minSpace == null)
                         {
+                            int firstIndex = singleDataList.Count;
                             for (int i = 1; i < leftRectList.Count; i++)
                             {
                                 double space = double.NegativeInfinity;
@@ -95,13 +96,15 @@ namespace Sytazo.Paint
                                 if (difference < minDifference - AlignTolerance)
                                 {
                                     minDifference = difference;
+                                    singleDataList.RemoveRange(firstIndex, singleDataList.Count - firstIndex);
+                                    minSpace = null;
                                 }
 
                                 if (difference < minDifference + AlignTolerance)
                                 {
                                     if (minSpace == null) minSpace = space;
 
-                                    singleOffset = rightRectList.Any() ? boundsSpace - space : space - boundsSpace;
+                                    singleOffset = isLeft ? space - boundsSpace : boundsSpace - space;
 
                                     singleDataList.Add(new AlignmentSpacing(orientation, boundsMaxPoint1(leftRectList[i]), boundsMaxPoint2(leftRectList[i]), boundsMinPoint1(leftRectList[pos]), boundsMinPoint2(leftRectList[pos])));
                                 }
@@ -111,6 +114,7 @@ namespace Sytazo.Paint
                         // 计算出右侧元素间的距离
                         if (maxSpace == null)
                         {
+                            int firstIndex = singleDataList.Count;
                             for (int i = 1; i < rightRectList.Count; i++)
                             {
                                 double space = double.NegativeInfinity;
@@ -127,13 +131,15 @@ namespace Sytazo.Paint
                                 if (difference < minDifference - AlignTolerance)
                                 {
                                     minDifference = difference;
+                                    singleDataList.RemoveRange(firstIndex, singleDataList.Count - firstIndex);
+                                    maxSpace = null;
                                 }
 
                                 if (difference < minDifference + AlignTolerance)
                                 {
                                     if (maxSpace == null) maxSpace = space;
 
-                                    singleOffset = leftRectList.Any() ? space - boundsSpace : boundsSpace - space;
+                                    singleOffset = isLeft ? space - boundsSpace : boundsSpace - space;
 
                                     singleDataList.Add(new AlignmentSpacing(orientation, boundsMaxPoint1(rightRectList[pos]), boundsMaxPoint2(rightRectList[pos]), boundsMinPoint1(rightRectList[i]), boundsMinPoint2(rightRectList[i])));
                                 }
