@@ -243,6 +243,10 @@ namespace Sytazo.Paint
                 var viewbox = getElementViewbox == null ? null : getElementViewbox(target);
                 if (viewbox == null)
                 {
+                    if (callback != null)
+                    {
+                        callback(d, e);
+                    }
                     return;
                 }
                 viewbox.ReevaluateSize(() =>
