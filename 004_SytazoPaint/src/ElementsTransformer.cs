@@ -166,7 +166,7 @@ namespace Sytazo.Paint
                     {
                         foreach (var element in Elements)
                         {
-                            var rotated = angle - element.Rotation;
+                            var rotated = _transformingElementsDictionary[element].Item2 + (angle - _originAngle) - element.Rotation;
 
                             ElementExtensions.RotateAtOrigin(element, rotated);
                         }
