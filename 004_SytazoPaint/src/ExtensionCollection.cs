@@ -41,6 +41,14 @@ namespace Sytazo.Paint
             item.Attached(_owner);
         }
 
+        protected override void SetItem(int index, IExtension<T> item)
+        {
+            var oldItem = Items[index];
+            base.SetItem(index, item);
+            oldItem.Detached(_owner);
+            item.Attached(_owner);
+        }
+
         protected override void RemoveItem(int index)
         {
             var item = Items[index];
