@@ -322,13 +322,14 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D {
 
             // 增加圆柱体的偏移位置。
             if (Center != new Point3D()) {
-                TopCenter.Offset(Center.X, Center.Y, Center.Z);
-                BottomCenter.Offset(Center.X, Center.Y, Center.Z);
-                foreach (Point3D point3D in TopPoints) {
-                    point3D.Offset(Center.X, Center.Y, Center.Z);
+                Vector3D offset = new Vector3D(Center.X, Center.Y, Center.Z);
+                TopCenter += offset;
+                BottomCenter += offset;
+                for (int i = 0; i < TopPoints.Count; i++) {
+                    TopPoints[i] += offset;
                 }
-                foreach (Point3D point3D in BottomPoints) {
-                    point3D.Offset(Center.X, Center.Y, Center.Z);
+                for (int i = 0; i < BottomPoints.Count; i++) {
+                    BottomPoints[i] += offset;
                 }
             }
 
