@@ -148,6 +148,8 @@ namespace Sytazo.Paint.Geometry3D
 
         private bool _isSettingSaveInfo = false;
 
+        private Action _pendingApplyVisibilities;
+
         public virtual void SetSaveInfo(TSaveInfo saveInfo)
         {
             _isSettingSaveInfo = true;
@@ -158,10 +160,16 @@ namespace Sytazo.Paint.Geometry3D
             EdgeBrush = saveInfo.EdgeBrush;
             Geometry3D.FillBrushes = saveInfo.Surfaces.Select(x => x.Fill).ToList();
 
+            _pendingApplyVisibilities = null;
             if (saveInfo.Visibilies != null && IsLoaded)
             {
                 Geometry3D.GeometryBuilder.ApplyVisibiles(saveInfo.Visibilies);
                 Geometry3D.ForceToUpdateIgnoringVisibility();
+            }
+            else if (saveInfo.Visibilies != null)
+            {
+                var visibilies = saveInfo.Visibilies;
+                _pendingApplyVisibilities = () => Geometry3D.GeometryBuilder.ApplyVisibiles(visibilies);
             }
 
             _isSettingSaveInfo = false;
@@ -208,6 +216,13 @@ namespace Sytazo.Paint.Geometry3D
         private void OnGeometry3DElementLoaded(object sender, RoutedEventArgs e)
         {
             Geometry3D.ForceToUpdate();
+            if (_pendingApplyVisibilities != null)
+            {
+                var apply = _pendingApplyVisibilities;
+                _pendingApplyVisibilities = null;
+                apply();
+                Geometry3D.ForceToUpdateIgnoringVisibility();
+            }
         }
 
         private void OnManipulationStarted(object sender, EventArgs e)
