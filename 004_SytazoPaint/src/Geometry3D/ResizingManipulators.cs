@@ -115,6 +115,9 @@ namespace Sytazo.Paint.Geometry3D
 		private void SetResizingZVisible(bool visible)
 		{
 			_resizingZ.Visibility = visible ? Visibility.Visible : Visibility.Hidden;
+
+			if (visible)
+				ApplySizeToManipulators();
 		}
 
 		private void BindManipulatorsToTarget()
