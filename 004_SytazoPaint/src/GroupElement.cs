@@ -291,7 +291,7 @@ namespace Sytazo.Paint
             }
             if (slide != null)
             {
-                RaiseEvent(new ElementGroupChangedRoutedEventArgs(UngroupedEvent, this, _elements));
+                slide.RaiseEvent(new ElementGroupChangedRoutedEventArgs(UngroupedEvent, this, _elements));
             }
             _originTransformDictionary.Clear();
         }
@@ -314,7 +314,7 @@ namespace Sytazo.Paint
             if (Level < minLevel)
             {
                 var i = 0;
-                var lastLevel = _elements.Count >= minLevel ? _elements.Count / minLevel : 1;
+                var lastLevel = minLevel > 0 && _elements.Count >= minLevel ? _elements.Count / minLevel : 1;
                 foreach (var element in _elements.OfType<Element>().Reverse())
                 {
                     element.Level = minLevel - lastLevel * (i + 1);
@@ -515,7 +515,7 @@ namespace Sytazo.Paint
                         _container.Children.Add(element);
                     }
                 }
-                slide.Add(this);
+                slide?.Add(this);
                 _container.Children.OfType<Element>().ForEach(element =>
                 {
                     var elementSaveInfo = info.Elements.Single(x => x.Id == element.Id);
