@@ -130,7 +130,8 @@ namespace Sytazo.Paint
 		/// <param name="e">有关触发的输入的事件数据。</param>
 		public void OnInputCompleted(ModeInputEventArgs e)
 		{
-			_operations.OfType<IModeInputPrepareOperation>().ForEach(o => o.OnInputCompleted(e));
+			var deliverIndex = _deliverIndexes(e.Element, typeof(IModeInputPrepareOperation));
+			_operations.Where((o, i) => i != deliverIndex).OfType<IModeInputPrepareOperation>().ForEach(o => o.OnInputCompleted(e));
 			DeliverEvents<IModeInputPrepareOperation>(e.Element, o => o.OnInputCompleted(e));
 		}
 
