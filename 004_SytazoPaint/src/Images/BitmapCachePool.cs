@@ -14,8 +14,11 @@ namespace Sytazo.Paint.Images
             {
                 throw new ArgumentNullException(nameof(fileName));
             }
-            BitmapDecoder bitmapDecoder = BitmapDecoder.Create(new Uri(fileName, UriKind.Absolute), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
-            return new Size(bitmapDecoder.Frames[0].PixelWidth, bitmapDecoder.Frames[0].PixelHeight);
+            using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                BitmapDecoder bitmapDecoder = BitmapDecoder.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
+                return new Size(bitmapDecoder.Frames[0].PixelWidth, bitmapDecoder.Frames[0].PixelHeight);
+            }
         }
 
         internal (BitmapSource, Size, Size) GetImage(FileSystemInfo file, Size limitedSize, Rect viewbox, WhenForceNaturalCallback forceNatural = null)
