@@ -303,7 +303,10 @@ public class FlexibleImage : FrameworkElement
 				var notLoadedYet = new List<FlexibleImage>();
 
 				foreach (var image in watchingImages) {
-					if (!image.IsLoaded) notLoadedYet.Add(image);
+					if (!image.IsLoaded) {
+						notLoadedYet.Add(image);
+						continue;
+					}
 
 					// ScaledSize 应当在上侧判断之后，因为仅对已加载元素有效
 					var scaledSize = image.ScaledSize;
@@ -503,6 +506,8 @@ public class FlexibleImage : FrameworkElement
 		var desiredSize = IsLoaded ? DesiredImageSize : default;
 
 		var (image, naturalSize, actualSize) = await Task.Run(() => GenerateImage(file, size, viewbox));
+
+		if (file != _file || viewbox != Viewbox) return;
 
 		_targetImage = image;
 		_naturalSize = naturalSize;
