@@ -103,6 +103,8 @@ namespace Sytazo.Windows.Controls
         public void Init(string filePath, bool isPlay = false)
         {
             FilePath = filePath;
+            Stop();
+            _playThread?.Join();
             InitializeProperty();
             InitializeData(filePath);
             ParseGif();
@@ -178,6 +180,8 @@ namespace Sytazo.Windows.Controls
             var elapsedMilliseconds = _stopWatch.ElapsedMilliseconds;
             if (elapsedMilliseconds < delay)
                 delay = (int)(delay - elapsedMilliseconds);
+            else
+                delay = 0;
             Thread.Sleep(TimeSpan.FromMilliseconds(delay));
         }
 
@@ -186,6 +190,7 @@ namespace Sytazo.Windows.Controls
         /// </summary>
         private void ParseHeader()
         {
+            _offset = 0;
             if (_gifData.Length < 3)
                 throw new Exception("Not a proper GIF file: data is missing");
 
@@ -298,7 +303,10 @@ namespace Sytazo.Windows.Controls
             _frameWidth = BitConverter.ToUInt16(_gifData, _offset + 5);
             _frameHeight = BitConverter.ToUInt16(_gifData, _offset + 7);
             if (_frameWidth > LogicalWidth)
+            {
                 LogicalWidth = _frameWidth;
+                _stride = 4 * LogicalWidth;
+            }
             if (_frameHeight > LogicalHeight)
                 LogicalHeight = _frameHeight;
             var packed = _gifData[_offset + 9];
@@ -473,7 +481,7 @@ namespace Sytazo.Windows.Controls
                             first = _suffix[code] & 0xff;
                             if (available >= MaxStackSize)
                             {
-                                top++;
+                                _pixelStack[top++] = (byte)first;
                                 continue;
                             }
 
@@ -521,7 +529,7 @@ namespace Sytazo.Windows.Controls
                     _lastDest = null;
                 if (_lastDest != null)
                 {
-                    _dest = _lastDest;
+                    _dest = (int[])_lastDest.Clone();
                     if (_lastDispose == 2)
                     {
                         var fillColor = 0;
@@ -591,9 +599,10 @@ namespace Sytazo.Windows.Controls
                 }
             }
 
+            var dest = _dest;
             Application.Current?.Dispatcher.BeginInvoke(() =>
             {
-                Source = BitmapSource.Create(LogicalWidth, LogicalHeight, 96, 96, PixelFormats.Bgra32, null, _dest,
+                Source = BitmapSource.Create(LogicalWidth, LogicalHeight, 96, 96, PixelFormats.Bgra32, null, dest,
                     _stride);
             });
         }
