@@ -158,7 +158,7 @@ namespace Sytazo.Paint.Images
             //2、若只是文件扩展名，则无法提取后缀名，返回原来的文件名（即后缀名）
             var extension = Path.GetExtension(fileName);
             extension = string.IsNullOrEmpty(extension) ? null : extension.Substring(1).ToLowerInvariant();
-            return extension ?? fileName;
+            return extension ?? fileName.ToLowerInvariant();
         }
     }
 }
