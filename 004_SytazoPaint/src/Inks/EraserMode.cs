@@ -301,7 +301,7 @@ namespace Sytazo.Paint.Inks
                 _eraserVisual = GetBoard()?.Settings<EraserSettings>().CreateEraserVisual(size);
                 if (_eraserVisual == null)
                 {
-                    _eraserVisual = new Border();
+                    _eraserVisual = new Border { RenderTransform = new TranslateTransform() };
                 }
                 _eraserVisual.Opacity = 0;
                 _eraserVisual.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(1, new Duration(TimeSpan.FromMilliseconds(200))));
