@@ -269,6 +269,9 @@ namespace Sytazo.Paint.Inks
 
                 prev = points[i];
                 prevPrev = tmpPoint;
+
+                if (i == count - 1)
+                    pathFigure.Segments.Add(new LineSegment(prev, true));
             }
 
             var pathGeometry = new PathGeometry(new PathFigureCollection {pathFigure});
