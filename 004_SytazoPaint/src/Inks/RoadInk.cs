@@ -106,6 +106,7 @@ namespace Sytazo.Paint.Inks
 
             protected override void OnRender(DrawingContext dc)
             {
+                RiverStroke.IsDirectionInit = false;
                 _innerStorke.Draw(dc);
             }
 
