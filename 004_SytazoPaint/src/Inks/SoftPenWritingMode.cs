@@ -88,6 +88,11 @@ namespace Sytazo.Paint.Inks
 
         private float GetPenTipPressure(int i, int max)
         {
+            if (max <= 1)
+            {
+                return 1;
+            }
+
             float result = ((float)max - i - 1) / (max - 1);
             result = Math.Max(float.Epsilon, result);
             result = Math.Min(1, result);
@@ -111,7 +116,7 @@ namespace Sytazo.Paint.Inks
             if (stylusPoints.Length > points.Count)
             {
                 // 数组保留最后的"前points.Count"项
-                stylusPoints = stylusPoints.Skip(stylusPoints.Length - points.Count).ToArray();
+                stylusPoints = stylusPoints.Take(points.Count).ToArray();
             }
 
             int pos = 1;
