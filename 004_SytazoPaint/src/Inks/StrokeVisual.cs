@@ -13,7 +13,7 @@ namespace Sytazo.Paint.Inks
 
         private readonly DrawingAttributes _drawingAttributes;
 
-        public StrokeVisual()
+        public StrokeVisual() : this(new DrawingAttributes())
         {
         }
 
@@ -48,7 +48,7 @@ namespace Sytazo.Paint.Inks
 
         public void SyncPoints(Stroke stroke, int count, int offset = 0)
         {
-            for (int i = 1; Stroke.StylusPoints.Count - i >= 0; ++i)
+            for (int i = 1; Stroke.StylusPoints.Count - i >= 0 && stroke.StylusPoints.Count - i - offset >= 0; ++i)
                 Stroke.StylusPoints[Stroke.StylusPoints.Count - i] = stroke.StylusPoints[stroke.StylusPoints.Count - i - offset];
         }
 
