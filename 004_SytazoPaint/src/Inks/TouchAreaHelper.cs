@@ -35,7 +35,7 @@ namespace Sytazo.Paint.Inks
                     factor = 1;
                 }
 
-                if (factor < 0)
+                if (factor <= 0)
                 {
                     // 0 在 PressureFactor 的语义中是当作无效值看待的。
                     // 小于 0 直接抛异常，然后要定位问题就困难了
