@@ -80,7 +80,7 @@ namespace Sytazo.Paint
                             if (e.Type == DeviceType.Mouse || (e.Type == DeviceType.Stylus && e.Button != DeviceButton.Middle))
                             {
                                 if (this._firstMouseDownId != e.Id) return;
-                                var allowance = e.Button == DeviceButton.Left ? _dragTolerance.Value.Mouse : _dragTolerance.Value.Stylus;
+                                var allowance = e.Type == DeviceType.Mouse ? _dragTolerance.Value.Mouse : _dragTolerance.Value.Stylus;
                                 allowance /= Board.GetContentScale(CurrentSlide);
 
                                 this._eventConverter.Down(e.Position, allowance);
