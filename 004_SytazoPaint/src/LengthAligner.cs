@@ -63,7 +63,7 @@ namespace Sytazo.Paint
 
         int IEqualityComparer<Rect>.GetHashCode(Rect bounds)
         {
-            return bounds.Left.GetHashCode();
+            return 0;
         }
     }
 }
