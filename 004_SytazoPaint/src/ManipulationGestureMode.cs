@@ -46,6 +46,7 @@ namespace Sytazo.Paint
             var renderSource = Board.GetRenderSource(CurrentSlide);
 
             var oldValue = renderSource.ReadLocalValue(UIElement.IsManipulationEnabledProperty);
+            _oldIsManipulationEnabled = null;
             if (oldValue != DependencyProperty.UnsetValue)
             {
                 _oldIsManipulationEnabled = (bool) oldValue;
