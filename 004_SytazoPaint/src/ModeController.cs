@@ -375,7 +375,7 @@ namespace Sytazo.Paint
          filter.SwitchOff();
          filter.Detach();
          _filters.Remove(filter);
-         filter.CurrentSlide = _getCurrentSlide();
+         filter.CurrentSlide = null;
          filter.CurrentMode = null;
          filter.ActiveModeController = null;
       }
