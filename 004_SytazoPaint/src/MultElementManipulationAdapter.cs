@@ -18,7 +18,7 @@ namespace Sytazo.Paint
         {
             if (elements == null || !elements.Any())
             {
-                throw new ArgumentNullException("MultElementManipulationAdapter的elements参数不允许为空");
+                throw new ArgumentException("MultElementManipulationAdapter的elements参数不允许为空", nameof(elements));
             }
             Targets = elements;
         }
