@@ -53,7 +53,7 @@ namespace Sytazo.Paint
         {
             if (null == source)
             {
-                return null;
+                return Task.FromResult<Uri>(null);
             }
             var interpreter = Interpreters?.FirstOrDefault(item => item.IsMatch(source));
             return interpreter != null ? interpreter.ParseSourceAsync(source) : Task.FromResult(source);
@@ -79,8 +79,7 @@ namespace Sytazo.Paint
             {
                 throw new NullReferenceException(GetType().Name + " source is null.");
             }
-            if (Source.IsFile && !File.Exists(Source.OriginalString) &&
-                Source.OriginalString.StartsWith(Uri.UriSchemeFile, StringComparison.CurrentCultureIgnoreCase))
+            if (Source.IsFile && !File.Exists(Source.LocalPath))
             {
                 throw new FileNotFoundException(GetType().Name + " source file is not exists.");
             }
