@@ -79,6 +79,7 @@ namespace Sytazo.Paint.Operations
             foreach (ElementTransformData elementData in _elementsData)
             {
                 Element element = _slide.GetElementById(elementData.ElementId);
+                if (element == null) continue;
                 element.Bounds = elementData.Target.Bounds;
                 element.Rotation = elementData.Target.Rotation;
                 if (!Equals(elementData.Source.Transform, elementData.Target.Transform))
