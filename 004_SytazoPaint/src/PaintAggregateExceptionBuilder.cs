@@ -24,7 +24,7 @@ namespace Sytazo.Paint
                 throw new ArgumentNullException(nameof(action));
             }
 
-            new[] { action }.Union(actions).ForEachWithPaintException(a => a(), null);
+            new[] { action }.Concat(actions).ForEachWithPaintException(a => a(), null);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Sytazo.Paint
                 throw new ArgumentNullException(nameof(action));
             }
 
-            new[] { action }.Union(actions).ForEachWithPaintException(a => a(), message);
+            new[] { action }.Concat(actions).ForEachWithPaintException(a => a(), message);
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Sytazo.Paint
         [DebuggerStepThrough]
         internal static void ForEachWithPaintException<T>(this IEnumerable<T> source, Action<T> action, string exceptionMessage = null)
         {
-            Dictionary<T, Exception> exceptions = null;
+            List<KeyValuePair<T, Exception>> exceptions = null;
             foreach (var item in source)
             {
                 try
@@ -61,8 +61,8 @@ namespace Sytazo.Paint
                 }
                 catch (Exception ex)
                 {
-                    exceptions = exceptions ?? new Dictionary<T, Exception>();
-                    exceptions.Add(item, ex);
+                    exceptions = exceptions ?? new List<KeyValuePair<T, Exception>>();
+                    exceptions.Add(new KeyValuePair<T, Exception>(item, ex));
                 }
             }
 
@@ -83,8 +83,8 @@ namespace Sytazo.Paint
                 : exceptionMessage;
             var message = $"{header}{Environment.NewLine}"
                           + $"The source{plural}: "
-                          + $"{string.Join(", ", exceptions.Keys.Select(k => k.GetType().FullName))}.";
-            throw new PaintAggregateException(message, exceptions.Values);
+                          + $"{string.Join(", ", exceptions.Select(p => p.Key.GetType().FullName))}.";
+            throw new PaintAggregateException(message, exceptions.Select(p => p.Value).ToList());
         }
 
         /// <summary>
