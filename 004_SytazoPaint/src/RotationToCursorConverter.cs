@@ -21,7 +21,7 @@ namespace Sytazo.Paint
         {
             int index = (int)Math.Round(((double)value + (double)parameter) / 45);
 
-            index = (index + 8) % 8;
+            index = (index % 8 + 8) % 8;
 
             return RotationCursors[index];
         }
