@@ -89,7 +89,7 @@ namespace Sytazo.Paint
     }
 
     public override Object ConvertFrom ( ITypeDescriptorContext context, CultureInfo culture, Object value ) {
-      return new ScaleCornerRotationCursorSensor ( Double.Parse ( (String)value ) );
+      return new ScaleCornerRotationCursorSensor ( Double.Parse ( (String)value, culture ) );
     }
   }
 }
