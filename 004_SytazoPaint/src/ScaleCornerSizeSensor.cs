@@ -35,15 +35,19 @@ namespace Sytazo.Paint
       get { return SizeMonitorTarget ?? (FrameworkElement)TargetPanel.Parent; }
     }
 
+    private FrameworkElement _attachedSizeTarget;
+
     /// <inheritdoc />
     protected override void OnAttach () {
-      SizeTarget.SizeChanged += Panel_OnSizeChanged;
+      _attachedSizeTarget = SizeTarget;
+      _attachedSizeTarget.SizeChanged += Panel_OnSizeChanged;
       AdjustCorners ();
     }
 
     /// <inheritdoc />
     protected override void OnDetach () {
-      SizeTarget.SizeChanged -= Panel_OnSizeChanged;
+      if ( _attachedSizeTarget != null )
+        _attachedSizeTarget.SizeChanged -= Panel_OnSizeChanged;
     }
 
     private void Panel_OnSizeChanged ( Object sender, SizeChangedEventArgs e ) {
