@@ -161,6 +161,7 @@ namespace Sytazo.Paint
       var y = Math.Round ( e.Position.Y, _digits );
       _originPosition = new Point ( x, y );
       _lastPosition = _originPosition;
+      _lastDragArgs = null;
       e = new DeviceInputDragEventArgs ( e.Id, e.Type, e.Button, _originPosition, _originPosition, default ( Vector ), default ( Vector ) );
       ( (UIElement)SelectionOperator ).PreviewKeyDown += Operator_KeyPress;
       ( (UIElement)SelectionOperator ).PreviewKeyUp += Operator_KeyPress;
