@@ -101,7 +101,9 @@ namespace Sytazo.Paint {
       var layer = slide.GetAttachedSelectionBoxLayer();
       var frameworkElement = box as FrameworkElement;
       if (frameworkElement != null) {
-        layer.OuterVisuals.Add(frameworkElement);
+        if (!layer.OuterVisuals.Contains(frameworkElement)) {
+          layer.OuterVisuals.Add(frameworkElement);
+        }
       } else {
         throw new ArgumentNullException("ISelectionBox不是FrameworkElement有效的类型");
       }
