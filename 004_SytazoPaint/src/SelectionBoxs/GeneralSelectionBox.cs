@@ -110,7 +110,7 @@ namespace Sytazo.Paint.SelectionBoxs
 
     private void GeneralSelectionBox_SizeChanged(object sender, SizeChangedEventArgs e)
     {
-      SetCenterCornerVisible();
+      SetCenterCornerVisible((double)GetValue(BoardContentScaleProperty));
     }
     /// <summary>
     /// 当图像尺寸小于阈值，直接隐藏中心角落,否则再当画布缩放不同比例的图形时，更新选框角落显示的大小
@@ -298,6 +298,10 @@ namespace Sytazo.Paint.SelectionBoxs
       {
         _cornerOrigin = GetRotateOriginCorner();
         UIElementChildren.Add(_cornerOrigin);
+      }
+      else if (CanChangeOrigin)
+      {
+        _cornerOrigin.Visibility = Visibility.Visible;
       }
       else if (_cornerOrigin != null)
       {
