@@ -69,7 +69,15 @@ namespace Sytazo.Paint.SelectionBoxs
       }
       set
       {
+        if (IsLoaded && _selectedElements != null)
+        {
+          SelectionBoxBase_Unloaded(this, null);
+        }
         _selectedElements = value;
+        if (IsLoaded && _selectedElements != null)
+        {
+          SelectionBoxBase_Loaded(this, null);
+        }
         OnSelectedElementChanged(this, EventArgs.Empty);
         SelectedElementChanged?.Invoke(this, EventArgs.Empty);
       }
