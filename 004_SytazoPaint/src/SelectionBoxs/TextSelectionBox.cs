@@ -40,6 +40,7 @@ namespace Sytazo.Paint.SelectionBoxs
       text.QuitEditing += TextElement_QuitEditing;
       Children.OfType<SelectionBoxCorner>().ForEach(x =>
       {
+        x.MouseDown -= X_MouseDown;
         x.MouseDown += X_MouseDown;
       });
     }
