@@ -79,7 +79,7 @@ namespace Sytazo.Paint {
 
     Size ISelectionBoxSizeLimit.MinSize {
       get {
-        var size   = ((ISelectionBoxSizeLimit)_box)?.MinSize;
+        var size   = (_box as ISelectionBoxSizeLimit)?.MinSize;
         var width  = size?.Width ?? ((FrameworkElement)_box).MinWidth;
         var height = size?.Height ?? ((FrameworkElement)_box).MinHeight;
         width  = (double.IsNaN(width) || width < 1) ? 3 : width;
