@@ -41,7 +41,7 @@ namespace Sytazo.Paint
                 // 当半径是 0 （相当于点是圆心）时，以 3 度为阈值
                 // 当移动成弧长 >= 10 时，以 3 度为阈值
                 // 当移动半径 >= 10 时，正弦 =10 / r，阈值为对应的角度
-                var threshold = WithShift ? CtrlAligningStep : (radius <= 0 ? 3 : Asin(10 / radius) * 180 / PI);
+                var threshold = WithShift ? CtrlAligningStep : (radius <= 0 ? 3 : Asin(Min(1, 10 / radius)) * 180 / PI);
                 threshold = Min(CtrlAligningStep, threshold);
                 threshold = Max(3, threshold);
 
@@ -116,6 +116,6 @@ namespace Sytazo.Paint
 
         private static readonly double[] AlignAngles = { 0, 90, 180, 270 };
         private static List<double> _sensitiveAngles = new List<double>();
-        private static readonly Lazy<double[]> CtrlAligningAngles = new Lazy<double[]>(() => Enumerable.Range(0, 23).Select(x => x * CtrlAligningStep).ToArray());
+        private static readonly Lazy<double[]> CtrlAligningAngles = new Lazy<double[]>(() => Enumerable.Range(0, 24).Select(x => x * CtrlAligningStep).ToArray());
     }
 }
