@@ -190,7 +190,7 @@ namespace Sytazo.Paint
             // 以下, uniform Scale
 
             if ((result.Horizontal.IsAligned && !result.Vertical.IsAligned) || (result.Horizontal.IsAligned && result.Vertical.IsAligned &&
-                                                              result.Horizontal.Offset <= result.Vertical.Offset))
+                                                              Abs(result.Horizontal.Offset) <= Abs(result.Vertical.Offset)))
             {
                 var newWidthOffset = uniformOffset.X + result.Horizontal.Offset; // used for Scale,x
                 var newHeightOffset = newWidthOffset * _cornerVector.Y / _cornerVector.X; // calc by proportion, y
@@ -202,7 +202,7 @@ namespace Sytazo.Paint
             }
 
             if ((!result.Horizontal.IsAligned && result.Vertical.IsAligned) || (result.Horizontal.IsAligned && result.Vertical.IsAligned &&
-                                                              result.Vertical.Offset <= result.Horizontal.Offset))
+                                                              Abs(result.Vertical.Offset) <= Abs(result.Horizontal.Offset)))
             {
                 var newHeightOffset = uniformOffset.Y + result.Vertical.Offset; // used for Scale,y
                 var newWidthOffset = newHeightOffset * _cornerVector.X / _cornerVector.Y; // calc by proportion, x
@@ -233,8 +233,11 @@ namespace Sytazo.Paint
 
         private Rect ScaleForFullDirection(Rect newBounds)
         {
-            if (newBounds.Right <= _originCenter.X || newBounds.Bottom <= _originCenter.Y)
+            var localCenter = _originCenter + (newBounds.Center() - _originCenter).Rotate(_originAngle);
+            var localBounds = new Rect(localCenter.X - newBounds.Width / 2, localCenter.Y - newBounds.Height / 2, newBounds.Width, newBounds.Height);
+            if (localBounds.Right <= _originCenter.X || localBounds.Bottom <= _originCenter.Y)
                 return newBounds;
+            newBounds = localBounds;
 
             var outWidth = newBounds.Width;
             var outHeight = newBounds.Height;
