@@ -41,7 +41,7 @@ namespace Sytazo.Paint
             }
 
             var obj = (this._element as IAlignmentSelfAspectRatio)?.SelfAspectRatio;
-            if (obj != null) this._aspectRatio = obj.Value;
+            this._aspectRatio = obj ?? default(Size);
         }
 
         /// <summary>
