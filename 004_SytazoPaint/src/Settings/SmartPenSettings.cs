@@ -37,6 +37,7 @@ namespace Sytazo.Paint.Settings
 
         protected override void OnDisabled()
         {
+            FilterSettingsUtil.DisableFilter<SmartPenSelectionButtonFilter>(Board);
             FilterSettingsUtil.DisableFilter<SmartPenPressureFilter>(Board);
         }
 
