@@ -89,7 +89,7 @@ namespace Sytazo.Paint.Shapes
                 Point p1, p2;
                 var arrowStartPoint = GetStartArrowPoint();
                 GetArrowPoints(arrowStartPoint, startPoint, out p1, out p2);
-                _arrowPointsDictionary.Add(startPoint, new List<Point> { p1, p2 });
+                _arrowPointsDictionary[startPoint] = new List<Point> { p1, p2 };
             }
             RedrawGeometry();
         }
