@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Storage.Standard;
+using Geometry = System.Windows.Media.Geometry;
 
 namespace Sytazo.Paint.Shapes
 {
