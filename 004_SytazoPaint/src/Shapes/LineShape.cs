@@ -99,7 +99,7 @@ namespace Sytazo.Paint.Shapes
             {
                 Point p1, p2;
                 GetArrowPoints(endPoint, startPoint, out p1, out p2);
-                _arrowPointsDictionary.Add(startPoint, new List<Point> { p1, p2 });
+                _arrowPointsDictionary[startPoint] = new List<Point> { p1, p2 };
             }
             SetTextLocationInfo();
             RedrawGeometry();
@@ -140,8 +140,8 @@ namespace Sytazo.Paint.Shapes
             };
             geometry.Adjusts = new List<AdjustSaveInfo>
             {
-                new AdjustSaveInfo {Id = "0", ScaleX = KeyPoints[0].X / Size.Width, ScaleY = KeyPoints[0].Y / Size.Height},
-                new AdjustSaveInfo {Id = "1", ScaleX = KeyPoints[1].X / Size.Width, ScaleY = KeyPoints[1].Y / Size.Height}
+                new AdjustSaveInfo {Id = "0", ScaleX = Size.Width > 0 ? KeyPoints[0].X / Size.Width : 0, ScaleY = Size.Height > 0 ? KeyPoints[0].Y / Size.Height : 0},
+                new AdjustSaveInfo {Id = "1", ScaleX = Size.Width > 0 ? KeyPoints[1].X / Size.Width : 0, ScaleY = Size.Height > 0 ? KeyPoints[1].Y / Size.Height : 0}
             };
             return geometry;
         }
