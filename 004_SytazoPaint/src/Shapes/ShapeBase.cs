@@ -575,7 +575,7 @@ namespace Sytazo.Paint.Shapes
 
         protected void OnShapeStrokeChanged()
         {
-            ShapeStrokeChanged?.Invoke(null, System.EventArgs.Empty);
+            ShapeStrokeChanged?.Invoke(this, System.EventArgs.Empty);
         }
 
         #endregion
