@@ -145,6 +145,10 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             List<Point> result = new List<Point>();
             double x1 = -a;
             double range = a / 25;
+            if (range == 0)
+            {
+                return result;
+            }
             double pow1 = Math.Pow(a, 2);
             double pow2 = Math.Pow(b, 2);
             double x = x1;
@@ -307,12 +311,11 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         {
             List<Point> result = new List<Point>();
             //直线上的顶点是f1
-            double a = (f1.Y - f2.Y) / (f1.X - f2.X);
-            double b = f1.Y - a * f1.X;
-            double c = -1 / a;
-            double d = center.Y - c * center.X;
-            double x = (b - d) / (c - a);
-            double y = a * x + b;
+            Vector dir = f2 - f1;
+            dir.Normalize();
+            Point foot = f1 + Vector.Multiply(center - f1, dir) * dir;
+            double x = foot.X;
+            double y = foot.Y;
             //计算直线在线段的区域
             var minLineX = f1.X > f2.X ? f2.X : f1.X;
             var maxLineX = f1.X > f2.X ? f1.X : f2.X;
