@@ -289,6 +289,11 @@ namespace Sytazo.Paint.Shapes
 
         void OnDeviceUp(Point point)
         {
+            if (!_isDeviceDown || _controlIndex == -1)
+            {
+                return;
+            }
+
             Mouse.Capture(null);
             _isDeviceDown = false;
             this.ShapeElement.Opacity = 1;
