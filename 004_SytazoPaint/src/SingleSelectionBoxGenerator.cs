@@ -183,7 +183,7 @@ namespace Sytazo.Paint
 			_currentOperator = @operator;
 			_lastSelectedElements?.ForEach(x => { x.PropertyChanged -= Element_PropertyChanged; });
 			elements.ForEach(x => { x.PropertyChanged += Element_PropertyChanged; });
-			_lastSelectedElements = elements;
+			_lastSelectedElements = elements.ToList();
 			OnSelectionChanged(@operator, box, elements);
 		}
 
