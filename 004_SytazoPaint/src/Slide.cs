@@ -629,7 +629,7 @@ namespace Sytazo.Paint
             Width = saveInfo.Width;
             Height = saveInfo.Height;
             Background = (System.Windows.Media.Brush) (saveInfo.Background ?? (Sytazo.Storage.Standard.Brush) new SolidColorBrush(Colors.White));
-            foreach (Element element in Elements)
+            foreach (Element element in Elements.ToArray())
             {
                 RemoveInternal(element);
             }
