@@ -198,8 +198,8 @@ namespace Sytazo.Paint
             {
                 ints.Add(i);
             }
-            ints[moveFrom] = moveTo;
-            ints[moveTo] = moveFrom;
+            ints.RemoveAt(moveFrom);
+            ints.Insert(moveTo, moveFrom);
             Sort(ints);
         }
 
@@ -216,7 +216,7 @@ namespace Sytazo.Paint
             for (int id = 0; id < newids.Count; id++)
             {
                 int oldIndex = oldIds.IndexOf(newids[id]);
-                if (oldIndex == id) continue;
+                if (_items[id].Id == newids[id]) continue;
                 Slide s = _items.FirstOrDefault(x => x.Id == oldIds[oldIndex]);
                 if (s != null)
                 {
