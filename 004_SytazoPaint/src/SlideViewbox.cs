@@ -54,13 +54,15 @@ namespace Sytazo.Paint
         /// 标识 Front 依赖属性。
         /// </summary>
         public static readonly DependencyProperty FrontProperty =
-            DependencyProperty.Register(nameof(Front), typeof(UIElement), typeof(SlideViewbox), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(Front), typeof(UIElement), typeof(SlideViewbox),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure, LayerPropertyChangedCallback));
 
         /// <summary>
         /// 标识 Back 依赖属性。
         /// </summary>
         public static readonly DependencyProperty BackProperty =
-            DependencyProperty.Register(nameof(Back), typeof(UIElement), typeof(SlideViewbox), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(Back), typeof(UIElement), typeof(SlideViewbox),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure, LayerPropertyChangedCallback));
         #endregion
 
         #region 方法。
@@ -252,7 +254,8 @@ namespace Sytazo.Paint
         /// <returns>返回测量之后的值。</returns>
         protected override Size MeasureOverride(Size availableSize)
         {
-            if (Child == null) return availableSize;
+            if (Child == null) return new Size(double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width,
+                double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height);
 
             Size finalSize = availableSize;
 
@@ -268,7 +271,9 @@ namespace Sytazo.Paint
 
             Back?.Measure(finalSize);
             Front?.Measure(finalSize);
-            return availableSize;
+            return new Size(
+                double.IsInfinity(availableSize.Width) ? Child.DesiredSize.Width * Scale : availableSize.Width,
+                double.IsInfinity(availableSize.Height) ? Child.DesiredSize.Height * Scale : availableSize.Height);
         }
 
         /// <summary>
@@ -510,6 +515,15 @@ namespace Sytazo.Paint
         {
             SlideViewbox slidebox = (SlideViewbox)d;
             if (!slidebox._isLayoutUpdating) slidebox.Fitting = FittingMode.ResizeFit;
+        }
+
+        private static void LayerPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            SlideViewbox slidebox = (SlideViewbox)d;
+            Visual oldVisual = e.OldValue as Visual;
+            if (oldVisual != null) slidebox.RemoveVisualChild(oldVisual);
+            Visual newVisual = e.NewValue as Visual;
+            if (newVisual != null) slidebox.AddVisualChild(newVisual);
         }
 
         /// <summary>
