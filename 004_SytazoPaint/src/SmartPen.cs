@@ -65,7 +65,7 @@ namespace Sytazo.Paint
 
         private static void OnConfigFileChanged(object sender, FileSystemEventArgs e)
         {
-            var isconnected = _connnectedPen != SmartPenType.NotConnected;
+            var isconnected = (_connnectedPen ?? SmartPenType.NotConnected) != SmartPenType.NotConnected;
             Connection = TestIsConnected();
             if (isconnected != (_connnectedPen != SmartPenType.NotConnected))
             {
