@@ -71,6 +71,7 @@ namespace Sytazo.Paint
             //这里主要是针对图形的删除而写的
             var removeItem = _layerSortedElementList.ElementAt(index).Value;
             _layerSortedElementList.Remove(removeItem.Level);
+            elements.Remove(removeItem);
         }
 
         /// <summary>
