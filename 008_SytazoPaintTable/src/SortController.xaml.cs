@@ -41,7 +41,7 @@ namespace Sytazo.Paint.Table
             this.DescPath.Fill = new SolidColorBrush(Color.FromArgb(0x4d, 0x66, 0x66, 0x66));
             switch (behaviour)
             {
-                case SortBehaviour.Src:
+                case SortBehaviour.Asc:
                     this.AscPath.Fill = new SolidColorBrush(Color.FromRgb(0x65, 0xad, 0x57));
                     break;
 
