@@ -264,7 +264,7 @@ namespace Sytazo.Paint.Table
             if (newColumn < 1)
             {
                 newColumn = _owner.ColumnCount;
-                newRow -= selectedCell.ColumnSpan;
+                newRow -= 1;
             }
             else if (newColumn > _owner.ColumnCount)
             {
