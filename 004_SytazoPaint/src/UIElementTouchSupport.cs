@@ -181,8 +181,8 @@ namespace Sytazo.Paint
                 Target.PreviewStylusDown += OnPreviewStylusDown;
                 Target.PreviewStylusMove += OnPreviewStylusMove;
                 Target.PreviewStylusUp += OnPreviewStylusUp;
-                Target.StylusDown += OnStylusDown;
-                Target.StylusMove += OnStylusMove;
+                Target.AddHandler(UIElement.StylusDownEvent, new StylusDownEventHandler(OnStylusDown), true);
+                Target.AddHandler(UIElement.StylusMoveEvent, new StylusEventHandler(OnStylusMove), true);
                 Target.StylusUp += OnStylusUp;
             }
 
@@ -190,8 +190,8 @@ namespace Sytazo.Paint
                 Target.PreviewStylusDown -= OnPreviewStylusDown;
                 Target.PreviewStylusMove -= OnPreviewStylusMove;
                 Target.PreviewStylusUp -= OnPreviewStylusUp;
-                Target.StylusDown -= OnStylusDown;
-                Target.StylusMove -= OnStylusMove;
+                Target.RemoveHandler(UIElement.StylusDownEvent, new StylusDownEventHandler(OnStylusDown));
+                Target.RemoveHandler(UIElement.StylusMoveEvent, new StylusEventHandler(OnStylusMove));
                 Target.StylusUp -= OnStylusUp;
             }
 
