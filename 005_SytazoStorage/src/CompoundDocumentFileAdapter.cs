@@ -120,15 +120,18 @@ namespace Sytazo.Storage
                     File.Delete(tempFile);
                 }
 
-                // File.Move does not overwrite, so an existing target is deleted first.
-                if (File.Exists(target))
-                {
-                    File.Delete(target);
-                }
-
                 // Staging beside the target makes the last step a rename within one folder.
                 File.Move(dir, tempFile);
-                File.Move(tempFile, target);
+
+                // File.Move does not overwrite, so an existing target is replaced in one step.
+                if (File.Exists(target))
+                {
+                    File.Replace(tempFile, target, null);
+                }
+                else
+                {
+                    File.Move(tempFile, target);
+                }
             }
             catch (Exception)
             {
