@@ -337,7 +337,11 @@ namespace Sytazo.Storage
                                 throw;
                             }
 
-                        if (!deal) _logger.Warning(e.Message);
+                        if (!deal)
+                        {
+                            propertyValue = null;
+                            _logger.Warning(e.Message);
+                        }
 
                         break;
                     }
@@ -380,7 +384,7 @@ namespace Sytazo.Storage
 
                 // No node parser matched, so the value is read as a base type. A null result
                 // explicitly sets the member to null, overwriting any default.
-                if (!successParser)
+                if (!successParser && (IsRuntime || !saveInfoMember.IsRuntime))
                 {
                     try
                     {
