@@ -223,16 +223,19 @@ namespace Sytazo.Storage
                 CurrentDocument = Build(model, out var logger);
                 DocumentInfo = model.Document;
 
-                // Unlike SaveAs, this path does not dispose the logger.
+                // Like SaveAs, this path disposes the logger.
                 if (!logger.Errors.Any())
                 {
                     DocumentAdapter.Save(CurrentDocument, target);
+                    (logger as CompoundDocumentLogger)?.Dispose();
                     return;
                 }
 
                 SaveReport(logger);
 
-                throw new DocumentFormatException(logger.Errors);
+                var errors = logger.Errors;
+                (logger as CompoundDocumentLogger)?.Dispose();
+                throw new DocumentFormatException(errors);
             }
         }
 
@@ -290,12 +293,15 @@ namespace Sytazo.Storage
                 {
                     DocumentAdapter.Save(CurrentDocument, Target, document);
                     CurrentDocument = document;
+                    (logger as CompoundDocumentLogger)?.Dispose();
                     return;
                 }
 
                 SaveReport(logger);
 
-                throw new DocumentFormatException(logger.Errors);
+                var errors = logger.Errors;
+                (logger as CompoundDocumentLogger)?.Dispose();
+                throw new DocumentFormatException(errors);
             }
         }
 
