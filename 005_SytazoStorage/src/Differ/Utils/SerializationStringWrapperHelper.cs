@@ -51,14 +51,20 @@ namespace Sytazo.Storage.Differ.Utils
                 while (flagPosition > -1)
                 {
                     string sub = json.Substring(ptr, flagPosition - ptr);
-                    jsonSource.Add(sub);
+                    if (!string.IsNullOrWhiteSpace(sub))
+                    {
+                        jsonSource.Add(sub);
+                    }
 
                     ptr = flagPosition + 2; // 忽略自身
                     flagPosition = json.IndexOf(flagText, flagPosition + 2, StringComparison.Ordinal);
                 }
                 // Drops the final character, assumed to be the closing brace of the last object.
                 string lastSub = json.Substring(ptr, json.Length - ptr - 1); // 忽略尾部
-                jsonSource.Add(lastSub);
+                if (!string.IsNullOrWhiteSpace(lastSub))
+                {
+                    jsonSource.Add(lastSub);
+                }
                 string joinedJson = string.Join(",", jsonSource);
                 return string.Format("{{\"{0}\":{{{1}}}}}", root, joinedJson);
             }
