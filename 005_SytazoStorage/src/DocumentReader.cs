@@ -183,7 +183,7 @@ internal static class DocumentReader
 
                     // Only the Document property is parsed into a typed value. It is what feeds
                     // logger.Document at the end.
-                    if (modelPropertyInfo == member)
+                    if (modelPropertyInfo == member && File.Exists(fileItem.AbsolutePath))
                     {
                         var saveInfo = parser.Parse(fileProvider.ReadContentFromFile(fileItem));
                         if (saveInfo != null) member.SetValue(model, saveInfo);
