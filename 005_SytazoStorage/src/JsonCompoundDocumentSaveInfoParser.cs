@@ -402,6 +402,7 @@ namespace Sytazo.Storage
                 }
                 else if (prop.Value is JArray arr)
                 {
+                    child.IsArray = true;
                     foreach (var c in NodesFromJArray(arr))
                     {
                         child.AddChild(c);
