@@ -66,7 +66,7 @@ namespace Sytazo.Storage
         /// <param name="assemblies"></param>
         public void Load(params Assembly[] assemblies)
         {
-            LoadAsync(assemblies);
+            LoadAsync(assemblies).GetAwaiter().GetResult();
         }
 
         public bool TryGet(string typeName, [NotNullWhen(true)] out SaveInfo? saveInfo)
@@ -173,9 +173,12 @@ namespace Sytazo.Storage
         /// <returns></returns>
         public async Task LoadAsync(params Assembly[] assemblies)
         {
-            _resetEvent.Reset();
+            lock (_resetEvent)
+            {
+                _resetEvent.Reset();
 
-            Interlocked.Increment(ref _loadingCount);
+                Interlocked.Increment(ref _loadingCount);
+            }
 
             try
             {
@@ -211,9 +214,12 @@ namespace Sytazo.Storage
             }
             finally
             {
-                if (Interlocked.Decrement(ref _loadingCount) == 0)
+                lock (_resetEvent)
                 {
-                    _resetEvent.Set();
+                    if (Interlocked.Decrement(ref _loadingCount) == 0)
+                    {
+                        _resetEvent.Set();
+                    }
                 }
             }
         }
