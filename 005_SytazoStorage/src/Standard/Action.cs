@@ -115,7 +115,18 @@ public class FileLink : Hyperlink
         FilePath = filePath;
     }
 
-    [ActionParameter("filePath")] public string FilePath { get; set; }
+    /// <summary>
+    /// Stored with '%' and '&amp;' escaped so they cannot break the action query string; Parse
+    /// assigns through this setter, which unescapes it back into FilePath.
+    /// </summary>
+    [ActionParameter("filePath")]
+    public string EscapedFilePath
+    {
+        get => FilePath?.Replace("%", "%25").Replace("&", "%26");
+        set => FilePath = System.Uri.UnescapeDataString(value);
+    }
+
+    public string FilePath { get; set; }
 }
 
 [ActionType("SlideJump")]
@@ -152,7 +163,7 @@ public class HttpLink : Hyperlink
     [ActionParameter("url")]
     public string EscapedUrl
     {
-        get => System.Uri.EscapeDataString(Url);
+        get => System.Uri.EscapeDataString(Url ?? string.Empty);
         set => Url = System.Uri.UnescapeDataString(value);
     }
 
