@@ -470,9 +470,10 @@ public class ImageBrush : Brush
         Stretch = (Stretch)Enum.Parse(typeof(Stretch), node.GetChildValue(nameof(Stretch), ""));
         TileMode = (System.Windows.Media.TileMode)Enum.Parse(typeof(System.Windows.Media.TileMode),
             node.GetChildValue(nameof(TileMode), ""));
-        // TryParse uses the current culture while Deparse writes invariant text, so a culture with
-        // a comma decimal separator can misread the value and silently leave Opacity at 1.
-        if (double.TryParse(node.GetChildValue(nameof(Opacity), ""), out var opacity)) Opacity = opacity;
+        // TryParse uses the invariant culture, matching the invariant text that Deparse writes.
+        if (double.TryParse(node.GetChildValue(nameof(Opacity), ""),
+                System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                System.Globalization.CultureInfo.InvariantCulture, out var opacity)) Opacity = opacity;
         var viewboxUnits = node.GetChildValue(nameof(ViewboxUnits), "");
         if (!string.IsNullOrEmpty(viewboxUnits))
             ViewboxUnits = (BrushMappingMode)Enum.Parse(typeof(BrushMappingMode), viewboxUnits);
