@@ -123,7 +123,7 @@ namespace Sytazo.Storage
             // node is updated instead.
             if (HasDuplicatedItem(nodeChildren) || HasDuplicatedItem(otherNodeChildren))
             {
-                return storableNodeDelta;
+                return new StorableNodeDelta(DeltaAction.Update) {StorableNode = node};
             }
 
             var nodeSet = new HashSet<string>(nodeChildren.Select(storableNode => storableNode.InternalKey));
