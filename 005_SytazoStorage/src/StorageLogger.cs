@@ -558,9 +558,9 @@ internal class CompoundDocumentLogger : IStorageLogger
         sb.AppendLine("    var allRows = document.getElementsByTagName('tr');");
         sb.AppendLine("    for (i = 0; i < allRows.length; i++) {");
         sb.AppendLine("        var currentName = allRows[i].getAttribute('name');");
-        // Rows are matched by name prefix with indexOf == 0, not by exact name. Any row whose name
-        // merely starts with the given string is toggled too.
-        sb.AppendLine("        if (!!currentName && currentName.indexOf(name) == 0) {");
+        // Rows are matched by exact name. Only rows whose name equals the given string are
+        // toggled.
+        sb.AppendLine("        if (!!currentName && currentName == name) {");
         // An empty inline display value counts as visible. Rows hidden with display: none count as
         // hidden.
         sb.AppendLine("            var isVisible = allRows[i].style.display == '';");
