@@ -29,8 +29,7 @@ namespace Sytazo.Storage
 
         internal static string SafetyContent(string content)
         {
-            // 将一定范围内的控制字符替换为空格(黑名单模式)
-            var safeText = Regex.Replace(content, @"[\x00-\x08]|[\x0B-\x0C]|[\x0E-\x1F]", " ");
+            var safeText = content;
 
             foreach (var replaceKey in EscapedReplace.Keys)
             {
@@ -39,6 +38,9 @@ namespace Sytazo.Storage
                     safeText = safeText.Replace(replaceKey, EscapedReplace[replaceKey]);
                 }
             }
+
+            // 将一定范围内的控制字符替换为空格(黑名单模式)
+            safeText = Regex.Replace(safeText, @"[\x00-\x08]|[\x0B-\x0C]|[\x0E-\x1F]", " ");
 
             return safeText;
         }
