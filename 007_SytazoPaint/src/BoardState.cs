@@ -80,9 +80,10 @@ namespace Sytazo.Paint
         {
             var handler = PropertyChanged;
             if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
-            // BoardPenColorChanged fires for every property, with the same name as
-            // PropertyChanged.
-            if (BoardPenColorChanged != null) BoardPenColorChanged(this, new PropertyChangedEventArgs(propertyName));
+            // BoardPenColorChanged fires for the ink color and BoardPenSizeChanged for the ink
+            // thickness, with the same name as PropertyChanged.
+            if (propertyName == nameof(InkColor) && BoardPenColorChanged != null) BoardPenColorChanged(this, new PropertyChangedEventArgs(propertyName));
+            if (propertyName == nameof(InkThickness) && BoardPenSizeChanged != null) BoardPenSizeChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
