@@ -103,7 +103,7 @@ namespace Sytazo.Paint
 
         /// 刚进行<see cref="SetObjectData"/>操作时，集合中的<see cref="IElement"/>是空的，导致无法更新z-index。
         /// 此标识符用于显示设置<see cref="Panel.ZIndexProperty"/>的刷新。
-        static bool _isToUpdateZIndex = false;
+        bool _isToUpdateZIndex = false;
 
         #endregion
     }
