@@ -194,10 +194,11 @@ namespace Sytazo.Paint
             {
                 var target = selected[i];
                 var next = selected[i + 1];
+                all = elements.FindSlide().GetSortedElements().ToArray();
                 var pos = all.FirstIndexOf(x => target == x);
                 // Example: target at 2 and next at 7 gives an offset of 4, so target lands at
-                // index 6, directly below next. Positions come from the snapshot taken before any
-                // moves.
+                // index 6, directly below next. Positions are re-read from the slide before each
+                // move.
                 var offset = all.FirstIndexOf(x => next == x) - pos - 1;
                 moved = target.MoveElement(offset) || moved;
             }
