@@ -295,7 +295,7 @@ namespace Sytazo.Paint {
             if(element == null) throw new ArgumentNullException();
 
             // The group list is collected before any element is removed from it.
-            foreach(IElement groupElement in element.GetElementsInTheSameGroup()) {
+            foreach(IElement groupElement in element.GetElementsInTheSameGroup().ToArray()) {
                 groupElement.GetInformation().RemoveFromGroup();
             }
 
