@@ -97,9 +97,7 @@ namespace Sytazo.Paint
                 var localBounds = VisualTreeHelper.GetDescendantBounds(visual);
                 var trans = visual.TransformToVisual(slide);
 
-                localBounds = new Rect(
-                    trans.Transform(localBounds.TopLeft),
-                    trans.Transform(localBounds.BottomRight));
+                localBounds = trans.TransformBounds(localBounds);
 
                 // A visual with no rendered content yields Rect.Empty, whose corners are infinite;
                 // uniting it would spoil the bounds.
@@ -142,6 +140,8 @@ namespace Sytazo.Paint
                 // TakePart runs here on the off-screen board's thread, against that board's copies
                 // of the elements.
                 _fakeBoard.Slide.UseReloadedElements(x => TakePart(x, x.Canvas.ElementCollection, _snappingBounds));
+                // OnThumbnailReady must run on this element's own dispatcher.
+                Dispatcher.BeginInvoke(new Action(OnThumbnailReady), DispatcherPriority.ContextIdle);
 
             }));
 
@@ -265,13 +265,19 @@ namespace Sytazo.Paint
             // The board's visible area, expressed in slide coordinates.
             var transformedBounds = new Rect(slide.ParentBoard.TranslatePoint(new Point(), slide),
                 slide.ParentBoard.TranslatePoint(new Point(slide.ParentBoard.ActualWidth, slide.ParentBoard.ActualHeight), slide));
-            var intersectedBounds = transformedBounds;
-
-            intersectedBounds.Intersect(localBounds);
             matrix.Invert();
             // Maps the visible area back to pre-gesture coordinates: the part of the elements that
             // will show after the transform.
             transformedBounds.Transform(matrix);
+            var intersectedBounds = transformedBounds;
+
+            intersectedBounds.Intersect(localBounds);
+
+            if (intersectedBounds.IsEmpty)
+                return;
+
+            // Only the visible part of the elements is captured.
+            transformedBounds = intersectedBounds;
 
             if (Nearly.Equals(localBounds, intersectedBounds, 10))
             {
@@ -296,13 +302,17 @@ namespace Sytazo.Paint
             // this element's Dispatcher.
             DispatcherSwitcher.Switch(image, Dispatcher);
 
-            _source = image;
-
             // Stored relative to the thumbnail's origin. For example, bounds at (100,50) and a
             // capture at (130,50,200,80) give (30,0,200,80).
             var offset = transformedBounds.Location - localBounds.Location;
 
-            _sourcecBounds = new Rect(new Point(offset.X, offset.Y), transformedBounds.Size);
+            var sourceBounds = new Rect(new Point(offset.X, offset.Y), transformedBounds.Size);
+
+            Dispatcher.Invoke(new Action(() =>
+            {
+                _source = image;
+                _sourcecBounds = sourceBounds;
+            }));
         }
 
         private BitmapSource Take(UIElement element, bool measure = false, int maxDimension = MaxDimension)
