@@ -66,9 +66,9 @@ namespace Sytazo.Paint
                 if (source.ContainsKey(pos))
                 {
                     var sourceRange = source[pos];
-                    // Merging keeps the union of the ranges; (int) cuts off the fraction here,
-                    // while a new entry rounds it.
-                    source[pos] = new Tuple<int, int, AlignmentLineType>((int)Math.Min(sourceRange.Item1, line.RangeMin), (int)Math.Max(sourceRange.Item2, line.RangeMax), CombineLineTypes(sourceRange.Item3, line.Type));
+                    // Merging keeps the union of the ranges; the bounds are rounded here,
+                    // as a new entry rounds them.
+                    source[pos] = new Tuple<int, int, AlignmentLineType>((int)Math.Min(sourceRange.Item1, Math.Round(line.RangeMin)), (int)Math.Max(sourceRange.Item2, Math.Round(line.RangeMax)), CombineLineTypes(sourceRange.Item3, line.Type));
                 }
                 else
                 {
