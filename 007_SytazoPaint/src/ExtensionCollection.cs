@@ -37,5 +37,21 @@ namespace Sytazo.Paint
             base.RemoveItem(index);
             item.Detached(_owner);
         }
+
+        protected override void ClearItems()
+        {
+            var items = new List<IExtension<T>>(Items);
+            base.ClearItems();
+            foreach (var item in items)
+                item.Detached(_owner);
+        }
+
+        protected override void SetItem(int index, IExtension<T> item)
+        {
+            var oldItem = Items[index];
+            base.SetItem(index, item);
+            oldItem.Detached(_owner);
+            item.Attached(_owner);
+        }
     }
 }
