@@ -36,7 +36,7 @@ namespace Sytazo.Paint.Figure3Ds {
         private readonly List<SolidColorBrush> _materialFillBrush = new List<SolidColorBrush>();
         private readonly VisualCollection _visualChildren;
         /// <summary>
-        /// Tags handed to faces in mesh order; a seventh mesh would run past this list and throw.
+        /// Tags handed to faces in mesh order; meshes past the end of this list get no tag.
         /// </summary>
         private List<string> cl = new List<string>() { "底部", "背后", "右边", "左边", "上面", "前面" };
 
@@ -100,8 +100,9 @@ namespace Sytazo.Paint.Figure3Ds {
         }
 
         private void OnMouseWheel(object sender, MouseWheelEventArgs e) {
-            Width += 10;
-            Height += 10;
+            double step = e.Delta > 0 ? 10 : -10;
+            Width = Math.Max(0, (double.IsNaN(Width) ? ActualWidth : Width) + step);
+            Height = Math.Max(0, (double.IsNaN(Height) ? ActualHeight : Height) + step);
         }
 
         private void Container3D_SizeChanged(object sender, SizeChangedEventArgs e) {
@@ -170,7 +171,7 @@ namespace Sytazo.Paint.Figure3Ds {
                     new GeometryDrawing(fillBrush, _backMaterialLinePen, LineTextureGeometry)));
                 // create mesh
                 var geo = new GeometryModel3D(mesh, material) { BackMaterial = backMaterial };
-                geo.SetTag(cl[ii]);
+                if (ii < cl.Count) geo.SetTag(cl[ii]);
                 ii++;
                 _meshGroup.Children.Add(geo);
             }
@@ -280,12 +281,11 @@ namespace Sytazo.Paint.Figure3Ds {
         }
 
         protected void LoadBaseProperties(SaveInfo info) {
-            // Only the fields are written; pens, brushes and faces keep their current values until
-            // reset through the properties.
-            _thicknessInner = info.GetDouble("Thickness", 1.0);
-            _foregroundColorInner = info.GetColor("ForegroundColor", Colors.Black);
+            // Set through the properties so pens, brushes and faces take the loaded values.
+            Thickness = info.GetDouble("Thickness", 1.0);
+            ForegroundColor = info.GetColor("ForegroundColor", Colors.Black);
             // A missing background loads as transparent, unlike the constructor default.
-            _backgroundColorInner = info.GetColor("BackgroundColor", Colors.Transparent);
+            BackgroundColor = info.GetColor("BackgroundColor", Colors.Transparent);
         }
         #endregion
         #endregion
