@@ -29,7 +29,7 @@ namespace Sytazo.Paint.Figure3Ds {
                                      model,
                                      bounds,
                                      distance = Point3D.Subtract(cameraPosition,
-                                    new Point3D(bounds.X + bounds.SizeX, bounds.Y + bounds.SizeY, bounds.Z + bounds.SizeZ)).Length
+                                    new Point3D(bounds.X + bounds.SizeX / 2, bounds.Y + bounds.SizeY / 2, bounds.Z + bounds.SizeZ / 2)).Length
                                  };
 
             SortDirection sortDirection = SortDirection.FarToNear;
