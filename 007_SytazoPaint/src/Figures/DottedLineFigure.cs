@@ -44,7 +44,7 @@ namespace Sytazo.Paint.Figures
             // draws 6 dashes.
             double count = (StartPoint - EndPoint).Length / (lineDelta + skipDelta);
 
-            double angle = Math.Atan((EndPoint.Y - StartPoint.Y) / (EndPoint.X - StartPoint.X));
+            double angle = Math.Atan2(EndPoint.Y - StartPoint.Y, EndPoint.X - StartPoint.X);
 
             double lineDeltaX = lineDelta * Math.Cos(angle);
             double skipDeltaX = skipDelta * Math.Cos(angle);
