@@ -35,15 +35,14 @@ namespace Sytazo.Paint.Figures
 
             var line = vector.Length;
             var total = (int) (line / interval);
-            // The step divides the vector into total plus the leftover fraction. For a length of
-            // 10 and an interval of 2, total is 5 and the remainder is 0, so each step is a fifth
-            // of the vector, 2 units long.
-            var delta = vector * (1.0 / (total + line % interval));
+            // Each step is one interval along the vector. For a length of 10 and an interval of 2,
+            // total is 5, so each step is a fifth of the vector, 2 units long.
+            var delta = vector * (interval / line);
 
-            // When the length divides the interval exactly, the single inner point would land on
-            // point2. For a length of 2 and an interval of 2, interval % line is 0, so total drops
+            // When the length is an exact multiple of the interval, the last inner point would land
+            // on point2. For a length of 2 and an interval of 2, line % interval is 0, so total drops
             // from 1 to 0.
-            if (Math.Abs(interval % line) < 0.01 && total > 0)
+            if (Math.Abs(line % interval) < 0.01 && total > 0)
                 total--;
 
             if (includesInputPoints)
@@ -181,14 +180,13 @@ namespace Sytazo.Paint.Figures
         /// <returns>图形（近似）轮廓上满足要求的插值点。</returns>
         public static IEnumerable<SlidePoint> GetInterpolatedPoints(Geometry geometry, double interval = DefaultInterpolationInterval)
         {
-            // Flattening turns curves into polylines, so only PolyLineSegment points are collected
-            // before they are interpolated as one connected path. If the geometry yields no such
-            // points, enumeration throws.
-            return GetInterpolatedPoints(
-                from polyLine in
-                    geometry.GetFlattenedPathGeometry().Figures.SelectMany(x => x.Segments).OfType<PolyLineSegment>()
-                from p in polyLine.Points
-                select (SlidePoint) p, interval);
+            // Flattening turns curves into polylines, so each figure's start point and PolyLineSegment
+            // points are collected and interpolated as one path per figure.
+            return geometry.GetFlattenedPathGeometry().Figures.SelectMany(f => GetInterpolatedPoints(
+                new[] { f.StartPoint }
+                    .Concat(f.Segments.OfType<PolyLineSegment>().SelectMany(s => s.Points))
+                    .Concat(f.IsClosed ? new[] { f.StartPoint } : Enumerable.Empty<Point>())
+                    .Select(p => (SlidePoint) p), interval));
         }
     }
 }
