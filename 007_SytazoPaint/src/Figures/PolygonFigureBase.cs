@@ -54,7 +54,7 @@ namespace Sytazo.Paint.Figures
                 // Shoelace-style sum over the edges, wrapping back to the first point; in y-down
                 // screen coordinates a positive total means the points run clockwise on screen.
                 // Zero, as for collinear points, returns false.
-                result += (rhs.X - lhs.X) * (rhs.Y + lhs.Y);
+                result += (lhs.X - rhs.X) * (rhs.Y + lhs.Y);
             }
 
             return result > 0;
