@@ -60,16 +60,18 @@ namespace Sytazo.Paint.Figures
         {
             get
             {
-                // Only three sides are checked; the fourth follows once the first three meet at
-                // right angles.
+                // All four sides are checked, so each corner must meet at a right angle.
                 var seg1 = new Line(Points[0], Points[1]);
                 var seg2 = new Line(Points[1], Points[2]);
                 var seg3 = new Line(Points[2], Points[3]);
+                var seg4 = new Line(Points[3], Points[0]);
                 AngleCompute computer = new AngleCompute();
                 var angle12 = computer.AngleBetweenTwoLine(seg1, seg2);
                 var angle23 = computer.AngleBetweenTwoLine(seg3, seg2);
                 var angle13 = computer.AngleBetweenTwoLine(seg1, seg3);
-                return IsRightAngle(angle12[0]) && IsRightAngle(angle23[0]) && IsRightAngle(angle13[0]);
+                var angle34 = computer.AngleBetweenTwoLine(seg3, seg4);
+                return IsRightAngle(angle12[0]) && IsRightAngle(angle23[0]) && IsRightAngle(angle13[0])
+                    && IsRightAngle(angle34[0]);
             }
         }
         #endregion 属性:矩形的四个点
