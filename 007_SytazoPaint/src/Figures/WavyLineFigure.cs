@@ -53,7 +53,8 @@ namespace Sytazo.Paint.Figures
                 // Alternating sweep turns each arc onto the other side of the line, forming the
                 // wave.
                 SweepDirection direction = i % 2 == 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise;
-                SlidePoint endPoint = new SlidePoint(this.StartPoint.X + (i + 1) * increaseX, this.StartPoint.Y + (i + 1) * increaseY);
+                double step = i + 1 < arcCount ? i + 1 : arcCount;
+                SlidePoint endPoint = new SlidePoint(this.StartPoint.X + step * increaseX, this.StartPoint.Y + step * increaseY);
                 context.ArcTo(endPoint, size, 360, false, direction, true, true);
             }
         }
