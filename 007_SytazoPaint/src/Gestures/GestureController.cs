@@ -38,6 +38,7 @@ namespace Sytazo.Paint.Gestures
             Ensure.That(_board == null).OtherwiseThrow(new InvalidOperationException("此 GestureController 已经附着在一个 Board 实例上，不可重复附着。"));
 
             _board = board;
+            _gestures.ForEach(gesture => gesture.InnerBoard = board);
             _board.ModeChanged += (sender, args) => UpdateActiveGestures();
             UpdateActiveGestures();
 
@@ -64,11 +65,15 @@ namespace Sytazo.Paint.Gestures
 
         public void Register(Gesture gesture)
         {
-            // InnerBoard is null if Register is called before AttachTo. A gesture registered after
-            // attaching becomes active only after the next mode change.
+            // InnerBoard is set by AttachTo if Register is called before it. A gesture registered
+            // after attaching becomes active immediately.
             gesture.InnerBoard = _board;
             _gestures.Add(gesture);
             _gestures.Sort();
+            if (_board != null)
+            {
+                UpdateActiveGestures();
+            }
         }
 
         public void Unregister(Gesture gesture)
@@ -182,7 +187,7 @@ namespace Sytazo.Paint.Gestures
 
         protected override void MultitouchManipulationFinishHandler(object sender, MultitouchEventArgs e)
         {
-            _lastMultitouchEventArgs = e;
+            _lastMultitouchEventArgs = null;
             if (!_activeGestures.Any())
             {
                 return;
@@ -212,10 +217,10 @@ namespace Sytazo.Paint.Gestures
         }
 
         /// <summary>
-        /// This dictionary is static, so it is shared by every controller instance while markers
-        /// are added to each board's own layer.
+        /// This dictionary belongs to each controller instance, matching the markers added to its
+        /// board's own layer.
         /// </summary>
-        private static readonly Dictionary<int, ContentAdorner> TouchPointAdornerList = new Dictionary<int, ContentAdorner>();
+        private readonly Dictionary<int, ContentAdorner> TouchPointAdornerList = new Dictionary<int, ContentAdorner>();
 
         protected void InitTouchPoint(MultitouchEventArgs devices)
         {
