@@ -64,9 +64,11 @@ namespace Sytazo.Paint.Gestures
                 // (600+60)/600 = 1.1.
                 double scale = (InnerBoard.CurrentSlide.ActualHeight - 2 * _heightMove) / InnerBoard.CurrentSlide.ActualHeight;
 
-                // The ratio is clamped to its range, but RoamSlide below still receives the
-                // unclamped scale.
-                InnerBoard.State.PantographRatio = InnerBoard.State.PantographRatioRange.EnsureRatioIsInRange(InnerBoard.State.PantographRatio * scale);
+                // The ratio is clamped to its range, and RoamSlide below receives the
+                // scale that was actually applied to the ratio.
+                double oldRatio = InnerBoard.State.PantographRatio;
+                InnerBoard.State.PantographRatio = InnerBoard.State.PantographRatioRange.EnsureRatioIsInRange(oldRatio * scale);
+                scale = InnerBoard.State.PantographRatio / oldRatio;
                 InnerBoard.RoamSlide(scale, InnerBoard.CurrentSlide.TranslatePoint(new Point(InnerBoard.ActualWidth / 2, InnerBoard.ActualHeight / 2), InnerBoard.CurrentSlide), default(Vector));
                 _heightMove = 0;
             }
