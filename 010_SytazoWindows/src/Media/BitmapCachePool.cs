@@ -212,7 +212,7 @@ namespace Sytazo.Windows.Media
 
             var bitmap = new BitmapImage();
             bitmap.BeginInit();
-            bitmap.CacheOption = BitmapCacheOption.None;
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
             bitmap.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
             bitmap.UriSource = new Uri(fileName, UriKind.Absolute);
             // Setting both dimensions decodes to exactly width by height.
