@@ -107,6 +107,8 @@ namespace Sytazo.Windows.Media {
 			                                 var n = (string)e.NewValue;
 
 			                                 if (string.IsNullOrEmpty(n)) {
+				                                 i._file = null;
+				                                 i.ClearRenderState();
 				                                 return;
 			                                 }
 
@@ -136,6 +138,7 @@ namespace Sytazo.Windows.Media {
 			                                 // OutOfTreeSize branches.
 			                                 if (i.IsLoaded) {
 				                                 i._isRendering = true;
+				                                 WatchRenderSizeSync(i);
 			                                 }
 		                                 }));
 
@@ -282,8 +285,8 @@ namespace Sytazo.Windows.Media {
 			// A loaded element is redrawn by the normal render pass; an unloaded one is drawn at
 			// once through RenderOpen.
 			if (IsLoaded) {
-				ClearRenderState();
 				InvalidateRender(false);
+				ClearRenderState();
 			} else {
 				InvalidateRender(true);
 			}
