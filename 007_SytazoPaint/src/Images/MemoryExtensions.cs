@@ -60,6 +60,7 @@ namespace Sytazo.Paint.Images {
 			// only its own raise.
 			RoutedEventArgs ea = new ImageReloadingEventArgs(FlexibleImage.ReloadingEvent) {ReloadMode = reloadMode};
 			foreach (var element in IterateChildren(slide, x => x is UIElement)) {
+				ea.Handled = false;
 				((UIElement)element).RaiseEvent(ea);
 			}
 
@@ -72,6 +73,7 @@ namespace Sytazo.Paint.Images {
 				if (redestroyNeeded) {
 					ea = new RoutedEventArgs(FlexibleImage.ReloadedEvent);
 					foreach (var element in IterateChildren(slide, x => x is UIElement)) {
+						ea.Handled = false;
 						((UIElement)element).RaiseEvent(ea);
 					}
 				}
