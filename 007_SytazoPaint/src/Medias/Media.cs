@@ -648,7 +648,6 @@ namespace Sytazo.Paint.Medias
         private void GetMediaInfo()
         {
             Details.Duration = _mediaPLayer.NaturalDuration;
-            VideoWidthHeightRatio = Details.RawWidth / Details.RawHeight;
             // If the player reports neither video nor audio, Failed is raised and MediaType keeps
             // its previous value.
             if (_mediaPLayer.HasVideo && _mediaPLayer.HasAudio)
@@ -680,6 +679,7 @@ namespace Sytazo.Paint.Medias
                 Details.RawWidth = _mediaPLayer.NaturalVideoWidth;
                 Details.RawHeight = _mediaPLayer.NaturalVideoHeight;
             }
+            VideoWidthHeightRatio = Details.RawWidth / Details.RawHeight;
         }
 
         /// <summary>
@@ -870,9 +870,9 @@ namespace Sytazo.Paint.Medias
                     double newWidth = Height * 0.4;
                     newWidth = newWidth > loadingImageWidth ? loadingImageWidth : newWidth;
                     double newHeight = VideoPicture.Height / VideoPicture.Width * newWidth;
-                    double x = (Width - newHeight) / 2;
-                    double y = (Height - newWidth) / 2;
-                    drawingContext.DrawImage(VideoPicture, new Rect(x, y, newHeight, newWidth));
+                    double x = (Width - newWidth) / 2;
+                    double y = (Height - newHeight) / 2;
+                    drawingContext.DrawImage(VideoPicture, new Rect(x, y, newWidth, newHeight));
                 }
                 else
                 {
