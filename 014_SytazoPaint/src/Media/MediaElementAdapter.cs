@@ -23,6 +23,7 @@ namespace Sytazo.Paint.Media
             // The element plays whether or not it is in the visual tree, so Close must be called
             // to release the media. It draws the video over its whole size.
             _mediaPlayer = new MediaUriElement();
+            _volume = _mediaPlayer.Volume;
             _mediaPlayer.MediaOpened += Media_Opened;
             _mediaPlayer.MediaEnded += (s, e) => { OnEnded(); };
             _mediaPlayer.MediaFailed += (s, e) =>
@@ -150,7 +151,7 @@ namespace Sytazo.Paint.Media
             set
             {
                 _volume = value;
-                _mediaPlayer.Volume = _volume;
+                _mediaPlayer.Volume = _mute ? 0 : _volume;
             }
         }
 
