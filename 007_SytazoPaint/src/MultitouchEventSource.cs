@@ -193,7 +193,8 @@ namespace Sytazo.Paint
                 _devices[e.DeviceId].RecordTrackPointForPreAndCur(e.Position);
             }
 
-            if (_isMultitouchEventStarted)
+            // The auto-finish timer exists only after Started has fired, so no delta precedes it.
+            if (_isMultitouchEventStarted && _autoFinishTimer != null)
             {
                 var points = _devices.Select(x => x.Value.Position).ToList();
                 var currentGestureBound = points.GetBound();
@@ -329,17 +330,13 @@ namespace Sytazo.Paint
                     _autoFinishTimer.Stop();
                     try
                     {
-                        // Release is asynchronous, so the clear below runs before those delayed
-                        // releases; they then find no devices and only raise AllDevicesReleased
-                        // (and not Finished, since the started flag is cleared).
+                        // Release is asynchronous; each delayed release removes its point, and the
+                        // last one raises AllDevicesReleased and Finished and resets the state.
                         _devices.ToArray().ForEach(device => ReleaseTouchDevice(device.Value));
                     }
                     catch
                     {
                         // 集合后期被清理掉了，导致的异常。
-                    }
-                    finally
-                    {
                         _devices.Clear();
                         _lastGestureBound = null;
                         _isMultitouchEventStarted = false;
