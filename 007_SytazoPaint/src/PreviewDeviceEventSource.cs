@@ -23,9 +23,9 @@ namespace Sytazo.Paint
             InnerEventSource.PreviewMouseLeftButtonDown += OnMouseDown;
             InnerEventSource.PreviewMouseMove += OnMouseMove;
             InnerEventSource.PreviewMouseLeftButtonUp += OnMouseUp;
-            InnerEventSource.PreviewStylusButtonDown += OnStylusDown;
+            InnerEventSource.PreviewStylusDown += OnStylusDown;
             InnerEventSource.PreviewStylusMove += OnStylusMove;
-            InnerEventSource.PreviewStylusButtonUp += OnStylusUp;
+            InnerEventSource.PreviewStylusUp += OnStylusUp;
         }
 
         public sealed override void UnregisterEvents()
@@ -34,9 +34,9 @@ namespace Sytazo.Paint
             InnerEventSource.PreviewMouseLeftButtonDown -= OnMouseDown;
             InnerEventSource.PreviewMouseMove -= OnMouseMove;
             InnerEventSource.PreviewMouseLeftButtonUp -= OnMouseUp;
-            InnerEventSource.PreviewStylusButtonDown -= OnStylusDown;
+            InnerEventSource.PreviewStylusDown -= OnStylusDown;
             InnerEventSource.PreviewStylusMove -= OnStylusMove;
-            InnerEventSource.PreviewStylusButtonUp -= OnStylusUp;
+            InnerEventSource.PreviewStylusUp -= OnStylusUp;
         }
     }
 }
