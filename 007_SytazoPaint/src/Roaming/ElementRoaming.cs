@@ -26,8 +26,10 @@ namespace Sytazo.Paint.Roaming
 
                 // The old dragger is disabled and detached so a replaced slide stops moving
                 // elements.
+                bool? previousEnabled = null;
                 if (_dragger != null)
                 {
+                    previousEnabled = _dragger.IsEnabled;
                     _dragger.IsEnabled = false;
                     _dragger.DragStarted -= Elements_DragStarted;
                     _dragger.DragDelta -= Elements_DragDelta;
@@ -35,6 +37,10 @@ namespace Sytazo.Paint.Roaming
                 }
 
                 _dragger = new ElementMouseDragger(value);
+                if (previousEnabled.HasValue)
+                {
+                    _dragger.IsEnabled = previousEnabled.Value;
+                }
                 _dragger.DragStarted += Elements_DragStarted;
                 _dragger.DragDelta += Elements_DragDelta;
                 _dragger.DragCompleted += Elements_DragCompleted;
