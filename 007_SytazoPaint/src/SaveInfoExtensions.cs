@@ -34,8 +34,8 @@ namespace Sytazo.Paint
 
 		/// <summary>
 		/// Gathers resource entries from this level and, recursively, from every nested package.
-		/// Duplicate keys across levels make ToDictionary throw, because Union only removes pairs
-		/// equal in both key and value.
+		/// When a key occurs at several levels, the first entry found is kept, with this level's
+		/// own entries coming first.
 		/// </summary>
 		public static Dictionary<string, string> GetAllResources(this SaveInfo saveInfo)
 		{
@@ -47,9 +47,11 @@ namespace Sytazo.Paint
 				from pair in GetAllResources(package)
 				select pair;
 
-			// Union drops identical key-value pairs, but the same key with two different values
-			// still reaches ToDictionary and fails there.
-			return resources.Union(packageResources).ToDictionary(pair => pair.Key, pair => pair.Value);
+			// Union drops identical key-value pairs; the same key with two different values
+			// keeps only its first value.
+			return resources.Union(packageResources)
+				.GroupBy(pair => pair.Key)
+				.ToDictionary(group => group.Key, group => group.First().Value);
 		}
 
 		/// <summary>
