@@ -136,9 +136,12 @@ namespace Sytazo.Paint.Selectors
         /// </summary>
         public virtual void Unselect()
         {
-            // If there is no current selection, Elements is null and this call throws, so Unselect
-            // expects a prior Select.
-            this._boundsWatcher.StopWatching();
+            // If there is no current selection, Elements is null, so watching is stopped only when
+            // elements are being watched.
+            if (this._boundsWatcher.Elements != null)
+            {
+                this._boundsWatcher.StopWatching();
+            }
             if (this._boundsWatcher.Frame != null)
             {
                 this._boundsWatcher.Frame.OnClosed();
