@@ -293,7 +293,7 @@ namespace Sytazo.Paint.Selectors {
             var hitTestInFrames = _inHitTestElement.Descendents<FrameworkElement>(
                 x => x is IHitTestInFrame).OfType<IHitTestInFrame>();
             foreach (var command in hitTestInFrames) {
-                command.Selected(new FrameHitTestArgs(this, Surface));
+                command.Unselected(new FrameHitTestArgs(this, Surface));
             }
             // Clearing the element stops TransmitEvents from forwarding after unload.
             _inHitTestElement = null;
