@@ -270,6 +270,8 @@ namespace Sytazo.Paint.Selectors
                 this._traceAdorner.AddRectPoint(p, false);
             }
             this._lassoSelectionTester.AddPointToLasso((Point)e.Position);
+            // The latest move is the second corner if the idle timer ends the selection.
+            this._deviceUpPoint = e.Position;
             // Each move restarts the idle timer, so the timeout counts from the last move.
             this._timer.Stop();
             this._timer.Start();
