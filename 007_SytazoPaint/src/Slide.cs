@@ -811,9 +811,17 @@ namespace Sytazo.Paint
         case "ImageBrush":
           {
             string resource = info.GetResource( "BackgroundImage" );
-            var imageSource = new BitmapImage( new Uri( resource ) ) {
-              CacheOption = BitmapCacheOption.OnLoad
-            };
+
+            if (resource == null)
+            {
+              break;
+            }
+
+            var imageSource = new BitmapImage();
+            imageSource.BeginInit();
+            imageSource.CacheOption = BitmapCacheOption.OnLoad;
+            imageSource.UriSource = new Uri( resource );
+            imageSource.EndInit();
             Stretch backImageStretch = info.GetEnum( "BackgroundImageStretch", Stretch.None );
             var backImageIme = new ImageBrush {
               ImageSource = imageSource,
@@ -843,9 +851,16 @@ namespace Sytazo.Paint
               // The tiled visual brush is restored from a saved color laid under the image, tiled
               // at the image's pixel size.
               string resource = info.GetResource( "BackgroundImage" );
-              var imageSource = new BitmapImage( new Uri( resource ) ){
-                CacheOption = BitmapCacheOption.OnLoad
-              };
+              if (resource == null)
+              {
+                break;
+              }
+
+              var imageSource = new BitmapImage();
+              imageSource.BeginInit();
+              imageSource.CacheOption = BitmapCacheOption.OnLoad;
+              imageSource.UriSource = new Uri( resource );
+              imageSource.EndInit();
               var refImage = new Image {
                 Source = imageSource
               };
