@@ -28,7 +28,7 @@ namespace Sytazo.Paint
         {
             // Each slide goes through Insert, so each gets its board set and raises its own Add
             // event; there is no single batch event.
-            slides.ForEach((slide, i) => Insert(i, slide));
+            slides.ForEach((slide, i) => Insert(Count, slide));
         }
 
         /// <summary>
@@ -123,6 +123,8 @@ namespace Sytazo.Paint
                 // The index is taken before removal, since once the slide is gone IndexOf would
                 // give -1 and the Remove event could not say where it was.
                 var index = _items.IndexOf(item);
+                if (index < 0)
+                    return false;
                 _items.Remove(item);
                 RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
                 return true;
