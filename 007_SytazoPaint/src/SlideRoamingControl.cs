@@ -102,7 +102,7 @@ namespace Sytazo.Paint
 
         private void UpdateViewBoxSize()
         {
-            double ratio = PantographRatio;
+            double ratio = _pantographRatioInner;
             double viewboxWidth = _contentHost.DesiredSize.Width*ratio;
             double viewboxHeight = _contentHost.DesiredSize.Height*ratio;
             // Width cannot be negative, so a negative ratio is mirrored. A NaN ratio yields NaN,
