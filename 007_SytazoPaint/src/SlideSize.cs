@@ -329,7 +329,7 @@ namespace Sytazo.Paint
         {
             // Formatting is passed to WPF Size, so both types print alike for the same format and
             // provider.
-            return ((IFormattable)(new Size(_width, _height))).ToString(format, provider);
+            return ((IFormattable)(IsEmpty ? Size.Empty : new Size(_width, _height))).ToString(format, provider);
         }
         #endregion
 
