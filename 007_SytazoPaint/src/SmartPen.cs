@@ -10,6 +10,8 @@ namespace Sytazo.Paint
 {
     public static class SmartPen
     {
+        private static FileSystemWatcher _watcher;
+
         /// <summary>
         /// Any file created, changed or deleted in the folder triggers a re-read. A setup error is
         /// only logged, and detection then happens only on first read of Connection.
@@ -27,6 +29,7 @@ namespace Sytazo.Paint
                 watcher.Created += OnConfigFileChanged;
                 watcher.Deleted += OnConfigFileChanged;
                 watcher.EnableRaisingEvents = true;
+                _watcher = watcher;
             }
             catch (Exception e)
             {
