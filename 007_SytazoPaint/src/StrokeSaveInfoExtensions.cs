@@ -1,6 +1,7 @@
 namespace Sytazo.Paint
 {
 	using System;
+	using System.Globalization;
 	using System.Text;
 	using System.Windows;
 	using System.Windows.Input;
@@ -167,9 +168,9 @@ namespace Sytazo.Paint
 			foreach (string s in strs)
 			{
 				string[] point = s.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-				// This parse throws on malformed or short entries and uses the current culture.
+				// This parse throws on malformed or short entries and uses the invariant culture.
 				// For example, "12.5,30.0,0.5" gives x 12.5, y 30, pressure 0.5.
-				var stylusPoint = new StylusPoint(double.Parse(point[0]), double.Parse(point[1]), float.Parse(point[2]));
+				var stylusPoint = new StylusPoint(double.Parse(point[0], CultureInfo.InvariantCulture), double.Parse(point[1], CultureInfo.InvariantCulture), float.Parse(point[2], CultureInfo.InvariantCulture));
 				stylusPoints.Add(stylusPoint);
 			}
 			return stylusPoints;
@@ -191,7 +192,7 @@ namespace Sytazo.Paint
 			{
 				// X and Y are rounded to one decimal place, so a round trip loses precision. For
 				// example, 12.34 becomes "12.3".
-				sb.AppendFormat("{0},{1},{2};", point.X.ToString("0.0"), point.Y.ToString("0.0"), point.PressureFactor);
+				sb.AppendFormat(CultureInfo.InvariantCulture, "{0},{1},{2};", point.X.ToString("0.0", CultureInfo.InvariantCulture), point.Y.ToString("0.0", CultureInfo.InvariantCulture), point.PressureFactor);
 			}
 			info.SetString(PointsKey, sb.ToString());
 		}
