@@ -302,7 +302,7 @@ namespace Sytazo.Paint.Texts
             }
             else
             {
-                result = input.Replace(@"\highlight" + index, string.Empty);
+                result = Regex.Replace(input, @"\\highlight" + index + @"(?!\d)", string.Empty);
             }
 
             // 查找结束
