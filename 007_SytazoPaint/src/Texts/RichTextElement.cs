@@ -47,9 +47,9 @@ namespace Sytazo.Paint.Texts
         
 
         /// <summary>
-        /// An RTF-empty box still round-trips as a single newline, which also counts as empty.
+        /// An empty box still reads as a single newline, which also counts as empty.
         /// </summary>
-        public bool IsEmpty { get { return string.IsNullOrEmpty(RichText) || RichText == Environment.NewLine; } }
+        public bool IsEmpty { get { return string.IsNullOrEmpty(PlainText) || PlainText == Environment.NewLine; } }
 
         /// <summary>
         /// 允许编辑时包含碰撞检测
@@ -349,10 +349,11 @@ namespace Sytazo.Paint.Texts
                     brush = ColorConverter.ConvertFromString(value.ToString());
                     if (brush != null)
                     {
-                        var brush2 = new SolidColorBrush((Color) brush);
+                        var color = (Color) brush;
+                        var brush2 = new SolidColorBrush(Color.FromRgb(color.R, color.G, color.B));
                         // The opacity is set from the colour's alpha, for example alpha 128 gives
                         // about 0.5.
-                        brush2.Opacity = brush2.Color.ScA;
+                        brush2.Opacity = color.ScA;
                         format.Background = brush2;
                     }
                 }
