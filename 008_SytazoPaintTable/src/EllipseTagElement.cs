@@ -11,7 +11,7 @@ namespace Sytazo.Paint.Table
     internal class EllipseTagElement : FrameworkElement
     {
         public static readonly DependencyProperty FillProperty =
-            DependencyProperty.Register("Fill", typeof(Brush), typeof(EllipseTagElement), new PropertyMetadata(null));
+            DependencyProperty.Register("Fill", typeof(Brush), typeof(EllipseTagElement), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         // DependencyProperty
         public Brush? Fill
@@ -36,6 +36,7 @@ namespace Sytazo.Paint.Table
             // A stroke change rebuilds the cached pen. OnRender creates one only when none is
             // cached.
             element.stroke = new Pen((Brush)e.NewValue, 2);
+            element.InvalidateVisual();
         }
 
         private Pen? stroke;
