@@ -10,7 +10,7 @@ namespace Sytazo.Paint.Table.Extensions
         /// TableElement can handle it.
         /// </summary>
         public static readonly RoutedEvent RefreshTableCellBorderEvent = EventManager.RegisterRoutedEvent("RefreshTableCellBorder",
-        RoutingStrategy.Bubble, typeof(EventHandler<RoutedEventArgs>), typeof(RoutedEventArgs));
+        RoutingStrategy.Bubble, typeof(EventHandler<RoutedEventArgs>), typeof(TableCellBorderExtension));
 
         /// <summary>
         /// Removal needs the same delegate instance that was added, or the handler stays attached.
