@@ -222,10 +222,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
             }
             else
             {
-                var redundantStr = @"\highlight" + whiteIndex;
-                // Plain text replace: with whiteIndex 1, "\highlight1" is also removed from
-                // "\highlight12", leaving "2".
-                redundantString = input.Replace(redundantStr, "");
+                redundantString = Regex.Replace(input, @"\\highlight" + whiteIndex + @"(?!\d)", "");
             }
             return redundantString;
         }
