@@ -118,7 +118,7 @@ namespace Sytazo.Paint.Images
             }
             var bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();
-            bitmapImage.CacheOption = BitmapCacheOption.None;
+            bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
             bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
             bitmapImage.UriSource = new Uri(fileName, UriKind.Absolute);
             bitmapImage.DecodePixelWidth = width;
