@@ -71,8 +71,10 @@ public class FlexibleImage : FrameworkElement
 
 					self.ClearRenderState();
 
-					if (self.IsLoaded)
+					if (self.IsLoaded) {
 						self._isRendering = true;
+						_ = WatchRenderSizeAsync(self);
+					}
 				}
 			)
 		);
