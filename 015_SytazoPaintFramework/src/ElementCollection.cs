@@ -33,6 +33,18 @@ namespace Sytazo.Paint.Framework
             this.innerCollection.RemoveAt(index);
         }
 
+        protected override void SetItem(int index, Element item)
+        {
+            base.SetItem(index, item);
+            this.innerCollection[index] = item;
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            this.innerCollection.Clear();
+        }
+
         internal bool ContainsId([NotNull] string id)
         {
             // This scans the visual children rather than this list, so it relies on the two
