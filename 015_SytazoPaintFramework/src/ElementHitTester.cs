@@ -170,8 +170,10 @@ namespace Sytazo.Paint.Framework {
                     }
                     // At Normal level hit-test-hidden elements prune their subtree; invisible
                     // elements always do.
-                    if ((!(element.IsHitTestVisible && GetIsHitTestVisible(element)) && level == ElementHitTestLevel.Normal || !element.IsVisible))
+                    if ((!(element.IsHitTestVisible && GetIsHitTestVisible(element)) && level == ElementHitTestLevel.Normal || !element.IsVisible)) {
+                        hitResult = null;
                         return HitTestFilterBehavior.ContinueSkipSelfAndChildren;
+                    }
                     if (hitResult == null) return HitTestFilterBehavior.Continue;
                     // Reaching a button in the filter ends the whole test with that button as the
                     // result, with no geometric hit check.
