@@ -284,17 +284,13 @@ namespace Sytazo.Paint.Framework
             }
             // A new Guid gives the copy its own identity, because records are keyed by Id.
             clone.Id = System.Guid.NewGuid().ToString();
-            // These two flags are reset on this instance, not on the clone; when CloneElement
-            // returns a separate object, the clone keeps the source values.
-            IsLocked = false;
-            CanClone = false;
-            if (this.Animations != null)
+            clone.IsLocked = false;
+            clone.CanClone = false;
+            if (clone.Animations != null)
             {
-                // Each animation entry is replaced in this instance's own list, so the source ends
-                // up holding the cloned animations.
-                for (int i = 0; i < this.Animations.Count; i++)
+                for (int i = 0; i < clone.Animations.Count; i++)
                 {
-                    this.Animations[i] = this.Animations[i].Clone();
+                    clone.Animations[i] = clone.Animations[i].Clone();
                 }
             }
 
