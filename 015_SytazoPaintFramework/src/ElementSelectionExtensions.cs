@@ -31,7 +31,7 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         public static readonly DependencyProperty CanSelectProperty = DependencyProperty.RegisterAttached(
             "CanSelect", typeof(bool),
-            typeof(ElementHitTester),
+            typeof(ElementSelectionExtensions),
             new PropertyMetadata(true));
 
         /// <summary>
