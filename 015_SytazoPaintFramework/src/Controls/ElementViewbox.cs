@@ -223,6 +223,10 @@ namespace Sytazo.Paint.Framework.Controls
                 {
                     evb.ReevaluateSize(() => { callback?.Invoke(d, e); });
                 }
+                else
+                {
+                    callback?.Invoke(d, e);
+                }
 
                 // Do not record operation if set through UndoRedo
                 if (false.Equals(d.GetValue(IsUndoRedoingImpl)))
