@@ -155,9 +155,7 @@ namespace Sytazo.Paint.Framework
             foreach (var element in Elements)
             {
               //delta 为相对于容器的旋转角度
-              double delta = newRotation - element.Rotation;
-              // Each element is rotated by the difference from its own current rotation, so every
-              // element ends at the same absolute angle.
+              double delta = GetElementTransformingBoundsAndRotationInfo(element).Rotation + (newRotation - originAngle) - element.Rotation;
               element.RotateAtOrigin(delta);
             }
             goto case TransformBehavior.Secondary;
