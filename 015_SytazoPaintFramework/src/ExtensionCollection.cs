@@ -70,6 +70,15 @@ namespace Sytazo.Paint.Framework
             item.Detached(this.owner);
         }
 
+        protected override void SetItem(int index, IExtension<T> item)
+        {
+            IExtension<T> oldItem = this.Items[index];
+            base.SetItem(index, item);
+
+            oldItem.Detached(this.owner);
+            item.Attached(this.owner);
+        }
+
         protected override void ClearItems()
         {
             // Every item is detached before the list empties, so handlers can still look at their
