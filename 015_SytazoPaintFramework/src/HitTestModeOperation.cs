@@ -135,9 +135,8 @@ namespace Sytazo.Paint.Framework
 
 		public void OnInputCompleted(ModeInputEventArgs e)
 		{
-			// Every prepare operation is told the input completed, and then the one chosen by the
-			// hit test is told again, so that one gets the call twice.
-			this.modeOperations.OfType<IModeInputPrepareOperation>().ForEach(o => o.OnInputCompleted(e));
+			var deliverIndex = this.deliverIndexes(e.Element, typeof(IModeInputPrepareOperation));
+			this.modeOperations.Where((o, i) => i != deliverIndex).OfType<IModeInputPrepareOperation>().ForEach(o => o.OnInputCompleted(e));
 
 			DeliverEvents<IModeInputPrepareOperation>(e.Element, o => o.OnInputCompleted(e));
 		}
