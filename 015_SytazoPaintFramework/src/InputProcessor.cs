@@ -108,9 +108,7 @@ namespace Sytazo.Paint.Framework
 							{
 								return;
 							}
-							// A stylus with the left button uses the mouse tolerance; other stylus
-							// buttons use the stylus tolerance.
-							var tolerance = e.Button == DeviceButton.Left ? this.dragTolerance.Value.Mouse : this.dragTolerance.Value.Stylus;
+							var tolerance = e.Type == DeviceType.Mouse ? this.dragTolerance.Value.Mouse : this.dragTolerance.Value.Stylus;
 							// 将容限转换成实际内容的坐标，而非 mode inputs 容器的坐标。
 							// 如果不这样做，那么 mode layer 改变缩放比时，会影响点击和拖拽的区分。
 							tolerance /= Board.GetContentScale(this.CurrentSlide);
