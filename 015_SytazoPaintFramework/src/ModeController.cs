@@ -844,7 +844,7 @@ namespace Sytazo.Paint.Framework
             _filters.Remove(filter);
 
             // 清理引用
-            filter.CurrentSlide = _getSlide();
+            filter.CurrentSlide = null;
             filter.CurrentMode = null;
             filter.ActiveModeController = null;
         }
