@@ -120,6 +120,10 @@ namespace Sytazo.Paint.Framework.Operations
             {
                 // 查找当前的元素
                 Element element = currentSlide.GetElementById(tdata.ElementId);
+                if (element == null)
+                {
+                    continue;
+                }
                 action(element, tdata.Target);
 
                 // 兼容组合
