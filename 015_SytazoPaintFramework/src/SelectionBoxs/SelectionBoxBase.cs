@@ -309,7 +309,11 @@ namespace Sytazo.Paint.Framework.SelectionBoxs
             get => _selectedElements;
             set
             {
+                if( IsLoaded && _selectedElements != null )
+                    SelectionBoxBase_Unloaded(this, null);
                 _selectedElements = value;
+                if( IsLoaded && _selectedElements != null )
+                    SelectionBoxBase_Loaded(this, null);
                 // The virtual hook runs before subscribers are notified, so handlers see Bounds
                 // and Rotation already recomputed for the new selection.
                 OnSelectedElementChanged(this, EventArgs.Empty);
