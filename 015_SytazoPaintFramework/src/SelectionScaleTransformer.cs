@@ -238,7 +238,7 @@ namespace Sytazo.Paint.Framework
                                Board.GetContentScale(this.Slide);
             if (result.Horizontal.IsAligned && !result.Vertical.IsAligned ||
                 result.Horizontal.IsAligned && result.Vertical.IsAligned &&
-                result.Horizontal.Offset <= result.Vertical.Offset)
+                Math.Abs(result.Horizontal.Offset) <= Math.Abs(result.Vertical.Offset))
             {
                 double x = uniformOffset.X + result.Horizontal.Offset;
                 // Divides by the handle's X offset from the centre, so a box of zero width gives
@@ -251,7 +251,7 @@ namespace Sytazo.Paint.Framework
             }
             else if (!result.Horizontal.IsAligned && result.Vertical.IsAligned ||
                      result.Horizontal.IsAligned && result.Vertical.IsAligned &&
-                     result.Vertical.Offset <= result.Horizontal.Offset)
+                     Math.Abs(result.Vertical.Offset) <= Math.Abs(result.Horizontal.Offset))
             {
                 double y = uniformOffset.Y + result.Vertical.Offset;
                 double x = y * this._originToCenterOffset.X / this._originToCenterOffset.Y;
@@ -284,7 +284,8 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         private Rect ScaleForFullDirection(Rect newBounds)
         {
-            Rect rect = newBounds.RotateAt(-this._originalRotation, this._originalCenter);
+            var center = (newBounds.Center() - this._originalCenter).Rotate(this._originalRotation) + this._originalCenter;
+            Rect rect = new Rect(center.X - newBounds.Width / 2, center.Y - newBounds.Height / 2, newBounds.Width, newBounds.Height);
             double num = rect.Left;
             double num2 = rect.Top;
             double num3 = rect.Right;
