@@ -210,10 +210,6 @@ namespace Sytazo.Paint.Framework
                 { ChangeIndex = indexes });
         }
 
-        /// <summary>
-        /// Swaps the two positions rather than shifting the pages between them: moving 0 to 2 in
-        /// A,B,C gives C,B,A.
-        /// </summary>
         internal void Move(int moveFrom, int moveTo)
         {
             if (moveFrom == moveTo)
@@ -226,8 +222,8 @@ namespace Sytazo.Paint.Framework
                 sortedIndex.Add(i);
             }
 
-            sortedIndex[moveFrom] = moveTo;
-            sortedIndex[moveTo] = moveFrom;
+            sortedIndex.RemoveAt(moveFrom);
+            sortedIndex.Insert(moveTo, moveFrom);
             Sort(sortedIndex);
         }
 
@@ -246,9 +242,8 @@ namespace Sytazo.Paint.Framework
             var ids = moveTos.Select(x => oldIds[x]).ToList();
             for (var i = 0; i < ids.Count; i++)
             {
-                // Positions are looked up in the original id list, not the list being reordered.
                 var oldIndex = oldIds.IndexOf(ids[i]);
-                if (oldIndex == i)
+                if (_slides[i].Id == ids[i])
                 {
                     continue;
                 }
@@ -392,7 +387,7 @@ namespace Sytazo.Paint.Framework
         }
 
         /// <summary>
-        /// Unlike Move(int, int), this shifts the pages in between. raiseEvent false skips
+        /// Like Move(int, int), this shifts the pages in between. raiseEvent false skips
         /// notification entirely.
         /// </summary>
         public void Move(Slide slide, int index, bool raiseEvent = true)
