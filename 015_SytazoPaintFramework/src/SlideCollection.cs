@@ -334,6 +334,10 @@ namespace Sytazo.Paint.Framework
             try
             {
                 var index = _slides.IndexOf(slide);
+                if (index < 0)
+                {
+                    return false;
+                }
                 _slides.Remove(slide);
                 _onRemoved(slide);
                 if (ShouldChangeSize(slide))
