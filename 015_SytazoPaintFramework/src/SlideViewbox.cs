@@ -628,6 +628,19 @@ namespace Sytazo.Paint.Framework
             instance.Fitting = FittingMode.ResizeFit;
         }
 
+        private static void LayerPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var instance = (SlideViewbox)d;
+            if (e.OldValue is Visual oldVisual)
+            {
+                instance.RemoveVisualChild(oldVisual);
+            }
+            if (e.NewValue is Visual newVisual)
+            {
+                instance.AddVisualChild(newVisual);
+            }
+        }
+
         #endregion
 
         #region 自定义依赖属性
@@ -640,7 +653,7 @@ namespace Sytazo.Paint.Framework
                 "Front",
                 typeof(UIElement),
                 typeof(SlideViewbox),
-                new PropertyMetadata(null));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure, LayerPropertyChangedCallback));
 
         /// <summary>
         /// 依赖属性：Back。
@@ -650,7 +663,7 @@ namespace Sytazo.Paint.Framework
                 "Back",
                 typeof(UIElement),
                 typeof(SlideViewbox),
-                new PropertyMetadata(null));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure, LayerPropertyChangedCallback));
 
         public UIElement Front { get => (UIElement)GetValue(FrontProperty); set => SetValue(FrontProperty, value); }
         public UIElement Back { get => (UIElement)GetValue(BackProperty); set => SetValue(BackProperty, value); }
