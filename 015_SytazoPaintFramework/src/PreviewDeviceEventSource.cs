@@ -27,15 +27,12 @@ namespace Sytazo.Paint.Framework
 			{
 				return;
 			}
-			// The stylus hooks are the stylus-button events, not stylus down and up, so plain pen
-			// or touch contact raises no down or up from this source. Only move is the plain
-			// preview event.
 			InnerEventSource.PreviewMouseLeftButtonDown += OnMouseDown;
 			InnerEventSource.PreviewMouseMove += OnMouseMove;
 			InnerEventSource.PreviewMouseLeftButtonUp += OnMouseUp;
-			InnerEventSource.PreviewStylusButtonDown += OnStylusDown;
+			InnerEventSource.PreviewStylusDown += OnStylusDown;
 			InnerEventSource.PreviewStylusMove += OnStylusMove;
-			InnerEventSource.PreviewStylusButtonUp += OnStylusUp;
+			InnerEventSource.PreviewStylusUp += OnStylusUp;
 		}
 
 		/// <summary>
@@ -50,9 +47,9 @@ namespace Sytazo.Paint.Framework
 			InnerEventSource.PreviewMouseLeftButtonDown -= OnMouseDown;
 			InnerEventSource.PreviewMouseMove -= OnMouseMove;
 			InnerEventSource.PreviewMouseLeftButtonUp -= OnMouseUp;
-			InnerEventSource.PreviewStylusButtonDown -= OnStylusDown;
+			InnerEventSource.PreviewStylusDown -= OnStylusDown;
 			InnerEventSource.PreviewStylusMove -= OnStylusMove;
-			InnerEventSource.PreviewStylusButtonUp -= OnStylusUp;
+			InnerEventSource.PreviewStylusUp -= OnStylusUp;
 		}
 	}
 }
