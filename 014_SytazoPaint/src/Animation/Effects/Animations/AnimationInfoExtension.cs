@@ -86,7 +86,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations {
                     return;
                 }
                 type = value;
-                RaisePropertyChanged("AnimationType");
+                RaisePropertyChanged("AnimationCategory");
             }
         }
 
