@@ -43,6 +43,8 @@ public class DiamondAnimation : DirectAnimation
 
 	private Brush currentOpacityMask;
 
+	private bool maskSaved;
+
 	internal DiamondAnimation()
 	{
 	}
@@ -81,7 +83,11 @@ public class DiamondAnimation : DirectAnimation
 				},
 			},
 		};
-		currentOpacityMask = Owner.OpacityMask;
+		if (!maskSaved)
+		{
+			currentOpacityMask = Owner.OpacityMask;
+			maskSaved = true;
+		}
 		Owner.OpacityMask = drawing;
 		var a2 = new DoubleAnimation
 		{
@@ -108,6 +114,7 @@ public class DiamondAnimation : DirectAnimation
 	{
 		Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
 		Owner.OpacityMask = currentOpacityMask;
+		maskSaved = false;
 		base.OnCompleted();
 	}
 
