@@ -40,6 +40,7 @@ public class DotAnimation : DirectAnimation
 	private AnimationEffect effect = AnimationEffect.In;
 	private Size dotSize = new(30, 30);
 	private Brush currentOpacityMask;
+	private bool maskSaved;
 
 	internal DotAnimation()
 	{
@@ -83,7 +84,11 @@ public class DotAnimation : DirectAnimation
 				},
 			},
 		};
-		currentOpacityMask = Owner.OpacityMask;
+		if (!maskSaved)
+		{
+			currentOpacityMask = Owner.OpacityMask;
+			maskSaved = true;
+		}
 		Owner.OpacityMask = drawing;
 		// In goes from a 3 by 3 view, where the dot looks small, to a 0.02 square centred
 		// on 0.5, where the dot's white core fills the tile.
@@ -115,6 +120,7 @@ public class DotAnimation : DirectAnimation
 	{
 		Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
 		Owner.OpacityMask = currentOpacityMask;
+		maskSaved = false;
 		base.OnCompleted();
 	}
 
