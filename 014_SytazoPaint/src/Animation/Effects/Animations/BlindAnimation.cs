@@ -45,6 +45,7 @@ public class BlindAnimation : DirectAnimation
 	private AnimationDirection direction = AnimationDirection.Horizontal;
 
 	private Brush currentOpacityMask;
+	private bool maskSaved;
 
 	internal BlindAnimation()
 	{
@@ -71,7 +72,11 @@ public class BlindAnimation : DirectAnimation
 
 		// 百叶窗只能使用 OpacityMask，输出的最小帧数是渲染帧数，
 		// 并不能够每隔指定的毫秒输出一次，OpacityMask 方案能解决播放中的性能问题
-		currentOpacityMask = Owner.OpacityMask;
+		if (!maskSaved)
+		{
+			currentOpacityMask = Owner.OpacityMask;
+			maskSaved = true;
+		}
 		Owner.OpacityMask = lg;
 
 		var a1 = new DoubleAnimation
@@ -144,6 +149,7 @@ public class BlindAnimation : DirectAnimation
 		// effect instead of a held animated value.
 		Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
 		Owner.OpacityMask = currentOpacityMask;
+		maskSaved = false;
 		base.OnCompleted();
 	}
 
