@@ -29,6 +29,7 @@ public class DoubleWipeAnimation : DirectAnimation
 	private AnimationEffect effect = AnimationEffect.In;
 
 	private Brush currentOpacityMask;
+	private bool maskSaved;
 
 	internal DoubleWipeAnimation()
 	{
@@ -89,7 +90,11 @@ public class DoubleWipeAnimation : DirectAnimation
 
 		// 双向擦除和斜向擦除都只能使用 OpacityMask，输出的最小帧数是渲染帧数，
 		// 并不能够每隔指定的毫秒输出一次，OpacityMask 方案能解决播放中的性能问题
-		currentOpacityMask = Owner.OpacityMask;
+		if (!maskSaved)
+		{
+			currentOpacityMask = Owner.OpacityMask;
+			maskSaved = true;
+		}
 		Owner.OpacityMask = mask;
 
 		var a1 = new DoubleAnimation
@@ -144,6 +149,7 @@ public class DoubleWipeAnimation : DirectAnimation
 	{
 		Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
 		Owner.OpacityMask = currentOpacityMask;
+		maskSaved = false;
 		base.OnCompleted();
 	}
 
