@@ -29,6 +29,7 @@ public class RotationWipeAnimaiton : DirectAnimation
 	private AnimationEffect effect = AnimationEffect.In;
 
 	private Brush currentOpacityMask;
+	private bool maskSaved;
 
 	internal RotationWipeAnimaiton()
 	{
@@ -56,7 +57,11 @@ public class RotationWipeAnimaiton : DirectAnimation
 
 		// 双向擦除和斜向擦除都只能使用 OpacityMask，输出的最小帧数是渲染帧数，
 		// 并不能够每隔指定的毫秒输出一次，OpacityMask 方案能解决播放中的性能问题
-		currentOpacityMask = Owner.OpacityMask;
+		if (!maskSaved)
+		{
+			currentOpacityMask = Owner.OpacityMask;
+			maskSaved = true;
+		}
 		Owner.OpacityMask = lg;
 		var a2 = new DoubleAnimation
 		{
@@ -97,6 +102,7 @@ public class RotationWipeAnimaiton : DirectAnimation
 		// covered by a held animated value.
 		Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
 		Owner.OpacityMask = currentOpacityMask;
+		maskSaved = false;
 		base.OnCompleted();
 	}
 
