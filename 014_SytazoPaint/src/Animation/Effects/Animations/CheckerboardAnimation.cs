@@ -16,6 +16,7 @@ public class CheckerboardAnimation : DirectAnimation
     private AnimationEffect _effect;
     private AnimationDirection _direction = AnimationDirection.Horizontal;
     private Brush _oldBrush;
+    private bool _maskSaved;
     
     #endregion
     
@@ -125,7 +126,11 @@ public class CheckerboardAnimation : DirectAnimation
         };
 
         //保存现有的掩码
-        _oldBrush = Owner.OpacityMask;
+        if (!_maskSaved)
+        {
+            _oldBrush = Owner.OpacityMask;
+            _maskSaved = true;
+        }
         //设置目标点对象掩码
         Owner.OpacityMask = drawingBrush;
         // The three rects are timed so the two half-cells fill one after the other while the full
@@ -184,6 +189,7 @@ public class CheckerboardAnimation : DirectAnimation
         // animated brush no longer holds the property.
         Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
         Owner.OpacityMask = _oldBrush;
+        _maskSaved = false;
         base.OnCompleted();
     }
 
