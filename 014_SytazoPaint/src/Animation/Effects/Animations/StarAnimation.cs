@@ -62,6 +62,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         private BitmapImage bitmapImage;
 
         private Brush originalOpacityMask;
+        private bool maskSaved;
 
         #endregion
 
@@ -95,7 +96,11 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             };
 
             // 保存会被覆盖的 OpacityMask.
-            originalOpacityMask = Owner.OpacityMask;
+            if (!maskSaved)
+            {
+                originalOpacityMask = Owner.OpacityMask;
+                maskSaved = true;
+            }
 
             // 设置星光 OpacityMask.
             Owner.OpacityMask = watermarkMask;
@@ -141,6 +146,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             // 先移除 Storyboard 动画，再重置 OpacityMask，否则OpacityMask会保留水印动画停止那一刻的快照
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = originalOpacityMask;
+            maskSaved = false;
 
             base.OnCompleted();
         }
