@@ -42,7 +42,7 @@ namespace Sytazo.Paint.Effect.Animations
 					// The emitter sits at (0,0), so particles are shifted to be centred on the
 					// host.
 					position.Offset(hostCenter.X, hostCenter.Y);
-					drawingContext.DrawEllipse(particle.ColorBrush, null,
+					drawingContext.DrawEllipse(_brush.CloneCurrentValue(), null,
 					                           position, particle.Size.Width, particle.Size.Height);
 				}
 		}

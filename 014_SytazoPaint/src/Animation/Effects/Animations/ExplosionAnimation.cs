@@ -40,7 +40,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
                     // middle of the render area. For a 200x100 area, a particle at (-5, 3) is
                     // drawn at (95, 53).
                     position.Offset(center.X, center.Y);
-                    drawingContext.DrawEllipse(particle.ColorBrush, null, position, particle.Size.Width, particle.Size.Height);
+                    drawingContext.DrawEllipse(m_drawBrush.CloneCurrentValue(), null, position, particle.Size.Width, particle.Size.Height);
                 }
             }
         }
