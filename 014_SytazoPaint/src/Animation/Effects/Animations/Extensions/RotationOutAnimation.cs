@@ -6,7 +6,7 @@ using Sytazo.Windows.Mathematics.Geometries;
 namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 {
     /// <summary>
-    /// Spins the element a full turn around its location point, speeding up as it leaves.
+    /// Spins the element a full turn around its centre, speeding up as it leaves.
     /// </summary>
     public class RotationOutAnimation : RotationAnimation
     {
@@ -33,8 +33,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
                 throw new ArgumentException("Owner isn't element!");
             }
 
-            // Pivots on the element's Location rather than its centre, converted into owner space.
-            RotationCenter = TransformPointBoardToOwner(element.Location);
+            RotationCenter = TransformPointBoardToOwner(Geometry2D.Center(element.Bounds));
             base.InitializeStoryboard();
         }
 
