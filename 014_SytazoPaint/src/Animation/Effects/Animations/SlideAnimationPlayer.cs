@@ -136,13 +136,11 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         {
             if (index < 0 || index >= animations.Count) return;
 
-            // On first use, this reloads the full list from the slide. Unlike the constructor, it
-            // does not drop animations that have a trigger source, so afterwards the indexes refer
-            // to that fuller list.
+            // On first use, this reloads the list from the slide.
             if (!IsPlaying)
             {
                 // 确保播放前元素的动画是初始化状态
-                animations = Slide.GetAnimations().ToList();
+                animations = Slide.GetAnimations().Where(x => !x.HasTriggerSource()).ToList();
                 IsPlaying = true;
             }
 
