@@ -22,7 +22,7 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
     private List<IAnimation> _prevPlayingAnimations;
     /// <summary>
     /// Starts at -1 so the first animation started raises it to 0; ExitPlaying resets the first
-    /// this-many-plus-one animations of the slide.
+    /// this-many-plus-one animations of the last batch.
     /// </summary>
     private int _currentPlayingIndex = -1;
 
@@ -210,11 +210,10 @@ public class SlideConditionAnimationPlayer : ISlideAnimationPlayer
             animate.Owner.Visibility = Visibility.Visible;
         }
 
-        // Resets only animations up to the last index started. This index counts into the last
-        // batch but reads the slide list.
-        for (int i = 0; i <= _currentPlayingIndex; i++)
+        // Resets only animations of the last batch up to the last index started.
+        for (int i = 0; i <= _currentPlayingIndex && i < _prevPlayingAnimations.Count; i++)
         {
-            var animate = _animates[i];
+            var animate = _prevPlayingAnimations[i];
 
             (animate as IAnimationState)?.BackToPreparingState();
             AnimationBackToPrepareFromPlay?.Invoke(animate);
