@@ -34,15 +34,13 @@ namespace Sytazo.Paint.Effect.ParticleSystem
 					radius = _random.NextDouble()*_radius;
 					break;
 				case CircleType.CentralInward:
-					// Points from the spawn point back toward Position. Each axis of the base
-					// velocity is then scaled by it.
+					// Points from the spawn point back toward Position, keeping the base speed.
 					double xPos = -Math.Cos(angle)*radius;
 					double yPos = -Math.Sin(angle)*radius;
 
 					var vector = new Vector(xPos, yPos);
 					vector.Normalize();
-					particle.Velocity = new Vector(vector.X*particle.Velocity.X,
-					                               vector.Y*particle.Velocity.Y);
+					particle.Velocity = vector*particle.Velocity.Length;
 					break;
 			}
 

@@ -36,9 +36,8 @@ namespace Sytazo.Paint.Animation.Effects.Particles
                     var cpGef = -Math.Sin(angle) * r;
                     var vector = new Vector(cpRef, cpGef);
                     vector.Normalize();
-                    // The existing velocity is scaled component by component, so a zero velocity
-                    // component stays zero.
-                    particle.Velocity = new Vector(vector.X * particle.Velocity.X, vector.Y * particle.Velocity.Y);
+                    // The existing speed is kept along that direction.
+                    particle.Velocity = vector * particle.Velocity.Length;
                     break;
             }
 
