@@ -67,6 +67,7 @@ namespace Sytazo.Paint.Effect.ParticleSystem
 		public void StartParticleEngine()
 		{
 			_particleEngine = CreateParticleEngine();
+			_startTicks = Environment.TickCount;
 			_timer.Start();
 		}
 	}

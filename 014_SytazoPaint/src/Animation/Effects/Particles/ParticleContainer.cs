@@ -42,7 +42,7 @@ namespace Sytazo.Paint.Animation.Effects.Particles
             var span = (currentTime - time) / 1000d;
             var t = Math.Min(1d, span);
             // Once a full second has passed, the engine is rebuilt, so each run is one second
-            // long. Because the field starts at 0, the first tick rebuilds the engine.
+            // long.
             if (t >= 1)
             {
                 timer.Stop();
@@ -81,6 +81,7 @@ namespace Sytazo.Paint.Animation.Effects.Particles
         {
             // A fresh engine is created from the subclass for each run.
             engine = this.CreateParticleEngine();
+            time = System.Environment.TickCount;
             timer.Start();
         }
     }
