@@ -10,7 +10,7 @@ namespace Sytazo.Paint.Animation.Effects.Shaders.Transition
         /// Defaults to π radians of twist, sent to shader constant register 1.
         /// </summary>
         public static readonly DependencyProperty TwistAmountProperty =
-            DependencyProperty.Register("FuzzyAmount", typeof(double), typeof(SwirlTransitionEffect),
+            DependencyProperty.Register("TwistAmount", typeof(double), typeof(SwirlTransitionEffect),
                 new UIPropertyMetadata(Math.PI, PixelShaderConstantCallback(1)));
         /// <summary>
         /// Chains to the parameterless constructor, so the shader is set before TwistAmount.
