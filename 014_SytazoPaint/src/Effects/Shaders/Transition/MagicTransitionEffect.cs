@@ -68,9 +68,7 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
             if (OldSlide == null || NewSlide == null)
                 return false;
 
-            // The mapper is built once from the slides present at the first start; later changes
-            // to OldSlide or NewSlide are not picked up.
-            if (null == _mapper)
+            if (null == _mapper || _mapper.SlideA != OldSlide || _mapper.SlideB != NewSlide)
             {
                 _mapper = new SlideContentMapper(OldSlide, NewSlide);
                 _mapper.Completed += (s, e) =>
