@@ -17,7 +17,7 @@ namespace Sytazo.Paint.Animation.Effects.Shaders.Transition
 
         protected override TransitionEffect DeepCopy()
         {
-            return this;
+            return new CircleStretchTransitionEffect();
         }
     }
 }
