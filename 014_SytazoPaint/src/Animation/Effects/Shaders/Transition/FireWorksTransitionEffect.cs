@@ -37,7 +37,7 @@ namespace Sytazo.Paint.Animation.Effects.Shaders.Transition
 
         protected override TransitionEffect DeepCopy()
         {
-            return this;
+            return new FireWorksTransitionEffect { Input1 = Input1 };
         }
 
         /// <summary>
