@@ -18,12 +18,9 @@ namespace Sytazo.Paint.Animation.Effects.Shaders.Transition
                 UriSource = Global.MakePackUri("Effects/Shaders/Resources/ShaderSource/RandomCircleRevealTransitionEffect.ps")
             };
         }
-        /// <summary>
-        /// Returns this instance, so a copy and its source are one object.
-        /// </summary>
         protected override TransitionEffect DeepCopy()
         {
-            return this;
+            return new RandomCircleRevealTransitionEffect();
         }
     }
 }
