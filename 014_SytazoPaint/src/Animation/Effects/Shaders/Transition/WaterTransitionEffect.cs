@@ -16,7 +16,7 @@ namespace Sytazo.Paint.Animation.Effects.Shaders.Transition
         }
         protected override TransitionEffect DeepCopy()
         {
-            return this;
+            return new WaterTransitionEffect();
         }
     }
 }
