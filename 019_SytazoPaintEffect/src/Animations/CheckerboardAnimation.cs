@@ -97,7 +97,11 @@ namespace Sytazo.Paint.Effect.Animations
 			geometryGroup.Children.Add(new RectangleGeometry(rect3));
 
 			// Saved so Stop and OnCompleted can put the earlier mask back.
-			_oldMaskBrush = Owner.OpacityMask;
+			if (!_maskSaved)
+			{
+				_oldMaskBrush = Owner.OpacityMask;
+				_maskSaved = true;
+			}
 
 			// A viewport of 0.2 of the bounding box gives 5 tiles per side, 25 in all, each
 			// mapping the absolute 2x2 viewbox.
@@ -167,6 +171,7 @@ namespace Sytazo.Paint.Effect.Animations
             // Putting the saved brush back discards the animated mask.
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldMaskBrush;
+            _maskSaved = false;
             base.OnCompleted();
         }
 
@@ -175,6 +180,7 @@ namespace Sytazo.Paint.Effect.Animations
 			base.Stop();
 			Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
 			Owner.OpacityMask = _oldMaskBrush;
+			_maskSaved = false;
 		}		
 
 		public override SaveInfo GetObjectData()
@@ -193,6 +199,7 @@ namespace Sytazo.Paint.Effect.Animations
 		}
 
 		private Brush _oldMaskBrush;
+		private bool _maskSaved;
         private AnimationEffect _effect;
         private AnimationDirection _direction;
 	}
