@@ -57,7 +57,11 @@ namespace Sytazo.Paint.Effect.Animations
             linearGradientBrush.GradientStops.Add(gradientStop1);
             linearGradientBrush.GradientStops.Add(gradientStop2);
 
-            _oldMaskBrush = Owner.OpacityMask;
+            if (!_maskSaved)
+            {
+                _oldMaskBrush = Owner.OpacityMask;
+                _maskSaved = true;
+            }
             Owner.OpacityMask = linearGradientBrush;
 
             // With 1500 ms, one stop waits 200 ms and runs for 1300 ms, so both stops finish at
@@ -154,6 +158,7 @@ namespace Sytazo.Paint.Effect.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldMaskBrush;
+            _maskSaved = false;
             base.OnCompleted();
         }
 
@@ -163,6 +168,7 @@ namespace Sytazo.Paint.Effect.Animations
 			// CheckerboardAnimation.Stop.
 			Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
 			Owner.OpacityMask = _oldMaskBrush;
+			_maskSaved = false;
 			base.Stop();
 		}
 
@@ -186,5 +192,6 @@ namespace Sytazo.Paint.Effect.Animations
 		private AnimationEffect _effect;
 		private AnimationOrientation _orientation;
 		private Brush _oldMaskBrush;
+		private bool _maskSaved;
 	}
 }
