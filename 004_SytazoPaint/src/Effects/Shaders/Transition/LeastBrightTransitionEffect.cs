@@ -15,7 +15,7 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
 
         protected override Microsoft.Expression.Media.Effects.TransitionEffect DeepCopy()
         {
-            return this;
+            return new LeastBrightTransitionEffect();
         }
     }
 }
