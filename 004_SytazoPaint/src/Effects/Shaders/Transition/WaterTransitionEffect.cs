@@ -20,10 +20,10 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
         /// <summary>
         /// Provides the TransitionEffect used when a copy is requested.
         /// </summary>
-        /// <returns>Returns this TransitionEffect.</returns>
+        /// <returns>Returns a new TransitionEffect.</returns>
         protected override TransitionEffect DeepCopy()
         {
-            return this;
+            return new WaterTransitionEffect();
         }
 
         #endregion
