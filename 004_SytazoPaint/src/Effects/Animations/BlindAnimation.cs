@@ -60,6 +60,7 @@ namespace Sytazo.Paint.Effects.Animations
         /// 旧的不透明蒙版
         /// </summary>
         private Brush _oldOpacityMask;
+        private bool _maskApplied;
 
         #endregion
 
@@ -111,7 +112,11 @@ namespace Sytazo.Paint.Effects.Animations
                 GradientStops = new GradientStopCollection { stop1, stop2 }
             };
 
-            _oldOpacityMask = Owner.OpacityMask;
+            if (!_maskApplied)
+            {
+                _oldOpacityMask = Owner.OpacityMask;
+                _maskApplied = true;
+            }
             Owner.OpacityMask = brush;
 
             var from = new DoubleAnimation
@@ -176,6 +181,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldOpacityMask;
+            _maskApplied = false;
             base.OnCompleted();
         }
 
