@@ -36,6 +36,8 @@ namespace Sytazo.Paint.Effects.Animations
 
         private Brush _oldMaskBrush;
 
+        private bool _maskApplied;
+
         /// <summary>
         /// 获取或设置棋盘变化方向
         /// </summary>
@@ -143,7 +145,11 @@ namespace Sytazo.Paint.Effects.Animations
                     ViewportUnits = BrushMappingMode.RelativeToBoundingBox,
                     Drawing = new GeometryDrawing(Brushes.White, null, tmpGeo)
                 };
-            _oldMaskBrush = Owner.OpacityMask;
+            if (!_maskApplied)
+            {
+                _oldMaskBrush = Owner.OpacityMask;
+                _maskApplied = true;
+            }
             Owner.OpacityMask = drawingBrush;
 
             double sec = Duration.TotalSeconds;
@@ -202,6 +208,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldMaskBrush;
+            _maskApplied = false;
             base.OnCompleted();
         }
 
