@@ -19,6 +19,8 @@ namespace Sytazo.Paint.Effects.Animations
 
         private Brush _oldOpacityMask;
 
+        private bool _maskApplied;
+
         /// <summary>
         /// 获取或设置执行动画的动作
         /// </summary>
@@ -90,7 +92,11 @@ namespace Sytazo.Paint.Effects.Animations
                         }
                 }
             };
-            _oldOpacityMask = Owner.OpacityMask;
+            if (!_maskApplied)
+            {
+                _oldOpacityMask = Owner.OpacityMask;
+                _maskApplied = true;
+            }
             Owner.OpacityMask = drawingBrush;
 
             var animation = new DoubleAnimation
@@ -135,6 +141,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldOpacityMask;
+            _maskApplied = false;
             base.OnCompleted();
         }
 
