@@ -19,6 +19,8 @@ namespace Sytazo.Paint.Effects.Animations
 
         private Brush _oldOpacityMask;
 
+        private bool _maskApplied;
+
         /// <summary>
         /// 获取或设置执行动画的动作
         /// </summary>
@@ -64,7 +66,11 @@ namespace Sytazo.Paint.Effects.Animations
             };
 
 
-            _oldOpacityMask = Owner.OpacityMask;
+            if (!_maskApplied)
+            {
+                _oldOpacityMask = Owner.OpacityMask;
+                _maskApplied = true;
+            }
             Owner.OpacityMask = lineGradientBrush;
 
             var animation = new DoubleAnimation
@@ -97,6 +103,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldOpacityMask;
+            _maskApplied = false;
             base.OnCompleted();
         }
 
