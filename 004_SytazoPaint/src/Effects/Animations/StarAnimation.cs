@@ -61,7 +61,11 @@ namespace Sytazo.Paint.Effects.Animations
                 RelativeTransform = new ScaleTransform() { CenterX=0.5, CenterY=0.5 }
             };
 
-            _oldOpacityMask = Owner.OpacityMask;
+            if (!_maskApplied)
+            {
+                _oldOpacityMask = Owner.OpacityMask;
+                _maskApplied = true;
+            }
             Owner.OpacityMask = brush;
 
             DoubleAnimation widthAnimation = new DoubleAnimation()
@@ -100,6 +104,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldOpacityMask;
+            _maskApplied = false;
             base.OnCompleted();
         }
 
@@ -141,5 +146,6 @@ namespace Sytazo.Paint.Effects.Animations
         private System.Windows.Size _end = new System.Windows.Size(100, 100);
         private BitmapImage _starImage;
         private Brush _oldOpacityMask;
+        private bool _maskApplied;
     }
 }
