@@ -60,6 +60,8 @@ namespace Sytazo.Paint.Effects.Animations
 
         private Brush _oldOpacityMask;
 
+        private bool _maskApplied;
+
         /// <summary>
         /// 获取或设置执行动画的动作
         /// </summary>
@@ -127,7 +129,11 @@ namespace Sytazo.Paint.Effects.Animations
             }
             ApplyOrientation(brush);
 
-            _oldOpacityMask = Owner.OpacityMask;
+            if (!_maskApplied)
+            {
+                _oldOpacityMask = Owner.OpacityMask;
+                _maskApplied = true;
+            }
             Owner.OpacityMask = brush;
             var animation1 = new DoubleAnimation
                              {
@@ -160,6 +166,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             Owner.BeginAnimation(UIElement.OpacityMaskProperty, null);
             Owner.OpacityMask = _oldOpacityMask;
+            _maskApplied = false;
             base.OnCompleted();
         }
 
