@@ -151,8 +151,8 @@ namespace Sytazo.Paint.Features
         }
 
         /// <summary>
-        /// Only a line with the same orientation and exactly the same Position is absorbed and
-        /// reported as merged. A point extends this line yet reports false.
+        /// Only a line with the same orientation and exactly the same Position, or a point on
+        /// Position, is absorbed and reported as merged.
         /// </summary>
         public override bool Merge( AlignmentData data, double threshold )
         {
@@ -171,8 +171,13 @@ namespace Sytazo.Paint.Features
                 }
                 case AlignmentPoint alignmentPoint:
                 {
+                    if ( ( Orientation == Orientation.Horizontal ? alignmentPoint.Point.Y : alignmentPoint.Point.X ) != (int) Position )
+                    {
+                        return false;
+                    }
+
                     Union( alignmentPoint.Point );
-                    return false;
+                    return true;
                 }
                 default:
                 {
