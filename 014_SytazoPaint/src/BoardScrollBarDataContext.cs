@@ -32,12 +32,46 @@ namespace Sytazo.Paint
             _board = board;
             var sp = new SlideVisualBoundsWatcher(board, OnSlideVisualBoundsChanged);
             sp.Watch();
-            DependencyPropertyDescriptor.FromProperty(Board.ContentScaleProperty, typeof(Board)).AddValueChanged(board, OnScaleChanged);
-            DependencyPropertyDescriptor.FromProperty(Board.ContentOffsetProperty, typeof(Board)).AddValueChanged(board, OnOffsetChanged);
+            WatchProperties(true);
             _board.SizeChanged += OnSizeChanged;
+            _board.Loaded += OnBoardLoaded;
+            _board.Unloaded += (sender, e) => WatchProperties(false);
 
             _board.CurrentSlideChanging += OnCurrentSlideChanging;
             _board.CurrentSlideChanged += OnCurrentSlideChanged;
+        }
+
+        private void WatchProperties(bool watch)
+        {
+            if (watch == _isWatchingProperties)
+            {
+                return;
+            }
+
+            _isWatchingProperties = watch;
+            var scale = DependencyPropertyDescriptor.FromProperty(Board.ContentScaleProperty, typeof(Board));
+            var offset = DependencyPropertyDescriptor.FromProperty(Board.ContentOffsetProperty, typeof(Board));
+            if (watch)
+            {
+                scale.AddValueChanged(_board, OnScaleChanged);
+                offset.AddValueChanged(_board, OnOffsetChanged);
+            }
+            else
+            {
+                scale.RemoveValueChanged(_board, OnScaleChanged);
+                offset.RemoveValueChanged(_board, OnOffsetChanged);
+            }
+        }
+
+        private void OnBoardLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_isWatchingProperties)
+            {
+                return;
+            }
+
+            WatchProperties(true);
+            InvalidateState();
         }
 
         private void OnSlideVisualBoundsChanged(Rect oldBounds, Rect newBounds)
@@ -115,6 +149,7 @@ namespace Sytazo.Paint
         private Rect _childrenRegionCache;
         private bool _isInvalidated;
         private bool _isAttached;
+        private bool _isWatchingProperties;
 
         private void OnCurrentSlideChanging(object sender, RoutedPropertyChangedEventArgs<Slide> e)
         {
