@@ -135,7 +135,7 @@ namespace Sytazo.Paint
 
         private static int HIWORD(IntPtr ptr)
         {
-            return ptr.ToInt32() >> 16 & 65535;
+            return unchecked((int)ptr.ToInt64()) >> 16 & 65535;
         }
 
         private static int LOWORD(IntPtr ptr)
@@ -219,7 +219,8 @@ namespace Sytazo.Paint
                 --level;
                 // Takes the next level more than 0.01 above the current scale, so a scale sitting
                 // on a level moves on to the next one.
-                newScale = levels.FirstOrDefault(x => x - 0.01 > teminalScale);
+                var prev = newScale;
+                newScale = levels.FirstOrDefault(x => x - 0.01 > prev);
               
                 // Above the top level nothing matches and 0 comes back; that is mapped to the top
                 // level.
@@ -261,7 +262,8 @@ namespace Sytazo.Paint
 
                 // Takes the nearest level more than 0.01 below the current scale; below the lowest
                 // level, 0 comes back and is mapped to the lowest level.
-                newScale = levels.LastOrDefault(x => x + 0.01 < teminalScale);
+                var prev = newScale;
+                newScale = levels.LastOrDefault(x => x + 0.01 < prev);
                 newScale = newScale > 0 ? newScale : levels.First();
                 // Zooming out from above the fit scale stops at the fit scale first.
                 if (teminalScale > autoFitScale && newScale < autoFitScale)
