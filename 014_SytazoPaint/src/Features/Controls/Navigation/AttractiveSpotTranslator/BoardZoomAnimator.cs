@@ -450,12 +450,12 @@ public class BoardZoomAnimator
 			double? to = ((DoubleAnimation)_storyboard.Children[0]).To;
 			if (to.HasValue && !Nearly.Equals(AnimatedScale, to.Value, 1E-05))
 			{
-				_onScaleChanged?.Invoke(AnimatedScale);
+				_onScaleChanged?.Invoke(to.Value);
 			}
 			Vector? to2 = ((VectorAnimation)_storyboard.Children[1]).To;
 			if (to2.HasValue && !Nearly.Equals(AnimatedOffset, to2.Value, 1E-05))
 			{
-				_onOffsetChanged?.Invoke(AnimatedOffset);
+				_onOffsetChanged?.Invoke(to2.Value);
 			}
 			if (_onCompleted != null)
 			{
