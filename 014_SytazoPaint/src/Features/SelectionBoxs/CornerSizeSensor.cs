@@ -86,6 +86,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void Detach()
         {
+            TargetPanel.Loaded -= Panel_Loaded;
             Uninitialize();
         }
 
