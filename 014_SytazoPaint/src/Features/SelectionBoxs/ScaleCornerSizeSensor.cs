@@ -33,19 +33,21 @@ public class ScaleCornerSizeSensor : CornerSizeSensor
     private FrameworkElement SizeTarget =>
         SizeMonitorTarget ?? (FrameworkElement) ((FrameworkElement) TargetPanel).Parent;
 
-    /// <summary>
-    /// SizeTarget is re-read on detach, so changing SizeMonitorTarget while attached makes detach
-    /// unhook a different element.
-    /// </summary>
+    private FrameworkElement _attachedSizeTarget;
+
     protected override void OnAttach()
     {
-        SizeTarget.SizeChanged += Panel_OnSizeChanged;
+        _attachedSizeTarget = SizeTarget;
+        _attachedSizeTarget.SizeChanged += Panel_OnSizeChanged;
         AdjustCorners();
     }
 
     protected override void OnDetach()
     {
-        SizeTarget.SizeChanged -= Panel_OnSizeChanged;
+        if (_attachedSizeTarget != null)
+        {
+            _attachedSizeTarget.SizeChanged -= Panel_OnSizeChanged;
+        }
     }
 
     private void Panel_OnSizeChanged(object sender, SizeChangedEventArgs e)
