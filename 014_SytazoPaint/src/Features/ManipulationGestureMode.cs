@@ -56,6 +56,7 @@ public class ManipulationGestureMode : Mode, IModeSwitching
 			renderSource.ReadLocalValue(UIElement.IsManipulationEnabledProperty);
 		// Only a locally set value is remembered; switch-off then restores it, or clears the local
 		// value so an inherited or default one shows again.
+		_renderSourceIsManipulationEnabled = null;
 		if (localValue != DependencyProperty.UnsetValue)
 		{
 			_renderSourceIsManipulationEnabled = (bool)localValue;
