@@ -182,9 +182,8 @@ class ScaleCornerRotationCursorSensorConverter : TypeConverter
     /// <inheritdoc />
     public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
     {
-        // This parse uses the current culture, not the culture argument.
         if (value is string str && 
-            double.TryParse(str, out var angle))
+            double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, culture, out var angle))
         {
             return new ScaleCornerRotationCursorSensor(angle);
         }
