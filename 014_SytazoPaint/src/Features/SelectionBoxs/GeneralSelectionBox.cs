@@ -442,12 +442,16 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void SetAllCornerVisible()
         {
-            // The origin handle is created lazily only once; after that it is only ever collapsed
-            // here and never shown again by this method.
+            // The origin handle is created lazily only once; after that it is shown or collapsed
+            // here.
             if (CanChangeOrigin && _rotateOriginCorner == null)
             {
                 _rotateOriginCorner = GeneralCornerProvider.GetRotateOriginCorner();
                 UIElementChildren.Add(_rotateOriginCorner);
+            }
+            else if (CanChangeOrigin)
+            {
+                SetOriginCornerVisible(Visibility.Visible);
             }
             else if (_rotateOriginCorner != null)
             {
