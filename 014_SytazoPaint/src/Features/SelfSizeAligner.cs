@@ -15,7 +15,7 @@ namespace Sytazo.Paint.Features
         // 用于对齐的Element需要实现 <see cref="IAlignmentSelfAspectRatio"/> 接口
         private Element _element;
         /// <summary>
-        /// This stays default(Size) when the element supplies no ratio. A 0 by 0 ratio then makes
+        /// This is default(Size) when the element supplies no ratio. A 0 by 0 ratio then makes
         /// the divisions in Align give NaN, and NaN fails every comparison, so nothing snaps.
         /// </summary>
         private Size _selfWhRatio;
@@ -44,10 +44,7 @@ namespace Sytazo.Paint.Features
             }
 
             // 元素提供自身比例时，向自身比例进行对齐
-            if ((_element as IAlignmentSelfAspectRatio)?.SelfAspectRatio is Size size)
-            {
-                _selfWhRatio = size;
-            }
+            _selfWhRatio = (_element as IAlignmentSelfAspectRatio)?.SelfAspectRatio ?? default(Size);
         }
 
         public override AlignResult Align(Rect bounds, Point point)
