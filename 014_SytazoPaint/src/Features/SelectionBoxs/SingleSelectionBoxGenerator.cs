@@ -254,7 +254,7 @@ public class SingleSelectionBoxGenerator : ISelectionBoxGenerator
             listenedElementList.ForEach(x => x.PropertyChanged -= Element_PropertyChanged);
         }
         elements.ForEach(x => x.PropertyChanged += Element_PropertyChanged);
-        listenedElementList = elements;
+        listenedElementList = elements.ToList();
         OnSelectionChanged(@operator, box, elements);
     }
 
