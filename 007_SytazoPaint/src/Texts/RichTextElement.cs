@@ -442,7 +442,8 @@ namespace Sytazo.Paint.Texts
             info.SetDouble("Y", RenderTransform.Value.OffsetY);
             info.SetDouble("Width", Width);
             info.SetBoolean("IsEditable", IsEditable);
-            info.SetArray("LineSpaceData", LineSpaceData, ";");
+            info.SetArray("LineSpaceData", LineSpaceData.Select(x => string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2},{3},{4},{5})",
+                x.Item1, x.Item2, x.Item3.Left, x.Item3.Top, x.Item3.Right, x.Item3.Bottom)), ";");
             return info;
         }
 
