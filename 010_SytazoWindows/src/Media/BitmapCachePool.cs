@@ -31,9 +31,12 @@ namespace Sytazo.Windows.Media
                 throw new ArgumentNullException("fileName");
             }
 
-            var decoder = BitmapDecoder.Create(new Uri(fileName, UriKind.Absolute), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
-            // Only the first frame's size is used.
-            return new Size(decoder.Frames[0].PixelWidth, decoder.Frames[0].PixelHeight);
+            using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                var decoder = BitmapDecoder.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
+                // Only the first frame's size is used.
+                return new Size(decoder.Frames[0].PixelWidth, decoder.Frames[0].PixelHeight);
+            }
         }
 
         /// <summary>
