@@ -357,10 +357,11 @@ namespace Sytazo.Windows.Media {
 
 				var killed = new List<FlexibleImage>();
 				foreach (var img in watchingImages) {
-					// Unloaded images are still checked in this pass. They are removed after the
-					// loop because the set cannot change while it is being enumerated.
+					// Unloaded images are skipped in this pass. They are removed after the loop
+					// because the set cannot change while it is being enumerated.
 					if (!img.IsLoaded) {
 						killed.Add(img);
+						continue;
 					}
 
 					var @new = img.ScaledSize;
