@@ -448,6 +448,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         where TGeometry : GeometryVisual3D, new() where TSaveInfo : Geometry3DSaveInfo, new()
     {
         private bool _isInitializing;
+        private IList<bool>? _pendingVisibilies;
         private Point _relativeCenterPointInSlide;
         private Vector? _viewportOffsetWhenFolding;
         private Point _slideCenterWhenFolding;
@@ -585,8 +586,8 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             {
                 Geometry3D.LineBrushes = saveInfo.Edges.ToDictionary(x => x.GroupId, y => (Brush)y.Stroke);
             }
-            // Visibilities are applied only once the element is loaded; before that only the expand
-            // path below forces an update.
+            // A loaded element applies the visibilities now; otherwise they wait for Loaded.
+            _pendingVisibilies = IsLoaded ? null : saveInfo.Visibilies;
             if (saveInfo.Visibilies != null && IsLoaded)
             {
                 Geometry3D.GeometryBuilder.ApplyVisibiles(saveInfo.Visibilies);
@@ -780,6 +781,12 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             if (ExpandType == 0)
             {
                 Geometry3D.ForceToUpdate();
+            }
+            if (_pendingVisibilies != null)
+            {
+                Geometry3D.GeometryBuilder.ApplyVisibiles(_pendingVisibilies);
+                _pendingVisibilies = null;
+                Geometry3D.ForceToUpdateIgnoringVisibility();
             }
         }
 
