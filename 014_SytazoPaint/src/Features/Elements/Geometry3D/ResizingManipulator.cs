@@ -208,7 +208,7 @@ public class ResizingManipulator : Manipulator
         {
             Children = new Transform3DCollection
             {
-                new TranslateTransform3D(new Vector3D(Position.X, Position.Y + Length / 2, Position.Z)),
+                new TranslateTransform3D(new Vector3D(0, Length / 2, 0)),
                 new RotateTransform3D(new AxisAngleRotation3D(axis, angle)),
             }
         };
