@@ -164,6 +164,8 @@ public class ResizingManipulators : Manipulators
     {
         // Hidden, not Collapsed, so the Z handle keeps its place in the layout.
         m_pManipulatorZ.Visibility = visible ? Visibility.Visible : Visibility.Hidden;
+        if (visible)
+            ApplySizeToManipulators();
     }
 
     private void BindManipulatorsToTarget()
@@ -195,8 +197,6 @@ public class ResizingManipulators : Manipulators
         // gives offset -3.
         m_pManipulatorX.Transform = new TranslateTransform3D(0, -Size.Y / 2, 0);
         m_pManipulatorY.Transform = new TranslateTransform3D(0, -Size.Y / 2, 0);
-        // While Z is hidden its offset is not updated, so after a Y resize it can be out of date
-        // until the next Size change.
         if (IsZVisibile)
             m_pManipulatorZ.Transform = new TranslateTransform3D(0, -Size.Y / 2, 0); 
     }
