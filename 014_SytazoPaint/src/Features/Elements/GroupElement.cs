@@ -1012,7 +1012,7 @@ namespace Sytazo.Paint.Features.Elements
                 ungroupedElements.AddRange(_snapshotOriginalElements);
                 // 抛出事件，允许业务层进行处理
                 if (CurrentSlide != null)
-                    RaiseEvent(new ElementGroupChangedRoutedEventArgs(GroupEvents.UngroupedEvent, this,
+                    CurrentSlide.RaiseEvent(new ElementGroupChangedRoutedEventArgs(GroupEvents.UngroupedEvent, this,
                         _actualInternalElements));
 
                 return ungroupedElements;
