@@ -204,9 +204,9 @@ public class PictureFactory
     private static string ExtractExtension(string fileName)
     {
         var extension = Path.GetExtension(fileName);
-        // Drops the dot and lowercases: "a.PNG" gives "png"; with no extension the input stays as
-        // is, so "PNG" stays uppercase.
+        // Drops the dot and lowercases: "a.PNG" gives "png"; with no extension the input is the
+        // extension, so "PNG" gives "png" too.
         extension = string.IsNullOrEmpty(extension) ? null : extension[1..].ToLowerInvariant();
-        return extension ?? fileName;
+        return extension ?? fileName.ToLowerInvariant();
     }
 }
