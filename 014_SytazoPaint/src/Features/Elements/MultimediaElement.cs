@@ -62,7 +62,7 @@ namespace Sytazo.Paint.Features.Elements
 
         /// <summary>
         /// Throws when the source is null or relative, or when it is a file source written with the
-        /// file scheme that File.Exists does not find.
+        /// file scheme whose file does not exist.
         /// </summary>
         protected void CheckSource()
         {
@@ -77,7 +77,7 @@ namespace Sytazo.Paint.Features.Elements
                     $"{GetType().Name} source file is relative source, not support now. {Source.OriginalString}");
             }
 
-            if (Source.IsFile && !File.Exists(Source.OriginalString) &&
+            if (Source.IsFile && !File.Exists(Source.LocalPath) &&
                 Source.OriginalString.StartsWith(Uri.UriSchemeFile, StringComparison.CurrentCultureIgnoreCase))
             {
                 throw new FileNotFoundException($"{GetType().Name} source file is not exists. {Source.OriginalString}");
@@ -146,14 +146,13 @@ namespace Sytazo.Paint.Features.Elements
         }
 
         /// <summary>
-        /// For a null source this returns null itself, not a task, so callers must check before
-        /// awaiting.
+        /// For a null source this returns a task whose result is null.
         /// </summary>
         protected internal static Task<Uri?>? ParseSourceAsync(Uri? source)
         {
             if (null == source)
             {
-                return null;
+                return Task.FromResult<Uri?>(null);
             }
 
             ISourceInterpreter? interpreter = sourceInterpreters?.FirstOrDefault(item => item.IsMatch(source));
