@@ -153,7 +153,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 Point p2 = new Point();
                 var startArrowPoint = GetStartArrowPoint();
                 GetArrowPoints(startArrowPoint, startPoint, ref p1, ref p2);
-                _arrowPointsDictionary.Add(startPoint, new List<Point>() { p1, p2 });
+                _arrowPointsDictionary[startPoint] = new List<Point>() { p1, p2 };
             }
             RedrawGeometry();
 
