@@ -102,7 +102,7 @@ internal class LineShape : LineShapeBase
     public sealed override void RefreshKeyPoints()
     {
         // The dictionary is keyed by the tip point. When both ends share the same point, the
-        // second Add throws on the duplicate key.
+        // start arrow replaces the end arrow.
         _lineDic.Clear();
         // Key points are moved to the origin before the arrows are computed, so the arrow points
         // use the same coordinates.
@@ -122,7 +122,7 @@ internal class LineShape : LineShapeBase
             var lineEndPoint1 = new Point();
             var lineEndPoint2 = new Point();
             GetArrowPoints(endPoint, startPoint, ref lineEndPoint1, ref lineEndPoint2);
-            _lineDic.Add(startPoint, new List<Point> { lineEndPoint1, lineEndPoint2 });
+            _lineDic[startPoint] = new List<Point> { lineEndPoint1, lineEndPoint2 };
         }
 
         SetTextLocationInfo();
