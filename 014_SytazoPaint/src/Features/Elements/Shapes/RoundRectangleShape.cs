@@ -49,10 +49,10 @@ internal class RoundRectangleShape : ShapeBase {
 
     protected override TextEditorLocationInfoSetResult UpdateTextEditorLocationInfo(Size size) {
       double GetSizeWidth() {
-        // The text area is 6/7 of the shape width, but once that reaches 20 or more it becomes the
+        // The text area is 6/7 of the shape width, but once the 1/7 margin reaches 20 it becomes the
         // width minus a 20 margin.
         double sizeWidth = 0.8571428571428571 * size.Width;
-        if (sizeWidth < 20) {
+        if (size.Width - sizeWidth < 20) {
           return sizeWidth;
         }
         else {
