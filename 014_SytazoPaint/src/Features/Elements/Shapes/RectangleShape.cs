@@ -68,10 +68,10 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
 
 		protected override TextEditorLocationInfoSetResult UpdateTextEditorLocationInfo(Size size) {
 			double GetSize() {
-				// Below a width of 23.33 the text takes 6/7 of the width, otherwise the width less
+				// Below a width of 140 the text takes 6/7 of the width, otherwise the width less
 				// 20.
 				double width = 0.8571428571428571 * size.Width;
-				if (width < 20)
+				if (size.Width - width < 20)
 					return width;
 				return size.Width - 20;
 			}
