@@ -34,10 +34,10 @@ namespace Sytazo.Paint.Features.Elements.Shapes
 
         protected override TextEditorLocationInfoSetResult UpdateTextEditorLocationInfo(Size size)
         {
-            // 0.857… is 6/7 of the width; any result of 20 or more is replaced by width minus 20.
+            // 0.857… is 6/7 of the width; once the other 1/7 reaches 20, width minus 20 is used.
             var widthAndHeight = 0.8571428571428571 * size.Width;
             // 最大占比：总宽度-20
-            if (widthAndHeight >= 20) widthAndHeight = size.Width - 20;
+            if (size.Width - widthAndHeight >= 20) widthAndHeight = size.Width - 20;
             var result = new TextEditorLocationInfoSetResult();
             result.Width = widthAndHeight;
             return result;
