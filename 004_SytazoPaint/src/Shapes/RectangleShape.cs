@@ -20,7 +20,7 @@ namespace Sytazo.Paint.Shapes
 
         protected override void SetTextLocationInfo()
         {
-            if (6.0 / 7 * Size.Width >= 20)
+            if (1.0 / 7 * Size.Width >= 20)
                 TextLocationInfo.Width = Size.Width - 20;
             else
                 TextLocationInfo.Width = 6.0 / 7 * Size.Width;
