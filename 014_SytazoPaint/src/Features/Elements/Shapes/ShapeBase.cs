@@ -1094,8 +1094,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
         }
 
         protected void OnShapeStrokeChanged() {
-            // The event is raised with a null sender, so handlers cannot tell which shape changed.
-            ShapeStrokeChanged?.Invoke(null, EventArgs.Empty);
+            ShapeStrokeChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private Brush ConvertStorageBrush(Sytazo.Storage.Standard.Brush saveInfoBackground) {
