@@ -350,6 +350,10 @@ namespace Sytazo.Paint.Features.Elements.Shapes
 
         private void OnDeviceUp(Point point)
         {
+            if (!_isManualMove || _currentIndex == -1)
+            {
+                return;
+            }
             Mouse.Capture(null);
             _isManualMove = false;
             ShowCorners(true);
@@ -370,8 +374,6 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 _originPoint = new Point(_originPoint.X - endInbox.Left, _originPoint.Y - endInbox.Top);
             }
 
-            // Runs on every up event, including one with no matching down, in which case
-            // _currentIndex and _originPoint keep their previous values.
             InsertUndoRedo(ShapeElement, _currentIndex, _originPoint, point);
         }
 
