@@ -24,7 +24,7 @@ namespace Sytazo.WebService.Account
                 PhoneOrEmail = phoneOrEmail,
                 SendType = sendType.ToString(),
                 ValidateCode = validateCode,
-                TimeSpan = (DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds
+                TimeSpan = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds)
                     .ToString(System.Globalization.CultureInfo.InvariantCulture)
             };
         }
