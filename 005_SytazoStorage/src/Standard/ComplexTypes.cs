@@ -539,7 +539,9 @@ public class LinearGradientBrush : Brush
         StartPoint.TryDecode(node.GetChildValue(nameof(StartPoint), ""));
         EndPoint = new Point();
         EndPoint.TryDecode(node.GetChildValue(nameof(EndPoint), ""));
-        if (double.TryParse(node.GetChildValue(nameof(Opacity), ""), out var opacity)) Opacity = opacity;
+        if (double.TryParse(node.GetChildValue(nameof(Opacity), ""),
+                System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                System.Globalization.CultureInfo.InvariantCulture, out var opacity)) Opacity = opacity;
     }
 }
 
@@ -575,9 +577,15 @@ public class RadialGradientBrush : Brush
         Center.TryDecode(node.GetChildValue(nameof(Center), ""));
         GradientOrigin = new Point();
         GradientOrigin.TryDecode(node.GetChildValue(nameof(GradientOrigin), ""));
-        if (double.TryParse(node.GetChildValue(nameof(RadiusX), ""), out var radiusX)) RadiusX = radiusX;
-        if (double.TryParse(node.GetChildValue(nameof(RadiusY), ""), out var radiusY)) RadiusY = radiusY;
-        if (double.TryParse(node.GetChildValue(nameof(Opacity), ""), out var opacity)) Opacity = opacity;
+        if (double.TryParse(node.GetChildValue(nameof(RadiusX), ""),
+                System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                System.Globalization.CultureInfo.InvariantCulture, out var radiusX)) RadiusX = radiusX;
+        if (double.TryParse(node.GetChildValue(nameof(RadiusY), ""),
+                System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                System.Globalization.CultureInfo.InvariantCulture, out var radiusY)) RadiusY = radiusY;
+        if (double.TryParse(node.GetChildValue(nameof(Opacity), ""),
+                System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                System.Globalization.CultureInfo.InvariantCulture, out var opacity)) Opacity = opacity;
     }
 }
 
