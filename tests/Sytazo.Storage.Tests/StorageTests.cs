@@ -145,6 +145,18 @@ namespace Sytazo.Storage.Tests
             Assert.Throws<UnknowDocumentVersionException>(() => Documents.Storage().Open(otherVersion));
         }
 
+        [Fact]
+        public void ActionLinksGoToTextAndBack()
+        {
+            var file = new Standard.FileLink();
+            file.Parse(new Standard.FileLink(@"C:\docs\Q&A=1 100%.txt").Deparse());
+            var http = new Standard.HttpLink();
+            http.Parse(new Standard.HttpLink().Deparse());
+
+            Assert.Equal(@"C:\docs\Q&A=1 100%.txt", file.FilePath);
+            Assert.Null(http.Url);
+        }
+
         private static string ReadEntry(string zipPath, string name)
         {
             using var zip = ZipFile.OpenRead(zipPath);
