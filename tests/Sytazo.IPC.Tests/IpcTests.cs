@@ -102,6 +102,24 @@ namespace Sytazo.IPC.Tests
         }
 
         [Fact]
+        public void AResponderThatThrowsIsReportedAndNotAnsweredAsIfItSucceeded()
+        {
+            var errors = new BlockingCollection<ErrorEventArgs>();
+            _server.ErrorOccurred += (s, e) => errors.Add(e);
+            _server.RegisterResponder("fail", m => throw new InvalidOperationException("no answer"));
+            var client = Connect("a");
+            var responses = new BlockingCollection<Message>();
+
+            client.RequestAsync(client.MessageFactory.GetRequestServer("fail"), responses.Add);
+
+            var error = Take(errors);
+            Assert.Equal(ErrorType.ProcessorError, error.ErrorType);
+            Assert.Equal("no answer", error.Exception.Message);
+            Assert.Equal("fail", error.Message.Header.Id);
+            Assert.False(responses.TryTake(out _, TimeSpan.FromSeconds(1)));
+        }
+
+        [Fact]
         public void BroadcastReachesEveryClientAndNotifyOnlyItsTarget()
         {
             var a = Connect("a");
