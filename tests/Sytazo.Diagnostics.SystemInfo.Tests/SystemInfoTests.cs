@@ -16,6 +16,7 @@ namespace Sytazo.Diagnostics.SystemInfo.Tests
             Assert.InRange(OSInfomation.Driver.GetDiskAvailableFreeSpace(root), 0L, total);
             Assert.True(total < long.MaxValue);
             Assert.Equal(long.MaxValue, OSInfomation.Driver.GetDiskTotalSpace(""));
+            Assert.Equal(0L, OSInfomation.Driver.GetDiskAvailableFreeSpace(""));
         }
 
         [Fact]
