@@ -157,6 +157,26 @@ namespace Sytazo.Storage.Tests
             Assert.Null(http.Url);
         }
 
+        [Fact]
+        public void BrushOpacityComesBackOnACommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var back = new Standard.RadialGradientBrush();
+                back.Parse(new Standard.RadialGradientBrush { Center = new Standard.Point(), GradientOrigin = new Standard.Point(), Opacity = 0.5, RadiusX = 1.5, RadiusY = 2.5 }.Deparse());
+                var linear = new Standard.LinearGradientBrush();
+                linear.Parse(new Standard.LinearGradientBrush { StartPoint = new Standard.Point(), EndPoint = new Standard.Point(), Opacity = 0.25 }.Deparse());
+
+                Assert.Equal((0.5, 1.5, 2.5, 0.25), (back.Opacity, back.RadiusX, back.RadiusY, linear.Opacity));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         private static string ReadEntry(string zipPath, string name)
         {
             using var zip = ZipFile.OpenRead(zipPath);
