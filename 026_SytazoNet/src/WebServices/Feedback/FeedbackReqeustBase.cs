@@ -8,12 +8,12 @@ namespace Sytazo.Net.WebServices.Feedback;
 internal class FeedbackReqeustBase : RestfulRequest
 {
     /// <summary>
-    /// Milliseconds since 1970 from the local clock, formatted without decimals and padded to at
+    /// Milliseconds since 1970 UTC, formatted without decimals and padded to at
     /// least 13 digits.
     /// </summary>
     public FeedbackReqeustBase()
     {
-        Timestamp = (DateTime.Now - new DateTime(1970, 01, 01)).TotalMilliseconds.ToString("0000000000000");
+        Timestamp = (DateTime.UtcNow - new DateTime(1970, 01, 01, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds.ToString("0000000000000");
     }
 
     // ReSharper disable once InconsistentNaming
