@@ -392,7 +392,7 @@ public class EraserMode : Mode, IEraserMode
         {
             // The visual is created once per session and fades in over 200 ms. A plain Border is
             // used when there are no settings.
-            _eraserVisual = this.GetBoard()?.GetSettings<EraserSettings>()?.CreateEraserVisual(eraserSize) ?? new Border();
+            _eraserVisual = this.GetBoard()?.GetSettings<EraserSettings>()?.CreateEraserVisual(eraserSize) ?? new Border { RenderTransform = new TranslateTransform() };
             _eraserVisual.Opacity = 0;
 
             var animation = new DoubleAnimation(1, new Duration(TimeSpan.FromMilliseconds(200)));
