@@ -360,6 +360,9 @@ namespace Sytazo.Paint.Inks
                 pathFigure.Segments.Add(curve);
                 currP = points[i];
                 controlP1 = controlP2;
+
+                if (i == n - 1)
+                    pathFigure.Segments.Add(new LineSegment(currP, true));
             }
 
             Geometry geometry =
