@@ -113,6 +113,7 @@ namespace Sytazo.Paint.Inks
 
             protected override void OnRender(DrawingContext dc)
             {
+                RiverStroke.IsDirectionInit = false;
                 _innerStroke.Draw(dc);
             }
 
