@@ -15,7 +15,7 @@ public class StrokeVisual : DrawingVisual
     /// <summary>
     /// 初始化 <see cref="StrokeVisual"/> 的新实例。
     /// </summary>
-    public StrokeVisual()
+    public StrokeVisual() : this(new DrawingAttributes())
     {
     }
 
@@ -75,7 +75,7 @@ public class StrokeVisual : DrawingVisual
         // Walks backward from the last point, overwriting each point with the source point that
         // sits offset places further from the source's end. Example: 3 points here, offset 1, 6 in
         // the source: indices 2, 1, 0 take source 4, 3, 2.
-        for (var i = 1; this.Stroke.StylusPoints.Count - i >= 0; i++)
+        for (var i = 1; this.Stroke.StylusPoints.Count - i >= 0 && stroke.StylusPoints.Count - i - offset >= 0; i++)
         {
             this.Stroke.StylusPoints[this.Stroke.StylusPoints.Count - i] =
                 stroke.StylusPoints[stroke.StylusPoints.Count - i - offset];
