@@ -43,7 +43,7 @@ namespace Sytazo.Paint.Inks
                 //限制PressureFactor在0 ~ 1之间
                 if (pressureFactor > 1)
                     pressureFactor = 1;
-                if (pressureFactor < 0)
+                if (pressureFactor <= 0)
                     pressureFactor = 0.00001f;
 
                 originStylusPoint.PressureFactor = pressureFactor;
