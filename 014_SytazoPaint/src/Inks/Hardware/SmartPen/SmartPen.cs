@@ -29,6 +29,8 @@ public static partial class SmartPen
 
 	private static SmartPenType? currentConnection;
 
+	private static FileSystemWatcher s_Watcher;
+
 	static SmartPen()
 	{
 		try
@@ -53,6 +55,7 @@ public static partial class SmartPen
 			watcher.Created += OnConfigFileChanged;
 			watcher.Deleted += OnConfigFileChanged;
 			watcher.EnableRaisingEvents = true;
+			s_Watcher = watcher;
 		}
 		catch (Exception ex)
 		{
