@@ -102,7 +102,7 @@ public static partial class SmartPen
 	{
 		// The event is raised only when the connected/not-connected state flips, not when only the
 		// pen model changes.
-		bool wasNotConnected = currentConnection == SmartPenType.NotConnected;
+		bool wasNotConnected = (currentConnection ?? SmartPenType.NotConnected) == SmartPenType.NotConnected;
 		Connection = TestIsConnected();
 		if (wasNotConnected != (currentConnection == SmartPenType.NotConnected))
 		{
