@@ -125,7 +125,7 @@ namespace Sytazo.Paint.Framework
         [System.Diagnostics.DebuggerStepThrough]
         public static void ForEachWithPaintException<T>(this IEnumerable<T> source, Action<T> action, string exceptionMessage = null)
         {
-            var exceptions = (Dictionary<T, Exception>)null;
+            var exceptions = (List<KeyValuePair<T, Exception>>)null;
 
             foreach (var value in source)
             {
@@ -135,11 +135,9 @@ namespace Sytazo.Paint.Framework
                 }
                 catch (Exception exception)
                 {
-                    // The dictionary is only allocated on the first failure. Because it is keyed
-                    // by item, a duplicate item that fails twice makes Add throw
-                    // ArgumentException.
-                    exceptions = exceptions ?? new Dictionary<T, Exception>();
-                    exceptions.Add(value, exception);
+                    // The list is only allocated on the first failure.
+                    exceptions = exceptions ?? new List<KeyValuePair<T, Exception>>();
+                    exceptions.Add(new KeyValuePair<T, Exception>(value, exception));
                 }
             }
 
@@ -160,11 +158,11 @@ namespace Sytazo.Paint.Framework
                     Environment.NewLine,
                     "The source" + (exceptions.Count > 1 ? "s are" : " is"),
                     ": ",
-                    string.Join(", ", exceptions.Keys.Select(k => k.GetType().FullName)),
+                    string.Join(", ", exceptions.Select(p => p.Key.GetType().FullName)),
                     "."
                 };
 
-                throw new PaintAggregateException(string.Concat(paintOperationsFailedMessage), exceptions.Values);
+                throw new PaintAggregateException(string.Concat(paintOperationsFailedMessage), exceptions.Select(p => p.Value));
             }
         }
 
