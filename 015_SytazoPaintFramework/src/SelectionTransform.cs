@@ -262,7 +262,7 @@ namespace Sytazo.Paint.Framework
           // This is the angle that subtends 10 units at the given radius, clamped to between 3 and
           // 15 degrees. For example, radius 100 gives about 5.74 degrees, and radius 20 gives 30,
           // capped to 15.
-          baseThreshold = radius <= 0 ? 3 : Math.Asin(10 / radius) * 180 / Math.PI;
+          baseThreshold = radius <= 0 ? 3 : Math.Asin(Math.Min(1, 10 / radius)) * 180 / Math.PI;
           baseThreshold = Math.Min(SelectionRotateTransformer.baseThreshold, baseThreshold);
           baseThreshold = Math.Max(3, baseThreshold);
         }
