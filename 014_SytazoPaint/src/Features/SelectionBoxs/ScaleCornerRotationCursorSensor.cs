@@ -112,7 +112,7 @@ public class ScaleCornerRotationCursorSensor : DependencyObject
         // 创建拐角的角度
         var cornerNumber = (int)Math.Round(GetRotation(selectionOperator) / 45);
         // 进行限幅，从 0 ~ 7
-        cornerNumber = (cornerNumber + 8) % 8;
+        cornerNumber = (cornerNumber % 8 + 8) % 8;
         _target.Cursor = _cursors[cornerNumber];
     }
 
