@@ -195,6 +195,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 				double y = Math.Round( e.Position.Y, _roundDigits );
 				_origin = new Point( x, y );
 		        _previous = _origin;
+		        _lastDragEventArgs = null;
 
 				// Start arguments carry zero total and step vectors, with origin and current both
 				// at the rounded start point.
