@@ -54,7 +54,8 @@ namespace Sytazo.Paint
         [NotifyPropertyChangedInvocator]
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null) {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-            BoardPenColorChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            if (propertyName == nameof(InkColor)) BoardPenColorChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            if (propertyName == nameof(InkThickness)) BoardPenSizeChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public void UpdateState(BoardState newState) {
