@@ -88,7 +88,7 @@ namespace Sytazo.Paint
 
         /// <summary>
         /// Goes through the setters, so each changed value raises its own notification and reaches
-        /// AttachedState. EnLargeInkThickness and IsValueAffectedByPantographRatio are not copied.
+        /// AttachedState.
         /// </summary>
         public void UpdateState(BoardState newState)
         {
@@ -97,11 +97,13 @@ namespace Sytazo.Paint
             this.FigureStrokeThickness = newState.FigureStrokeThickness;
             this.InkColor = newState.InkColor;
             this.InkThickness = newState.InkThickness;
+            this.EnLargeInkThickness = newState.EnLargeInkThickness;
             this.PointEraserSize = newState.PointEraserSize;
             this.AlignmentThreshold = newState.AlignmentThreshold;
             this.PantographRatio = newState.PantographRatio;
             this.PantographRatioRange = newState.PantographRatioRange;
             this.Translation = newState.Translation;
+            this.IsValueAffectedByPantographRatio = newState.IsValueAffectedByPantographRatio;
             this.InkImage = newState.InkImage;
             this.InkOpacity = newState.InkOpacity;
         }
@@ -125,8 +127,7 @@ namespace Sytazo.Paint
             get { return _inkImage; }
             set
             {
-                // value must not be null, because Equals is called on it.
-                if (value.Equals(_inkImage)) return;
+                if (Equals(value, _inkImage)) return;
                 _inkImage = value;
                 if (AttachedState != null) { AttachedState.InkImage = _inkImage; }
                 OnPropertyChanged(nameof(InkImage));
