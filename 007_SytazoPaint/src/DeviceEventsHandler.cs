@@ -40,8 +40,7 @@ namespace Sytazo.Paint
 
 
         /// <summary>
-        /// Removes only these handlers. The source stays attached to its element and stays in the
-        /// field.
+        /// Removes these handlers and detaches the source from its element.
         /// </summary>
         protected void UnregisterDeviceEvents()
         {
@@ -49,6 +48,8 @@ namespace Sytazo.Paint
             _deviceEventSource.DeviceDown -= DeviceEventSourceDeviceDown;
             _deviceEventSource.DeviceMove -= DeviceEventSourceDeviceMove;
             _deviceEventSource.DeviceUp -= DeviceEventSourceDeviceUp;
+            _deviceEventSource.UnregisterEvents();
+            _deviceEventSource = null;
         }
     }
 }
