@@ -27,6 +27,8 @@ namespace Sytazo.Paint
 
         private static readonly HashSet<int> Windows;
 
+        private static FileSystemWatcher _watcher;
+
         internal static DateTime DownTime;
 
         private static string SmartPenConfigFile => Path.Combine(SmartPenFolder, "config.ini");
@@ -56,6 +58,7 @@ namespace Sytazo.Paint
                 watch.Created += OnConfigFileChanged;
                 watch.Deleted += OnConfigFileChanged;
                 watch.EnableRaisingEvents = true;
+                _watcher = watch;
             }
             catch (Exception ex)
             {
