@@ -41,7 +41,7 @@ namespace Sytazo.Paint
         {
             // Compares the not-connected state before and after the re-read, so IsConnectedChanged
             // fires only when that flips, not when only the pen type changes.
-            var oldIsConnected = _connnectedPen == SmartPenType.NotConnected;
+            var oldIsConnected = (_connnectedPen ?? SmartPenType.NotConnected) == SmartPenType.NotConnected;
             Connection = TestIsConnected();
             var isConnected = _connnectedPen == SmartPenType.NotConnected;
             if (oldIsConnected != isConnected)
