@@ -77,7 +77,7 @@ namespace Sytazo.Paint
         return;
       }
       Int32 id = (Int32)Math.Round ( ( op.Rotation + _angle ) / 45 );
-      id = ( id + 8 ) % 8;
+      id = ( id % 8 + 8 ) % 8;
       _target.Cursor = RotationCursors[id];
     }
   }
