@@ -54,7 +54,8 @@ namespace Sytazo.Paint
         [NotifyPropertyChangedInvocator]
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null) {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-            BoardPenColorChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            if (propertyName == nameof(InkColor)) BoardPenColorChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            if (propertyName == nameof(InkThickness)) BoardPenSizeChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public void UpdateState(BoardState newState) {
@@ -63,6 +64,8 @@ namespace Sytazo.Paint
             FigureStrokeThickness = newState.FigureStrokeThickness;
             InkColor = newState.InkColor;
             InkThickness = newState.InkThickness;
+            EnLargeInkThickness = newState.EnLargeInkThickness;
+            InkType = newState.InkType;
             PointEraserSize = newState.PointEraserSize;
             AlignmentThreshold = newState.AlignmentThreshold;
             InkImage = newState.InkImage;
@@ -90,7 +93,7 @@ namespace Sytazo.Paint
         public BitmapImage InkImage {
             get { return _inkImage; }
             set {
-                if (value.Equals(_inkImage)) return;
+                if (Equals(value, _inkImage)) return;
                 _inkImage = value;
                 if (AttachedState != null) AttachedState.InkImage = _inkImage;
                 OnPropertyChanged();

@@ -77,7 +77,7 @@ namespace Sytazo.Paint
         return;
       }
       Int32 id = (Int32)Math.Round ( ( op.Rotation + _angle ) / 45 );
-      id = ( id + 8 ) % 8;
+      id = ( id % 8 + 8 ) % 8;
       _target.Cursor = RotationCursors[id];
     }
   }
@@ -89,7 +89,7 @@ namespace Sytazo.Paint
     }
 
     public override Object ConvertFrom ( ITypeDescriptorContext context, CultureInfo culture, Object value ) {
-      return new ScaleCornerRotationCursorSensor ( Double.Parse ( (String)value ) );
+      return new ScaleCornerRotationCursorSensor ( Double.Parse ( (String)value, culture ) );
     }
   }
 }

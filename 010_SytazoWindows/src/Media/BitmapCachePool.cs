@@ -31,9 +31,12 @@ namespace Sytazo.Windows.Media
                 throw new ArgumentNullException("fileName");
             }
 
-            var decoder = BitmapDecoder.Create(new Uri(fileName, UriKind.Absolute), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
-            // Only the first frame's size is used.
-            return new Size(decoder.Frames[0].PixelWidth, decoder.Frames[0].PixelHeight);
+            using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                var decoder = BitmapDecoder.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
+                // Only the first frame's size is used.
+                return new Size(decoder.Frames[0].PixelWidth, decoder.Frames[0].PixelHeight);
+            }
         }
 
         /// <summary>
@@ -212,7 +215,7 @@ namespace Sytazo.Windows.Media
 
             var bitmap = new BitmapImage();
             bitmap.BeginInit();
-            bitmap.CacheOption = BitmapCacheOption.None;
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
             bitmap.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
             bitmap.UriSource = new Uri(fileName, UriKind.Absolute);
             // Setting both dimensions decodes to exactly width by height.

@@ -107,6 +107,8 @@ namespace Sytazo.Windows.Media {
 			                                 var n = (string)e.NewValue;
 
 			                                 if (string.IsNullOrEmpty(n)) {
+				                                 i._file = null;
+				                                 i.ClearRenderState();
 				                                 return;
 			                                 }
 
@@ -136,6 +138,7 @@ namespace Sytazo.Windows.Media {
 			                                 // OutOfTreeSize branches.
 			                                 if (i.IsLoaded) {
 				                                 i._isRendering = true;
+				                                 WatchRenderSizeSync(i);
 			                                 }
 		                                 }));
 
@@ -282,8 +285,8 @@ namespace Sytazo.Windows.Media {
 			// A loaded element is redrawn by the normal render pass; an unloaded one is drawn at
 			// once through RenderOpen.
 			if (IsLoaded) {
-				ClearRenderState();
 				InvalidateRender(false);
+				ClearRenderState();
 			} else {
 				InvalidateRender(true);
 			}
@@ -354,10 +357,11 @@ namespace Sytazo.Windows.Media {
 
 				var killed = new List<FlexibleImage>();
 				foreach (var img in watchingImages) {
-					// Unloaded images are still checked in this pass. They are removed after the
-					// loop because the set cannot change while it is being enumerated.
+					// Unloaded images are skipped in this pass. They are removed after the loop
+					// because the set cannot change while it is being enumerated.
 					if (!img.IsLoaded) {
 						killed.Add(img);
+						continue;
 					}
 
 					var @new = img.ScaledSize;

@@ -112,7 +112,7 @@ public class ScaleCornerRotationCursorSensor : DependencyObject
         // 创建拐角的角度
         var cornerNumber = (int)Math.Round(GetRotation(selectionOperator) / 45);
         // 进行限幅，从 0 ~ 7
-        cornerNumber = (cornerNumber + 8) % 8;
+        cornerNumber = (cornerNumber % 8 + 8) % 8;
         _target.Cursor = _cursors[cornerNumber];
     }
 
@@ -182,9 +182,8 @@ class ScaleCornerRotationCursorSensorConverter : TypeConverter
     /// <inheritdoc />
     public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
     {
-        // This parse uses the current culture, not the culture argument.
         if (value is string str && 
-            double.TryParse(str, out var angle))
+            double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, culture, out var angle))
         {
             return new ScaleCornerRotationCursorSensor(angle);
         }

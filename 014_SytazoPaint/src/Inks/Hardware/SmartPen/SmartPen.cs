@@ -29,6 +29,8 @@ public static partial class SmartPen
 
 	private static SmartPenType? currentConnection;
 
+	private static FileSystemWatcher s_Watcher;
+
 	static SmartPen()
 	{
 		try
@@ -53,6 +55,7 @@ public static partial class SmartPen
 			watcher.Created += OnConfigFileChanged;
 			watcher.Deleted += OnConfigFileChanged;
 			watcher.EnableRaisingEvents = true;
+			s_Watcher = watcher;
 		}
 		catch (Exception ex)
 		{
@@ -99,7 +102,7 @@ public static partial class SmartPen
 	{
 		// The event is raised only when the connected/not-connected state flips, not when only the
 		// pen model changes.
-		bool wasNotConnected = currentConnection == SmartPenType.NotConnected;
+		bool wasNotConnected = (currentConnection ?? SmartPenType.NotConnected) == SmartPenType.NotConnected;
 		Connection = TestIsConnected();
 		if (wasNotConnected != (currentConnection == SmartPenType.NotConnected))
 		{
