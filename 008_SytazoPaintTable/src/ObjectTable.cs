@@ -383,18 +383,18 @@ public class TableCellBorderStyleInfoCollection : System.IEquatable<TableCellBor
 		/// <returns></returns>
 		public bool Equals(TableCellBorderStyleInfoCollection other)
 		{
-			// When the counts differ, the larger collection is walked against the smaller one.
-			// Cells missing from the smaller one only count as a difference if they have a border.
+			// When the counts differ, each collection is walked against the other one.
+			// Cells missing from either one only count as a difference if they have a border.
 			var otherCount = other.Count;
 			if (otherCount > this.Count)
-				return CompareCollection(other.items, items);
+				return CompareCollection(other.items, items) && CompareCollection(items, other.items);
 			else if (otherCount < this.Count)
-				return CompareCollection(items, other.items);
+				return CompareCollection(items, other.items) && CompareCollection(other.items, items);
 
 			var comparer = new TableCellBorderStyleInfoCollectionItemEqualityComparer();
-			// With equal counts, pairs are compared in enumeration order, and each position must
+			// With equal counts, pairs are compared in key order, and each position must
 			// match in both key and value.
-			return this.items.SequenceEqual(other.items, comparer);
+			return this.items.OrderBy(p => p.Key).SequenceEqual(other.items.OrderBy(p => p.Key), comparer);
 		}
 
 		private bool CompareCollection(Dictionary<ulong, TableCellBorderStyleInfo> source, Dictionary<ulong, TableCellBorderStyleInfo> dest)
