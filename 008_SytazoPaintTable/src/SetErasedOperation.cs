@@ -12,6 +12,7 @@ namespace Sytazo.Paint.Table
     internal class SetErasedOperation : ElementOperation
     {
         private readonly List<TableCell> _cells;
+        private List<bool> _originStates;
 
         /// <inheritdoc />
         public SetErasedOperation(Slide slide, List<TableCell> cells) : base(slide)
@@ -22,8 +23,16 @@ namespace Sytazo.Paint.Table
         /// <inheritdoc />
         protected override void OnUndo()
         {
-            // Undo and redo both toggle. If any cell is erasable, all become non-erasable;
-            // otherwise all become erasable.
+            // Undo restores each cell's state recorded by redo; without a record it toggles.
+            // Toggling: if any cell is erasable, all become non-erasable; otherwise all become erasable.
+            if (_originStates != null)
+            {
+                for (var i = 0; i < _cells.Count; i++)
+                {
+                    _cells[i].IsErasable = _originStates[i];
+                }
+                return;
+            }
             var originState = _cells.Any(x => x.IsErasable);
             _cells.ForEach(x =>
             {
@@ -34,6 +43,7 @@ namespace Sytazo.Paint.Table
         /// <inheritdoc />
         protected override void OnRedo()
         {
+            _originStates = _cells.Select(x => x.IsErasable).ToList();
             var originState = _cells.Any(x => x.IsErasable);
             _cells.ForEach(x =>
             {
