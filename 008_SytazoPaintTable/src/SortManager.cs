@@ -90,7 +90,7 @@ public class SortManager
         // The current row order is captured and the undo step recorded before Sort reorders
         // TableCells. Undo is recorded only when the provider is an UndoRedoProviderDecorator.
         var beforeSortCachedRowId = ownerTableElement.TableCells.Select(x => x.First().Id).ToList();
-        (ownerTableElement.GetUndoRedo() as UndoRedoProviderDecorator)?.Insert(new SortOperation(ownerTableElement, sortController.Column, beforeSortCachedRowId, (behaviour, nextBehaviour)));
+        (ownerTableElement.GetUndoRedo() as UndoRedoProviderDecorator)?.Insert(new SortOperation(ownerTableElement, column, beforeSortCachedRowId, (behaviour, nextBehaviour)));
 
         Sort(nextBehaviour, column);
 
