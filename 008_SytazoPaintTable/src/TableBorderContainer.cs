@@ -138,7 +138,7 @@ namespace Sytazo.Paint.Table
         /// <summary>
         /// Half the width of the line that will actually be drawn, used to push segment ends over a
         /// crossing line. A null style uses the skin's thickness. A style that is present but
-        /// incomplete counts as 0.
+        /// incomplete also uses the skin's thickness.
         /// </summary>
         private double GetLineHalf(TableCellBorderLineStyle lineStyle)
         {
@@ -148,7 +148,7 @@ namespace Sytazo.Paint.Table
             }
             else
             {
-                return lineStyle?.IsValid == true ? lineStyle.Thickness.Value / 2 : 0;
+                return lineStyle?.IsValid == true ? lineStyle.Thickness.Value / 2 : this.Table.Skin.StrokeThickness / 2;
             }
         }
 
@@ -428,7 +428,7 @@ namespace Sytazo.Paint.Table
             var tableCells = this.Table.TableCells;
 
             // 检查边框绘制条件
-            if (tableCells.Count == 0)
+            if (tableCells.Count == 0 || columnCount == 0)
             {
                 // 绘制边框的前置条件：
                 // 1. 有边框显示(即DrawBorder开启)__成立由调用方保证
