@@ -141,6 +141,11 @@ namespace Sytazo.Paint.Table
             // handled by the PropertyChanged subscription below.
             if (ReferenceEquals(property, value)) return;
 
+            if (property != null)
+            {
+                property.PropertyChanged -= TableCellBorderStyle_PropertyChanged;
+            }
+
             property = value;
 
             // 不是加载中，就更新边界线
@@ -153,7 +158,7 @@ namespace Sytazo.Paint.Table
             if (property != null)
             {
                 // Removing before adding keeps a single subscription when the same style is
-                // assigned again. The handler is never detached from a style that gets replaced.
+                // assigned again. The handler is detached from a style that gets replaced.
                 property.PropertyChanged -= TableCellBorderStyle_PropertyChanged;
                 property.PropertyChanged += TableCellBorderStyle_PropertyChanged;
             }
@@ -297,9 +302,9 @@ namespace Sytazo.Paint.Table
 
         public bool IsErasable
         {
-            // The getter reads the cover's visibility, not the stored flag, so it reports false
-            // while the cover is collapsed, even after being set to true.
-            get => CoverButton.Visibility == Visibility.Visible;
+            // The getter reads the stored flag, not the cover's visibility, so it reports the
+            // requested state even while the cover animates.
+            get => erasable;
             set
             {
                 // The field must be set before SetErasable, because the storyboard's Completed
