@@ -73,7 +73,7 @@ namespace Sytazo.Paint.Table
         public void InsertRemark()
         {
             // The remark control is created on demand; HasRemark is false until it exists.
-            if (!HasRemark)
+            if (RemarkController == null)
             {
                 InitialRemarkControl();
             }
@@ -128,7 +128,7 @@ namespace Sytazo.Paint.Table
             if (saveInfo != null)
             {
                 var remarkSaveInfo = saveInfo;
-                if (!HasRemark)
+                if (RemarkController == null)
                 {
                     InitialRemarkControl();
                 }
@@ -157,7 +157,7 @@ namespace Sytazo.Paint.Table
         /// <param name="saveInfo"></param>
         public IOperation SetRemarkFromSaveInfoWithOperation(RemarkSaveInfo saveInfo)
         {
-            if (!HasRemark)
+            if (RemarkController == null)
             {
                 InitialRemarkControl();
             }
