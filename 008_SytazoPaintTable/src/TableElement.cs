@@ -471,7 +471,7 @@ namespace Sytazo.Paint.Table
                 return true;
             }
 
-            // One pass checks the first row or column so the rows are tied to each other; the
+            // The first column is always checked so the rows are tied to each other; the
             // per-row check below then checks each row on its own.
             if (this.RowCount > this.ColumnCount)
             {
@@ -482,7 +482,7 @@ namespace Sytazo.Paint.Table
             }
             else
             {
-                if (TableFirstRowWholeCellBorderAreEquals() == false)
+                if (TableFirstRowWholeCellBorderAreEquals() == false || TableFirstColumnWholeCellBorderAreEquals() == false)
                 {
                     return false;
                 }
@@ -790,7 +790,7 @@ namespace Sytazo.Paint.Table
                     {
                         cell.CellEditor.FontSize = Skin.HeaderFontSize;
                         cell.CellEditor.FontWeight = FontWeights.Bold;
-                        cell.CellEditor.Foreground = Skin.HeaderForeground;
+                        cell.CellEditor.Foreground = Skin.HeaderForeground ?? Brushes.White;
                     }
 
                     cell.SetCellFromSkin(Skin);
