@@ -80,7 +80,7 @@ namespace Sytazo.Paint.Table
             // The width is inserted before the new cells are built, because
             // CreateDefaultCellsOfColumn reads RowHeights and neighbouring cells against the
             // widened width list.
-            _owner.ColumnWidths.Insert(insertColumn - 1, columnWidth);
+            columnWidth = SetColumnWidthsWhenInsert(insertColumn, columnWidth, isLeft);
             var newCellCells = CreateDefaultCellsOfColumn(insertColumn, _owner.RowCount, columnWidth, isLeft);
             // ColumnCount may already count the inserted width at this point, so this compares
             // against the grown count.
