@@ -10,16 +10,16 @@ namespace Sytazo.Windows
     {
         /// <summary>
         /// Flattened outlines hold only line and polyline segments. Each figure's start point is
-        /// not included.
+        /// included.
         /// </summary>
         public static IEnumerable<Point> GetPoint(this Geometry geometry)
         {
-            var paths = geometry.GetFlattenedPathGeometry().Figures.SelectMany(x => x.Segments).ToArray();
+            var paths = geometry.GetFlattenedPathGeometry().Figures.ToArray();
 
-            // Polyline points come first and single-line points after, so the order can differ
-            // from the outline's.
-            var result = paths.OfType<PolyLineSegment>().SelectMany(x => x.Points);
-            result     = result.Concat(paths.OfType<LineSegment>().Select(x => x.Point));
+            // Points are returned in the outline's order, figure by figure.
+            var result = paths.SelectMany(f => new[] { f.StartPoint }.Concat(f.Segments.SelectMany(x =>
+                x is PolyLineSegment ? (IEnumerable<Point>)((PolyLineSegment)x).Points
+                : x is LineSegment ? new[] { ((LineSegment)x).Point } : Enumerable.Empty<Point>())));
 
             return result;
         }
