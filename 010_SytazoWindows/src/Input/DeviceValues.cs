@@ -134,13 +134,13 @@ public class DeviceInputDoubleDifferentialValueConverter : TypeConverter
         if (ds.Length == 1)
         {
             // 代表统一的三重值。
-            return new DeviceInputDoubleDifferentialValue(double.Parse(ds[0]));
+            return new DeviceInputDoubleDifferentialValue(double.Parse(ds[0], CultureInfo.InvariantCulture));
         }
 
         if (ds.Length == 3)
         {
             // 代表分别指定的三重值。
-            return new DeviceInputDoubleDifferentialValue(double.Parse(ds[0]), double.Parse(ds[1]), double.Parse(ds[2]));
+            return new DeviceInputDoubleDifferentialValue(double.Parse(ds[0], CultureInfo.InvariantCulture), double.Parse(ds[1], CultureInfo.InvariantCulture), double.Parse(ds[2], CultureInfo.InvariantCulture));
         }
 
         // Reached for zero parts (an empty or blank string), two parts, or four or more. A part
@@ -170,7 +170,7 @@ public class DeviceInputDoubleDifferentialValueConverter : TypeConverter
         {
             // Always writes the three-part form, even when all values are equal: (1, 16, 4)
             // becomes "1,16,4", which ConvertFrom reads back as three parts.
-            return $"{value1.Mouse},{value1.Touch},{value1.Stylus}";
+            return FormattableString.Invariant($"{value1.Mouse},{value1.Touch},{value1.Stylus}");
         }
         // A null value converts to null rather than throwing.
         return null;
