@@ -15,7 +15,7 @@ public static class GeometryExtensions
                         .Figures.SelectMany(
                              x =>
                              {
-                               return x.Segments;
+                               return x.Segments.Prepend<PathSegment>(new LineSegment(x.StartPoint, false));
                              }
                          )
                         .ToArray();
