@@ -107,7 +107,7 @@ public static class Snapshot
 
         // The GDI+ image is built before the bitmap handle is deleted below; FromHbitmap copies
         // the pixels, so the handle can then be freed.
-        var image = Image.FromHbitmap(hBitmap);
+        using var image = Image.FromHbitmap(hBitmap);
 
         // The original object is restored first, because a bitmap still selected into a DC should
         // not be deleted.
@@ -169,7 +169,7 @@ public static class Snapshot
         // Selecting the old object back returns the captured bitmap, so b keeps pointing at it and
         // it is free to be deleted after conversion.
         b = Win32.SelectObject(dpiDeviceContext, bmOld);
-        var image = Image.FromHbitmap(b);
+        using var image = Image.FromHbitmap(b);
         Win32.DeleteObject(b);
         Win32.DeleteDC(dpiDeviceContext);
         Win32.ReleaseDC(hwnd, srcDeviceContext);
