@@ -45,6 +45,7 @@ public class ShadowBorderExtension : MarkupExtension
   /// </summary>
   private static Func<double, double> Func(ShadowGradientFunction function, double opacity)
   {
+    // Below one, ShadowBorder scales by its own Opacity, so the curve stays at full strength here.
     if (opacity < 1.0)
       opacity = 1.0;
     switch (function)
@@ -56,7 +57,7 @@ public class ShadowBorderExtension : MarkupExtension
     case ShadowGradientFunction.Cubic:
       return x => Math.Pow(x, 3) * opacity;
     case ShadowGradientFunction.Sine:
-      return x => Math.Sign(x) * opacity;
+      return x => Math.Sin(x) * opacity;
     default:
       // An enum value outside the four named cases throws when the markup is loaded.
       throw new NotSupportedException();
