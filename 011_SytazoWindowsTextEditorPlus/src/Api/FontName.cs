@@ -56,11 +56,14 @@ namespace Sytazo.Windows.TextEditorPlus.Api
         {
             return other != null
                    && this.UserFontName == other.UserFontName
-                   && this._renderingFontFamily?.Source == other._renderingFontFamily?.Source
-                   && this._renderingFontFamily?.BaseUri == other._renderingFontFamily?.BaseUri;
+                   && (this.HasUserFont
+                       || (this.GetRenderingFontFamily().Source == other.GetRenderingFontFamily().Source
+                           && this.GetRenderingFontFamily().BaseUri == other.GetRenderingFontFamily().BaseUri));
         }
 
-        public override int GetHashCode() => HashCode.Combine(this._renderingFontFamily, this.UserFontName);
+        public override int GetHashCode() => this.HasUserFont
+            ? HashCode.Combine(this.UserFontName)
+            : HashCode.Combine(this.GetRenderingFontFamily().Source, this.UserFontName);
 
         public static bool operator ==(FontName left, FontName right) =>
             EqualityComparer<FontName>.Default.Equals(left, right);
