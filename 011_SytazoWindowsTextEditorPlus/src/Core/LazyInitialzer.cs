@@ -34,6 +34,7 @@ namespace Sytazo.Windows.TextEditorPlus.Core
             if (this._ready)
             {
                 initializer.Invoke();
+                return;
             }
 
             this.actionsOfEditable.Add(initializer);
