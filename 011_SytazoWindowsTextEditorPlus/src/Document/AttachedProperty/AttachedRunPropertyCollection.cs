@@ -139,7 +139,16 @@ namespace Sytazo.Windows.TextEditorPlus.Document.AttachedProperty
 
         public override int GetHashCode()
         {
-            return RuntimeHelpers.GetHashCode(this);
+            unchecked
+            {
+                var hash = 17;
+                foreach (var property in this)
+                {
+                    hash = hash * 31 + (property?.GetHashCode() ?? 0);
+                }
+
+                return hash;
+            }
         }
     }
 }
