@@ -87,7 +87,10 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+            unchecked
+            {
+                return (StartAt * 397) ^ AutoNumberType.GetHashCode();
+            }
         }
 
         #endregion
