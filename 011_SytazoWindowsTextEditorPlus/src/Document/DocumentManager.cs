@@ -631,7 +631,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             else
             {
                 var startNode = CharsManager.ParagraphTree.GetParagraphNodeByDocumentOffset((DocumentOffset)(Selection.FrontOffset.Offset + 1));
-                var endNode = CharsManager.ParagraphTree.GetParagraphNodeByDocumentOffset((DocumentOffset)(Selection.BehindOffset.Offset + 1));
+                var endNode = CharsManager.ParagraphTree.GetParagraphNodeByDocumentOffset((DocumentOffset)Selection.BehindOffset.Offset);
 
                 // A selection widens to whole paragraphs. Example: paragraphs [0,10) and [10,25)
                 // with selection offsets 5..12 give segment (0, 25).
