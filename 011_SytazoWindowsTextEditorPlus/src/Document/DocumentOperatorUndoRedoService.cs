@@ -277,8 +277,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
             DocumentManager.OnStyleChanging(tmp);
 
-            DocumentManager.PropertyManager.RunProperties = runProperties;
-            DocumentManager.PropertyManager.ParagraphProperties = paragraphProperties;
+            DocumentManager.PropertyManager.RunProperties = new List<int>(runProperties);
+            DocumentManager.PropertyManager.ParagraphProperties = new List<int>(paragraphProperties);
 
             DocumentManager.PropertyManager.SetCurrentProperty(currentRunProperty);
             DocumentManager.PropertyManager.SetCurrentProperty(currentParagraphProperty);
