@@ -100,8 +100,17 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public void Insert(int index, ITextEffectArgs item)
         {
-            // Insert and the indexer bypass the one-per-type check that Add enforces, so they can
-            // store duplicates or nulls.
+            // Insert and the indexer enforce the same one-per-type check as Add.
+            if (item == null)
+            {
+                throw new ArgumentNullException(nameof(item));
+            }
+
+            if (ContainsType(item.GetType()))
+            {
+                throw new ArgumentOutOfRangeException(nameof(item), "same effect is exist");
+            }
+
             effectArgsList.Insert(index, item);
         }
 
@@ -113,7 +122,21 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         public ITextEffectArgs this[int index]
         {
             get => effectArgsList[index];
-            set => effectArgsList[index] = value;
+            set
+            {
+                if (value == null)
+                {
+                    throw new ArgumentNullException(nameof(value));
+                }
+
+                var target = value.GetType();
+                if (effectArgsList.Where((x, i) => i != index).Any(x => x.GetType() == target))
+                {
+                    throw new ArgumentOutOfRangeException(nameof(value), "same effect is exist");
+                }
+
+                effectArgsList[index] = value;
+            }
         }
 
         public override bool Equals(object obj)
@@ -172,8 +195,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             var newValue = new EffectArgsCollection();
             foreach (var item in effectArgsList)
             {
-                // Goes through Add, so a list that ended up with duplicates through Insert makes
-                // Clone throw.
+                // Goes through Add; Insert and the indexer keep the same one-per-type rule, so
+                // the copy never holds duplicates.
                 newValue.Add(item.Clone());
             }
 
