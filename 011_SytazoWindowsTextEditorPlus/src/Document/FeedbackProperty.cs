@@ -77,6 +77,11 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             FontVariants = data.FontVariants;
             TextDecoration = data.TextDecoration;
             LineSpacing = data.LineSpacing;
+            ParagraphBefore = data.ParagraphBefore;
+            ParagraphAfter = data.ParagraphAfter;
+            IndentLevel = data.IndentLevel;
+            SpaceBefore = data.SpaceBefore;
+            SpaceAfter = data.SpaceAfter;
             TextHorizontalAlignment = data.TextHorizontalAlignment;
             MarkerStyle = data.MarkerStyle;
             TextVerticalAlignment = data.TextVerticalAlignment;
