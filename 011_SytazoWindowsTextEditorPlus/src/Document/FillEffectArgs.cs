@@ -46,7 +46,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Brushes are compared by value, so a constant keeps hashing consistent with Equals.
+            return 0;
         }
 
         #region  ITextEffectArgsMember
