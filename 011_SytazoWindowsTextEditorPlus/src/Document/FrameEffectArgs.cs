@@ -71,7 +71,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return 0;
         }
 
         #region ITextEffectArgsMember
