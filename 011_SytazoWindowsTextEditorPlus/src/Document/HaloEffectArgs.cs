@@ -69,7 +69,13 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = HaloWeight.GetHashCode();
+                hash = (hash * 397) ^ HaloOpacity.GetHashCode();
+                hash = (hash * 397) ^ HaloColor.GetHashCode();
+                return hash;
+            }
         }
 
         #region ITextEffectArgsMember
