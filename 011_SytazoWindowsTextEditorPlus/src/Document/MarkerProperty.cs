@@ -61,7 +61,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             {
                 AutoNumber = AutoNumber?.Clone(),
                 MarkerChar = (ICharObject)MarkerChar?.Clone(),
-                FontName = FontName
+                FontName = FontName,
+                Foreground = Foreground
             };
         }
 
