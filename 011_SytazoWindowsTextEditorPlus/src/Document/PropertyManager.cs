@@ -485,7 +485,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 			if (runPropertyToken.PropertyManager != this)
 				throw new ArgumentException("此 RunPropertyToken 没有在当前 PropertyManager 注册，请先调用 GetOrRegisterRunProperty 方法注册");
 
-			if (documentOffset.Offset > RunProperties.Count)
+			if (documentOffset.Offset >= RunProperties.Count)
 				throw new ArgumentOutOfRangeException($"当前 {nameof(RunProperties)} 长度为 RunProperties.Count={RunProperties.Count} 传入 currentDocumentOffset 为 currentDocumentOffset={documentOffset.Offset}");
 
 			RunProperties[documentOffset.Offset] = runPropertyToken.Token;
@@ -513,7 +513,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 			if (documentSegment.FrontOffset == documentSegment.BehindOffset)
 			{
 				if (DebuggingProperties.IsDebug)
-					throw new ArgumentException(nameof(documentSegment), $"传入的修改范围是 0 documentSegment 的 FrontOffset 和 BehindOffset 值相等，都是 {documentSegment.FrontOffset} 此时调用此方法无效。仅调试下抛出，请找张三");
+					throw new ArgumentException($"传入的修改范围是 0 documentSegment 的 FrontOffset 和 BehindOffset 值相等，都是 {documentSegment.FrontOffset} 此时调用此方法无效。仅调试下抛出，请找张三", nameof(documentSegment));
 
 				return;
 			}
