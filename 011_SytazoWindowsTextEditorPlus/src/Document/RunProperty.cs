@@ -207,12 +207,20 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         }
 
         /// <summary>
-        /// Returns the reference-based hash, so two instances that Equals reports as equal usually
-        /// hash differently and are not grouped together by hash-based collections.
+        /// Returns a hash built from the value-type formatting fields that Equals compares, so two
+        /// instances that Equals reports as equal hash the same.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                var hash = FontStyle.GetHashCode();
+                hash = hash * 397 ^ FontWeight.GetHashCode();
+                hash = hash * 397 ^ (int) FontVariants;
+                hash = hash * 397 ^ (int) BaselineAlignment;
+                hash = hash * 397 ^ IsHyperlinkHit.GetHashCode();
+                return hash;
+            }
         }
 
         #endregion
