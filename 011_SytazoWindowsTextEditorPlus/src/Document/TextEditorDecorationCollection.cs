@@ -7,8 +7,8 @@ using Sytazo.Windows.TextEditorPlus.Document.AttachedProperty;
 namespace Sytazo.Windows.TextEditorPlus.Document
 {
     /// <summary>
-    /// Equality compares elements in order using each decoration's Equals. Hashing uses the
-    /// identity of the list itself.
+    /// Equality compares elements in order using each decoration's Equals. Hashing combines the
+    /// hash codes of the elements in order.
     /// </summary>
     public class TextEditorDecorationCollection :
         List<TextEditorDecoration>,
@@ -64,7 +64,15 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return RuntimeHelpers.GetHashCode(this);
+            unchecked
+            {
+                int hash = 17;
+                foreach (var decoration in this)
+                {
+                    hash = hash * 31 + (decoration?.GetHashCode() ?? 0);
+                }
+                return hash;
+            }
         }
 
         public IAttachedRunProperty Clone()
