@@ -77,7 +77,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             {
                 return null;
             }
-            if (offset < 0 || offset > runPropertiesCount)
+            if (offset < 0 || offset >= runPropertiesCount)
             {
                 throw new ArgumentOutOfRangeException(
                     $"传入的偏移量需要是非负同时小于当前文本数量 offset={offset} CharCount={this.TextEditor.CharCount} RunPropertiesCount={runPropertiesCount}");
@@ -163,7 +163,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             }
             if (selection.IsEmpty)
             {
-                // An empty selection is widened to end at CharCount - 1.
+                // An empty selection is widened to the whole text: the caret after the last
+                // character is CharCount - 1, as in SelectAll.
                 selection = new Selection(CaretOffset.Default, new CaretOffset
                     {Offset = this.TextEditor.DocumentManager.CharsManager.CharCount - 1});
             }
