@@ -338,7 +338,7 @@ namespace Sytazo.Windows.TextEditorPlus.Editing {
         /// </summary>
         private void OnDeleteNextWord ( object sender, ExecutedRoutedEventArgs e ) {
             //添加到选择区域
-            TextSelectHelper.Select ( this.textArea, SelectionType.RightByWord );
+            this.textArea.DocumentManager.Select ( TextSelectHelper.Select ( this.textArea, SelectionType.RightByWord ) );
 
             //删除选择
             this.textArea.DocumentManager.EditChar ( string.Empty );
@@ -350,7 +350,7 @@ namespace Sytazo.Windows.TextEditorPlus.Editing {
 
         private void OnDeletePreviousWord ( object sender, ExecutedRoutedEventArgs e ) {
             //添加到选择区域
-            TextSelectHelper.Select ( this.textArea, SelectionType.LeftByWord );
+            this.textArea.DocumentManager.Select ( TextSelectHelper.Select ( this.textArea, SelectionType.LeftByWord ) );
 
             //删除选择
             this.textArea.DocumentManager.EditChar ( string.Empty );
