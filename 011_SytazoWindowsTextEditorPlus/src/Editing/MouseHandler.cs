@@ -125,8 +125,8 @@ namespace Sytazo.Windows.TextEditorPlus.Editing
                 }
             }
 
-            // if it's middle button then show context menu
-            if (e.Button == DeviceButton.Middle)
+            // if it's right button then show context menu
+            if (e.Button == DeviceButton.Right)
             {
                 this.UpdateContextMenu();
                 e.OriginEventArgs.Handled = true;
@@ -215,7 +215,7 @@ namespace Sytazo.Windows.TextEditorPlus.Editing
                 return;
             }
 
-            if (e.Button != DeviceButton.Middle)
+            if (e.Button != DeviceButton.Right)
             {
                 // Only a press that captured the mouse in the single-click handler ends a drag
                 // here. An up event without capture is ignored.
