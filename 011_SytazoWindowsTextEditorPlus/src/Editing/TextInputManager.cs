@@ -35,7 +35,7 @@ namespace Sytazo.Windows.TextEditorPlus.Editing
             // arrives, so a surrogate is never inserted alone.
             if (RegexPatterns.Utf16SurrogatesPattern.ContainInRange(e.Text))
             {
-                if (string.IsNullOrEmpty(_tempText))
+                if (string.IsNullOrEmpty(_tempText) && e.Text.Length == 1)
                 {
                     _tempText += e.Text;
                     return;
