@@ -318,20 +318,19 @@ namespace Sytazo.Windows.TextEditorPlus
         }
 
         /// <summary>
-        /// Reapplies recorded sizes by position: entry i is written to the dictionary key i, not to
-        /// the property stored in the tuple.
+        /// Reapplies recorded sizes: each size is written to the property stored in its tuple.
         /// </summary>
         public void SetPropertyByRatioFontSizeInfo(RatioFontSizeInfo ratioFontSizeInfo)
         {
             var runPropertyFontSize = ratioFontSizeInfo.RunPropertyFontSize;
             for (var i = 0; i < runPropertyFontSize.Count; i++)
             {
-                this.textEditor.DocumentManager.PropertyManager.RunPropDic[i].FontSize = runPropertyFontSize[i].Item2;
+                runPropertyFontSize[i].Item1.FontSize = runPropertyFontSize[i].Item2;
             }
             var paragrahPropertyFontSize = ratioFontSizeInfo.ParagraphPropertyFontSize;
             for (var i = 0; i < paragrahPropertyFontSize.Count; i++)
             {
-                this.textEditor.DocumentManager.PropertyManager.ParagraphPropDic[i].DefaultRunProperty.FontSize = paragrahPropertyFontSize[i].Item2;
+                paragrahPropertyFontSize[i].Item1.DefaultRunProperty.FontSize = paragrahPropertyFontSize[i].Item2;
             }
             // Sizes changed directly, so geometry must be invalidated before redrawing.
             textEditor.DocumentManager.CharsManager.GeometryPool.SetDirty(0, textEditor.CharCount);
