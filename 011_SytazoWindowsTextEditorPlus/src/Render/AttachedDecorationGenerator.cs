@@ -204,8 +204,8 @@ namespace Sytazo.Windows.TextEditorPlus.Render {
                 CharDecorationPropertySegment? decorationSegmentTemp = null;
                 TextEditorDecoration? propertyTemp = null;
                 for (int i = 0; i < newLineInfo.CharVisualsCount; i++) {
-                    // Non-text visuals are skipped without resetting the current segment, so one
-                    // may bridge them and its Length then counts only the text characters.
+                    // Non-text visuals end the current segment, so a segment never bridges them
+                    // and its Length counts only the text characters it covers.
                     if (newLineInfo.CharVisuals[i] is TextCharVisual) {
                         // The char index is taken as the document distance from the line start,
                         // which holds only while each visual maps to one document offset.
@@ -244,6 +244,9 @@ namespace Sytazo.Windows.TextEditorPlus.Render {
                             // this exception.
                             throw new NotImplementedException("还没实现支持多个装饰");
                         }
+                    } else {
+                        decorationSegmentTemp = null;
+                        propertyTemp = null;
                     }
                 }
 
