@@ -63,9 +63,8 @@ internal class HaloDrawer : DrawerBase
     private void DrawUnderline(HaloEffectArgs haloArgs, DrawingContext drawingContext)
     {
         var (start, end) = GetUnderlinePoint();
-        // The underline brush carries the overall opacity, and the visual's Opacity is also set to
-        // it below.
-        var brush = new SolidColorBrush(haloArgs.HaloColor) { Opacity = haloArgs.Opacity };
+        // The overall opacity is applied once, through the visual's Opacity set in DrawEffect.
+        var brush = new SolidColorBrush(haloArgs.HaloColor);
 
         drawingContext.DrawLine(new Pen(brush,
             UnderlineRenderData.UnderlineBounds.Height)
