@@ -927,7 +927,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
 
             if (xOffset < maxLeft)
             {
-                return lineRenderData.CharVisuals[minRightIndex].ActualDirection == FlowDirection.LeftToRight
+                return lineRenderData.CharVisuals[maxRightIndex].ActualDirection == FlowDirection.LeftToRight
                     ? maxRightIndex - 1
                     : maxRightIndex;
             }
