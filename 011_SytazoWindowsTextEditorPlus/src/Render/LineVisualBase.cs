@@ -333,8 +333,8 @@ namespace Sytazo.Windows.TextEditorPlus.Render
 
 				_underlinesCharVisual.Clear();
 				_needArrangeVisuals.Clear();
-				// IsAlive is set true in both the dispose and finalize paths.
-				IsAlive = true;
+				// IsAlive is set false in both the dispose and finalize paths.
+				IsAlive = false;
 				_disposed = true;
 				DrawingBrush = null;
 				_drawingGroup = null;
