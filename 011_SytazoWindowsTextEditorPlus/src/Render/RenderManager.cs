@@ -568,7 +568,8 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 var paragraphProperty = Paragraphs[i].TargetParagraphProperty;
                 var lines = Paragraphs[i].Lines;
                 var textBeforeData = Paragraphs[i].ParagraphTextBeforeData;
-                if (paragraphProperty.MarkerProperty == null || paragraphProperty.MarkerProperty.IsEmpty())
+                if (paragraphProperty.MarkerProperty == null || paragraphProperty.MarkerProperty.IsEmpty() ||
+                    textBeforeData.MarkerCharVisual == null)
                 {
                     continue;
                 }
@@ -668,7 +669,8 @@ namespace Sytazo.Windows.TextEditorPlus.Render
             for (var i = 0; i < Paragraphs.Count; i++)
             {
                 if (Paragraphs[i].TargetParagraphProperty.MarkerProperty != null &&
-                    !Paragraphs[i].TargetParagraphProperty.MarkerProperty.IsEmpty())
+                    !Paragraphs[i].TargetParagraphProperty.MarkerProperty.IsEmpty() &&
+                    Paragraphs[i].ParagraphTextBeforeData.MarkerCharVisual != null)
                 {
                     // In vertical layouts the marker's own Y, which holds the indent from
                     // PreParagraphDatas, is added to the run top. Horizontally that indent is
@@ -858,9 +860,8 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                         markerProperty.FontName = paragraphProperty.DefaultRunProperty.FontName;
                     }
 
-                    // An empty marker text throws only when debugging. Otherwise the loop moves on
-                    // to the next index straight away, without reaching the indent or Add steps
-                    // below.
+                    // An empty marker text throws only when debugging. Otherwise the paragraph is
+                    // stored without a marker and the loop moves on to the next index.
                     if (string.IsNullOrEmpty(markerChar.ToText()))
                     {
                         if (DebuggingProperties.IsDebug)
@@ -869,6 +870,10 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                                 @"项目符号获取到的文本是空文本，请确定存储数据是否正确。请将张三拉过来你旁边。仅调试下抛出");
                         }
 
+                        var (emptyMarkerFirstTextIndent, _) = TextHelperInner.CalculateIndent(paragraphProperty, 0);
+                        textBeforeData.FirstLineTextIndent = emptyMarkerFirstTextIndent;
+                        textBeforeData.NotFirstLineTextIndent = paragraphProperty.MarginLeft;
+                        paragraphTextBeforeDatas.Add(index + 1, textBeforeData);
                         continue;
                     }
 
