@@ -61,12 +61,12 @@ internal class ShadowDrawer : DrawerBase
             RenderingBias = RenderingBias.Performance,
             BlurRadius = shadowArgs.ShadowBlur,
             ShadowDepth = shadowArgs.ShadowDistance,
-            Opacity = shadowArgs.ShadowOpacity * shadowArgs.Opacity,
+            Opacity = shadowArgs.ShadowOpacity,
             Direction = shadowArgs.ShadowDirection,
             Color = shadowArgs.ShadowBrush is SolidColorBrush solidColorBrush ? solidColorBrush.Color : Colors.Gainsboro
         };
 #pragma warning disable 618
-        DrawingVisual.Opacity = shadowArgs.Opacity;
+        DrawingVisual.Opacity = 1;
 #pragma warning restore 618
     }
 
