@@ -32,7 +32,11 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 CorrectTextGeometry();
                 return textGeometry;
             }
-            set => textGeometry = value;
+            set
+            {
+                textGeometry = value;
+                isNeedCorrectMatrix = true;
+            }
         }
 
         internal TextCharGlyphData GlyphData { get; set; }
