@@ -154,10 +154,9 @@ namespace Sytazo.Windows.TextEditorPlus.Render
 		private static DrawingVisualContainer CreateEffectContainer(List<TextCharVisual> textCharVisuals, EffectArgsCollection effectArgs, DrawType drawType, UnderlineRenderData underlineRenderData, double baseLine, ArrangingType arrangingType = ArrangingType.Horizontal)
 		{
 			var container = new DrawingVisualContainer();
-			// SkipWhile drops only the leading reflection args after sorting by priority; a
-			// reflection arg sorted later would reach the drawer lookup, which has no entry for it
-			// and throws.
-			foreach (var args in effectArgs.OrderBy(x => x.Priority).SkipWhile(x => x is ReflectionEffectArgs))
+			// Reflection args are drawn as a separate layer and have no drawer entry, so all of
+			// them are left out here whatever their priority.
+			foreach (var args in effectArgs.OrderBy(x => x.Priority).Where(x => !(x is ReflectionEffectArgs)))
 			{
 				var drawer = CreateTextEffectDrawer(args);
 				drawer.SetDataInfo(args, textCharVisuals, baseLine, underlineRenderData, arrangingType);
