@@ -726,7 +726,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                     var (calcIndex, isTrue) = TextHelperInner.GetMongolianIndex(j, tupleRanges);
                     if (newLineInfo.CharVisuals[j] is TextCharVisual textCharVisual)
                     {
-                        TextHelperInner.TransformTextChar(textCharVisual, 0, j * adapterSpace);
+                        TextHelperInner.TransformTextChar(textCharVisual, 0, calcIndex * adapterSpace);
                     }
 
                     //蒙文之间行间距
@@ -1027,7 +1027,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
 
             if (yOffset < minTop)
             {
-                return lineRenderData.CharVisuals[maxBottomCharIndex].ActualDirection != FlowDirection.LeftToRight ? minTopCharIndex : minTopCharIndex - 1;
+                return lineRenderData.CharVisuals[minTopCharIndex].ActualDirection != FlowDirection.LeftToRight ? minTopCharIndex : minTopCharIndex - 1;
             }
 
             // Reached only when yOffset lies between minTop and maxBottom but inside no
