@@ -44,11 +44,11 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
         }
 
         /// <summary>
-        /// Hash comes from object identity, not from FillBrush.
+        /// Hash is the same for every instance, not taken from FillBrush, because equality is decided by Converter.AreEquals.
         /// </summary>
         public override int GetHashCode()
         {
-            return RuntimeHelpers.GetHashCode(this);
+            return typeof(FillEffectSaveInfo).GetHashCode();
         }
 
         /// <summary>
