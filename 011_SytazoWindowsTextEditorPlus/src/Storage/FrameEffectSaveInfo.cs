@@ -66,11 +66,11 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
         }
 
         /// <summary>
-        /// Hash comes from object identity, not from the compared values.
+        /// Hash is shared by all instances, because Converter.AreEquals may treat unequal raw values as equal.
         /// </summary>
         public override int GetHashCode()
         {
-            return RuntimeHelpers.GetHashCode(this);
+            return 0;
         }
 
         /// <summary>
