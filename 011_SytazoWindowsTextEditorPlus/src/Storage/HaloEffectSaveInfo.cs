@@ -66,11 +66,17 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
 
 
         /// <summary>
-        /// Hash comes from object identity, not from Weight, Opacity or Color.
+        /// Hash comes from Weight, Opacity and Color, matching Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return RuntimeHelpers.GetHashCode(this);
+            unchecked
+            {
+                int hash = this.Weight.GetHashCode();
+                hash = (hash * 397) ^ this.Opacity.GetHashCode();
+                hash = (hash * 397) ^ (((object)this.Color)?.GetHashCode() ?? 0);
+                return hash;
+            }
         }
 
         /// <summary>
