@@ -40,6 +40,8 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
                 FontFamily = this.FontFamily,
                 Char = this.Char,
                 AutoNumber = this.AutoNumber,
+                Foreground = this.Foreground,
+                FontSize = this.FontSize,
             };
             return markerSaveInfo;
         }
