@@ -90,9 +90,9 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
         /// <inheritdoc cref="Equals(object)"/>
         public override int GetHashCode()
         {
-            // The hash is by reference identity, so two instances that Equals treats as equal can
-            // still hash differently; hashed collections will not merge them.
-            return RuntimeHelpers.GetHashCode(this);
+            // Equals compares values with tolerance and converts brushes, so no field-based hash
+            // can match it reliably; a shared constant keeps equal instances on equal hashes.
+            return typeof(ShadowEffectSaveInfo).GetHashCode();
         }
 
         #endregion
