@@ -549,9 +549,9 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
             var charToFind = rx.Match(text).ToString();
             if (string.IsNullOrEmpty(charToFind) == false)
             {
-                // Searches for the matched text again with a culture-aware comparison; the result
+                // Searches for the matched text again with an ordinal comparison; the result
                 // is used as the index of the separator.
-                var before = text.LastIndexOf(charToFind, StringComparison.CurrentCulture);
+                var before = text.LastIndexOf(charToFind, StringComparison.Ordinal);
 
                 // A caret at paragraph start that is not the document start has a separator
                 // directly behind it, so the furthest allowed target is two back instead of one;
@@ -597,7 +597,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
             var match = rx.Match(text);
             if (string.IsNullOrEmpty(match.ToString()) == false)
             {
-                var relativeIndex = text.IndexOf(match.ToString(), StringComparison.CurrentCulture);
+                var relativeIndex = text.IndexOf(match.ToString(), StringComparison.Ordinal);
                 var indexOffset = text.StartsWith("\r\n") ? 2 : 1;
                 // Moves at least one position (two across a CRLF), so a separator right after the
                 // caret still makes progress.
