@@ -279,9 +279,9 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
         private static string EnSureRtfStringValid(string rtfString)
         {
             var index = rtfString.LastIndexOf("}", StringComparison.Ordinal);
-            // Cuts off the last closing brace and everything after it; a string with no brace, or
+            // Cuts off everything after the last closing brace; a string with no brace, or
             // with one only at index 0, is left as is.
-            return index <= 0 ? rtfString : rtfString.Remove(index);
+            return index <= 0 ? rtfString : rtfString.Substring(0, index + 1);
         }
 
         private static string GetText(RichTextSaveInfo saveInfo)
