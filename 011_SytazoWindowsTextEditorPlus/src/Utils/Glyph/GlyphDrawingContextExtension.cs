@@ -73,12 +73,17 @@ namespace Sytazo.Windows.TextEditorPlus.Utils.Glyph {
                     }
 
                     // The first character alone supplies the origin, font size, typeface and brush
-                    // for the whole run. These values are not compared with later characters.
+                    // for the whole run. Later characters must match these values.
                     if (i == 0) {
                         startPosition = new Point() * matrix;
                         fontSize = glyphData.FontSize;
                         glyphTypeface = glyphData.GlyphInfo.RenderGlyphTypeface;
                         foreground = visual.Foreground;
+                    }
+                    else if (glyphData.FontSize != fontSize ||
+                             !Equals(glyphData.GlyphInfo.RenderGlyphTypeface, glyphTypeface) ||
+                             !Equals(visual.Foreground, foreground)) {
+                        return false;
                     }
 
                     glyphIndexes[i] = glyphData.GlyphInfo.GlyphIndex;
