@@ -95,7 +95,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils.Paste
             var lastCharIndex = rtfString.LastIndexOf("}", System.StringComparison.Ordinal);
             if (lastCharIndex > 0)
             {
-                return rtfString.Remove(lastCharIndex);
+                return rtfString.Remove(lastCharIndex + 1);
             }
 
             return rtfString;
