@@ -254,8 +254,10 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
         {
             try
             {
-                var installedFontCollection = new InstalledFontCollection();
-                return installedFontCollection.Families.ToList();
+                using (var installedFontCollection = new InstalledFontCollection())
+                {
+                    return installedFontCollection.Families.ToList();
+                }
             }
             catch (Exception ex)
             {
