@@ -1148,7 +1148,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils {
         /// end of the last group it returns the last index with false. It throws on an empty list.
         /// </summary>
         internal static Tuple<int, bool> GetMongolianIndex(int start, List<Tuple<int, int>> charExs) {
-            if (start > charExs.Last().Item1 + charExs.Last().Item2)
+            if (start >= charExs.Last().Item1 + charExs.Last().Item2)
                 return new Tuple<int, bool>(charExs.Count - 1, false);
             var index = 0;
             var isLigature = false;
