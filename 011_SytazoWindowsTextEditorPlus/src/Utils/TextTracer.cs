@@ -87,7 +87,11 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
                 // The switch is logged on the outgoing tracer, before the replacement takes
                 // effect.
                 _innerTracer?.Debug(() => $"切换LogTracer从{_innerTracer.GetType().FullName}切换为{value?.GetType().FullName ?? "null"}");
-                _innerTracer = value;
+                lock (TracerSyncObj)
+                {
+                    _logTracer = null;
+                    _innerTracer = value;
+                }
             }
         }
 
