@@ -189,7 +189,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
             {
                 // Document offset of the i-th char of the line. The loop below walks by line
                 // offset, so the run search always starts at the line's first char.
-                var tempUnderLineCharLineOffset = new LineOffset(startOffset, i);
+                var tempUnderLineCharLineOffset = new LineOffset(i, startOffset);
                 var rawTempUnderLineCharOffset = tempUnderLineCharLineOffset.DocumentOffset;
                 var rawRunProperty = propertyManager.GetRunProperty(rawTempUnderLineCharOffset);
                 if (IsRunPropertyExistUnderLine(rawRunProperty))
