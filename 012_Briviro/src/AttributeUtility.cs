@@ -11,8 +11,8 @@ namespace Briviro
     {
         public static bool IsDefined(object obj,bool inherit = false)
         {
-            // The inherit argument is ignored here; false is always passed.
-            return IsDefined(obj.GetType(),false);
+            // The inherit argument is passed through to the type overload.
+            return IsDefined(obj.GetType(),inherit);
         }
 
         public static bool IsDefined(Type type,bool inherit=false)
@@ -27,8 +27,8 @@ namespace Briviro
 
         public static T GetFirstCustomAttribute(object obj, bool inherit = false)
         {
-            // The inherit argument is ignored here as well.
-            return GetFirstCustomAttribute(obj.GetType(), false);
+            // The inherit argument is passed through here as well.
+            return GetFirstCustomAttribute(obj.GetType(), inherit);
         }
 
         public static T GetFirstCustomAttribute(Type type, bool inherit = false)
