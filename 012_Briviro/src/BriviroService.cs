@@ -13,8 +13,8 @@ namespace Briviro
     {
         private static BriviroAnalytics _briviroAnalytics;
         /// <summary>
-        /// The timing dictionary has no lock; calls from different threads for any event id can
-        /// race.
+        /// The timing dictionary is guarded by locking on itself, so calls from different threads
+        /// do not race.
         /// </summary>
         private static readonly Dictionary<string, Stopwatch> Watch = new Dictionary<string, Stopwatch>();
         private static readonly Object SingleInstanceLock = new Object();
@@ -128,11 +128,14 @@ namespace Briviro
 
             // Starting an id that is already running keeps its elapsed time, and a second Start
             // has no effect on a running Stopwatch.
-            if (!Watch.ContainsKey(eventId)) {
-                Watch.Add(eventId, new Stopwatch());
-            }
+            lock (Watch)
+            {
+                if (!Watch.ContainsKey(eventId)) {
+                    Watch.Add(eventId, new Stopwatch());
+                }
 
-            Watch[eventId].Start();
+                Watch[eventId].Start();
+            }
         }
 
         /// <summary>
@@ -145,18 +148,21 @@ namespace Briviro
             {
                 return;
             }
-            if (!Watch.ContainsKey(eventId))
+            lock (Watch)
             {
-                return;
+                if (!Watch.ContainsKey(eventId))
+                {
+                    return;
+                }
+
+                // The elapsed time is posted as the event value and the entry is removed, so the next
+                // Start for the id begins from zero.
+                Watch[eventId].Stop();
+
+                PostEventAsync(eventId, Watch[eventId].ElapsedMilliseconds.ConvertMilliseconds());
+
+                Watch.Remove(eventId);
             }
-
-            // The elapsed time is posted as the event value and the entry is removed, so the next
-            // Start for the id begins from zero.
-            Watch[eventId].Stop();
-
-            PostEventAsync(eventId, Watch[eventId].ElapsedMilliseconds.ConvertMilliseconds());
-
-            Watch.Remove(eventId);
         }
 
         /// <summary>
