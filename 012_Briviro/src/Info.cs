@@ -152,7 +152,7 @@ namespace Briviro
                 {
                     if (!IsWindowsManagementInstrumentationRunning) return null;
                     string videocardName = null;
-                    ManagementObjectSearcher mySearch = new ManagementObjectSearcher(@"SELECT * FROM Win32_DesktopMonitor");
+                    ManagementObjectSearcher mySearch = new ManagementObjectSearcher(@"SELECT * FROM Win32_VideoController");
                     foreach (ManagementObject mo in mySearch.Get().Cast<ManagementObject>())
                     {
                         videocardName = Convert.ToString(mo["Description"]);
