@@ -81,9 +81,9 @@ namespace Briviro
         {
             StringBuilder stringBuilder = new StringBuilder();
             string encodeString = value;
-            foreach (char data in encodeString)
+            for (int i = 0; i < encodeString.Length; i++)
             {
-                string sourceOfChar = data.ToString();
+                string sourceOfChar = char.IsSurrogatePair(encodeString, i) ? encodeString.Substring(i++, 2) : encodeString[i].ToString();
                 string destination = HttpUtility.UrlEncode(sourceOfChar, encoding);
                 switch (sourceOfChar)
                 {
