@@ -15,7 +15,8 @@ namespace Sytazo.Pipe.Http
         }
 
         /// <summary>
-        /// Each DataMember property becomes a field keyed by the attribute's Name. When names
+        /// Each DataMember property becomes a field keyed by the attribute's Name, or by the
+        /// property's name when the attribute gives none. When names
         /// repeat, the first property found wins and the rest are dropped.
         /// </summary>
         public IDictionary<string, string> GetParams()
@@ -28,7 +29,7 @@ namespace Sytazo.Pipe.Http
 
             foreach (var property in allProperties)
             {
-                string key = AttributeUtility<DataMemberAttribute>.GetFirstCustomAttribute(property, false).Name;
+                string key = AttributeUtility<DataMemberAttribute>.GetFirstCustomAttribute(property, false).Name ?? property.Name;
                 if (!result.ContainsKey(key))
                 {
                     // ToString is called on the value, so every such property needs a non-null
