@@ -27,7 +27,7 @@ namespace Sytazo.Pipe.Http
                     return;
                 }
 
-                if (value.StartsWith(HostPrefix))
+                if (value.StartsWith(HostPrefix, StringComparison.OrdinalIgnoreCase) || value.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
                     _host = value;
                     return;
