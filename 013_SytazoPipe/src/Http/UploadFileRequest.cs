@@ -23,7 +23,8 @@ namespace Sytazo.Pipe.Http
         }
 
         /// <summary>
-        /// Each DataMember property becomes a form field named by the attribute's Name. On
+        /// Each DataMember property becomes a form field named by the attribute's Name, or by the
+        /// property name when the attribute sets none. On
         /// duplicate names the first property returned by reflection wins, and later ones are
         /// dropped.
         /// </summary>
@@ -37,7 +38,7 @@ namespace Sytazo.Pipe.Http
 
             foreach (var property in allProperties)
             {
-                string key = AttributeUtility<DataMemberAttribute>.GetFirstCustomAttribute(property, false).Name;
+                string key = AttributeUtility<DataMemberAttribute>.GetFirstCustomAttribute(property, false).Name ?? property.Name;
                 if (!result.ContainsKey(key))
                 {
                     // The property value must be non-null, because ToString is called on it.
