@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
@@ -23,6 +24,7 @@ public class AnimationPartialOpacityMaskAdorner : Adorner
     private readonly VisualCollection _visualCollection;
     private readonly Element _adornedElement;
     private readonly ElementPartialData _elementPartialData;
+    private readonly PropertyChangedEventHandler _adornedElementPropertyChanged;
 
     /// <summary>
     /// Same order as _elementPartialData.Rect, so index i of one matches index i of the other in
@@ -44,9 +46,8 @@ public class AnimationPartialOpacityMaskAdorner : Adorner
 
         _adornedElement = adornedElement ?? throw new ArgumentNullException(nameof(adornedElement));/* 绘制器所绘制的元素 */
         _elementPartialData = elementPartial;                                                                   /* 绘制器所绘制的局部元素 */
-        // The handler is never removed, so the adorned element keeps this adorner reachable for as
-        // long as it lives.
-        _adornedElement.PropertyChanged += (sender, args) =>
+        // The handler is removed when the adorner leaves its layer and added again when it returns.
+        _adornedElementPropertyChanged = (sender, args) =>
                                            {
                                                // 属性名校验
                                                if (args.PropertyName == nameof(Element.Bounds) ||
@@ -55,6 +56,7 @@ public class AnimationPartialOpacityMaskAdorner : Adorner
                                                    UpdatePreviewPosition();
                                                }
                                            };
+        _adornedElement.PropertyChanged += _adornedElementPropertyChanged;
 
         _visualCollection = new VisualCollection(this);
 
@@ -151,6 +153,17 @@ public class AnimationPartialOpacityMaskAdorner : Adorner
     /// 元素集合的数量
     /// </summary>
     protected override int VisualChildrenCount => _visualCollection.Count;
+
+    protected override void OnVisualParentChanged(DependencyObject oldParent)
+    {
+        base.OnVisualParentChanged(oldParent);
+        _adornedElement.PropertyChanged -= _adornedElementPropertyChanged;
+        if (VisualParent != null)
+        {
+            _adornedElement.PropertyChanged += _adornedElementPropertyChanged;
+            UpdatePreviewPosition();
+        }
+    }
 
     /// <summary>
     /// 更新预览位置
