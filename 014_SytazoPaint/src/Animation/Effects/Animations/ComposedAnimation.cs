@@ -78,6 +78,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
         protected override void SetSaveInfoData(AnimationSaveInfo saveInfo)
         {
+            base.SetSaveInfoData(saveInfo);
             // Loading replaces all children. An entry that cannot be turned into an animation
             // aborts with ArgumentException, and the children loaded before it remain.
             Children.Clear();
@@ -117,7 +118,11 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             }
             SetTimer(isNeedAudio);
 
-            m_isAnimationPlaying = true;
+            m_isAnimationPlaying = m_playingAnimations.Any();
+            if (!m_isAnimationPlaying)
+            {
+                base.OnCompleted();
+            }
         }
 
         public override void Stop()
@@ -160,8 +165,8 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             var animation = (IAnimation)sender;
             animation.Completed -= Animation_Completed;
             m_playingAnimations.Remove(animation);
-            // Completes only when the last running child has finished. With no children, nothing
-            // here ever raises completion.
+            // Completes only when the last running child has finished. With no children, Begin
+            // raises completion itself.
             if (!m_playingAnimations.Any())
             {
                 OnCompleted();
