@@ -191,10 +191,17 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
         private void PlayAudioTimerOnTick(object sender, EventArgs e)
         {
-            // One-shot: sound plays once per Begin. Elapsed is raised on a thread-pool thread.
+            // One-shot: sound plays once per Begin. Elapsed is raised on a thread-pool thread, so
+            // playback is handed to the UI thread and skipped if the animation has been stopped.
             m_playAudioTimer.Elapsed -= PlayAudioTimerOnTick;
             m_playAudioTimer.Stop();
-            PlayAudio();
+            m_animationCompleteTimer.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (m_isAnimationPlaying)
+                {
+                    PlayAudio();
+                }
+            }));
         }
 
         private void StartCompletedTimer()
@@ -202,10 +209,10 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             m_animationCompleteTimer.Stop();
             // The backup end time is the delay, the start offset, one Duration per repeat, plus 1
             // ms. DelayTime 0, BeginTime 500 ms, Duration 2 s and RepeatBehavior 2 give 4501 ms.
-            // Fractional repeat counts are truncated by the cast.
+            // Fractional repeat counts are kept, so 1.5 adds one and a half Durations.
             m_animationCompleteTimer.Interval = DelayTime +
                                                 BeginTime +
-                                                new TimeSpan(Duration.Ticks * (long)RepeatBehavior) +
+                                                new TimeSpan((long)Math.Ceiling(Duration.Ticks * (double)RepeatBehavior)) +
                                                 TimeSpan.FromMilliseconds(1);
             m_animationCompleteTimer.Tick -= CompletedTimerOnTick;
             m_animationCompleteTimer.Tick += CompletedTimerOnTick;
