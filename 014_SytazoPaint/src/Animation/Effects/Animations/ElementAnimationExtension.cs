@@ -69,7 +69,7 @@ public class ElementAnimationExtension : IExtension<Element>, IExtensionCloneabl
         // Save order follows list order, which is also the play order.
         saveInfo.Animations = new List<AnimationSaveInfo>(Animations.Count);
 
-        foreach (var animation in Animations)
+        foreach (var animation in Animations.Where(animation => animation is not null))
         {
             saveInfo.Animations.Add(GetSaveInfo(animation));
         }
@@ -105,7 +105,7 @@ public class ElementAnimationExtension : IExtension<Element>, IExtensionCloneabl
                 var newAnimation = CreateAnimation(animationSaveInfo);
                 if (newAnimation != null)
                 {
-                    var animation = Animations.FirstOrDefault(x => x.GetId() == newAnimation.GetId());
+                    var animation = Animations.FirstOrDefault(x => x is not null && x.GetId() == newAnimation.GetId());
                     if (animation != null)
                     {
                         Animations[Animations.IndexOf(animation)] = newAnimation;
@@ -125,7 +125,7 @@ public class ElementAnimationExtension : IExtension<Element>, IExtensionCloneabl
         // Runs after the merge and removes animations whose id is missing from the save data. An
         // entry that failed to load but whose id is still present leaves the old animation in
         // place.
-        foreach (var animation in Animations.ToArray().Where(x => animations.All(y => y.Id != x.GetId())))
+        foreach (var animation in Animations.ToArray().Where(x => x is not null && animations.All(y => y.Id != x.GetId())))
         {
             Animations.Remove(animation);
         }
