@@ -97,7 +97,7 @@ public class InchingScaleInAnimation : DirectAnimation
         {
             KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(customDuration)),
             Value = 3,
-            KeySpline = new KeySpline(0.66, 0.55, 1, -0.11)
+            KeySpline = new KeySpline(0.66, 0.55, 1, 0)
         }; 
         
         scaleAnimationWidth.KeyFrames.Add(keyFrame0);
