@@ -264,7 +264,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         /// </summary>
         protected double GetAngle()
         {
-            return Math.Atan(Math.Abs(StartPoint.X - EndPoint.X) / GetAnimationTimes() / 2 / (OwnerElement.Bounds.Height + Math.Abs(_oncePixelY))) / (Math.PI * 2) * 360;
+            return Math.Atan(Math.Abs(StartPoint.X - EndPoint.X) / GetAnimationTimes() / 2 / (OwnerElement.Bounds.Height + Math.Abs(Math.Min(-30, -OwnerElement.Outline.GetExternalBounds(true).Height * 2)))) / (Math.PI * 2) * 360;
         }
 
         #endregion
