@@ -39,9 +39,11 @@ public class ScrollEffectAnimation : ElementEffectAnimation
 
         if (TransitionEffect is ScrollTransitionEffect transition)
         {
-            // For a 200x100 element, Scale becomes 0.8 x 2 = 1.6; a zero height would make this
-            // infinite or NaN.
-            transition.Scale = Scale * (element.Bounds.Width / element.Bounds.Height);
+            // For a 200x100 element, Scale becomes 0.8 x 2 = 1.6; a zero height keeps the
+            // base Scale.
+            transition.Scale = element.Bounds.Height > 0
+                ? Scale * (element.Bounds.Width / element.Bounds.Height)
+                : Scale;
         }
 
         base.InitializeStoryboard();
