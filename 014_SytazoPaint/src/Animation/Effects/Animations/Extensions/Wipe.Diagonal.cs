@@ -29,6 +29,11 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
         /// </summary>
         private Visibility _ownerVisibility;
 
+        /// <summary>
+        /// The partial-mask adorner created for this element, so OnCompleted removes only that one.
+        /// </summary>
+        private AnimationPartialOpacityMaskAdorner? _partialMaskAdorner;
+
         #region DependencyProperties
 
         /// <summary>
@@ -71,7 +76,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
 
             // Only elements that have a line adapter get a default sequence; for all other owners
             // Sequence stays null.
-            if (Owner is Element element && GetElementLineAdapter(element) is not null)
+            if (Owner is Element element && Slide.GetSlide(element)?.Parent is not null && GetElementLineAdapter(element) is not null)
             {
                 Sequence = AnimationSequence.AsOneObject;
             }
@@ -127,6 +132,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
                         ownerElement.Visibility = Visibility.Collapsed;
                         AnimationPartialOpacityMaskAdorner animationPartialOpacityMaskAdorner = new(ownerElement, slide, elementPartColl);
                         slide.GetOuterLayer()?.Add(animationPartialOpacityMaskAdorner);
+                        _partialMaskAdorner = animationPartialOpacityMaskAdorner;
 
                         InitializePartOpacityMaskStoryboard(animationPartialOpacityMaskAdorner, elementPartColl);
                         return;
@@ -223,9 +229,12 @@ namespace Sytazo.Paint.Animation.Effects.Animations.Extensions
                 Slide? slide = Slide.GetSlide(ownerElement);
 
                 AdornerLayer? adornerLayer = slide?.GetOuterLayer();
-                // Removes every partial-mask adorner on the slide's outer layer, not only the one
-                // created for this element.
-                adornerLayer?.GetAdorners(slide)?.OfType<AnimationPartialOpacityMaskAdorner>()?.ForEach(adorner => adornerLayer.Remove(adorner));
+                // Removes only the partial-mask adorner created for this element.
+                if (_partialMaskAdorner is not null)
+                {
+                    adornerLayer?.Remove(_partialMaskAdorner);
+                    _partialMaskAdorner = null;
+                }
                 ownerElement.Visibility = _ownerVisibility;
             }
 
