@@ -48,9 +48,9 @@ public class WipeDropInAnimation : ComposedAnimation {
 
     private void SetDuration() {
         if (dropAnimation == null || wipeInAnimation == null) return;
-        // 需要保证 dropAnimation 和 _wipeAnimation 同时结束，所以舍弃 _wipeAnimation 占比大的区域。
-        dropAnimation.Duration = TimeSpan.FromSeconds(Duration.TotalSeconds * 2);
-        wipeInAnimation.Duration = TimeSpan.FromSeconds(Duration.TotalSeconds * 0.3);
+        // 需要保证 dropAnimation 和 _wipeAnimation 同时结束，所以两者都使用完整时长。
+        dropAnimation.Duration = Duration;
+        wipeInAnimation.Duration = Duration;
     }
 
     private void SetEasingFunction() {
