@@ -74,6 +74,8 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         protected override void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(sender, e);
+            if (ScaleAnimation == null || RotationAnimation == null)
+                return;
             // Center is pushed on every property change. The scale child takes it as it is, while
             // the rotation child needs it converted from owner to board coordinates.
             ScaleAnimation.ScaleCenter = Center;
@@ -118,7 +120,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
                 StartAngle = 0,
                 EndAngle = 720,
                 Duration = Duration,
-                RotationCenter = RotationAnimation.TransformPointOwnerToBoard(Center),
+                RotationCenter = Center,
                 AccelerationRatio = AccelerationRatio,
                 DecelerationRatio = DecelerationRatio
             };
@@ -129,6 +131,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             {
                 ScaleAnimation.Owner = owner;
                 RotationAnimation.Owner = owner;
+                RotationAnimation.RotationCenter = RotationAnimation.TransformPointOwnerToBoard(Center);
             }
 
             Children.Clear();
