@@ -68,7 +68,10 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
         #region 构造函数
 
-        internal StarAnimation() { }
+        internal StarAnimation()
+        {
+            Initialize(null);
+        }
 
         /// <summary>
         /// 初始化星光动画对象.  
