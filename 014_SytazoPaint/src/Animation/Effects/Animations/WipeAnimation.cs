@@ -113,7 +113,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
             // The original mask is captured only when none is stored yet, so a second start before
             // completion does not save the wipe brush as the original.
-            if (GetOriginalOpacityMask(Owner) == null)
+            if (Owner.ReadLocalValue(OriginalOpacityMaskProperty) == DependencyProperty.UnsetValue)
             {
                 SetOriginalOpacityMask(Owner, Owner.OpacityMask);
             }
@@ -169,7 +169,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
             // 还原 OpacityMask.
             Owner.OpacityMask = GetOriginalOpacityMask(Owner);
-            SetOriginalOpacityMask(Owner, null);
+            Owner.ClearValue(OriginalOpacityMaskProperty);
 
             base.OnCompleted();
         }
