@@ -33,6 +33,8 @@ namespace Sytazo.Paint.Animation.Effects.Particles
                 Interval = TimeSpan.FromMilliseconds(40)
             };
             timer.Tick += Timer_Tick;
+            Unloaded += (s, e) => timer.Stop();
+            Loaded += (s, e) => { if (engine != null) timer.Start(); };
         }
 
         private void Timer_Tick(object sender, EventArgs e)
