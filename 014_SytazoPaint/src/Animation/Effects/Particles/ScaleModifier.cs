@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Windows;
 
 namespace Sytazo.Paint.Animation.Effects.Particles
@@ -7,11 +8,12 @@ namespace Sytazo.Paint.Animation.Effects.Particles
     /// </summary>
     public class ScaleModifier : Modifier
     {
+        private readonly ConditionalWeakTable<Particle, object> _baseSizes = new ConditionalWeakTable<Particle, object>();
         public override void UpdateParticle(Particle particle, double time)
         {
-            // The size is multiplied again on every call, so the shrinking compounds while time is
-            // below 1.
-            particle.Size = new Size(particle.Size.Width * time, particle.Size.Height * time);
+            // The size seen on the first call is kept, and each call scales that base size by time.
+            Size baseSize = (Size)_baseSizes.GetValue(particle, p => p.Size);
+            particle.Size = new Size(baseSize.Width * time, baseSize.Height * time);
         }
     }
 }
