@@ -95,11 +95,13 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
                 DoubleAnimation animationForScaleX = new DoubleAnimation()
                 {
                     To = 1,
+                    Duration = TimeSpan.FromMilliseconds(duration),
                 };
 
                 DoubleAnimation animationForScaleY = new DoubleAnimation()
                 {
                     To = 1,
+                    Duration = TimeSpan.FromMilliseconds(duration),
                 };
 
                 Storyboard.SetTarget(animationForScaleX, ElementB);
@@ -120,6 +122,7 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
                 DoubleAnimation animationForRotate = new DoubleAnimation()
                 {
                     To = 0,
+                    Duration = TimeSpan.FromMilliseconds(duration),
                 };
 
                 Storyboard.SetTarget(animationForRotate, ElementB);
@@ -136,11 +139,13 @@ namespace Sytazo.Paint.Effects.Shaders.Transition
                 DoubleAnimation animationForTranslateX = new DoubleAnimation()
                 {
                     To = ElementB.Location.X,
+                    Duration = TimeSpan.FromMilliseconds(duration),
                 };
 
                 DoubleAnimation animationForTranslateY = new DoubleAnimation()
                 {
                     To = ElementB.Location.Y,
+                    Duration = TimeSpan.FromMilliseconds(duration),
                 };
 
                 Storyboard.SetTarget(animationForTranslateX, ElementB);
