@@ -519,6 +519,11 @@ namespace Sytazo.Paint.Features
             _presenterPool.Add(alignmentData.GetType(), presenter);
           }
 
+          if (presenter == null)
+          {
+            continue;
+          }
+
           // The presenter gets BoardPoint to map slide coordinates into board coordinates, and the
           // current settings on every render.
           presenter.BoardPoint = BoardPoint;
