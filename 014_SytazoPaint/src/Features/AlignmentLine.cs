@@ -60,7 +60,7 @@ namespace Sytazo.Paint.Features
                 PointMin = point1;
                 PointMax = point1;
                 Orientation = Math.Abs( point1.Y - point2.Y ) > Math.Abs( point1.X - point2.X ) ? Orientation.Vertical : Orientation.Horizontal;
-                Position = point1.GetX();
+                Position = Orientation == Orientation.Horizontal ? point1.GetY() : point1.GetX();
             }
         }
 
