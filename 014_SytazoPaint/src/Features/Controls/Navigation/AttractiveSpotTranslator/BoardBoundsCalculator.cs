@@ -380,6 +380,11 @@ namespace Sytazo.Paint.Features.Controls.Navigation.AttractiveSpotTranslator
         /// </summary>
         public Thickness GetCanScroll()
         {
+            if (this._board.Viewbox == null)
+            {
+                return default;
+            }
+
             var safeBounds = this.VisibleBoundsInSlideCoordination;
             var visibleBounds = this._board.CurrentSlide.GetVisibleBoundsWithAllElements();
 
