@@ -61,13 +61,13 @@ namespace Sytazo.Paint.Features.Controls.Navigation
                 {
                     // Element entirely to the right: shift by the gap plus one view width. E.g.
                     // visible 0..100, element left 150 gives 50 + 100 = 150.
-                    vectorX = leftTowardRight + visibleBounds.Width;
+                    vectorX = -(leftTowardRight + visibleBounds.Width);
                 }
 
                 double rightTowardLeft = bounds.Right - visibleBounds.Left;
                 if (rightTowardLeft < 0)
                 {
-                    vectorX = rightTowardLeft - visibleBounds.Width;
+                    vectorX = -(rightTowardLeft - visibleBounds.Width);
                 }
             }
 
@@ -79,13 +79,13 @@ namespace Sytazo.Paint.Features.Controls.Navigation
                 double bottomTowardUp = bounds.Bottom - visibleBounds.Top;
                 if (bottomTowardUp < 0)
                 {
-                    vectorY = bottomTowardUp - visibleBounds.Height;
+                    vectorY = -(bottomTowardUp - visibleBounds.Height);
                 }
 
                 double topTowardDown = bounds.Top - visibleBounds.Bottom;
                 if (topTowardDown > 0)
                 {
-                    vectorY = topTowardDown + visibleBounds.Height;
+                    vectorY = -(topTowardDown + visibleBounds.Height);
                 }
             }
 
