@@ -131,6 +131,7 @@ public class ScrollViewer : System.Windows.Controls.ScrollViewer, ISupportManipu
         }
 
         base.OnManipulationCompleted(e.OriginEventArgs);
+        IsScrollStarted = false;
     }
 
     protected override Size MeasureOverride(Size constraint)
@@ -142,7 +143,7 @@ public class ScrollViewer : System.Windows.Controls.ScrollViewer, ISupportManipu
         // panning-mode and scrollbar combinations, or when neither scrollbar is visible.
         if (PanningMode is PanningMode.None 
             || (PanningMode is PanningMode.HorizontalOnly && ComputedHorizontalScrollBarVisibility != Visibility.Visible) 
-            ||(PanningMode is PanningMode.HorizontalFirst && ComputedVerticalScrollBarVisibility is not Visibility.Visible)
+            ||(PanningMode is PanningMode.VerticalOnly && ComputedVerticalScrollBarVisibility is not Visibility.Visible)
             ||(ComputedHorizontalScrollBarVisibility != Visibility.Visible && ComputedVerticalScrollBarVisibility != Visibility.Visible))
         {
             // ClearValue removes the local value rather than writing false, so any styled or
