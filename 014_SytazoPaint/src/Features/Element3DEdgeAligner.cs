@@ -130,10 +130,10 @@ namespace Sytazo.Paint.Features
 
             if (alignments.Any())
             {
-                // A Dictionary keeps no promised order, so this is not guaranteed to be the
-                // smallest distance across groups; it is only one entry that already passed the
+                // The entries are ordered by distance, so this is the smallest distance across
+                // groups; every entry here already passed the
                 // threshold.
-                var first = alignments.First();
+                var first = alignments.OrderBy(x => x.Key).First();
                 if (first.Key < Threshold3DEdgeAlign)
                 {
                     return new(first.Key, first.Value);
