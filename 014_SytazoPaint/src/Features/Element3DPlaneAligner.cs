@@ -123,9 +123,9 @@ namespace Sytazo.Paint.Features
 
 	        if (alignments.Any())
 	        {
-		        // Dictionary order is not guaranteed, so this entry is not guaranteed to be the
-		        // nearest group; every entry is already under the threshold.
-		        var first = alignments.First();
+		        // Entries are ordered by distance, so this entry is the nearest group; every
+		        // entry is already under the threshold.
+		        var first = alignments.OrderBy(x => x.Key).First();
 		        if (first.Key < Threshold)
 		        {
 			        return new(first.Key, first.Value);
