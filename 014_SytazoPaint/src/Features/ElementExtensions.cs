@@ -45,7 +45,7 @@ namespace Sytazo.Paint.Features
         {
             // Same as GetCounterpart but built without the offset extension, then optionally moved
             // to the final state.
-            var counterpart = element.GetCounterpartWithoutOffset();
+            var counterpart = element.GetCounterpartWithoutOffset<T>();
             if (counterpart == null)
                 return default(T);
 
