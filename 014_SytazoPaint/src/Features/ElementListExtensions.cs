@@ -40,7 +40,7 @@ namespace Sytazo.Paint.Features
                     return -1;
 
                 //这里既然是为了判断是否相同，可以随便比较一个HashCode
-                return x.GetHashCode() - y.GetHashCode();
+                return x.GetHashCode().CompareTo(y.GetHashCode());
             }
         }
     }
