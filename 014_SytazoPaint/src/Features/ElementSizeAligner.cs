@@ -50,8 +50,7 @@ public class ElementSizeAligner : LengthAligner
 
             int offsetWidth = Math.Abs(currentAlignBounds.Width - integerPreciseRect.Width);
             // A strictly closer width replaces the matches. An equal distance adds another guide,
-            // and that includes a distance equal to the untouched threshold, which is not a real
-            // match.
+            // but only when that distance is below the threshold and so is a real match.
             if (offsetWidth < currentHorizontalThreshold)
             {
                 currentHorizontalThreshold = offsetWidth;
@@ -61,7 +60,7 @@ public class ElementSizeAligner : LengthAligner
                         new AlignmentLength(integerPreciseRect.TopLeft, integerPreciseRect.TopRight,
                                             AlignmentLength.BoundsDirection.Top));
             }
-            else if (offsetWidth == currentHorizontalThreshold)
+            else if (offsetWidth == currentHorizontalThreshold && offsetWidth < currentThreshold)
             {
                 aligned_widths.Add(
                         new AlignmentLength(integerPreciseRect.TopLeft, integerPreciseRect.TopRight,
@@ -82,7 +81,7 @@ public class ElementSizeAligner : LengthAligner
                         new AlignmentLength(integerPreciseRect.TopLeft, integerPreciseRect.BottomLeft,
                                             AlignmentLength.BoundsDirection.Left));
             }
-            else if (offsetHeight == currentVerticalThreshold)
+            else if (offsetHeight == currentVerticalThreshold && offsetHeight < currentThreshold)
             {
                 aligned_heights.Add(
                         new AlignmentLength(integerPreciseRect.TopLeft, integerPreciseRect.BottomLeft,
