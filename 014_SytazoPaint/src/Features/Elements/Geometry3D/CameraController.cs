@@ -114,7 +114,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             var newRightDirection = Vector3D.CrossProduct(newLookDirection, newUpDirection);
 
             // 定义出原本的upDirection，right向量（叉乘）
-            var oldRightDirection = Vector3D.CrossProduct(upDirection, expandingNormal);
+            var oldRightDirection = Vector3D.CrossProduct(upDirection, zVector);
 
             // 2、 经过 Z 轴旋转之后的 RightDirection 必然会逼近 oldRightDirection.
             // 现在的向量差叉乘，能得到绕哪个轴转多少角度
