@@ -14,7 +14,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D;
 public abstract class Geometry3DPlayer<TGeometry3D> : IGeometry3DPlayer, IDisposable where TGeometry3D : GeometryVisual3D, new()
 {
     private readonly List<string> _registeredNames = new();
-    private readonly CameraController _cameraController;
+    private CameraController _cameraController;
     private bool _isExpanding;
     private bool _isFolding;
     private bool _isExpandingStopping;
@@ -34,7 +34,7 @@ public abstract class Geometry3DPlayer<TGeometry3D> : IGeometry3DPlayer, IDispos
 
         Geometry3D = geometry;
         Duration = duration;
-        // The controller is built from the constructor's geometry and is not rebuilt when
+        // The controller is built from the constructor's geometry and is rebuilt when
         // GeometryVisual3D is reassigned.
         _cameraController = new CameraController(geometry);
     }
@@ -106,6 +106,11 @@ public abstract class Geometry3DPlayer<TGeometry3D> : IGeometry3DPlayer, IDispos
     public virtual void Fold(double start, double end)
     {
         if (_isFolding)
+        {
+            return;
+        }
+
+        if (!Storyboard.GetIsPaused(Visual3DHelper.GetViewport3D(Geometry3D)))
         {
             return;
         }
@@ -497,6 +502,7 @@ public abstract class Geometry3DPlayer<TGeometry3D> : IGeometry3DPlayer, IDispos
                 throw new ArgumentException($"{nameof(TGeometry3D)} expected.");
             }
             Geometry3D = geometry3D;
+            _cameraController = new CameraController(geometry3D);
         }
     }
 
