@@ -694,6 +694,10 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D {
             // When every vertex is marked invisible, the midpoint test is skipped and the line is
             // treated as hidden.
             bool IsCenterVisible() {
+                if (Visibiles.Count == 0) {
+                    return true;
+                }
+
                 if (Visibiles.All(x => {
                     return !x;
                 })) {
@@ -793,8 +797,8 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D {
 
                 if (index2 > pointIndexes.Last()) {
                     // This wrap assumes pointIndexes is a contiguous ascending run. For indices
-                    // 0..71 and index2 = 86, it gives 0 + 86 % 71 = 15.
-                    index2 = pointIndexes.First() + index2 % pointIndexes.Last();
+                    // 0..71 and index2 = 86, it gives 0 + (86 - 0) % 72 = 14.
+                    index2 = pointIndexes.First() + (index2 - pointIndexes.First()) % count;
                 }
 
                 return;
