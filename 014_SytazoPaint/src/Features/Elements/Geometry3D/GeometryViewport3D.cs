@@ -529,7 +529,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
 			// Viewport3D creates its own Viewport3DVisual as child 0 before any child is added
 			// here, but the invisible-line visual was just added; this takes the built-in 3D
 			// visual and re-adds it so it sits after the invisible lines in the child list.
-			GeometryVisual = (Viewport3DVisual)GetVisualChild(0);
+			GeometryVisual = (Viewport3DVisual)base.GetVisualChild(0);
 			if (GeometryVisual == null)
 				throw new InvalidOperationException("GeometryVisual is null");
 			// Removing and adding again moves the 3D visual behind the invisible-line visual in
