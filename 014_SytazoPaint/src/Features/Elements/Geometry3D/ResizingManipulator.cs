@@ -159,10 +159,11 @@ public class ResizingManipulator : Manipulator
             // ratio 1.5, length 3.
             double length = ratio * v_initialLength;
 
-            var projectedPosition0 = Project(Position);
+            var model = Visual3DModel.Transform.Value;
+            var projectedPosition0 = Project(model.Transform(Position));
             // Checks the on-screen length of the proposed rod; steps that would make it no longer
             // than minPixelLength are dropped and Length stays unchanged.
-            var projectedPosition1 = Project(Position + new Vector3D(0, length, 0));
+            var projectedPosition1 = Project(model.Transform(Position + new Vector3D(0, length, 0)));
 
             if (projectedPosition0.HasValue && projectedPosition1.HasValue)
             {
