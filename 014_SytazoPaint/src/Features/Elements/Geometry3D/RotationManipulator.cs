@@ -89,8 +89,8 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             if (PointerInput.IsDeviceCaptured(this))
             {
                 var p = e.GetPosition(this.ParentViewport);
-                Viewport3DHelper.Point2DtoPoint3D(this.ParentViewport, p, out Point3D lastPoint, out _);
-                Viewport3DHelper.Point2DtoPoint3D(this.ParentViewport, this.lastPosition, out Point3D newPoint, out _);
+                Viewport3DHelper.Point2DtoPoint3D(this.ParentViewport, this.lastPosition, out Point3D lastPoint, out _);
+                Viewport3DHelper.Point2DtoPoint3D(this.ParentViewport, p, out Point3D newPoint, out _);
                 lastPoint = ToLocal(lastPoint);
                 newPoint = ToLocal(newPoint);
 
