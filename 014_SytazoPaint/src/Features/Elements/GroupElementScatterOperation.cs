@@ -25,9 +25,18 @@ namespace Sytazo.Paint.Features.Elements
 
         protected override void OnRedo()
         {
-            // Redo removes the scattered elements through the group itself rather than adding or
-            // removing on the slide directly.
-            groupElement.DeleteElementsFromSlide(slide, groupElementScatterInfo.DeleteElements);
+            // When undo rebuilt the group from the same live elements, the target is inside the
+            // group again and the delete runs through the group, which returns that target.
+            if (groupElementScatterInfo.TargetElement.IsGroupInnerElement())
+            {
+                groupElement.DeleteElementsFromSlide(slide, groupElementScatterInfo.DeleteElements);
+                return;
+            }
+
+            // Otherwise the group holds new elements: it is taken off the slide and the recorded
+            // target element is put in its place.
+            slide.Remove(groupElement);
+            slide.Add(groupElementScatterInfo.TargetElement);
         }
 
         protected override void OnUndo()
@@ -55,8 +64,7 @@ namespace Sytazo.Paint.Features.Elements
             Element targetElement,
             GroupSaveInfo oldGroupSaveInfo)
         {
-            // The sequence is stored as given, not copied, so a lazy or later-changed sequence is
-            // read again on each redo.
+            // The sequence is stored as given, not copied.
             this.deleteElements = deleteElements;
             this.targetElement = targetElement;
             this.groupSaveInfo = oldGroupSaveInfo;
