@@ -26,8 +26,8 @@ public sealed class AnimationImageAdapter : PictureAdapter,IMultiFrameImage
 
     protected override FrameworkElement CreatePresenterCore()
     {
-        // The thumbnail is created only once and reused when the presenter is created again.
-        Thumbnail ??= new FlexibleImage
+        // A fresh thumbnail is created for each presenter, so it shows the current file.
+        Thumbnail = new FlexibleImage
         {
             FileName = FileInfo!.FullName
         };
