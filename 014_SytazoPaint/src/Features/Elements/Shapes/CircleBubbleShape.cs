@@ -86,12 +86,18 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         private void GetTrianglePoints(Point bubblePoint, out Point trianglePoint1, out Point trianglePoint2)
         {
             var center = new Point(CircleWidth / 2, CircleHeight / 2);
-            // If the tip lands on the centre, dir has zero length and the perpendiculars below
-            // become NaN.
+            // If the tip lands on the centre, dir has zero length and the tail collapses onto
+            // the centre.
             var dir = (bubblePoint - center) as Vector?;
             var dirLength = Math.Pow(
                 dir.Value.X * dir.Value.X + dir.Value.Y * dir.Value.Y, 0.5
             );
+            if (dirLength == 0)
+            {
+                trianglePoint1 = center;
+                trianglePoint2 = center;
+                return;
+            }
             // Two unit vectors perpendicular to the centre-to-tip direction, pointing opposite
             // ways, give the tail's base corners.
             var vertical1 = new Vector(+dir.Value.Y / dirLength, -dir.Value.X / dirLength);
