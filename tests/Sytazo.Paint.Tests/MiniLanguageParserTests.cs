@@ -48,8 +48,8 @@ namespace Sytazo.Paint.Tests
         [Fact]
         public void ANumberRunThatDoesNotParseReadsAsZero()
         {
-            // a sign does not start a new number: "1-2" is one token, which is no number
-            var calls = Parse("L1-2 5");
+            // a second point does not start a new number: "1.2.3" is one token, which is no number
+            var calls = Parse("L1.2.3 5");
 
             Assert.Equal(new[] { "start", "L 0,5", "complete" }, calls);
         }

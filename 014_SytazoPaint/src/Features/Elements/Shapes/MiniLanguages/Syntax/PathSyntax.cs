@@ -79,7 +79,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes.MiniLanguages.Syntax
             {
                 var stop = false;
 
-                if (IsNumberChar(originalText[scanIndex]))
+                if (IsNumberChar(originalText[scanIndex]) &&
+                    !(scanLength > 0 && (originalText[scanIndex] is '+' or '-') && (originalText[scanIndex - 1] is not ('e' or 'E'))))
                 {
                     ++scanLength;
                 }
@@ -98,8 +99,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes.MiniLanguages.Syntax
                 if (stop || atLast)
                 {
                     var span = originalText.Substring(parsingIndex, scanLength);
-                    // A run that does not parse reads as 0 instead of failing. A sign does not
-                    // start a new number, so "1-2" is one token and gives 0.
+                    // A run that does not parse reads as 0 instead of failing. A sign not after an
+                    // exponent starts a new number, so "1-2" reads as 1 followed by -2.
                     var value = double.TryParse(span, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? result : 0;
                     // On a terminator the index stays on it for the next read: reading 10 in "L10
                     // 20" stops at the space. If only separators remain, 0 is returned and the
@@ -124,9 +125,9 @@ namespace Sytazo.Paint.Features.Elements.Shapes.MiniLanguages.Syntax
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal static bool IsNumberChar(char c)
         {
-            // Only uppercase E counts, so "1e5" reads as 1 followed by 5. Any letter ends a
+            // Both E and e count, so "1e5" reads as one number. Any other letter ends a
             // number, so "M1 2L3 4" needs no separator before L.
-            return char.IsDigit(c) || c is '+' or '-' or '.' or 'E';
+            return char.IsDigit(c) || c is '+' or '-' or '.' or 'E' or 'e';
         }
     }
 }
