@@ -23,6 +23,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
 
 		private StreamGeometry markGeometry;
 
+		private Geometry outlineGeometry;
+
 		/// <summary>
 		/// Handle fractions; negative X and a Y above 1 place the mark outside the rectangle.
 		/// </summary>
@@ -93,6 +95,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
 
 		public override void RedrawGeometry() {
 			base.RedrawGeometry();
+			markGeometry = null;
 			if (!hasMark)
 				return;
 			markGeometry = new StreamGeometry();
@@ -107,6 +110,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
 			LineGeometry markLine = new LineGeometry(ControlPoints[2], ControlPoints[3]);
 			var subLineGeometry = new GeometryGroup();
 			subLineGeometry.Children = new GeometryCollection(2) { baseBottomLine, markLine };
+			outlineGeometry = BaseGeometry;
 			var resultGeometry = new GeometryGroup();
 			resultGeometry.Children = new GeometryCollection(2) { subLineGeometry, BaseGeometry };
 
@@ -146,7 +150,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
 				Pen mainPen = DefaultPen.Clone();
 				RefreshPen(mainPen);
 				mainPen.Thickness = GetThickness();
-				drawingContext.DrawGeometry(Fill, mainPen, BaseGeometry);
+				drawingContext.DrawGeometry(Fill, mainPen, outlineGeometry ?? BaseGeometry);
 
 				RefreshPen(markPen);
 				markPen.Brush = GetStroke();
