@@ -199,7 +199,7 @@ internal class RotationArrowShape : ShapeBase {
         circleAngle = Math.Acos((x - Size.Width) / outerCenLineLength);
       else
         circleAngle = Math.Acos((x - Size.Width) / outerCenLineLength) + Math.PI / 2;
-      if (Size.Width >= outerEllipseDiamter) {
+      if (Size.Width > outerEllipseDiamter) {
         return Math.Sin(circleAngle) * innerEllipseLength + innerEllipseLength;
       }
       return -Math.Cos(circleAngle) * outerCenLineLength + outerCenLineLength;
