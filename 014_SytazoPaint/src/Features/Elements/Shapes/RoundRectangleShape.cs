@@ -109,9 +109,13 @@ internal class RoundRectangleShape : ShapeBase {
       Point centrePoint = new Point(Size.Width / 2.0, Size.Height / 2.0);
       Vector vector = bubblePoint - centrePoint;
 
-      // The length is zero when the tip sits exactly at the centre, and the divisions below then
-      // give NaN.
+      // The length is zero when the tip sits exactly at the centre, so a downward direction is
+      // used then.
       double lengthOfVector = Math.Pow(vector.X * vector.X + vector.Y * vector.Y, 0.5);
+      if (lengthOfVector == 0) {
+        vector = new Vector(0, 1);
+        lengthOfVector = 1;
+      }
       // The two perpendicular unit vectors set the base of the tail across the centre, each end
       // 3/8 of the smaller side away.
       Vector unitVectorOfVerticalDirection = new Vector(vector.Y / lengthOfVector, -vector.X / lengthOfVector);
