@@ -15,7 +15,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         /// cursor file name.
         /// </summary>
         private static readonly string CursorUriFormat = "pack://application:,,,/" + typeof( Sytazo.Paint.Framework.Element )
-        .Assembly.FullName + ";component/Resources/Cursor/{0}";
+        .Assembly.GetName().Name + ";component/Resources/Cursor/{0}";
 
         /// <summary>
         /// 拖动光标图片地址
