@@ -626,14 +626,14 @@ namespace Sytazo.Paint.Features.Elements.Shapes
 
 
         /// <summary>
-        /// A shape's text editor is kept as the last child so it draws above any added fill paths;
+        /// A shape's text grid is kept as the last child so it draws above any added fill paths;
         /// a new path is inserted just before it when it is last, otherwise appended at the end.
         /// </summary>
         private void AddPath(Path path)
         {
             // 判断是否存在文本并插入正确位置
 
-            if (Children[Children.Count - 1] is PaintTextEditor)
+            if (Children[Children.Count - 1] is PaintTextEditor || Children[Children.Count - 1] == _textGrid)
             {
                 Children.Insert(Children.Count - 1, path);
             }
@@ -1452,9 +1452,9 @@ namespace Sytazo.Paint.Features.Elements.Shapes
 
             Vector baseDirectionVector = new Vector(1, 0);
             Vector currentDirectionVector = KeyPoints[1] - KeyPoints[0];
-            // The C# remainder keeps the sign, so an angle of -90 stays -90 and does not match
-            // 270.
-            double angle = (Vector.AngleBetween(baseDirectionVector, currentDirectionVector) + Rotation) % 360;
+            // The C# remainder keeps the sign, so the angle is shifted into 0 to 360 and -90
+            // matches 270.
+            double angle = ((Vector.AngleBetween(baseDirectionVector, currentDirectionVector) + Rotation) % 360 + 360) % 360;
 
             if (Nearly.Equals(angle, 90, 0.5) || Nearly.Equals(angle, 270, 0.5))
             {
