@@ -89,6 +89,11 @@ namespace Sytazo.Paint.Features.Elements.Shapes.Utils
             AllPoints.Clear();
             TotalPointCount = 0;
             pathData = null;
+            HasClosedSegments = false;
+            currentPathFigure = null;
+            currentPathCommand = '\0';
+            lastPoint = default(Point);
+            pointUsedForReflection = default(Point);
         }
 
         /// <summary>Sets the fill rule of the path geometry.</summary>
@@ -343,6 +348,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes.Utils
         void IPathSyntaxVisitor.M(in CommandContext context, Point startPoint)
         {
             currentPathCommand = 'M';
+            char command = context.Command;
+            startPoint = MakeAbsoluteEndPoint(in command, in startPoint);
             M(startPoint);
         }
 
