@@ -68,15 +68,15 @@ namespace Sytazo.Paint.Features.Elements.Shapes.Utils
         /// <inheritdoc />
         public void A(Size size, double rotationAngle, bool isLargeArc, bool isClockwise, Point endPoint)
         {
-            // Radii go through the same mapping as coordinates; negative results are clamped to
+            // Radii are multiplied by the scale magnitudes; negative results are clamped to
             // zero because a WPF Size rejects negative width or height.
-            var width = ScaleX(size.Width);
-            var height = ScaleY(size.Height);
+            var width = size.Width * (_scaleX < 0D ? -_scaleX : _scaleX);
+            var height = size.Height * (_scaleY < 0D ? -_scaleY : _scaleY);
             width = width < 0D ? 0D : width;
             height = height < 0D ? 0D : height;
-            // A horizontal mirror reverses the sweep direction, so the flag is inverted only for a
-            // negative X scale.
-            isClockwise = _scaleX < 0D ? !isClockwise : isClockwise;
+            // A mirror on exactly one axis reverses the sweep direction, so the flag is inverted
+            // only when one of the two scales is negative.
+            isClockwise = (_scaleX < 0D) != (_scaleY < 0D) ? !isClockwise : isClockwise;
             InnerVisitor.A(new Size(width, height), rotationAngle, isLargeArc, isClockwise, Scale(endPoint));
         }
 
