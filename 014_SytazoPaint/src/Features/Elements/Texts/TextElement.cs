@@ -513,6 +513,8 @@ namespace Sytazo.Paint.Features.Elements.Texts
             if (groupNewSize.Equals(default(Size)))
             {
                 inSizeUpdating = false;
+                TextEditor.HorizontalAlignment = horiAlignment;
+                TextEditor.VerticalAlignment = vertAlignment;
                 return;
             }
 
