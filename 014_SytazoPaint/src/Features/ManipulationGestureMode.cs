@@ -420,7 +420,7 @@ public class ManipulationGestureMode : Mode, IModeSwitching
 			{
 				_manipulationInfo.ManipulationElementInfo.Element.EndOperation();
 			}
-			else
+			else if (_manipulationInfo.IsValid)
 			{
 				IOperation operation =
 					new ManipulationGestureOperation(board, _manipulationInfo.OldScale, _manipulationInfo.OldOffset, board.ContentScale, board.ContentOffset);
