@@ -106,10 +106,10 @@ namespace Sytazo.Paint.Features.Performance {
                 }
 
                 // 统计结果
-                var frameRates = (long) (1e7 / _delayTimes.Average());
+                var averageDelay = (long) _delayTimes.Average();
                 var maxDelay = _delayTimes.Max();
                 _reporter.Report(new MetricsPerformanceData(_tag, _action, _detailGenerator, new Dictionary<string, long> {
-                    ["average-delay"] = frameRates,
+                    ["average-delay"] = averageDelay,
                     ["max-delay"] = maxDelay
                 }));
             }
