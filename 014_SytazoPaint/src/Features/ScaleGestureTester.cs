@@ -133,9 +133,9 @@ internal static class ScaleGestureTester
     /// <returns>一个bool.</returns>
     private static bool IsTwoPointsScalingGesture(List<TouchPoint> trace1, List<TouchPoint> trace2, int minPointCount, double angle)
     {
-        // Rejects the pair only when both traces are curved; one straight finger is enough to
-        // continue.
-        if (!IsLinearTrace(trace1) && !IsLinearTrace(trace2)) return false;
+        // Rejects the pair when either trace is curved; both fingers must move in a straight
+        // line to continue.
+        if (!IsLinearTrace(trace1) || !IsLinearTrace(trace2)) return false;
 
         if (trace1.Count < minPointCount || trace2.Count < minPointCount) return false;
         var vector1 = GetDirectionVector(trace1);
