@@ -60,6 +60,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         /// </summary>
         private bool? IsManipulationDoing;
         private Element dragTarget;
+        private DeviceInputDragEventArgs lastDragArgs;
         /// <summary>
         /// Set on unload and cleared only by ManipulationStarting. A ManipulationStarted that
         /// arrives while it is still set had no Starting after the unload, so it is cancelled.
@@ -219,6 +220,21 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void OnUnloadedForManipulation()
         {
+            // A drag that is still running when the box unloads is cancelled through modeOperation
+            // with its last known input, and the flag is reset.
+            if (IsManipulationDoing == false && dragTarget != null && lastDragArgs != null)
+            {
+                IsManipulationDoing = null;
+                if (lastDragArgs.Type == DeviceType.Touch)
+                {
+                    PART_TranslateCover.Cursor = this.settingsProvider.Board.GetSettings<CursorBoardSettings>().DragableCursor;
+                }
+
+                modeOperation.OnDragCanceled(CreateDeliveringArgs(lastDragArgs));
+                dragTarget = null;
+                lastDragArgs = null;
+            }
+
             (modeOperation as IModePrepareOperation)?.OnSwitchOff();
             if (enableManipulation)
             {
@@ -227,10 +243,10 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 // just the false set by the unregister step.
                 PART_TranslateCover.ClearValue(UIElement.IsManipulationEnabledProperty);
                 IsInitialValueVoid = true;
-                // A manipulation or drag that is still running when the box unloads is cancelled
+                // A manipulation that is still running when the box unloads is cancelled
                 // through transformationAction, and the flag is reset. This lets the next load
                 // start from the idle state.
-                if (IsManipulationDoing.HasValue)
+                if (IsManipulationDoing == true)
                 {
                     transformationAction.OnManipulationCanceled();
                     IsManipulationDoing = null;
@@ -254,6 +270,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             if (!IsManipulationDoing.HasValue)
             {
                 IsManipulationDoing = false;
+                lastDragArgs = e;
             }
             else
             {
@@ -276,6 +293,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 return;
             }
 
+            lastDragArgs = e;
             modeOperation.OnDragDelta(CreateDeliveringArgs(e));
         }
 
@@ -301,15 +319,15 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
             modeOperation.OnDragCompleted(CreateDeliveringArgs(e));
             dragTarget = null;
+            lastDragArgs = null;
         }
 
         private ModeInputDragEventArgs CreateDeliveringArgs(DeviceInputDragEventArgs e)
         {
             var result = ModeInputDragEventArgs.FromDeviceInput(e, e.OriginPosition, e.Position, e.OffsetToOrigin, e.OffsetToLast, e.Type);
-            // Hit testing is limited to the last selected element, so SelectedElements must not be
-            // empty here. OnDragStarted returns early on an empty selection, which protects this
-            // call.
-            result.HitTestProvider = new SpecifiedModeHitTestProvider(this.SelectedElements.Last());
+            // Hit testing is limited to the drag target taken when the drag started. OnDragStarted
+            // returns early on an empty selection, so the target is set whenever this is called.
+            result.HitTestProvider = new SpecifiedModeHitTestProvider(dragTarget);
             return result;
         }
 
