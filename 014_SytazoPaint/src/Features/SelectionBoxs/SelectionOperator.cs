@@ -194,7 +194,7 @@ internal sealed class SelectionOperator : FrameworkElement, ISelectionOperator, 
     /// <summary>
     /// 获取元素的旋转角度。
     /// </summary>
-    internal double ElementsRotation => Box.SelectedElements.Average(element => element.Rotation);
+    internal double ElementsRotation => Box.SelectedElements.Count == 0 ? 0.0 : Box.SelectedElements.Average(element => element.Rotation);
     /// <summary>
     /// 获取或设置此操作器的外框。
     /// </summary>
