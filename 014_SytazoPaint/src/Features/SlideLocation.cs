@@ -152,14 +152,14 @@ public static class SlideLocation
                     board.ContentScaleY = (double)e.NewValue.GetValue(SlideScaleYProperty) * scaleRatioY;
                     // The offset is stored per axis in Stretch mode, so it is also restored
                     // per axis.
-                    var offset = (Vector)e.NewValue.GetValue(SlideOffsetProperty);
+                    var offset = (Vector?)e.NewValue.GetValue(SlideOffsetProperty) ?? (Vector)board.GetValue(InitSlideOffsetProperty);
                     board.ContentOffset = new Vector(offset.X * scaleRatioX, offset.Y * scaleRatioY);
                 }
                 else
                 {
                     board.ContentScaleX = board.ContentScale;
                     board.ContentScaleY = board.ContentScale;
-                    board.ContentOffset = (Vector)e.NewValue.GetValue(SlideOffsetProperty) * scaleRatio;
+                    board.ContentOffset = ((Vector?)e.NewValue.GetValue(SlideOffsetProperty) ?? (Vector)board.GetValue(InitSlideOffsetProperty)) * scaleRatio;
                 }
             }
         }
@@ -254,7 +254,7 @@ public static class SlideLocation
         {
             // The current slide's view lives on the board itself, not in the slide's attached
             // property.
-            if (board.CurrentSlide!.Equals(slide)) 
+            if (Equals(board.CurrentSlide, slide)) 
                 return board.ContentScale;
             // ReadLocalValue separates "never stored" from the property's default of 1.0, which
             // GetValue alone would return.
@@ -278,7 +278,7 @@ public static class SlideLocation
         {
             // For the current slide, the board is written directly so the change takes effect at
             // once. Other slides only store the value until they are switched to.
-            if (board.CurrentSlide!.Equals(slide))
+            if (Equals(board.CurrentSlide, slide))
                 board.ContentScale = scale;
             else
                 slide.SetValue(SlideScaleProperty, scale);
@@ -299,10 +299,10 @@ public static class SlideLocation
         var board = GetBoard(slide);
         if (IsSlideIndependent(board))
         {
-            if (board.CurrentSlide!.Equals(slide)) 
+            if (Equals(board.CurrentSlide, slide)) 
                 return board.ContentOffset;
-            // Unlike GetScale, this method does not check for an unset value.
-            return (Vector)slide.GetValue(SlideOffsetProperty);
+            // Unlike GetScale, an unset value falls back to the initial offset instead of null.
+            return (Vector?)slide.GetValue(SlideOffsetProperty) ?? (Vector)board.GetValue(InitSlideOffsetProperty);
         }
 
         return board.ContentOffset;
@@ -318,7 +318,7 @@ public static class SlideLocation
         var board = GetBoard(slide);
         if (IsSlideIndependent(board))
         {
-            if (board.CurrentSlide!.Equals(slide))
+            if (Equals(board.CurrentSlide, slide))
             {
                 board.ContentOffset = offset;
             }
