@@ -88,7 +88,7 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
         /// 获取当前页面
         /// 当前_getSlide 提供的页面，若为null，则为使用上一次的非null页面 
         /// </summary>
-        private Slide CurrentSlide => _getSelection() ?? lastSelection;
+        private Slide CurrentSlide => _getSelection() is { } current ? (lastSelection = current) : lastSelection;
 
         /// <summary>
         /// 根据当前页面获取缩放
@@ -259,6 +259,20 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                         {
                             // Any element without a counterpart aborts the whole clone pass with
                             // this exception.
+                            foreach (var (original, clone) in elementPairs)
+                            {
+                                if (_animationProvider is not null)
+                                {
+                                    var movedAnimations = _animationProvider.GetAnimations(clone);
+                                    foreach (var animation in movedAnimations)
+                                    {
+                                        animation.Owner = original;
+                                    }
+
+                                    _animationProvider.AddAnimations(original, movedAnimations);
+                                }
+                                original.SetCanClone(true);
+                            }
                             throw new InvalidOperationException(
                                 $"处理克隆时，发现元素{e.GetType()}:{e}不可克隆，或者没有相应saveinfo");
                         }
@@ -384,7 +398,7 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                     // threshold or when the host is not within 1° of a multiple of 90, so an
                     // already tilted element rotates without waiting for the threshold.
                     data.HasRotated = 
-                        !Nearly.Equals(host.Rotation % 90, 0, 1) //目标元素不是在当前最近角度附近
+                        !Nearly.Equals(Math.IEEERemainder(host.Rotation, 90), 0, 1) //目标元素不是在当前最近角度附近
                         || SelectionRotateTransformer.IsRotationBigEnough(e.CumulativeManipulation.Rotation,
                             settings?.ManipulationRotateThreshold??1);
                 }
