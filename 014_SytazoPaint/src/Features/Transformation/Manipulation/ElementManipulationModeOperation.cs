@@ -109,8 +109,9 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
             // Mappings are keyed by the element itself when no sender is passed; StopManipulate
             // must use the same key or the entry stays behind.
             sender = sender ?? element;
-            // A second call for the same key replaces the stored adapter, but the earlier adapter
-            // keeps its handlers and stays enabled.
+            // A second call for the same key first detaches and disables the earlier adapter,
+            // then replaces it.
+            StopManipulate(element, sender);
             _mapping[sender] = result;
 
             result.IsManipulationEnabled = true;
