@@ -256,8 +256,9 @@ public class ElementManipulationOnStylusHandler
             }
 
             // The duplication goes into the open transaction, so undo removes the copy together
-            // with the movement. This needs a transaction, which the start step opens when it can.
-            operation!.Insert(
+            // with the movement. Without a transaction, which the start step opens when it can,
+            // nothing is recorded.
+            operation?.Insert(
                 new ElementsDuplicationOperation(
                     CurrentSlide, originTargetsSnapshot, saveToRedo, elementPairs, levelMoveResults)
             );
@@ -416,7 +417,8 @@ public class ElementManipulationOnStylusHandler
         }
 
         //角度接近的时候将当前的角度调节到90的整数倍
-        if (data is not null && data.HasRotated)
+        // Elements that were already off a multiple of 90 degrees (within 1 degree) also snap.
+        if (data is not null && (data.HasRotated || !Nearly.Equals(Math.IEEERemainder(host.Rotation, 90), 0, 1)))
         {
             // When a rotation ends within the configured threshold of the nearest multiple of 90
             // degrees, it snaps to that angle. With no settings the threshold is 0 and it never
@@ -820,11 +822,9 @@ public class ElementManipulationOnStylusHandler
 
             if (!data.HasRotated)
             {
-                // Rotation counts as already happening when the host is not at a multiple of 90
-                // degrees (within 1 degree), so snapping on completion also applies to elements
-                // that were rotated earlier.
-                data.HasRotated = !Nearly.Equals(host.Rotation % 90, 0, 1) ||
-                                  SelectionRotateTransformer.IsRotationBigEnough(angle,
+                // Rotation counts as happening once the cumulative angle passes the threshold;
+                // elements that were rotated earlier are snapped on completion instead.
+                data.HasRotated = SelectionRotateTransformer.IsRotationBigEnough(angle,
                                       host.Targets.FirstOrDefault()?.GetSettings<ThresholdBoardSettings>()
                                           .ManipulationRotateThreshold ?? 1);
             }
