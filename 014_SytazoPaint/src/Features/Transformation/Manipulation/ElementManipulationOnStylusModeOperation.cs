@@ -84,6 +84,10 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
             // Indexer assignment replaces an existing adapter for the same key instead of throwing
             // on a duplicate.
             adapters[sender] = context;
+            element.StylusDown -= handler.OnStylusDown;
+            element.StylusMove -= handler.OnStylusMove;
+            element.StylusUp -= handler.OnStylusUp;
+            element.StylusLeave -= handler.OnStylusLeave;
             element.StylusDown += handler.OnStylusDown;
             element.StylusMove += handler.OnStylusMove;
             element.StylusUp += handler.OnStylusUp;
