@@ -11,30 +11,23 @@ public static class GeometryExtensions
   {
     // Flattening turns curves into line and polyline segments, so those are the only segment types
     // read below.
-    var steps = geometry.GetFlattenedPathGeometry()
-                        .Figures.SelectMany(
-                             x =>
-                             {
-                               return x.Segments.Prepend<PathSegment>(new LineSegment(x.StartPoint, false));
-                             }
-                         )
-                        .ToArray();
+    var figures = geometry.GetFlattenedPathGeometry().Figures.ToArray();
 
-    // All polyline points are returned before all single line-segment points.
-    return steps.OfType<PolyLineSegment>().SelectMany(
-                                           x =>
-                                           {
-                                             return x.Points;
-                                           }
-                                       ).Concat(
-                                         steps.OfType<LineSegment>()
-                                              .Select(
-                                                   x =>
-                                                   {
-                                                     return x.Point;
-                                                   }
-                                               )
-                                     );
+    // Points are returned in the outline's order, figure by figure, each figure from its start point.
+    return figures.SelectMany(
+                       x =>
+                       {
+                         return x.Segments.SelectMany(
+                                          s =>
+                                          {
+                                            return s is PolyLineSegment polyLine ? (IEnumerable<Point>)polyLine.Points
+                                                   : s is LineSegment line ? new[] { line.Point }
+                                                   : Enumerable.Empty<Point>();
+                                          }
+                                      )
+                                 .Prepend(x.StartPoint);
+                       }
+                   );
   }
 
   public static StreamGeometry ConvertToGeometry(this IEnumerable<Point> points)
