@@ -96,7 +96,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return RuntimeHelpers.GetHashCode(this);
+            return AutoNumber?.GetHashCode() ?? 0;
         }
     }
 }
