@@ -120,7 +120,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return System.HashCode.Combine(IndentLevel, TextAlignment, Direction);
         }
 
         #endregion
