@@ -95,7 +95,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+            return typeof(ShadowEffectArgs).GetHashCode();
         }
 
         /// <summary>
