@@ -173,8 +173,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            // Sums the item hashes, which is order-independent. The effect types use reference
-            // hashes, so collections that compare equal usually still hash differently.
+            // Sums the item hashes, which is order-independent; the effect types hash by value or
+            // type, so collections that compare equal hash the same.
             if (effectArgsList.Count > 0)
             {
                 return effectArgsList.Aggregate(0, (v, e) => v + e.GetHashCode());

@@ -102,7 +102,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+            return typeof(PerspectiveEffectArgs).GetHashCode();
         }
 
         /// <summary>
