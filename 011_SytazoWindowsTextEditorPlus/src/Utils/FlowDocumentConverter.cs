@@ -50,9 +50,8 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
                 // 最后一行，判断是否以换行符为结尾，如果是，需要去掉
                 if (lastRun.Text.EndsWith(Environment.NewLine))
                 {
-                    // Replace removes every newline in the run, not just the trailing one, so
-                    // "a\r\nb\r\n" becomes "ab".
-                    lastRun.Text = lastRun.Text.Replace(Environment.NewLine, string.Empty);
+                    // Only the trailing newline is removed; newlines inside the run are kept.
+                    lastRun.Text = lastRun.Text.Substring(0, lastRun.Text.Length - Environment.NewLine.Length);
                     if (string.IsNullOrEmpty(lastRun.Text))
                     {
                         // A blank last line leaves a paragraph with no runs rather than removing
@@ -439,7 +438,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
                 return true;
             }
 
-            var inlines = p.Inlines.Where(x => x is Span || x is Run).ToList();
+            var inlines = p.Inlines.Where(x => (x is Span || x is Run) && !(x is Hyperlink)).ToList();
 
             foreach (Inline i in inlines)
             {
