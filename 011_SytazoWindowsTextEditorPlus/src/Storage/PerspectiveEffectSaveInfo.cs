@@ -104,7 +104,8 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
         /// <returns>哈希码。</returns>
         public override int GetHashCode()
         {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+            // Equals compares the values through Utils.Converter.AreEquals, so only a constant hash stays consistent with it.
+            return 0;
         }
 
         /// <summary>
