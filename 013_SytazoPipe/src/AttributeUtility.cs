@@ -15,7 +15,7 @@ namespace Sytazo.Pipe
         /// </summary>
         public static bool IsDefined(object obj, bool inherit = false)
         {
-            return IsDefined(obj.GetType(), false);
+            return IsDefined(obj.GetType(), inherit);
         }
 
         public static bool IsDefined(Type type, bool inherit = false)
@@ -34,7 +34,7 @@ namespace Sytazo.Pipe
         /// </summary>
         public static T GetFirstCustomAttribute(object obj, bool inherit = false)
         {
-            return GetFirstCustomAttribute(obj.GetType(), false);
+            return GetFirstCustomAttribute(obj.GetType(), inherit);
         }
 
         public static T GetFirstCustomAttribute(Type type, bool inherit = false)
