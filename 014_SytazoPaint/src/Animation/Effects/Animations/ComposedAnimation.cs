@@ -189,10 +189,17 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         private void PlayAudioTimerOnTick(object sender, ElapsedEventArgs e)
         {
             // One-shot: the handler detaches itself, so sound plays once per Begin. Elapsed is
-            // raised on a thread-pool thread.
+            // raised on a thread-pool thread, so playback is handed to the UI thread and skipped
+            // if the animation has been stopped.
             m_playAudioTimer.Elapsed -= PlayAudioTimerOnTick;
             m_playAudioTimer.Stop();
-            PlayAudio();
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (m_isAnimationPlaying)
+                {
+                    PlayAudio();
+                }
+            }));
         }
     }
 }
