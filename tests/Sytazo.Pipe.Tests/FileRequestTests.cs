@@ -12,10 +12,24 @@ namespace Sytazo.Pipe.Tests
             public string Owner { get; set; }
         }
 
+        private class NoteUploadWithoutNamesRequest : UploadFileRequest
+        {
+            [DataMember]
+            public string Owner { get; set; }
+        }
+
         [Fact]
         public void APostedFieldWithoutADataMemberNameIsKeyedByThePropertyName()
         {
             var fields = new NotePostRequest { Owner = "ann" }.GetParams();
+
+            Assert.Equal("ann", fields["Owner"]);
+        }
+
+        [Fact]
+        public void AnUploadedFieldWithoutADataMemberNameIsKeyedByThePropertyName()
+        {
+            var fields = new NoteUploadWithoutNamesRequest { Owner = "ann" }.GetParams();
 
             Assert.Equal("ann", fields["Owner"]);
         }
