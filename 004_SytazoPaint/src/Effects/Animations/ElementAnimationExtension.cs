@@ -83,7 +83,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             saveInfo.Animations = new List<AnimationSaveInfo>();
 
-            foreach (var animation in this.Animations)
+            foreach (var animation in this.Animations.Where(animation => animation != null))
                 saveInfo.Animations.Add(GetSaveInfo(animation));
         }
 
@@ -109,7 +109,7 @@ namespace Sytazo.Paint.Effects.Animations
 
                     if (newAnimation != null)
                     {
-                        var oldAnimation = this.Animations.FirstOrDefault(x => x.GetId() == newAnimation.GetId());
+                        var oldAnimation = this.Animations.FirstOrDefault(x => x != null && x.GetId() == newAnimation.GetId());
                         if (oldAnimation != null)
                             this.Animations[this.Animations.IndexOf(oldAnimation)] = newAnimation;
                         else
@@ -121,7 +121,7 @@ namespace Sytazo.Paint.Effects.Animations
                 }
             }
 
-            foreach (var animation in this.Animations.ToArray().Where(x => infos.All(y => y.Id != x.GetId())))
+            foreach (var animation in this.Animations.ToArray().Where(x => x != null && infos.All(y => y.Id != x.GetId())))
             {
                 this.Animations.Remove(animation);
             }
