@@ -143,7 +143,8 @@ namespace Sytazo.Paint.Effects.Animations
             }
 
             if(isNeedAudio) this.PlayAudio();
-            this._isAnimating = true;
+            this._isAnimating = this._playingList.Any();
+            if (!this._isAnimating) base.OnCompleted();
         }
         #endregion
 
