@@ -52,7 +52,7 @@ namespace Sytazo.Paint.Effects.Animations.Extensions
             };
             var keyFrame2 = new SplineDoubleKeyFrame
             {
-                KeySpline = new KeySpline(0.66, 0.55, 1, -0.11),
+                KeySpline = new KeySpline(0.66, 0.55, 1, 0),
                 KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(seconds)),
                 Value = 3
             };
