@@ -65,7 +65,7 @@ public class BoardZoomAnimator
 	/// </summary>
 	public double AutoFitScale => _board.Viewbox?.AutoFitScaleFactor ?? DefaultScale;
 
-	public Vector AutoFitCenterOffset => _board.Viewbox.AutoFitCenterOffset;
+	public Vector AutoFitCenterOffset => _board.Viewbox?.AutoFitCenterOffset ?? default(Vector);
 
 	public Vector AutoCenterOffset => _board.Viewbox.GetAutoCenterOffset(_targetScale ?? _board.ContentScale);
 
