@@ -80,12 +80,14 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                     _slide.SelectionChanged += Slide_SelectionChanged;
                 }
 
+                ShapeElement.TextFocus -= ShapeElementOnTextFocus;
                 ShapeElement.TextFocus += ShapeElementOnTextFocus;
             };
 
             Unloaded += (s, e) =>
             {
                 ClearCorner();
+                ShapeElement.TextFocus -= ShapeElementOnTextFocus;
                 if (_slide == null)
                 {
                     return;
