@@ -57,6 +57,12 @@ namespace Sytazo.Paint.Shapes
             var center = new Point(CircleWidth / 2, CircleHeight / 2);
             var bubbleVec = bubblePoint - center;
             var bubbleVecLen = Math.Pow(bubbleVec.X * bubbleVec.X + bubbleVec.Y * bubbleVec.Y, 0.5);
+            if (bubbleVecLen == 0)
+            {
+                trianglePoint1 = center;
+                trianglePoint2 = center;
+                return;
+            }
             var point1Vec = new Vector(bubbleVec.Y / bubbleVecLen, -bubbleVec.X / bubbleVecLen);
             var point2Vec = new Vector(-bubbleVec.Y / bubbleVecLen, bubbleVec.X / bubbleVecLen);
             var len = Math.Min(this.CircleWidth, this.CircleHeight) * 3 / 9.0; //三角形底边端点到中心距离，只与圆宽度及高度有关
