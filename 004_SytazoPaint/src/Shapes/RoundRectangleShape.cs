@@ -92,6 +92,11 @@ namespace Sytazo.Paint.Shapes
             // 得到单位方向向量
             var vec1 = bubblePoint - center;
             var len = System.Math.Pow(vec1.X * vec1.X + vec1.Y * vec1.Y, 0.5);
+            if (len == 0)
+            {
+                vec1 = new Vector(0, 1);
+                len = 1;
+            }
             var vec2 = new Vector(vec1.Y / len, -vec1.X / len);
             var vec3 = new Vector(-vec1.Y / len, vec1.X / len);
             // 得到三角形的缩放尺寸
