@@ -207,7 +207,7 @@ namespace Sytazo.Office.OfficeShow.ViewModel
                 new Uri(
                     string.Format(
                         "pack://application:,,,/{0};component/{1}",
-                        this.GetType().Assembly.FullName,
+                        this.GetType().Assembly.GetName().Name,
                         "Resources/AnnotationBack.png")))) { Opacity = 0.1 };
             this.AnnotationInkCanvas.Background = imageBrush;
 
