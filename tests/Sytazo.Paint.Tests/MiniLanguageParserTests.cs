@@ -55,6 +55,22 @@ namespace Sytazo.Paint.Tests
         }
 
         [Fact]
+        public void AMinusSignStartsTheNextNumberInCompactPathData()
+        {
+            var calls = Parse("M10-20L-5-6");
+
+            Assert.Equal(new[] { "start", "M 10,-20", "L -5,-6", "complete" }, calls);
+        }
+
+        [Fact]
+        public void ALowercaseExponentBelongsToItsNumber()
+        {
+            var calls = Parse("M1e2 2e-1 L3 4");
+
+            Assert.Equal(new[] { "start", "M 100,0.2", "L 3,4", "complete" }, calls);
+        }
+
+        [Fact]
         public void NullPathDataOrVisitorIsRejected()
         {
             Assert.Throws<ArgumentNullException>(() => MiniLanguageParser.Visit(null, new RecordingVisitor()));
