@@ -182,7 +182,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 {
                     case SimpleScaleMode.All:
                         SetScaleCornerVisible(ToVisibility(transformParams.CanScale.Value));
-                        // Assumes the edge handles exist; they are only created once
+                        // The edge handles may not exist yet; they are only created once
                         // SetCornerState allows center scaling.
                         SetCenterCornerVisible(ToVisibility(transformParams.CanScale.Value));
                         break;
@@ -282,6 +282,10 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             Children.Add(_centerLeftCorner);
             Children.Add(_centerRightCorner);
             Children.Add(_centerTopCorner);
+            RegisterEvents(_centerBottomCorner);
+            RegisterEvents(_centerLeftCorner);
+            RegisterEvents(_centerRightCorner);
+            RegisterEvents(_centerTopCorner);
         }
 
         private void GeneralSelectionBox_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -448,6 +452,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             {
                 _rotateOriginCorner = GeneralCornerProvider.GetRotateOriginCorner();
                 UIElementChildren.Add(_rotateOriginCorner);
+                RegisterEvents(_rotateOriginCorner);
             }
             else if (CanChangeOrigin)
             {
@@ -514,6 +519,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void SetCenterCornerVisible(Visibility visible)
         {
+            if (!IsCenterCornerLoaded) return;
             _centerLeftCorner.Visibility = visible;
             _centerRightCorner.Visibility = visible;
             _centerTopCorner.Visibility = visible;
@@ -523,6 +529,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         private void SetCenterCornerVisible(Visibility leftVisibility, Visibility topVisibility,
             Visibility rightVisibility, Visibility bottomVisibility)
         {
+            if (!IsCenterCornerLoaded) return;
             _centerLeftCorner.Visibility = leftVisibility;
             _centerRightCorner.Visibility = rightVisibility;
             _centerTopCorner.Visibility = topVisibility;
