@@ -53,6 +53,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         /// </summary>
         private bool? isManipulating=default;
         private Element manipulatedElement; 
+        private DeviceInputDragEventArgs lastDragArgs;
         private readonly bool enableManipulation;
 
         private readonly IReadOnlyList<Func<Element, bool>> elementCoverPredicateList;
@@ -242,6 +243,17 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         }
         private void OnUnloadedForManipulation()
         {
+            // A drag that is still running when the box unloads is cancelled with its last input.
+            if (isManipulating == false && manipulatedElement != null && lastDragArgs != null)
+            {
+                isManipulating = null;
+                if (lastDragArgs.Type == DeviceType.Mouse)
+                    PART_TranslateCover.Cursor = currentSettings.Board.GetSettings<CursorBoardSettings>().DragableCursor;
+                modeDragOperation.OnDragCanceled(CreateDeliveringArgs(lastDragArgs));
+                manipulatedElement = null;
+                lastDragArgs = null;
+            }
+
             (modeDragOperation as IModePrepareOperation)?.OnSwitchOff();
             if (enableManipulation)
             {
@@ -250,7 +262,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 // If unloading happens in the middle of a gesture, the stylus handler is cancelled
                 // and the state is reset. Otherwise the next load would start in a busy state and
                 // never accept input.
-                if (isManipulating.HasValue)
+                if (isManipulating == true)
                 {
                     onStylusHandler.OnManipulationCanceled();
                     isManipulating = null;
@@ -280,6 +292,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             {
                 // 未进行平移， 则设置平移状态为false ,继续后续操作
                 isManipulating = false;
+                lastDragArgs = e;
             }
             else
             {
@@ -310,6 +323,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                 return;
             }
 
+            lastDragArgs = e;
             modeDragOperation.OnDragDelta(CreateDeliveringArgs(e));
         }
 
@@ -334,14 +348,14 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             }
             modeDragOperation.OnDragCompleted(CreateDeliveringArgs(e));
             manipulatedElement = null;
+            lastDragArgs = null;
         }
 
         private ModeInputDragEventArgs CreateDeliveringArgs(DeviceInputDragEventArgs e)
         {
             var args = ModeInputDragEventArgs.FromDeviceInput(e, e.OriginPosition, e.Position, e.OffsetToOrigin, e.OffsetToLast, e.Type);
-            // Hit testing always targets the last selected element. The same element is stored as
-            // manipulatedElement in OnDragStarted.
-            args.HitTestProvider = new SpecifiedModeHitTestProvider(SelectedElements.Last());
+            // Hit testing targets the element stored as manipulatedElement in OnDragStarted.
+            args.HitTestProvider = new SpecifiedModeHitTestProvider(manipulatedElement);
             return args;
         }
 
