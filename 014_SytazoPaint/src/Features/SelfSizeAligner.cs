@@ -35,7 +35,7 @@ namespace Sytazo.Paint.Features
             }
 
             // 旋转角度不为90的倍数，则不需要继续进行对齐处理
-            if (Math.Abs(_element.Rotation % 90) > 0.1)
+            if (Math.Abs(_element.Rotation % 90) > 0.1 && Math.Abs(_element.Rotation % 90) < 90 - 0.1)
             {
                 // Ratio snapping applies only to rotations within 0.1 degree of a multiple of 90,
                 // where the bounds still match the shape's width and height.
