@@ -138,7 +138,7 @@ namespace Sytazo.Paint.Framework
                 Rect rotatedBox = rect.Rotate(this._originalRotation);
                 // Guides are drawn as axis-aligned only when the rotation is within 0.1 degree of
                 // a multiple of 90.
-                if (Math.Abs(this._originalRotation % 90) > 0.1)
+                if (Math.Abs(this._originalRotation % 90) > 0.1 && Math.Abs(this._originalRotation % 90) < 90 - 0.1)
                 {
                     this.Aligner.Draw(rotatedBox, this._originalScalingPoint + offset, false);
                 }
@@ -211,7 +211,7 @@ namespace Sytazo.Paint.Framework
             var temp = this._originalScalingPoint + offset;
             // Edge handles on a box rotated off the right angles are not snapped; an empty result
             // stands for "no alignment".
-            if (Math.Abs(this._originalRotation % 90) > 0.1 && !IsCornerScale)
+            if (Math.Abs(this._originalRotation % 90) > 0.1 && Math.Abs(this._originalRotation % 90) < 90 - 0.1 && !IsCornerScale)
             {
                 return new AlignResult(new SingleAlignResult(), new SingleAlignResult());
             }
