@@ -62,7 +62,7 @@ public class ElementManipulationOnStylusHandler
     /// <summary>
     /// 当前的变换的页面。
     /// </summary>
-    private Slide CurrentSlide => getSlide() ?? slide;
+    private Slide CurrentSlide => getSlide() is { } current ? (slide = current) : slide;
 
     /// <summary>
     /// 获取是否正在进行的操作。
