@@ -208,6 +208,21 @@ public class ElementManipulationOnStylusHandler
 
                         if (clone is null)
                         {
+                            // Originals already handed over get their animations and their right
+                            // to clone back before the pass aborts.
+                            foreach (var (origin, duplication) in elementPairs)
+                            {
+                                if (animationProvider is not null)
+                                {
+                                    var movedAnimations = animationProvider.GetAnimations(duplication);
+                                    foreach (var animation in movedAnimations)
+                                    {
+                                        animation.Owner = origin;
+                                    }
+                                    animationProvider.AddAnimations(origin, movedAnimations);
+                                }
+                                origin.SetCanClone(true);
+                            }
                             throw new InvalidOperationException(
                                 $"处理克隆时，发现元素{x.GetType()}:{x}不可克隆，或者没有相应saveinfo");
                         }
