@@ -310,9 +310,9 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                     levelExchangeResult = LevelMoveResultCollection.Combine(levelExchangeResult, CurrentSlide.LevelStorage.ExchangeLevel(original, clone));
                 }
 
-                // Dereferenced without a null check: this relies on PrepairForStarted having
-                // opened the transaction just before.
-                _transaction.Insert(
+                // Without a transaction, which PrepairForStarted opens when the page has an undo
+                // provider, nothing is recorded.
+                _transaction?.Insert(
                     new ElementsDuplicationOperation(CurrentSlide, originals, copies, elementPairs, levelExchangeResult));
 
                 _copiedOriginElements.AddRange(originals);
