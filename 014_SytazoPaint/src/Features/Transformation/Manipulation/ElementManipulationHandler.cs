@@ -394,12 +394,10 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                  */
                 if (!data.HasRotated)
                 {
-                    // Rotation counts as started either when the cumulative angle passes the
-                    // threshold or when the host is not within 1° of a multiple of 90, so an
-                    // already tilted element rotates without waiting for the threshold.
+                    // Rotation counts as started once the cumulative angle passes the threshold;
+                    // elements that were rotated earlier are snapped on completion instead.
                     data.HasRotated = 
-                        !Nearly.Equals(Math.IEEERemainder(host.Rotation, 90), 0, 1) //目标元素不是在当前最近角度附近
-                        || SelectionRotateTransformer.IsRotationBigEnough(e.CumulativeManipulation.Rotation,
+                        SelectionRotateTransformer.IsRotationBigEnough(e.CumulativeManipulation.Rotation,
                             settings?.ManipulationRotateThreshold??1);
                 }
 
@@ -684,7 +682,8 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
             }
 
             // 此时变换还未真正应用 Manipulate 部分
-            if (data is {HasRotated: true})
+            // Elements that were already off a multiple of 90 degrees (within 1 degree) also snap.
+            if (data is not null && (data.HasRotated || !Nearly.Equals(Math.IEEERemainder(host.Rotation, 90), 0, 1))) //目标元素不是在当前最近角度附近
             {
                 // Snaps to the nearest alignment angle only when it lies within the alignment
                 // threshold; with no target the threshold is 0, so nothing snaps.
