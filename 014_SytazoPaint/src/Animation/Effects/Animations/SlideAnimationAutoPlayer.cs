@@ -74,7 +74,8 @@ public class SlideAnimationAutoPlayer : SlideAnimationPlayer
             return true;
         }
 
-        // An unhandled completion after the exit is ignored; during play it ends playback at once.
+        // An unhandled completion (the step still has animations running) is ignored; after the exit
+        // the call below changes nothing.
         if (!_isAutoPlay)
         {
             return true;
