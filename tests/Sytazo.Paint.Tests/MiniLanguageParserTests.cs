@@ -48,10 +48,26 @@ namespace Sytazo.Paint.Tests
         [Fact]
         public void ANumberRunThatDoesNotParseReadsAsZero()
         {
-            // a sign does not start a new number: "1-2" is one token, which is no number
-            var calls = Parse("L1-2 5");
+            // a second point does not start a new number: "1.2.3" is one token, which is no number
+            var calls = Parse("L1.2.3 5");
 
             Assert.Equal(new[] { "start", "L 0,5", "complete" }, calls);
+        }
+
+        [Fact]
+        public void AMinusSignStartsTheNextNumberInCompactPathData()
+        {
+            var calls = Parse("M10-20L-5-6");
+
+            Assert.Equal(new[] { "start", "M 10,-20", "L -5,-6", "complete" }, calls);
+        }
+
+        [Fact]
+        public void ALowercaseExponentBelongsToItsNumber()
+        {
+            var calls = Parse("M1e2 2e-1 L3 4");
+
+            Assert.Equal(new[] { "start", "M 100,0.2", "L 3,4", "complete" }, calls);
         }
 
         [Fact]

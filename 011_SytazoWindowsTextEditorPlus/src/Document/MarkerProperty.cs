@@ -61,7 +61,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             {
                 AutoNumber = AutoNumber?.Clone(),
                 MarkerChar = (ICharObject)MarkerChar?.Clone(),
-                FontName = FontName
+                FontName = FontName,
+                Foreground = Foreground
             };
         }
 
@@ -95,7 +96,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         public override int GetHashCode()
         {
-            return RuntimeHelpers.GetHashCode(this);
+            return AutoNumber?.GetHashCode() ?? 0;
         }
     }
 }

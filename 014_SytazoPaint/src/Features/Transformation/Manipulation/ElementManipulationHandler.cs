@@ -88,7 +88,7 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
         /// 获取当前页面
         /// 当前_getSlide 提供的页面，若为null，则为使用上一次的非null页面 
         /// </summary>
-        private Slide CurrentSlide => _getSelection() ?? lastSelection;
+        private Slide CurrentSlide => _getSelection() is { } current ? (lastSelection = current) : lastSelection;
 
         /// <summary>
         /// 根据当前页面获取缩放
@@ -259,6 +259,20 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                         {
                             // Any element without a counterpart aborts the whole clone pass with
                             // this exception.
+                            foreach (var (original, clone) in elementPairs)
+                            {
+                                if (_animationProvider is not null)
+                                {
+                                    var movedAnimations = _animationProvider.GetAnimations(clone);
+                                    foreach (var animation in movedAnimations)
+                                    {
+                                        animation.Owner = original;
+                                    }
+
+                                    _animationProvider.AddAnimations(original, movedAnimations);
+                                }
+                                original.SetCanClone(true);
+                            }
                             throw new InvalidOperationException(
                                 $"处理克隆时，发现元素{e.GetType()}:{e}不可克隆，或者没有相应saveinfo");
                         }
@@ -296,9 +310,9 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                     levelExchangeResult = LevelMoveResultCollection.Combine(levelExchangeResult, CurrentSlide.LevelStorage.ExchangeLevel(original, clone));
                 }
 
-                // Dereferenced without a null check: this relies on PrepairForStarted having
-                // opened the transaction just before.
-                _transaction.Insert(
+                // Without a transaction, which PrepairForStarted opens when the page has an undo
+                // provider, nothing is recorded.
+                _transaction?.Insert(
                     new ElementsDuplicationOperation(CurrentSlide, originals, copies, elementPairs, levelExchangeResult));
 
                 _copiedOriginElements.AddRange(originals);
@@ -380,12 +394,10 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                  */
                 if (!data.HasRotated)
                 {
-                    // Rotation counts as started either when the cumulative angle passes the
-                    // threshold or when the host is not within 1° of a multiple of 90, so an
-                    // already tilted element rotates without waiting for the threshold.
+                    // Rotation counts as started once the cumulative angle passes the threshold;
+                    // elements that were rotated earlier are snapped on completion instead.
                     data.HasRotated = 
-                        !Nearly.Equals(host.Rotation % 90, 0, 1) //目标元素不是在当前最近角度附近
-                        || SelectionRotateTransformer.IsRotationBigEnough(e.CumulativeManipulation.Rotation,
+                        SelectionRotateTransformer.IsRotationBigEnough(e.CumulativeManipulation.Rotation,
                             settings?.ManipulationRotateThreshold??1);
                 }
 
@@ -670,7 +682,8 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
             }
 
             // 此时变换还未真正应用 Manipulate 部分
-            if (data is {HasRotated: true})
+            // Elements that were already off a multiple of 90 degrees (within 1 degree) also snap.
+            if (data is not null && (data.HasRotated || !Nearly.Equals(Math.IEEERemainder(host.Rotation, 90), 0, 1))) //目标元素不是在当前最近角度附近
             {
                 // Snaps to the nearest alignment angle only when it lies within the alignment
                 // threshold; with no target the threshold is 0, so nothing snaps.
