@@ -259,20 +259,7 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                         {
                             // Any element without a counterpart aborts the whole clone pass with
                             // this exception.
-                            foreach (var (original, clone) in elementPairs)
-                            {
-                                if (_animationProvider is not null)
-                                {
-                                    var movedAnimations = _animationProvider.GetAnimations(clone);
-                                    foreach (var animation in movedAnimations)
-                                    {
-                                        animation.Owner = original;
-                                    }
-
-                                    _animationProvider.AddAnimations(original, movedAnimations);
-                                }
-                                original.SetCanClone(true);
-                            }
+                            elementPairs.ForEach(GiveBackToOriginal);
                             throw new InvalidOperationException(
                                 $"处理克隆时，发现元素{e.GetType()}:{e}不可克隆，或者没有相应saveinfo");
                         }
@@ -775,23 +762,25 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
         {
             if (_copiedElements.Any() && _copiedOriginElements.Any())
             {
-                _elementPairs.ForEach(pair =>
-                {
-                    var (original, clone) = pair;
-                    if (_animationProvider is not null)
-                    {
-                        var animations = _animationProvider.GetAnimations(clone);
-                        foreach (var animation in animations)
-                        {
-                            animation.Owner = original;
-                        }
-
-                        _animationProvider.AddAnimations(original, animations);
-                    }
-                    original.SetCanClone(true);
-                });
+                _elementPairs.ForEach(GiveBackToOriginal);
                 CurrentSlide.Remove(_copiedElements);
             }
+        }
+
+        private void GiveBackToOriginal(ValueTuple<Element, Element> pair)
+        {
+            var (original, clone) = pair;
+            if (_animationProvider is not null)
+            {
+                var animations = _animationProvider.GetAnimations(clone);
+                foreach (var animation in animations)
+                {
+                    animation.Owner = original;
+                }
+
+                _animationProvider.AddAnimations(original, animations);
+            }
+            original.SetCanClone(true);
         }
 
         /// <summary>

@@ -210,19 +210,7 @@ public class ElementManipulationOnStylusHandler
                         {
                             // Originals already handed over get their animations and their right
                             // to clone back before the pass aborts.
-                            foreach (var (origin, duplication) in elementPairs)
-                            {
-                                if (animationProvider is not null)
-                                {
-                                    var movedAnimations = animationProvider.GetAnimations(duplication);
-                                    foreach (var animation in movedAnimations)
-                                    {
-                                        animation.Owner = origin;
-                                    }
-                                    animationProvider.AddAnimations(origin, movedAnimations);
-                                }
-                                origin.SetCanClone(true);
-                            }
+                            elementPairs.ForEach(GiveBackToOrigin);
                             throw new InvalidOperationException(
                                 $"处理克隆时，发现元素{x.GetType()}:{x}不可克隆，或者没有相应saveinfo");
                         }
@@ -540,37 +528,37 @@ public class ElementManipulationOnStylusHandler
         if (autoCloned.Any() && autoClonedToRestore.Any())
         {
             //设置原本的元素为可克隆的状态
-            autoClonedPairs.ForEach(
-                pair =>
-                {
-                    var (origin, duplication) = pair;
-
-                    #region 动效信息撤销
-
-                    if (animationProvider is not null)
-                    {
-                        var animations = animationProvider.GetAnimations(duplication);
-                        foreach (var animation in animations)
-                        {
-                            animation.Owner = origin;
-                        }
-
-                        animationProvider.AddAnimations(origin, animations);
-                    }
-
-                    #endregion
-
-                    #region 操作信息撤销
-
-                    origin!.SetCanClone(true);
-
-                    #endregion
-                }
-            );
+            autoClonedPairs.ForEach(GiveBackToOrigin);
 
             //移除自动变换的克隆的领域
             CurrentSlide.Remove(autoCloned);
         }
+    }
+
+    private void GiveBackToOrigin((Element origin, Element duplication) pair)
+    {
+        var (origin, duplication) = pair;
+
+        #region 动效信息撤销
+
+        if (animationProvider is not null)
+        {
+            var animations = animationProvider.GetAnimations(duplication);
+            foreach (var animation in animations)
+            {
+                animation.Owner = origin;
+            }
+
+            animationProvider.AddAnimations(origin, animations);
+        }
+
+        #endregion
+
+        #region 操作信息撤销
+
+        origin!.SetCanClone(true);
+
+        #endregion
     }
 
     #region RawInput模式下处理逻辑
