@@ -56,6 +56,7 @@ namespace Sytazo.Paint.Features.Utils
             switch (mode)
             {
                 case DispatcherLazyCreationMode.None:
+                case DispatcherLazyCreationMode.CurrentThreadOnly:
                     // Throws InvalidOperationException when the value is first read from a thread
                     // other than the dispatcher's.
                     VerifyAccess();
