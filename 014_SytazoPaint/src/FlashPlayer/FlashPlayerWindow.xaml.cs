@@ -150,6 +150,8 @@ namespace Sytazo.Paint.FlashPlayer
                 // The window closes itself when the owner becomes hidden or collapsed; with no
                 // owner it neither sizes itself to the screen nor can it maximize.
                 this.Owner.IsVisibleChanged += Owner_IsVisibleChanged;
+                var owner = this.Owner;
+                this.Closed += (closedSender, closedArgs) => owner.IsVisibleChanged -= Owner_IsVisibleChanged;
             }
 
             // The style is applied after AdjustWindowSize, so the window size depends on IsIwb
@@ -328,6 +330,11 @@ namespace Sytazo.Paint.FlashPlayer
         /// </summary>
         private void FlashPlayerWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
+            if (this.IsWindowMaximized)
+            {
+                return;
+            }
+
             this._normalSizeAndLocation = new Rect(this.Left, this.Top, this.Width, this.Height);
         }
 
@@ -368,7 +375,7 @@ namespace Sytazo.Paint.FlashPlayer
             // Assigning the release URL first forces a real reload; setting Movie straight to the
             // same path it already holds could leave the player on its last frame.
             this._flashPlayer.Movie = this._releaseMovieUrl;
-            this._flashPlayer.Movie = this._flash.Source.LocalPath;
+            this._flashPlayer.Movie = this._flash.Source.OriginalString;
             this.Play();
         }
 
@@ -462,13 +469,13 @@ namespace Sytazo.Paint.FlashPlayer
         private void ResetFlash()
         {
             var progressSlider = this.IsIwb ? this.IwbPlayProgressSlider : this.PlayProgressSlider;
-            // Within 2 frames of the end counts as finished: the movie is reloaded from the local
-            // path so playback restarts, since a movie parked on its last frame will not play on.
+            // Within 2 frames of the end counts as finished: the movie is reloaded from its
+            // source so playback restarts, since a movie parked on its last frame will not play on.
             // With Maximum 120, a Value of 118 or more reloads.
             if (Math.Abs(progressSlider.Value - progressSlider.Maximum) <= 2)
             {
                 this._flashPlayer.Movie = this._releaseMovieUrl;
-                this._flashPlayer.Movie = this._flash.Source.LocalPath;
+                this._flashPlayer.Movie = this._flash.Source.OriginalString;
             }
         }
 
