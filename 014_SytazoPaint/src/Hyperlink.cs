@@ -62,7 +62,14 @@ namespace Sytazo.Paint {
                 return "";
             }
 
-            var index = this.Protocol.Length + "://".Length;
+            if (other == null) {
+                return start;
+            }
+
+            var index = other.Length + ":".Length;
+            if (start.Length >= index + 2 && start[index] == '/' && start[index + 1] == '/') {
+                index += 2;
+            }
             if (start.Length <= index) {
                 return "";
             }
