@@ -169,7 +169,7 @@ internal sealed class GeometryClipper
 
                     if (pathGeometry.Transform is not null)
                     {
-                        transformGroup.Children.Add(geometry.Transform);
+                        transformGroup.Children.Add(pathGeometry.Transform);
                     }
 
                     // Shifts the geometry so its bounds start at 0,0, matching the element's local
