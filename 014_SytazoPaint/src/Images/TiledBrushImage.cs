@@ -29,7 +29,7 @@ namespace Sytazo.Paint.Images
         public ImageSource LeftIamge
         {
             get => leftIamge;
-            set => leftIamge = value;
+            set { leftIamge = value; InvalidateVisual(); }
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Sytazo.Paint.Images
         public ImageSource TopIamge
         {
             get => topIamge;
-            set => topIamge = value;
+            set { topIamge = value; InvalidateVisual(); }
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Sytazo.Paint.Images
         public ImageSource RightIamge
         {
             get => rightIamge;
-            set => rightIamge = value;
+            set { rightIamge = value; InvalidateVisual(); }
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Sytazo.Paint.Images
         public ImageSource BottomIamge
         {
             get => bottomIamge;
-            set => bottomIamge = value;
+            set { bottomIamge = value; InvalidateVisual(); }
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Sytazo.Paint.Images
         public Brush Background
         {
             get => background;
-            set => background = value;
+            set { background = value; InvalidateVisual(); }
         }
         
         /// <summary>
@@ -238,7 +238,7 @@ namespace Sytazo.Paint.Images
                 if (Nearly.Equals(hasDrawLength, 0, 1e-05))
                 {
                     var circleDrawGeometry = this.GetTriangleGeometry(
-                        new Rect(hasDrawLength + Margin.Left, ActualHeight + Margin.Top,
+                        new Rect(hasDrawLength + Margin.Left, ActualHeight - height + Margin.Top,
                             width, height), TriangleType.TopLeft);
                     dc.DrawGeometry(brush, null, circleDrawGeometry);
                 }
@@ -249,12 +249,12 @@ namespace Sytazo.Paint.Images
                         dc.DrawRectangle(
                             brush,
                             null,
-                            new Rect(hasDrawLength + Margin.Left, ActualHeight + Margin.Top, 
+                            new Rect(hasDrawLength + Margin.Left, ActualHeight - height + Margin.Top, 
                                 length > width ? width : length, height));
                         hasDrawLength += width;
 
-                        var rect1 = new Rect(hasDrawLength + Margin.Left, ActualHeight + Margin.Top, width, height);
-                        var rect2 = new Rect(hasDrawLength + rect1.Width + Margin.Left, ActualHeight + Margin.Top, length - rect1.Width, height);
+                        var rect1 = new Rect(hasDrawLength + Margin.Left, ActualHeight - height + Margin.Top, width, height);
+                        var rect2 = new Rect(hasDrawLength + rect1.Width + Margin.Left, ActualHeight - height + Margin.Top, length - rect1.Width, height);
                         var geometry = this.GetTriangleGeometry(rect1, rect2, true, false);
                         dc.DrawGeometry(brush, null, geometry.Item1);
                         dc.DrawGeometry(brush, null, geometry.Item2);
@@ -265,7 +265,7 @@ namespace Sytazo.Paint.Images
                         dc.DrawRectangle(
                             brush,
                             null,
-                            new Rect(hasDrawLength + Margin.Left, ActualHeight + Margin.Top, 
+                            new Rect(hasDrawLength + Margin.Left, ActualHeight - height + Margin.Top, 
                                 length > width ? width : length, height));
                     }
                 }
@@ -301,7 +301,7 @@ namespace Sytazo.Paint.Images
                 }
                 else
                 {
-                    if (length <= 2 * width)
+                    if (length <= 2 * height)
                     {
                         dc.DrawRectangle(
                             brush,
@@ -350,22 +350,22 @@ namespace Sytazo.Paint.Images
                 if (Nearly.Equals(hasDrawLength, 0, 1e-05))
                 {
                     var circleDrawGeometry = GetTriangleGeometry(
-                        new Rect(ActualWidth + Margin.Left, hasDrawLength + Margin.Top,
+                        new Rect(ActualWidth - width + Margin.Left, hasDrawLength + Margin.Top,
                             width, height), TriangleType.TopLeft);
                     dc.DrawGeometry(brush, null, circleDrawGeometry);
                 }
                 else
                 {
-                    if (length <= 2 * width)
+                    if (length <= 2 * height)
                     {
                         dc.DrawRectangle(
                             brush,
                             null,
-                            new Rect(ActualWidth + Margin.Left, hasDrawLength + Margin.Top, width, height));
+                            new Rect(ActualWidth - width + Margin.Left, hasDrawLength + Margin.Top, width, height));
                         hasDrawLength += height;
 
-                        var rect1 = new Rect(ActualWidth + Margin.Left, hasDrawLength + Margin.Top, width, height);
-                        var rect2 = new Rect(ActualWidth + Margin.Left, hasDrawLength + rect1.Height + Margin.Top, width, length - rect1.Height);
+                        var rect1 = new Rect(ActualWidth - width + Margin.Left, hasDrawLength + Margin.Top, width, height);
+                        var rect2 = new Rect(ActualWidth - width + Margin.Left, hasDrawLength + rect1.Height + Margin.Top, width, length - rect1.Height);
                         var geometry = this.GetTriangleGeometry(rect1, rect2, false, true);
                         dc.DrawGeometry(brush, null, geometry.Item1);
                         dc.DrawGeometry(brush, null, geometry.Item2);
@@ -376,7 +376,7 @@ namespace Sytazo.Paint.Images
                         dc.DrawRectangle(
                             brush,
                             null,
-                            new Rect(ActualWidth + Margin.Left, hasDrawLength + Margin.Top, width, height));
+                            new Rect(ActualWidth - width + Margin.Left, hasDrawLength + Margin.Top, width, height));
                     }
                 }
 
