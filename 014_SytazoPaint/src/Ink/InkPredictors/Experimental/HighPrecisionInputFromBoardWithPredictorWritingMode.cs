@@ -42,11 +42,11 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
 
                 public override void Redraw()
                 {
-                    // With prediction off, the base redraw runs and the predicted tip is still
-                    // drawn afterwards, because there is no return.
+                    // With prediction off, only the base redraw runs and no predicted tip is drawn.
                     if (!EnablePredicted)
                     {
                         base.Redraw();
+                        return;
                     }
 
                     // The buffer is made once and then refilled, so predicted points from the last
