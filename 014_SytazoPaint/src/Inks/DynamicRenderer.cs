@@ -226,7 +226,10 @@ namespace Sytazo.Paint.Inks
         {
             // Clears the touch and mouse containers on their own dispatchers. Strokes already
             // queued for drying are not affected.
-            _strokeInfos.Clear();
+            lock (_strokeInfos)
+            {
+                _strokeInfos.Clear();
+            }
             MouseStrokeInfo = null;
 
             this.InkCanvas!.RunInTouchDispatcher(visual => visual.Children.Clear());
@@ -646,7 +649,10 @@ namespace Sytazo.Paint.Inks
                 timestamp,
                 inkRenderInfo: new InkRenderInfo(this, GetContainerVisual(stylusDeviceId)));
 
-            _strokeInfos.Add(strokeInfo);
+            lock (_strokeInfos)
+            {
+                _strokeInfos.Add(strokeInfo);
+            }
             return strokeInfo;
         }
 
@@ -660,6 +666,7 @@ namespace Sytazo.Paint.Inks
 
             bool isLongDistancePoint = false;
 
+            lock (_strokeInfos)
             for (int i = 0; i < _strokeInfos.Count; i++)
             {
                 StrokeInfo? it = _strokeInfos[i];
@@ -778,7 +785,10 @@ namespace Sytazo.Paint.Inks
                 return;
             }
 
-            _strokeInfos.Remove(strokeInfo);
+            lock (_strokeInfos)
+            {
+                _strokeInfos.Remove(strokeInfo);
+            }
         }
 
         /// <summary>
@@ -1098,8 +1108,11 @@ namespace Sytazo.Paint.Inks
                         List<StrokeInfo>? strokeInfos = null;
                         try
                         {
-                            strokeInfos = _strokeInfos.ToList();
-                            _strokeInfos.Clear();
+                            lock (_strokeInfos)
+                            {
+                                strokeInfos = _strokeInfos.ToList();
+                                _strokeInfos.Clear();
+                            }
                         }
                         catch (InvalidOperationException)
                         {
