@@ -168,7 +168,7 @@ namespace Sytazo.Paint.Inks
                 var height = TouchAreaHelper.GetStylusPointWidthOrHeight(lastPoint, false);
                 return new TouchArea() {Position = lastPoint.ToPoint(), Size = new Size(width, height)};
             }
-            catch (MissingMethodException ex)
+            catch (MissingMemberException ex)
             {
                 // A missing member means the WPF internals differ; reflection is turned off for
                 // the rest of the process and logged once.
