@@ -111,9 +111,9 @@ public class EraserMode : Mode, IEraserMode
         // A lift record is used at most once. Any later touch is measured against a fresh lift.
         _legacyDevice = null;
 
-        // The base move handler is called here on purpose, so a fresh touch goes straight into the
+        // This class's move handler is called here on purpose, so a fresh touch goes straight into the
         // start or restart path below without waiting for its first move.
-        base.OnDeviceMove(e);
+        OnDeviceMove(e);
     }
 
     protected override void OnDeviceMove(ModeInputEventArgs e)
