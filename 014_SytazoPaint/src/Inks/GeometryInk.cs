@@ -110,9 +110,9 @@ namespace Sytazo.Paint.Inks
 
         public override Point Location
         {
-            // Location always reports the origin, because the real offset lives in the matrix and
-            // not in the element's position.
-            get => new Point(0, 0);
+            // Location reports the top-left corner of the current bounds, so moves and resizes
+            // start from the real position.
+            get => _bounds.Location;
             set => UpdateBounds(new Rect(value, Size));
         }
 
@@ -304,16 +304,15 @@ namespace Sytazo.Paint.Inks
 
             // 将原来已经有的矢量图的大小和新的矩形进行对比生成缩放比例
             var scaleRateX = newBounds.Width / oldBounds.Width;
-            // A 0/0 ratio, when the old and new sizes are both zero, gives NaN and is treated as
-            // no scaling; a non-zero width over a zero width gives infinity and is not caught
-            // here.
-            if (double.IsNaN(scaleRateX))
+            // A 0/0 ratio, when the old and new sizes are both zero, gives NaN, and a non-zero
+            // width over a zero width gives infinity; both are treated as no scaling.
+            if (double.IsNaN(scaleRateX) || double.IsInfinity(scaleRateX))
             {
                 scaleRateX = 1;
             }
 
             var scaleRateY = newBounds.Height / oldBounds.Height;
-            if (double.IsNaN(scaleRateY))
+            if (double.IsNaN(scaleRateY) || double.IsInfinity(scaleRateY))
             {
                 scaleRateY = 1;
             }
