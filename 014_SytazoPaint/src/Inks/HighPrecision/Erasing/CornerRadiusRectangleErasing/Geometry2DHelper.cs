@@ -27,14 +27,14 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CornerRadiusRectangleErasing
         /// <summary>
         /// Convex-polygon test: a point is inside only if it is on the same side of every edge.
         /// Edges are walked from each vertex back to the previous one, and the closing edge from
-        /// the first to the last vertex is not tested. Zero or one vertex returns true.
+        /// the first to the last vertex is tested too. Zero or one vertex returns true.
         /// </summary>
         public static bool ContainsInPolygon(Point point, Point[] polygon)
         {
-            for (int i = 1; i < polygon.Length; i++)
+            for (int i = 0; i < polygon.Length; i++)
             {
                 var currentPoint = polygon[i];
-                var anticlockwiseNextPoint = polygon[i - 1];
+                var anticlockwiseNextPoint = polygon[i == 0 ? polygon.Length - 1 : i - 1];
                 // A positive cross product puts the point on the outer side of the edge. Zero,
                 // meaning a point on the edge line, counts as inside.
                 if (DoCrossProduct(point, currentPoint, anticlockwiseNextPoint) > 0)
