@@ -489,8 +489,8 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CornerRadiusRectangleErasing
         public Rect GetBounds()
         {
             // Starting from a zero-size rectangle at a real vertex means the union grows from
-            // there; starting from Rect.Empty would behave differently. Corner arcs never go past
-            // the two rectangles, so their eight vertices are enough.
+            // there; starting from Rect.Empty would behave differently. Corner arcs can reach past
+            // the two rectangles, so the bounds of the four corner circles are added as well.
             Rect bounds = new Rect(this.矩形1.A, new Size(0, 0));
             Point[] points = new Point[]
             {
@@ -499,6 +499,10 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CornerRadiusRectangleErasing
             foreach (Point point in points)
             {
                 bounds.Union(point);
+            }
+            foreach (Point center in this.所有圆角的圆心)
+            {
+                bounds.Union(new Rect(center.X - this.圆角半径, center.Y - this.圆角半径, this.圆角半径 * 2, this.圆角半径 * 2));
             }
             return bounds;
         }
@@ -903,7 +907,7 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CornerRadiusRectangleErasing
             // 检查源是否缺缓存。
             if (this.streamGeometry == null)
             {
-                this.streamGeometry = new StreamGeometry();
+                this.streamGeometry = new StreamGeometry { FillRule = FillRule.Nonzero };
                 using StreamGeometryContext context = this.streamGeometry.Open();
                 // The figure is filled and open; a filled figure is still closed for filling
                 // purposes, so the last edge back to vertex 0 is implied.
@@ -919,6 +923,25 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CornerRadiusRectangleErasing
                 context.LineTo(this.图形信息.十二边形顶点[9], false, false);
                 context.LineTo(this.图形信息.十二边形顶点[10], false, false);
                 context.LineTo(this.图形信息.十二边形顶点[11], false, false);
+                // The six corner circles wind the same way as the polygon so that the nonzero
+                // fill keeps their overlap filled.
+                Point[] 顶点 = this.图形信息.十二边形顶点;
+                Double 面积 = 0;
+                for (int i = 0; i < 顶点.Length; i++)
+                {
+                    Point p = 顶点[i];
+                    Point q = 顶点[(i + 1) % 顶点.Length];
+                    面积 += p.X * q.Y - q.X * p.Y;
+                }
+                SweepDirection 方向 = 面积 >= 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise;
+                Double r = this.图形信息.圆角半径;
+                Size size = new Size(r, r);
+                foreach (Point 圆心 in this.图形信息.补齐十二边形顶点空隙的六个圆的圆心)
+                {
+                    context.BeginFigure(new Point(圆心.X + r, 圆心.Y), true, true);
+                    context.ArcTo(new Point(圆心.X - r, 圆心.Y), size, 0, false, 方向, false, false);
+                    context.ArcTo(new Point(圆心.X + r, 圆心.Y), size, 0, false, 方向, false, false);
+                }
             }
 
             return this.streamGeometry;
