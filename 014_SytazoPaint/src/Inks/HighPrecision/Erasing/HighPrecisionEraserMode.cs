@@ -249,11 +249,12 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing
             EraserSettings = board.GetSettings<EraserSettings>();
             HighPrecisionEraserBoardSettings = board.GetSettings<HighPrecisionEraserBoardSettings>();
             ErasingSynchronizer = new ErasingSynchronizer(CurrentSlide);
+            CurrentSlide.MouseWheel += CurrentSlide_MouseWheel;
         }
 
         public void OnSwitchOff()
         {
-            // Only unsubscribes; the shown code never subscribes this handler.
+            // Unsubscribes the handler attached in OnSwitchOn.
             CurrentSlide.MouseWheel -= CurrentSlide_MouseWheel;
         }
 
