@@ -331,6 +331,11 @@ public class HighPrecisionMixInputMode : WritingPenMode , IEraserMode
         // the next switch-on.
         doublePenInkBoardSettings = null ;
 
+        hitDeviceIdRecorderOfLargeEraserType.Clear() ;
+        hitDeviceIdRecorderOfSelectionType.Clear() ;
+        hitDeviceIdRecorderOfWritingPenTypeForThin.Clear() ;
+        hitDeviceIdRecorderOfWritingPenTypeForThick.Clear() ;
+
         doublePenMode.SwitchOff() ;
         largeObjectOrFingerSensitiveEraserMode.SwitchOff() ;
         doublePenMagicPenMode.SwitchOff() ;
