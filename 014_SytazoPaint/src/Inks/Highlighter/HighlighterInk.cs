@@ -101,7 +101,7 @@ namespace Sytazo.Paint.Inks.Highlighter
         /// <inheritdoc />
         public override Point Location
         {
-            get => new Point(0, 0);
+            get => this.m_bounds.Location;
             set => this.UpdateBounds(new Rect(value, this.Size));
         }
 
@@ -377,6 +377,7 @@ namespace Sytazo.Paint.Inks.Highlighter
                 Height = saveInfo.Thickness,
                 Color = (Color) saveInfo.Foreground
             });
+            m_innerStroke = stroke;
             HighlighterOpacity = HighlighterOpacity;
             var clipGeometry = stroke.GetGeometry();
             var highlighterBrush = new SolidColorBrush((Color) saveInfo.Foreground);
@@ -392,7 +393,10 @@ namespace Sytazo.Paint.Inks.Highlighter
             Stroke = strokePath;
             MatrixTransform = new MatrixTransform();
             Stroke.Transform = MatrixTransform;
-            m_clipGeometry.Transform = MatrixTransform;
+            if (m_clipGeometry != null)
+            {
+                m_clipGeometry.Transform = MatrixTransform;
+            }
         }
     }
 
