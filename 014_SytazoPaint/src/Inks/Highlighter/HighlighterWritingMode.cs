@@ -105,6 +105,7 @@ namespace Sytazo.Paint.Inks.Highlighter
 
                 // The opacity is read once here, so every container gets the same value even if
                 // the setting changes before the queued updates run.
+                if (HighlighterWritingMode is null) return;
                 var currentOpacity = HighlighterWritingModeSettings.HighlighterOpacity;
 
                 if (HighlighterWritingMode is not null)
