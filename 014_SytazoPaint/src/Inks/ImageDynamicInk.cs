@@ -144,7 +144,7 @@ public class ImageDynamicInk : DynamicInk
         // 想要返回真实渲染时的坐标，图片左上角。
         // 如果点是按照像素四舍五入过的，那肯定是不准确的，需要将它转为精确控的点
         // 与屏幕坐标系做变换以避免误差
-        Vector offset = new Vector(_imageWidth / 2, _imageWidth / 2);
+        Vector offset = new Vector(_imageWidth / 2, _imageHeight / 2);
         var topLeft = point - offset;
         return SnapsToDevicePixel(topLeft) + offset;
     }
