@@ -4,6 +4,7 @@ using Sytazo.Paint.Inks.Storage;
 using Sytazo.Paint.Settings;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -93,7 +94,7 @@ namespace Sytazo.Paint.Inks
             Points = InnerStroke.StylusPoints,
             Scale = InnerStroke.BitmapScale,
             Source = InnerStroke.InkImage.UriSource,
-            ClipGeometry = ClipGeometry?.ToString()
+            ClipGeometry = ClipGeometry?.ToString(CultureInfo.InvariantCulture)
         };
 
         public void SetSaveInfo(ImageInkSaveInfo saveInfo)
