@@ -88,7 +88,7 @@ namespace Sytazo.Paint.Inks
         {
             // Stop clears the attached value, so a later SetDebugger on the same Board can attach
             // a fresh debugger.
-            _board.Unloaded += (_, _) => Stop();
+            _board.Unloaded += Board_OnUnloaded;
 
             // Each pass takes at least 1 s of delay plus up to 2 s of hang probing, so one check
             // runs roughly every 1 to 3 s.
@@ -149,10 +149,16 @@ namespace Sytazo.Paint.Inks
             return !taskCompletionSource.Task.IsCompleted;
         }
 
+        private void Board_OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            Stop();
+        }
+
         private void Stop()
         {
             // 让任务停止
             _hasStop = true;
+            _board.Unloaded -= Board_OnUnloaded;
             // 移除，防止内存泄露
             _board.ClearValue(DebuggerProperty);
         }
