@@ -92,7 +92,7 @@ namespace Sytazo.Paint.Inks.InkEffectModule
                 mainPath.StrokeDashOffset = MainPathEffectProperty.StrokeDashOffset;
 
 
-                Geometry finalPath = GetFinalPath(inksList, MainPathEffectProperty, mainPath.Data);
+                Geometry finalPath = GetFinalPath(inksList, MainPathEffectProperty, mainPath.Data.Clone());
 
 
 
