@@ -71,6 +71,8 @@ public class InkEraserHandler : EraserHandler
             .Where(temp => temp.IsErasable)
             .ToList();
 
+        AllRemovedInks = new List<Ink>();
+
         foreach (var ink in Inks)
         {
             ink.OnErasingStarted();
