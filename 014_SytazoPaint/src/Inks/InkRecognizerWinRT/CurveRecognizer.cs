@@ -153,6 +153,7 @@ internal static class CurveRecognizer
     private static List<Point> RemoveDuplicatePoints(IReadOnlyList<Point> strokePoints)
     {
         List<Point> points = new(strokePoints.Count);
+        Point anchor = default;
         foreach (Point point in strokePoints)
         {
             // Stops at the first non-finite point, so the centroid and covariance are never
@@ -163,9 +164,10 @@ internal static class CurveRecognizer
             }
 
             if (points.Count == 0 ||
-                (point - points[^1]).LengthSquared >= DuplicatePointDistance)
+                (point - anchor).LengthSquared >= DuplicatePointDistance)
             {
                 points.Add(point);
+                anchor = point;
             }
             else
             {
