@@ -97,8 +97,8 @@ public class FastCreateShapeInkRecognizerMode : SoftPenInputFromBoardWritingMode
         {
             double scale = GetBoard().ContentScale;
 
-            // Only squared distance is compared, and it is multiplied by scale once, not squared.
-            if ((e.Position - info.LastPoint).LengthSquared * scale < distanceToKeep)
+            // Only squared distance is compared, so it is multiplied by the squared scale.
+            if ((e.Position - info.LastPoint).LengthSquared * scale * scale < distanceToKeep)
             {
                 // Holding still for more than half a second triggers recognition once;
                 // IsRecognized stops any further attempts.
