@@ -238,6 +238,9 @@ namespace Sytazo.Paint.Inks
             softPenMode.SwitchOff();
             eraserMode.SwitchOff();
             magicMode.SwitchOff();
+            currentEraserMode.Clear();
+            currentWriteMode.Clear();
+            currentMagicMode.Clear();
         }
         #endregion
 
