@@ -61,8 +61,10 @@ namespace Sytazo.Paint.Inks.PointToGeometry
         private readonly IPressureFactorToScaleConverter _pressureFactorToScaleConverter;
 
         // used by GetIteratorForNextSegment
-        private InkStrokeNodeIterator(StylusPointCollection stylusPoints, StrokeNodeOperations strokeNodeOperations)
+        private InkStrokeNodeIterator(StylusPointCollection stylusPoints, StrokeNodeOperations strokeNodeOperations,
+            IPressureFactorToScaleConverter pressureFactorToScaleConverter)
         {
+            _pressureFactorToScaleConverter = pressureFactorToScaleConverter;
             _stylusPoints = stylusPoints;
             _strokeNodeOperations = strokeNodeOperations;
             int capacity = _stylusPoints.Count;
@@ -143,7 +145,7 @@ namespace Sytazo.Paint.Inks.PointToGeometry
                 stylusPoints.Insert(0, p);
             }
 
-            return new InkStrokeNodeIterator(stylusPoints, _strokeNodeOperations);
+            return new InkStrokeNodeIterator(stylusPoints, _strokeNodeOperations, _pressureFactorToScaleConverter);
         }
 
         private StrokeNodeData GetStrokeNodeData(int n)
