@@ -13,7 +13,7 @@ public class EraserView : FrameworkElement
     protected static DrawingVisual DrawingVisual => CornerRadiusRectangleEraserViewBuilder.GetEraserDrawingVisual();
     protected override void OnRender(DrawingContext drawingContext)
     {
-        var bounds = DrawingVisual.DescendantBounds;
+        var bounds = DrawingVisual.ContentBounds;
 
         var w = Width;
         var h = Height;
