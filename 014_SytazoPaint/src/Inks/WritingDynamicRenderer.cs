@@ -276,6 +276,7 @@ namespace Sytazo.Paint.Inks
             // again before a move can restart writing.
             if (newContext.IsCanceled)
             {
+                WritingContext = null;
                 _writingMode.OnWritingCanceled(rawStylusInput.StylusDeviceId, null);
                 SetIsWaitingForDownToActivate(rawStylusInput.StylusDeviceId, true);
                 return;
