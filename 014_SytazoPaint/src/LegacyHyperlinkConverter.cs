@@ -83,7 +83,7 @@ public static class LegacyHyperlinkConverter
         var body = contentPart[(headIndex + 1)..];
 
         var bodyParamIndex = body.IndexOf('=');
-        if (bodyParamIndex < 0 || bodyParamIndex >= contentPart.Length - 1)
+        if (bodyParamIndex < 0 || bodyParamIndex >= body.Length - 1)
         {
             return default;
         }
