@@ -13,7 +13,7 @@ public abstract class MediaBase : MultimediaElement, IMedia
 {
     // 声明静态路由事件
     public static readonly RoutedEvent MediaStateChangedEvent =
-        EventManager.RegisterRoutedEvent(nameof(MediaStateChanged), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Audio));
+        EventManager.RegisterRoutedEvent(nameof(MediaStateChanged), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MediaBase));
 
     /// <summary>
     /// 媒体状态改变事件。使用路由事件，方便在 xml 文件中，binding 该事件
