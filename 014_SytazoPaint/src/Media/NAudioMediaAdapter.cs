@@ -293,9 +293,38 @@ namespace Sytazo.Paint.Media
         {
             try
             {
+                if (player != null)
+                {
+                    // Detached before Dispose so the stopped notification raised while disposing
+                    // does not reach the handler.
+                    player.PlaybackStopped -= new EventHandler<StoppedEventArgs>(WaveOutEvent_PlaybackStopped);
+
+                    bool acquired = false;
+                    try
+                    {
+                        // After 500 ms the Dispose runs anyway, but Release is called only when
+                        // the wait succeeded.
+                        acquired = m_semaphore.WaitOne(500);
+                        player.Dispose();
+                    }
+                    finally
+                    {
+                        if (acquired)
+                            m_semaphore.Release();
+                    }
+                    player = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                OnNAudioLog(Sytazo.IO.LogLevel.Error, "Close WaveOutEvent error", ex);
+            }
+
+            try
+            {
                 if (audioFile != null)
                 {
-                    // The reader is disposed before the player, so both are released even when one
+                    // The reader is disposed after the player, so both are released even when one
                     // of them throws; each failure is only logged.
                     audioFile.Dispose();
                     audioFile = null;
@@ -304,34 +333,6 @@ namespace Sytazo.Paint.Media
             catch (Exception ex)
             {
                 OnNAudioLog(Sytazo.IO.LogLevel.Error, "Close AudioFileReader error", ex);
-            }
-
-            try
-            {
-                if (player != null)
-                {
-                    // Detached before Dispose so the stopped notification raised while disposing
-                    // does not reach the handler for a reader that is already gone.
-                    player.PlaybackStopped -= new EventHandler<StoppedEventArgs>(WaveOutEvent_PlaybackStopped);
-
-                    try
-                    {
-                        // The wait result is ignored: after 500 ms the Dispose runs anyway, and
-                        // Release is still called, which can raise the count above one and throw
-                        // SemaphoreFullException, caught by the outer handler.
-                        m_semaphore.WaitOne(500);
-                        player.Dispose();
-                    }
-                    finally
-                    {
-                        m_semaphore.Release();
-                    }
-                    player = null;
-                }
-            }
-            catch (Exception ex)
-            {
-                OnNAudioLog(Sytazo.IO.LogLevel.Error, "Close WaveOutEvent error", ex);
             }
             // Status ends as NotOpen even if disposal threw, which lets the next Play reopen.
             status = NAudioMediaAdapterStatus.NotOpen;
@@ -409,7 +410,7 @@ namespace Sytazo.Paint.Media
                 // 因为 WMF 播放文件已经结束，所以出现这种播放结束获取 position 失败。这种情况因该认为解码成功。
                 // 目前发现 mp3 文件会出现这种情况，后续其他格式的文件也可能会遇到不同错误码。
                 if (e.Exception is COMException ex0 && ex0.HResult == unchecked((int)0xC00D36E5)
-                    && audioFile != null && audioFile.Position > audioFile.Length)
+                    && audioFile != null && audioFile.Position >= audioFile.Length)
                 {
                     this.ended?.Invoke(this, EventArgs.Empty);
                 }
