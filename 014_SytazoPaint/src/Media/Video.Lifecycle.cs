@@ -20,6 +20,7 @@ namespace Sytazo.Paint.Media
 		private MediaInfoWrapper? _mediaInfo;
 		private bool _isRotatedMovieAdjusted;
 		private IMediaAdapter? _mediaAdapter;
+		private TimeSpan? _pendingPlayToPosition;
 
 		#region 保存恢复相关属性
 
@@ -307,6 +308,12 @@ namespace Sytazo.Paint.Media
 			}
 			#pragma warning restore CS8602 // 解引用可能出现空引用。
 
+			if (_pendingPlayToPosition is TimeSpan pendingPosition)
+			{
+				_pendingPlayToPosition = null;
+				MediaPlayer.Position = pendingPosition;
+			}
+
 			MediaState = PlayState.Play;
 			MediaPlayer.Volume = Volume;
 		}
@@ -326,6 +333,7 @@ namespace Sytazo.Paint.Media
 			//非播放状态则开始播放   
 			if (MediaState != PlayState.Play)
 			{
+				_pendingPlayToPosition = time;
 				Play();
 			}
 			// Set right after the async Play call returns, so it can run before Play has finished
