@@ -134,9 +134,10 @@ namespace Sytazo.Paint.Media
                 MediaPlayer.Ended -= MediaElement_OnMediaEnded;
                 MediaPlayer.Failed -= MediaElement_OnMediaFailed;
                 MediaPlayer.StartRendered -= MediaElement_OnStartRendered;
-                // Removing the element leaves MediaPlayer set; Play then reuses this adapter,
-                // which is no longer in the visual tree.
+                // The element is removed and MediaPlayer cleared, so Play creates a new adapter
+                // for the new source.
                 View.LayoutGrid.Children.Remove(MediaPlayer.Element);
+                MediaPlayer = null;
             }
             CheckSource();
             if (Source.IsFile)
