@@ -102,7 +102,7 @@ namespace Sytazo.Paint.SelectionBoxs
                 return;
             }
 
-            var scale = 0.0;
+            var scale = 1.0;
             // The drawing is cloned so that removing pens and setting a transform never changes
             // the drawing that is actually rendered.
             var drawingGroupCloned = drawingGroup.Clone();
@@ -122,18 +122,18 @@ namespace Sytazo.Paint.SelectionBoxs
             var height = drawingGroupCloned.Bounds.Height;
             var width = drawingGroupCloned.Bounds.Width;
             var elementTransform = VisualTreeHelper.GetTransform(element);
-            // Scales from the element transform and the child transform are added, not multiplied;
-            // with both at identity the sum is 2.
+            // Scales from the element transform and the child transform are multiplied;
+            // with both at identity the product is 1.
             if (transform != null)
             {
-                scale += GetScale(transform, drawingGroupCloned.Bounds);
+                scale *= GetScale(transform, drawingGroupCloned.Bounds);
             }
             if (elementTransform != null)
             {
                 angle += GetAngle(elementTransform.Value);
-                scale += GetScale(elementTransform, drawingGroupCloned.Bounds);
+                scale *= GetScale(elementTransform, drawingGroupCloned.Bounds);
             }
-            // A sum of about zero means neither transform applied, so the scale is treated as 1.
+            // A product of about zero is treated as a scale of 1.
             if (Math.Abs(scale) < 0.0001)
             {
                 scale = 1;
