@@ -69,13 +69,12 @@ public class EraserGestureSettings: BoardFilterSettings, IUpdateBoardSettings
     {
         get
         {
-            // Reading this property has a side effect. If CV touch is disallowed, TouchSdkFirst is
-            // overwritten with WpfTouchPointFirst and stays that way. Setting CanUseMelnoZa to
-            // true later does not restore TouchSdkFirst.
+            // If CV touch is disallowed, TouchSdkFirst is reported as WpfTouchPointFirst. The
+            // stored value is kept, so setting CanUseMelnoZa to true later restores TouchSdkFirst.
             if (eraserGestureTouchInfoSource == EraserGestureTouchInfoSource.TouchSdkFirst &&
                 !CanUseMelnoZa)
             {
-                eraserGestureTouchInfoSource = EraserGestureTouchInfoSource.WpfTouchPointFirst;
+                return EraserGestureTouchInfoSource.WpfTouchPointFirst;
             }
             return eraserGestureTouchInfoSource;
         }
