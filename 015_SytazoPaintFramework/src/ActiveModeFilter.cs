@@ -132,6 +132,10 @@ namespace Sytazo.Paint.Framework
         /// </returns>
         public static Predicate<ActiveModeFilter> ModetoFilterCanBeActivated(Func<Predicate<Mode>> delegated)
         {
+            if (delegated == null)
+            {
+                return null;
+            }
 
             return filter =>
                 {
