@@ -32,7 +32,7 @@ namespace Sytazo.Paint.Framework
             DynamicMethod method = new DynamicMethod("Clone", null, new Type[] { typeof(T), typeof(T) });
             ILGenerator generator = method.GetILGenerator();
 
-            var properties = typeof(T).GetProperties().Where(temp => temp.CanRead && temp.CanWrite);
+            var properties = typeof(T).GetProperties().Where(temp => temp.CanRead && temp.CanWrite && temp.GetSetMethod() != null);
 
             foreach (var temp in properties)
             {
