@@ -41,13 +41,13 @@ namespace Sytazo.Paint.Framework
                 var pathGeometry = element.ClipGeometry as PathGeometry;
                 if (pathGeometry != null)
                 {
-                    elementSaveInfo.ClipGeometry = pathGeometry.ToString();
+                    elementSaveInfo.ClipGeometry = pathGeometry.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     var path = new PathGeometry();
                     path.AddGeometry(element.ClipGeometry);
-                    elementSaveInfo.ClipGeometry = path.ToString();
+                    elementSaveInfo.ClipGeometry = path.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 // This cast throws if the clip transform is anything other than a MatrixTransform;
