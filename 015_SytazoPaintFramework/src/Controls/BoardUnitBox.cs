@@ -17,10 +17,10 @@ namespace Sytazo.Paint.Framework.Controls
     public class BoardUnitBox : Decorator
     {
         /// <summary>
-        /// This private property is bound to Board.ContentScale. AffectsArrange makes every scale
-        /// change start a new arrange pass.
+        /// This private property is bound to Board.ContentScale. AffectsMeasure makes every scale
+        /// change start a new measure pass.
         /// </summary>
-        private static readonly DependencyProperty ContentScalePropertyToBind = DependencyProperty.Register("ContentScale", typeof(double), typeof(BoardUnitBox), new FrameworkPropertyMetadata(1d, FrameworkPropertyMetadataOptions.AffectsArrange));
+        private static readonly DependencyProperty ContentScalePropertyToBind = DependencyProperty.Register("ContentScale", typeof(double), typeof(BoardUnitBox), new FrameworkPropertyMetadata(1d, FrameworkPropertyMetadataOptions.AffectsMeasure));
 
         /// <inheritdoc />
         public BoardUnitBox()
@@ -217,14 +217,26 @@ namespace Sytazo.Paint.Framework.Controls
                     BindForScale(board);
                     scale = board.ContentScale;
                     // A zero scale is reported as failure, because measure divides by the scale.
-                    return !scale.Equals(0);
+                    if (!scale.Equals(0))
+                    {
+                        return true;
+                    }
+
+                    scale = 1;
+                    return false;
                 }
 
                 return false;
             }
 
             scale = board.ContentScale;
-            return !scale.Equals(0);
+            if (!scale.Equals(0))
+            {
+                return true;
+            }
+
+            scale = 1;
+            return false;
         }
 
         private void BindForScale(Board board)
@@ -248,7 +260,7 @@ namespace Sytazo.Paint.Framework.Controls
             // gives 0.25, which cancels the board's zoom.
             BindScale(InternalTransform, ScaleTransform.ScaleXProperty);
             BindScale(InternalTransform, ScaleTransform.ScaleYProperty);
-            // The raw scale is bound without a converter. It serves only to trigger arrange when
+            // The raw scale is bound without a converter. It serves only to trigger measure when
             // the scale changes.
             BindingOperations.SetBinding(this, ContentScalePropertyToBind,
                 new Binding(Board.ContentScaleProperty.Name)
