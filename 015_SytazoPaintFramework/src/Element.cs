@@ -746,7 +746,7 @@ namespace Sytazo.Paint.Framework
         }
 
         /// <summary>
-        /// Without valid content, the cover is arranged at Bounds, which includes Location. With
+        /// Without valid content, the cover is arranged at Bounds less the element's translation. With
         /// content, it is arranged at the origin of the final size.
         /// </summary>
         protected override Size ArrangeOverride(Size finalSize)
@@ -754,7 +754,7 @@ namespace Sytazo.Paint.Framework
             Rect bounds;
 
             if (!logicalChild.ContainsValidContent)
-                bounds = Bounds;
+                bounds = Rect.Offset(Bounds, -translateTransform.X, -translateTransform.Y);
             else
             {
                 bounds = new Rect(finalSize);
