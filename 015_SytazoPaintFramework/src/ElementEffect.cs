@@ -462,14 +462,14 @@ namespace Sytazo.Paint.Framework
                 rect = ownerElement.RigidGeometryDefinition.Bounds;
             }
             // With a glow, the clip is grown so the glow shows in the reflection. For a BlurRadius
-            // of 5, the size grows by 10 and the origin moves by −10, so the rect extends 10
-            // further to the left and top only.
+            // of 5, the size grows by 20 and the origin moves by −10, so the rect extends 10
+            // further on every side.
             if (glowInfo != null)
             {
                 //让倒影需要裁剪而只显示光晕部分
                 double tmp = glowInfo.BlurRadius; //倒影裁剪矩形的大小多增加一点。
-                rect.Width += tmp * 2;
-                rect.Height += tmp * 2;
+                rect.Width += tmp * 4;
+                rect.Height += tmp * 4;
                 rect.X -= tmp * 2;
                 rect.Y -= tmp * 2;
             }
