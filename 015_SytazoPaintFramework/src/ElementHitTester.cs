@@ -42,7 +42,7 @@ namespace Sytazo.Paint.Framework {
             // With a tolerance, an exact hit under the point is tried first so it wins over a
             // nearer element caught only by the wider circle.
             if (allowance > 0) {
-                hitResult = HitElement(slide, hitPoint, 0);
+                hitResult = HitElement(slide, hitPoint, 0, level, hitInner);
                 if (hitResult != null) return hitResult;
             }
             var canvas = slide.Canvas;
