@@ -20,7 +20,8 @@ internal class ElementLogicalPanel : FrameworkElement
                 nameof(Background),
                 typeof(Brush),
                 typeof(ElementLogicalPanel),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender,
+                    OnBackgroundChanged));
 
     public ElementLogicalPanel(FrameworkElement logicalParent,
         Action<Visual> addVisualChild, Action<Visual> removeVisualChild) {
@@ -89,6 +90,8 @@ internal class ElementLogicalPanel : FrameworkElement
     private bool _currentlyOutsideVisualTree = true;
 
     private void OnChildrenChanged(object? sender, EventArgs e) => this.UpdateVisualTree();
+    private static void OnBackgroundChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) =>
+        ((ElementLogicalPanel)d).UpdateVisualTree();
     private void UpdateVisualTree() {
         // A non-null Background keeps the panel in the tree even without content.
         if (ContainsValidContent || Background is not null) {
