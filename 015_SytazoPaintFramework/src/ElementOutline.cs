@@ -116,7 +116,9 @@ namespace Sytazo.Paint.Framework
             if (includeOutlineThickness)
             {
                 Geometry geometry = this.GetTransformInfo(subContext);
-                return subContext.IncludeLineThickness(geometry, context.Thickness);
+                return subContext.IsThicknessIncluded
+                    ? geometry
+                    : subContext.IncludeLineThickness(geometry, context.Thickness);
             }
 
             return this.GetTransformInfo(subContext);
