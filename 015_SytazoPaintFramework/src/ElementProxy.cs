@@ -32,6 +32,7 @@ namespace Sytazo.Paint.Framework
 
             apm = new Dictionary<Element, Rect>();
             apl = LevelManager.GetLevelSortedElements(slide)
+                .Where(x => elements.Contains(x))
                 .Select(x =>
                 {
                     apm[x] = x.Bounds;
@@ -40,6 +41,7 @@ namespace Sytazo.Paint.Framework
                 .ToArray();
             apn = new TranslateTransform();
             Opacity = 0.75;
+            IsHitTestVisible = false;
         }
 
         public ElementProxy(Slide slide, Dictionary<Element, Rect> elementOriginBoundsDictionary)
