@@ -458,7 +458,7 @@ namespace Sytazo.Paint.Framework
                 {
                     StartPoint = points.Last(),
                     RadiusSize = Size.Parse(arcInfos[j]),
-                    Rotation = System.Convert.ToDouble(arcInfos[j + 1]),
+                    Rotation = System.Convert.ToDouble(arcInfos[j + 1], CultureInfo.InvariantCulture),
                     IsLargeArc = System.Convert.ToInt16(arcInfos[j + 2]) == 1,
                     SweepDirection = System.Convert.ToInt16(arcInfos[j + 3]) == 1 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise,
                     EndPoint = Point.Parse(arcInfos[j + 4])
@@ -488,11 +488,11 @@ namespace Sytazo.Paint.Framework
                 ArcInfo info = new ArcInfo()
                 {
                     StartPoint = points.Last(),
-                    RadiusSize = new Size(Convert.ToDouble(arcInfos[j]), Convert.ToDouble(arcInfos[j + 1])),
-                    Rotation = System.Convert.ToDouble(arcInfos[j + 2]),
+                    RadiusSize = new Size(Convert.ToDouble(arcInfos[j], CultureInfo.InvariantCulture), Convert.ToDouble(arcInfos[j + 1], CultureInfo.InvariantCulture)),
+                    Rotation = System.Convert.ToDouble(arcInfos[j + 2], CultureInfo.InvariantCulture),
                     IsLargeArc = System.Convert.ToInt16(arcInfos[j + 3]) == 1,
                     SweepDirection = System.Convert.ToInt16(arcInfos[j + 4]) == 1 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise,
-                    EndPoint = new Point(Convert.ToDouble(arcInfos[j + 5]), Convert.ToDouble(arcInfos[j + 6]))
+                    EndPoint = new Point(Convert.ToDouble(arcInfos[j + 5], CultureInfo.InvariantCulture), Convert.ToDouble(arcInfos[j + 6], CultureInfo.InvariantCulture))
                 };
                 // 添加起点索引
                 infos.ArcInfos.StartIndexes.Add(points.Count - 1);
