@@ -79,7 +79,7 @@ public class LevelMoveResultCollection
         _levelMoveResultList;
 
     /// <summary>
-    /// If exactly one side is null, the other is returned unchanged. Otherwise a new collection
+    /// If one side is null or moved nothing, the other is returned unchanged. Otherwise a new collection
     /// holds a's results followed by b's, in that order.
     /// </summary>
     public static LevelMoveResultCollection Combine(LevelMoveResultCollection? a, LevelMoveResultCollection? b)
@@ -105,6 +105,11 @@ public class LevelMoveResultCollection
             case null when b != null:
                 return b;
         }
+
+        if (!a.AreAnyLayersChanged)
+            return b;
+        if (!b.AreAnyLayersChanged)
+            return a;
 
         // Both sides must share the same ILevelErratic instance, since replay goes through a
         // single one.
