@@ -11,6 +11,7 @@ namespace Sytazo.Paint.Framework.Level;
 internal class WPFLevelOperator : ILevelOperator
 {
     private DispatcherRequiring? _dispatcherRequiring;
+    private ILevelStorage? _levelStorage;
 
     private void ApplyLevel(ILevelElement element, int index)
     {
@@ -21,13 +22,13 @@ internal class WPFLevelOperator : ILevelOperator
     public void ApplyLevel(ILevelStorage levelStorage)
     {
         // One DispatcherRequiring is created on first use and reused afterwards. Its callback
-        // keeps the levelStorage from that first call, so later calls with another storage still
-        // apply the first one.
+        // reads the levelStorage from the most recent call.
+        _levelStorage = levelStorage;
         _dispatcherRequiring ??= new(() =>
         {
             // The list is re-read when the callback runs, so it applies the order current at that
             // time. Index 0 gets ZIndex 0, the bottom.
-            var levelSortedElements = levelStorage.GetLevelSortedElements();
+            var levelSortedElements = _levelStorage!.GetLevelSortedElements();
             for (var i = 0; i < levelSortedElements.Count; i++)
             {
                 ApplyLevel(levelSortedElements[i], i);
