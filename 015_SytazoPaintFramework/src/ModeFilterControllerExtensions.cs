@@ -34,6 +34,8 @@ namespace Sytazo.Paint.Framework
             void OnSlideLoaded(object sender, RoutedEventArgs e)
             {
                 slide.Loaded -= OnSlideLoaded;
+                if (slide.Parent is Board board)
+                    board.CurrentSlideChanging -= OnCurrentSlideChanging;
                 // Guards against switching on twice when something else turned the filter on
                 // before Loaded fired.
                 if (!filter.IsOn)
