@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Sytazo.Paint.Framework
@@ -74,7 +75,7 @@ namespace Sytazo.Paint.Framework
             {
                 return false;
             }
-            if (!double.TryParse(first.Value, out num))
+            if (!double.TryParse(first.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
             {
                 return false;
             }
