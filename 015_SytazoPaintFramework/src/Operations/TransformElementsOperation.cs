@@ -113,6 +113,23 @@ namespace Sytazo.Paint.Framework.Operations
                     i.Transform = o.Transform;
                 }
             }
+            // 变换某一项元素及其所有层级的子元素
+            void actionDeep(Element i, ElementData o)
+            {
+                action(i, o);
+                if (i is GroupElementBase innerGroup)
+                {
+                    foreach (Element child in innerGroup.Elements)
+                    {
+                        ElementData childData = o.GroupSubElements.FirstOrDefault(subElement => subElement.ElementId == child.Id);
+                        if (childData == null)
+                        {
+                            throw new InvalidOperationException("撤销重做栈中找不到Id为" + child.Id + "的元素");
+                        }
+                        actionDeep(child, childData);
+                    }
+                }
+            }
             var currentSlide = GetSlide();
             // Entries are applied in recorded order, and a group's direct children follow right
             // after the group.
@@ -132,8 +149,8 @@ namespace Sytazo.Paint.Framework.Operations
                     continue;
                 }
 
-                // Only the group's direct children are set from the target snapshot. The children
-                // of a nested group are not visited here, while undo walks every level.
+                // The group's children are set from the target snapshot at every level, as undo
+                // does.
                 foreach (Element innerElement in group.Elements)
                 {
                     // 找到与当前节点匹配的内层节点 Data
@@ -144,7 +161,7 @@ namespace Sytazo.Paint.Framework.Operations
                     {
                         throw new InvalidOperationException("撤销重做栈中找不到Id为" + innerElement.Id + "的元素");
                     }
-                    action(innerElement, innerData);
+                    actionDeep(innerElement, innerData);
                 }
             }
             // 刷新对应元素的包围盒
@@ -547,6 +564,7 @@ namespace Sytazo.Paint.Framework.Operations
                 element.Bounds = data.Bounds;
                 element.Rotation = data.Rotation;
                 element.Transform = data.Transform;
+                element.LogicalOriginPoint = data.LogicalOriginPoint;
             }
 
             /// <summary>
@@ -559,8 +577,7 @@ namespace Sytazo.Paint.Framework.Operations
                 // 如果不是组，则变换
                 if (!(element is IGroupElement group))
                 {
-                    // Only Bounds, Rotation and Transform are written back; LogicalOriginPoint is
-                    // left as it is.
+                    // Bounds, Rotation, Transform and LogicalOriginPoint are written back.
                     this.ElementDataFillToElement(element, sourceData);
                     return;
                 }
