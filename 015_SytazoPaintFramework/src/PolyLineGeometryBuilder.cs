@@ -52,12 +52,13 @@ namespace Sytazo.Paint.Framework
         }
 
         /// <summary>
-        /// Only the geometry is dropped; Geometry is null until the next Add starts a new figure
+        /// The geometry and segment are dropped; Geometry is null until the next Add starts a new figure
         /// and segment.
         /// </summary>
         public void Reset()
         {
             _pathGeometry = null;
+            _lineSegment = null;
         }
         #endregion
     }
