@@ -76,6 +76,9 @@ namespace Sytazo.Paint.Framework
                     foreach (var extension in createdExtensions)
                     {
                         saveInfoProvider.SetSaveInfo(extension, saveInfo);
+                    }
+                    foreach (var extension in createdExtensions)
+                    {
                         extension.Attached(element);
                     }
                 }
