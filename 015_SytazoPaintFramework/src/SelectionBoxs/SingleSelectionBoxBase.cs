@@ -180,10 +180,8 @@ public class SingleSelectionBoxBase : FrameworkElement, ISelectionOperator, ISli
     /// <inheritdoc />
     public void NotifyTransformCompleted(TransformRoutedEventArgs args)
     {
-        // TransformCompleted on a style box runs twice here, once through the conditional call and
-        // once through the type check below.
+        // TransformCompleted on a style box runs once, through the type check below.
         IsTransforming = false;
-        (Box as ISelectionTransformStyle)?.TransformCompleted(args);
         if (Box is ISelectionTransformStyle transformStyle)
         {
             transformStyle.TransformCompleted(args);
@@ -211,7 +209,6 @@ public class SingleSelectionBoxBase : FrameworkElement, ISelectionOperator, ISli
         // While a transform runs, a box without a transform style is hidden by setting opacity to
         // 0. NotifyTransformCompleted sets it back to 1.
         IsTransforming = true;
-        (Box as ISelectionTransformStyle)?.TransformStarted(args);
         if (Box is ISelectionTransformStyle transformStyle)
         {
             transformStyle.TransformStarted(args);
@@ -256,13 +253,13 @@ public class SingleSelectionBoxBase : FrameworkElement, ISelectionOperator, ISli
 
     #region VisualTree & LogicalTree
 
-    protected override int VisualChildrenCount => Children.Count;
+    protected override int VisualChildrenCount => Children?.Count ?? 0;
     protected override Visual GetVisualChild(int index)
     {
         return Children[index];
     }
 
-    protected override IEnumerator LogicalChildren => Children.GetEnumerator();
+    protected override IEnumerator LogicalChildren => Children?.GetEnumerator() ?? Array.Empty<object>().GetEnumerator();
 
     #endregion
 
