@@ -65,9 +65,9 @@ namespace Sytazo.Paint.Framework
             
             bool isSelected = CurrentSlide.GetSelectedElements().Contains(e.Element);
             // On touch, the tap handler runs only on items already selected.
-            if (e.Type == Sytazo.Windows.Input.DeviceType.Touch && isSelected)
+            if (e.Type == Sytazo.Windows.Input.DeviceType.Touch)
             {
-                if (e.Element is ISelectionTapping tappingElement)
+                if (isSelected && e.Element is ISelectionTapping tappingElement)
                 {
                     tappingElement.Tapped(e);
                 }
