@@ -15,11 +15,13 @@ namespace Sytazo.Paint.Framework.Settings
 
         /// <summary>
         /// Shallow copy: reference-type members such as pens, cursors or dictionaries are shared
-        /// with the source.
+        /// with the source. The copy has no PropertyChanged subscribers.
         /// </summary>
         public BoardSettings MemberwiseClone()
         {
-            return (BoardSettings) base.MemberwiseClone();
+            var clone = (BoardSettings) base.MemberwiseClone();
+            clone.PropertyChanged = null;
+            return clone;
         }
 
         [NotifyPropertyChangedInvocator]

@@ -88,7 +88,7 @@ namespace Sytazo.Paint.Framework.Settings
 
         /// <summary>
         /// Merges another provider's settings into this one: existing types are copied in place,
-        /// missing types are added as shallow clones that keep the source's Board value.
+        /// missing types are added as shallow clones with this provider's Board and no subscribers.
         /// </summary>
         public void UpdateBoardSettings(BoardSettingsProvider boardSettings)
         {
@@ -102,7 +102,9 @@ namespace Sytazo.Paint.Framework.Settings
                 else
                 {
                     // 否则将Setting加入
-                    SettingDictionary.Add(settingType, pair.Value.MemberwiseClone());
+                    var setting = pair.Value.MemberwiseClone();
+                    setting.Board = Board;
+                    SettingDictionary.Add(settingType, setting);
                 }
             }
         }
