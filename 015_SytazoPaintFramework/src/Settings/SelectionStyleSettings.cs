@@ -15,12 +15,14 @@ namespace Sytazo.Paint.Framework.Settings
             get => _color;
             set
             {
-                if (SetValue(ref _color, value))
+                if (_color != value)
                 {
                     _rectPen = null;
                     _rectFill = null;
                     _pathPen = null;
                 }
+
+                SetValue(ref _color, value);
             }
         }
 
