@@ -668,7 +668,8 @@ namespace Sytazo.Paint.Framework
             if (utilitiesElement == null) throw new ArgumentNullException(nameof(utilitiesElement));
 
             return this.UtilitiesGrid.Children.Contains(utilitiesElement)
-                || Elements.Contains<UIElement>(utilitiesElement);
+                || Elements.Contains<UIElement>(utilitiesElement)
+                || this.Elements.OfType<FallbackFrameworkElementObject>().Any(panelElement => panelElement.Children.Contains(utilitiesElement));
         }
 
         #endregion
@@ -1110,6 +1111,7 @@ namespace Sytazo.Paint.Framework
             {
                 exceptionPackage.Add(e);
             }
+            this.RefreshBackdropBackground();
         }
 
         #region Background
