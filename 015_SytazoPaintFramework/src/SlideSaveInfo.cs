@@ -148,10 +148,11 @@ namespace  Sytazo.Paint.Framework
         /// <returns></returns>
         public SlideSaveInfo Clone()
         {
-            // Clone does not copy: it gives this same instance a new Id and returns it, so the
-            // caller and the source share one object.
-            Id = System.Guid.NewGuid().ToString();
-            return this;
+            // Clone is a shallow copy with a new Id, so the source keeps its own Id; the lists
+            // (elements, animation orders, extensions, unknown nodes) are shared with the source.
+            var clone = (SlideSaveInfo)MemberwiseClone();
+            clone.Id = System.Guid.NewGuid().ToString();
+            return clone;
         }
     }
 
