@@ -28,8 +28,8 @@ namespace Sytazo.Paint.Performance
             this.tag = tag ?? throw new ArgumentNullException(nameof(tag));
             this.action = action ?? string.Empty;
             this.detailGenerator = detailGenerator ?? NoDetailGenerator;
-            // Metrics are stored as given and may be null; no empty dictionary is substituted.
-            this.metrics = metrics;
+            // Metrics are stored as given; a missing dictionary is replaced by an empty one.
+            this.metrics = metrics ?? new Dictionary<string, long>();
         }
 
         public string Tag => tag;
