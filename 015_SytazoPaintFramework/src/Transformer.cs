@@ -374,11 +374,11 @@ namespace Sytazo.Paint.Framework {
             // length 2.828 / 1.414 = 2. If one component is NaN, the other is used directly.
             var len = delta.Scale.Length;
             if (double.IsNaN(delta.Scale.X)) {
-                len = delta.Scale.Y;
+                len = delta.Scale.Y * SQRT2;
             }
 
             if (double.IsNaN(delta.Scale.Y)) {
-                len = delta.Scale.X;
+                len = delta.Scale.X * SQRT2;
             }
 
             // 和单位向量做差，得到缩放倍数
@@ -412,11 +412,11 @@ namespace Sytazo.Paint.Framework {
         public static Matrix GetTransformMatrix(ManipulationDelta delta, Point manipulationCenter) {
             var len = delta.Scale.Length;
             if (double.IsNaN(delta.Scale.X)) {
-                len = delta.Scale.Y;
+                len = delta.Scale.Y * SQRT2;
             }
 
             if (double.IsNaN(delta.Scale.Y)) {
-                len = delta.Scale.X;
+                len = delta.Scale.X * SQRT2;
             }
 
             // 和单位向量做差，得到缩放倍数
