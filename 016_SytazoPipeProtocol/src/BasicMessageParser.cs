@@ -50,6 +50,7 @@ namespace Sytazo.Pipe.Protocol
                 }
                 catch (Exception)
                 {
+                    return null;
                 }
                 return message;
             }
@@ -61,7 +62,7 @@ namespace Sytazo.Pipe.Protocol
             try
             {
                 message = ParseMessage(data);
-                return true;
+                return message != null;
             }
             catch (Exception)
             {
