@@ -50,15 +50,8 @@ namespace Sytazo.Pipe.Protocol
 
         public void Close()
         {
-            try
-            {
-                _heartbeatTask?.Dispose();
-            }
-            catch (InvalidOperationException) { }
-            finally
-            {
-                _socketListener.Close();
-            }
+            _heartbeatTask = null;
+            _socketListener.Close();
         }
 
         public void AddSession(TSession session)
@@ -68,7 +61,7 @@ namespace Sytazo.Pipe.Protocol
 
         public void AddOrUpdateSession(TSession session)
         {
-            if (_sessionDicts.ContainsKey(session.SessionId))
+            if (_sessionDicts.TryGetValue(session.SessionId, out var existing) && !ReferenceEquals(existing, session))
             {
                 RemoveSession(session.SessionId);
             }
@@ -125,7 +118,7 @@ namespace Sytazo.Pipe.Protocol
         {
             IList<TSession> expiredSessions = new List<TSession>();
 
-            while (IsHeartbeat)
+            while (IsHeartbeat && _heartbeatTask?.Id == Task.CurrentId)
             {
                 try
                 {
