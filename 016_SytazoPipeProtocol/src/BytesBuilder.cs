@@ -56,7 +56,7 @@ namespace Sytazo.Pipe.Protocol
         {
             // Always 14 ASCII characters, for example 20240102030405, which is the fixed width
             // ReadDateTime takes back; sub-second parts and the DateTime kind are lost.
-            Append(dateTimeToAppend.ToString("yyyyMMddHHmmss"));
+            Append(dateTimeToAppend.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
