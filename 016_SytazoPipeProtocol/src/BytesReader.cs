@@ -144,6 +144,9 @@ namespace Sytazo.Pipe.Protocol
             var len = ReadInt32();
             try
             {
+                if (len < 0)
+                    throw new InvalidOperationException();
+
                 return ReadBytes(len);
             }
             catch (InvalidOperationException)
