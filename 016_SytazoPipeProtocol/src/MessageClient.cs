@@ -35,6 +35,10 @@ namespace Sytazo.Pipe.Protocol
         {
             IsConnected = TryConnect(ip, port);
             Port = port;
+            if (!IsConnected)
+            {
+                throw new InvalidOperationException("Unable to connect to " + ip + ":" + port);
+            }
         }
 
         public bool TryConnect(string ip, int port)
