@@ -32,7 +32,7 @@ namespace Sytazo.Pipe.Protocol
                     {
                         var arguments = handler.GetGenericArguments();
 
-                        if (arguments.Length == 0) break;
+                        if (arguments.Length == 0) continue;
                         var handlerInstance = Activator.CreateInstance(type) as IMessageHandler;
                         if (handlerInstance == null) continue;
                         var messageType = arguments[0];
