@@ -32,6 +32,7 @@ namespace Sytazo.Pipe.Protocol
                             msgLength = -1;
                             break;
                         }
+                        if (newData.Length < 4) break;
                         msgLength = BitConverter.ToInt32(newData, default(int));
                         if (msgLength < 0)
                         {
