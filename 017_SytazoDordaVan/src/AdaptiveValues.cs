@@ -90,12 +90,12 @@ namespace Sytazo.DordaVan
             /// <summary>
             /// 所有自适应资源格式表
             /// </summary>
-            Dictionary<double, string> IAdaptiveResourceInfo.AdaptiveResourceFormats { get; }
+            Dictionary<double, string> IAdaptiveResourceInfo.AdaptiveResourceFormats { get; } = new Dictionary<double, string>();
 
             /// <summary>
             /// 所有自适应资源格式表 2
             /// </summary>
-            Dictionary<Size, string> IAdaptiveResourceInfo2.AdaptiveResourceFormats2 { get; }
+            Dictionary<Size, string> IAdaptiveResourceInfo2.AdaptiveResourceFormats2 { get; } = new Dictionary<Size, string>();
 
             /// <summary>
             /// 指定自适应条件的自适应值（宽度）
