@@ -38,7 +38,12 @@ namespace Sytazo.DordaVan.Controls
         public static readonly DependencyProperty SelectedContentProperty =
             DependencyProperty.Register( nameof( SelectedContent ), typeof( FrameworkElement ),
                 typeof( CustomDropDownBox ),
-                new PropertyMetadata( null, ( o, args ) => ( (CustomDropDownBox)o ).AddLogicalChild( args.NewValue ) ) );
+                new PropertyMetadata( null, ( o, args ) =>
+                {
+                    var box = (CustomDropDownBox)o;
+                    box.RemoveLogicalChild( args.OldValue );
+                    box.AddLogicalChild( args.NewValue );
+                } ) );
 
         public static readonly DependencyProperty PopupContentProperty =
             DependencyProperty.Register( nameof( PopupContent ), typeof( FrameworkElement ), typeof( CustomDropDownBox ),
