@@ -290,7 +290,7 @@ namespace Sytazo.DordaVan.Controls
         private void SkipEasiNoteDownloadButton_OnClick(object sender, RoutedEventArgs e)
         {
             // If DownloadUrl doesn't parse, nothing is opened, but the dialog still hides.
-            if (Uri.TryCreate(DownloadUrl, UriKind.RelativeOrAbsolute, out var downloadUri))
+            if (Uri.TryCreate(DownloadUrl, UriKind.Absolute, out var downloadUri))
             {
                 Process.Start(new ProcessStartInfo(downloadUri.AbsoluteUri)
                 {
