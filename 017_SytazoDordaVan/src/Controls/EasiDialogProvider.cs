@@ -74,16 +74,10 @@ public class EasiDialogProvider : DialogProvider, IEasiDialogProvider, IDisposab
     [Obsolete("旧的UI消息框，应删尽删。你不应该使用这部分代码，而应该使用ShowMessageContentDialogAsync，EN5中还引用这部分代码的唯一原因就是要实现Cvte.Windows里的IDialogProvider接口。")]
     public override async Task<IMessageCommand?> ShowAsync(MessageDialog md)
     {
-        // Switches to the application dispatcher so the hooks and the WPF objects below run on the
-        // UI thread.
+        // Switches to the application dispatcher so the WPF objects below are used on the UI
+        // thread. The hooks run inside the content dialog method.
         var callBackAwaiter = Application.Current.Dispatcher.ResumeForegroundAsync();
         await callBackAwaiter;
-
-        // Iterates a copy, so a hook may register or unregister hooks without breaking this loop.
-        foreach (var x in this._beforeShowDialogActions.ToArray())
-        {
-            x();
-        }
 
         // Keeps an owner the caller already set and fills it in only when it is missing.
         md.OwnerWindow ??= this.GetOwnerWindow();
@@ -95,7 +89,7 @@ public class EasiDialogProvider : DialogProvider, IEasiDialogProvider, IDisposab
             IsCloseButtonVisible = true
         };
 
-        GurnetCommonMessageResult result = await this.ShowCommonMessageContentDialogAsync(args);
+        GurnetCommonMessageResult result = await this.ShowCommonMessageContentDialogAsync(args, md.OwnerWindow);
         Log.Info($@"[Dialog] end ShowAsync {md.Title} {md.Content} Id {md.GetHashCode()}");
 
         // Maps true to Positive, false to Negative and null to Canceled. The result is null when
