@@ -116,7 +116,7 @@ namespace Sytazo.DordaVan.Controls
         {
             // Each button's DataContext is its command, set in InitializeButton. Visible buttons
             // are the only ones that raise Click, and those always carry a non-null command.
-            var cmd = (MessageCommand)((Button)e.Source).DataContext;
+            var cmd = (IMessageCommand)((Button)e.Source).DataContext;
             Result = cmd;
             Hide();
         }
