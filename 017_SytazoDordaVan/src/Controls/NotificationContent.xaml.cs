@@ -15,7 +15,7 @@ public partial class NotificationContent : UserControl
     /// The changed callback copies a non-null new value's string form back into this property.
     /// </summary>
     public static readonly DependencyProperty ToolTipTextProperty = DependencyProperty.Register(
-        "ToolTipTextProperty", typeof(string), typeof(NotificationContent), new PropertyMetadata(OnToolTipTextChanged));
+        nameof(ToolTipText), typeof(string), typeof(NotificationContent), new PropertyMetadata(OnToolTipTextChanged));
 
     public string ToolTipText
     {
