@@ -21,6 +21,17 @@ namespace Sytazo.DordaVan.Controls
         {
             PreviewMouseDown += RadioCheckButton_PreviewMouseDown;
             Checked += RadioCheckButton_Checked;
+            AddHandler( MouseLeftButtonUpEvent, new MouseButtonEventHandler( RadioCheckButton_MouseLeftButtonUp ), true );
+        }
+
+        private void RadioCheckButton_MouseLeftButtonUp( object sender, MouseButtonEventArgs e )
+        {
+            // A press that ended without a click gets its check state back.
+            if( _originCheckState )
+            {
+                _originCheckState = false;
+                SetCurrentValue( IsCheckedProperty, true );
+            }
         }
 
         private bool _originCheckState;
@@ -38,9 +49,9 @@ namespace Sytazo.DordaVan.Controls
 
         private void RadioCheckButton_PreviewMouseDown( object sender, MouseButtonEventArgs e )
         {
-            // Records whether the button was checked before this press and clears it at once.
+            // Records whether the button was checked before this left press and clears it at once.
             // Pressing an unchecked button leaves it checked.
-            _originCheckState = IsChecked == true;
+            _originCheckState = e.ChangedButton == MouseButton.Left && IsChecked == true;
             if( _originCheckState )
             {
                 SetCurrentValue( IsCheckedProperty, false );
