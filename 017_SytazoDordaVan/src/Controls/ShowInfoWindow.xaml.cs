@@ -177,10 +177,10 @@ namespace Sytazo.DordaVan.Controls
                     // 如果是自定义模式，那么会用 Top & Left 对该窗口的弹出位置进行偏移。
                     case WindowScene.Custom
                         when Owner.PointToScreen(default(Point)) is var position:
-                        Top  = position.Y + Top;
+                        Top  = position.Y / VisualTreeHelper.GetDpi(Owner).DpiScaleY + Top;
                         // Top and Left set before Show act as offsets from the owner's client
                         // origin, and Left marks the window's horizontal centre.
-                        Left = position.X + Left - ActualWidth / 2;
+                        Left = position.X / VisualTreeHelper.GetDpi(Owner).DpiScaleX + Left - ActualWidth / 2;
                         break;
                     default:
                         var top = Owner.Top;
