@@ -36,7 +36,7 @@ namespace Sytazo.DordaVan.Controls
             // The callback is static, so the changed instance arrives as d.
             if (d as SubWindow is { } window)
             {
-                VisualStateManager.GoToElementState(window, "IwbScene", false);
+                VisualStateManager.GoToElementState(window, $"{(WindowScene)e.NewValue}Scene", false);
             }
         }
 
