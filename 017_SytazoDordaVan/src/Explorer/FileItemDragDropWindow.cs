@@ -261,8 +261,8 @@ namespace Sytazo.DordaVan.Explorer
                 }
                 case AnimationType.None:
                 {
-                    // With None, the window is neither closed nor is OnDisposed raised.
-                    break;
+                    // With None, the window closes at once without animation, as in the default case.
+                    goto default;
                 }
                 
                 default:
