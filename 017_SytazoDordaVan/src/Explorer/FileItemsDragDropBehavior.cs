@@ -80,7 +80,7 @@ namespace Sytazo.DordaVan.Explorer
         {
             // Without this check, moving the pointer over the list with the button held down but
             // without a prior valid press would start a drag.
-            if (!_isDeviceDown || e.LeftButton != MouseButtonState.Pressed)
+            if (!_isDeviceDown || e.LeftButton != MouseButtonState.Pressed || e.StylusDevice != null)
             {
                 return;
             }
