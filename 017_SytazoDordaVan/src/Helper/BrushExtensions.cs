@@ -66,6 +66,11 @@ public static class BrushExtensions
 
     public static Color GetBackgroundAverageColor(this Control control, Rect bounds = default)
     {
+        if (control.Background is null)
+        {
+            return Colors.Transparent;
+        }
+
         // A solid brush needs no rendering, and its colour is returned unchanged, including its
         // alpha.
         if (control.Background is SolidColorBrush solidBackground)
@@ -79,10 +84,10 @@ public static class BrushExtensions
         Int32Rect target;
         if (bounds != default)
         {
-            // Uses Width and Height, which are NaN when not set explicitly, so bounds only scale
-            // correctly with explicit sizes.
-            double scaleX = 32.0 / control.Width;
-            double scaleY = 18.0 / control.Height;
+            // Uses ActualWidth and ActualHeight, which are set by layout whether or not the size
+            // is explicit.
+            double scaleX = 32.0 / control.ActualWidth;
+            double scaleY = 18.0 / control.ActualHeight;
 
             target = new Int32Rect((int)(bounds.X * scaleX), (int)(bounds.Y * scaleY),
                                    (int)(bounds.Width * scaleX), (int)(bounds.Height * scaleY));
