@@ -109,9 +109,9 @@ public class ButtonTouchSupport
             ((ToggleButton)AssosicatedButton).IsChecked = ((ToggleButton)AssosicatedButton).IsChecked != true;
         }
 
-        // Raising ClickEvent does not run Command, so the command is executed separately, always
-        // with a null parameter.
+        // Raising ClickEvent does not run Command, so the command is executed separately, with
+        // the button's CommandParameter.
         AssosicatedButton.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
-        AssosicatedButton.Command?.Execute(null);
+        AssosicatedButton.Command?.Execute(AssosicatedButton.CommandParameter);
     }
 }
