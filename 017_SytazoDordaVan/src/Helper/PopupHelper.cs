@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -297,6 +298,7 @@ public static class PopupHelper
         var screenBounds = GetRelatedScreenBounds(target);
         // popup 设备坐标
         var bounds = GetPopupBounds(popup);
+        popup.Placement = originPopupData.Placement;
         var isOverrange = IsPopupOverrangeVertical(popup, bounds, screenBounds, target);
         var arrowVerticalOffset = GetHorizontalArrowOffset(screenBounds, bounds, originPopupData);
         var newArrowOffset = originPopupData.ArrowRelativeOffset + arrowVerticalOffset;
@@ -662,6 +664,12 @@ public static class PopupHelper
         // Other targets follow their window's move and resize. Without a window yet, they wait for
         // one Loaded.
         var pop = d as Popup;
+        if (TargetDetachers.TryGetValue(d, out var detach))
+        {
+            TargetDetachers.Remove(d);
+            detach();
+        }
+
         if (e.OldValue is DependencyObject oldElement)
         {
             var oldWindow = Window.GetWindow(oldElement);
@@ -671,6 +679,22 @@ public static class PopupHelper
         var newValue = e.NewValue;
         var newElement = newValue as DependencyObject;
         FrameworkElement? frameworkElement = null;
+        Window? attachedWindow = null;
+        TargetDetachers.Add(d, () =>
+        {
+            if (newElement is Element attachedElement)
+            {
+                attachedElement.BoundsChanged -= OnPopupPlacementTargetBoundsChanged;
+                attachedElement.SizeChanged -= OnPopupPlacementTargetSizeChanged;
+            }
+
+            if (frameworkElement != null) frameworkElement.Loaded -= OnPopupPlaceTargetElementLoaded;
+            if (attachedWindow != null)
+            {
+                attachedWindow.LocationChanged -= OnWindowLocationChanged;
+                attachedWindow.SizeChanged -= OnWindowSizeChanged;
+            }
+        });
         if (newElement != null)
         {
             if (newElement is Element element)
@@ -700,6 +724,7 @@ public static class PopupHelper
 
         void AttachToWindow(Window window)
         {
+            attachedWindow = window;
             window.LocationChanged -= OnWindowLocationChanged;
             window.LocationChanged += OnWindowLocationChanged;
             window.SizeChanged -= OnWindowSizeChanged;
@@ -784,13 +809,12 @@ public static class PopupHelper
 
         Rect GetScreenPixelBounds(FrameworkElement visual)
         {
-            var dpi = VisualTreeHelper.GetDpi(visual);
-            // The virtual screen spans all monitors in pixels and is divided by the target's DPI
-            // scale.
-            var x = System.Windows.Forms.SystemInformation.VirtualScreen.Left / dpi.DpiScaleX;
-            var y = System.Windows.Forms.SystemInformation.VirtualScreen.Top / dpi.DpiScaleY;
-            var w = System.Windows.Forms.SystemInformation.VirtualScreen.Width / dpi.DpiScaleX;
-            var h = System.Windows.Forms.SystemInformation.VirtualScreen.Height / dpi.DpiScaleY;
+            // The virtual screen spans all monitors in pixels, the same units PointToScreen
+            // returns.
+            var x = System.Windows.Forms.SystemInformation.VirtualScreen.Left;
+            var y = System.Windows.Forms.SystemInformation.VirtualScreen.Top;
+            var w = System.Windows.Forms.SystemInformation.VirtualScreen.Width;
+            var h = System.Windows.Forms.SystemInformation.VirtualScreen.Height;
             return new Rect(x, y, w, h);
         }
 
@@ -814,6 +838,8 @@ public static class PopupHelper
     #endregion
 
     #region Fields
+
+    private static readonly ConditionalWeakTable<DependencyObject, Action> TargetDetachers = new();
 
     private static readonly DependencyProperty PopupIsInitializedProperty =
         DependencyProperty.RegisterAttached("PopupIsInitialized", typeof(bool),
@@ -887,6 +913,8 @@ public static class PopupHelper
 
         // handledEventsToo is true, so clicks already handled inside the child still restack the
         // popup.
+        popup.Child?.RemoveHandler(UIElement.PreviewMouseLeftButtonDownEvent,
+            new MouseButtonEventHandler(OnChildPreviewMouseLeftButtonDown));
         popup.Child?.AddHandler(UIElement.PreviewMouseLeftButtonDownEvent,
             new MouseButtonEventHandler(OnChildPreviewMouseLeftButtonDown),
             true);
