@@ -25,19 +25,25 @@ public static class ToggleButtonHelper
 
     private static void OnGroupChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
     {
-        // The group name is read once here and captured, so the handler compares against the value
-        // as of this change.
+        // The handler reads the group name when the button is checked, so it compares against the
+        // current value.
         var toggleGroup = GetGroup(obj);
         // On elements other than ToggleButton the group is stored but has no effect.
         if (obj is not ToggleButton toggleButton)
             return;
-        toggleButton.Checked += (s, ea) =>
-        {
-            // The list is built before any button is unchecked, so changing IsChecked does not
-            // disturb the tree walk.
-            foreach (var o in Window.GetWindow(toggleButton).VisualDescendants<ToggleButton>()
-                         .Where(child => GetGroup(child) == toggleGroup && child.Equals(toggleButton) is false).ToList())
-                o.IsChecked = false;
-        };
+        toggleButton.Checked -= OnToggleButtonChecked;
+        if (toggleGroup != null)
+            toggleButton.Checked += OnToggleButtonChecked;
+    }
+
+    private static void OnToggleButtonChecked(object s, RoutedEventArgs ea)
+    {
+        var toggleButton = (ToggleButton)s;
+        var toggleGroup = GetGroup(toggleButton);
+        // The list is built before any button is unchecked, so changing IsChecked does not
+        // disturb the tree walk.
+        foreach (var o in Window.GetWindow(toggleButton).VisualDescendants<ToggleButton>()
+                     .Where(child => GetGroup(child) == toggleGroup && child.Equals(toggleButton) is false).ToList())
+            o.IsChecked = false;
     }
 }
