@@ -42,6 +42,11 @@ public class ToolTipExtension : MarkupExtension
             return this;
         // Title and Text come from the named constructor or the properties; the gesture is shown
         // with them.
+        if (LangKey != null)
+        {
+            Title ??= Lang.Get($"Lang.ToolTip.{LangKey}.Title");
+            Text ??= Lang.Get($"Lang.ToolTip.{LangKey}.Text");
+        }
         return new EasiToolTip
         {
             Title = Title,
