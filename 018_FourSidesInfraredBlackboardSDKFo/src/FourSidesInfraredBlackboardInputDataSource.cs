@@ -155,6 +155,7 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard
                         }
                         else
                         {
+                            isEraser = false;
                             _blackboard.StartEnsurePenMode();
                         }
                     }
@@ -164,8 +165,8 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard
                     }
 
                     InputDown?.Invoke(this, CreateModeInputEventArgs(e.ID, position));
-                    NotifyInput(e, "down");
                     _touchStatusDic[e.ID] = (true, isEraser, e.X, e.Y, e.Region);
+                    NotifyInput(e, "down");
                 }
             }
         }
