@@ -38,9 +38,8 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard
                 // 已经启动
                 return true;
             }
-            // The flag is set before the device lookup and stays set if the lookup fails, so later
-            // calls return true without reopening.
-            _working = true;
+            // The flag is set only once the device is open, so a failed lookup lets later calls
+            // try again.
             const uint GenericWrite = 0x40000000;
             const uint GenericRead = 0x80000000;
 
@@ -58,26 +57,39 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard
             }
 
             _fileStream = new FileStream(safeFileHandle, FileAccess.ReadWrite);
+            _working = true;
             DoWork();
             return true;
         }
 
         private void DoWork()
         {
+            var stream = _fileStream;
             Task.Run(async () =>
             {
                 var package = new byte[PackageLength];
                 int offset = 0;
-                while (_working)
+                try
                 {
-                    // Reads can return fewer bytes than asked; bytes gather until a full 64-byte
-                    // packet is present.
-                    var count = await _fileStream.ReadAsync(package, offset, PackageLength - offset);
-                    offset += count;
-                    if (offset == PackageLength)
+                    while (_working)
                     {
-                        ProcessPackage(package);
-                        offset = 0;
+                        // Reads can return fewer bytes than asked; bytes gather until a full 64-byte
+                        // packet is present.
+                        var count = await stream.ReadAsync(package, offset, PackageLength - offset);
+                        offset += count;
+                        if (offset == PackageLength)
+                        {
+                            ProcessPackage(package);
+                            offset = 0;
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // A failed read ends the loop; Stop clears the flag so Start can open the device again.
+                    if (_fileStream == stream)
+                    {
+                        Stop();
                     }
                 }
             });
