@@ -49,7 +49,7 @@ namespace Sytazo.Paint.Effect.Animations
 			pathGeometry.Figures.Add(pathFigure);
 
 			var doubleAnimationX = new DoubleAnimationUsingPath { PathGeometry = pathGeometry };
-			var doubleAnimationY = new DoubleAnimationUsingPath { PathGeometry = pathGeometry };
+			var doubleAnimationY = new DoubleAnimationUsingPath { PathGeometry = pathGeometry, Source = PathAnimationSource.Y };
 
 			Storyboard.SetTarget(doubleAnimationX, Owner);
 			// Index [1] is the TranslateTransform added second above.
