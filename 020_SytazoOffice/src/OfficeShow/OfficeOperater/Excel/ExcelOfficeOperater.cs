@@ -75,6 +75,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.Excel
             catch (COMException ex)
             {
                 Log.Error(ex);
+                throw;
             }
         }
 
