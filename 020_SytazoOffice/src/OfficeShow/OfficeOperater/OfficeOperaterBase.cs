@@ -220,7 +220,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater
                 // check and yields 0. Example: "p12.5" becomes "12.5", which gives 12.5.
                 if (Regex.IsMatch(str, @"^[+-]?\d*[.]?\d*$"))
                 {
-                    result = decimal.Parse(str);
+                    decimal.TryParse(str, out result);
                 }
             }
             return result;
