@@ -227,7 +227,6 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint
                 _isIndexChangedFromInner = false;
                 int pageLast = _pptPresentation.SlideShowWindow.View.CurrentShowPosition;
                 _pptPresentation.SlideShowWindow.View.Previous();
-                RaisePPTSlideChanged(this.GetCurrentPageIndex());
                 int pageNow = _pptPresentation.SlideShowWindow.View.CurrentShowPosition;
                 _isIndexChangedFromInner = true;
                 // Returns 0 if the position did not change, 2 if leaving the end screen past the
@@ -247,6 +246,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint
                     {
                         CurrentIndex--;
                     }
+                    RaisePPTSlideChanged(this.GetCurrentPageIndex());
                     if (pageLast > PptPageCount)
                     {
                          return 2;//重播第一页
@@ -273,7 +273,6 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint
                 _isIndexChangedFromInner = false;
                 int pageLast = _pptPresentation.SlideShowWindow.View.CurrentShowPosition;
                 _pptPresentation.SlideShowWindow.View.Next();
-                RaisePPTSlideChanged(GetCurrentPageIndex());
 
                 int pageNow = _pptPresentation.SlideShowWindow.View.CurrentShowPosition;
                 _isIndexChangedFromInner = true;
@@ -286,7 +285,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint
                 // CurrentIndex becomes 0 and the method returns 2.
                 if (pageNow > PptPageCount)//下一页越界，PPT需要特殊处理
                 {
-                    CurrentIndex = 0; return 2;//重播第一页
+                    CurrentIndex = 0; RaisePPTSlideChanged(GetCurrentPageIndex()); return 2;//重播第一页
                 }
                 else
                 {
@@ -299,6 +298,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint
                     {
                         CurrentIndex++;
                     }
+                    RaisePPTSlideChanged(GetCurrentPageIndex());
                     return 1;//成功切换
                 }
             }
