@@ -92,6 +92,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.Word
 
         public override OfficePlayResult InsertAnnotation(DocumentAnnotationInfo model, bool isSave)
         {
+            Word.Shape pointShape = null;
             try
             {
                 // RangeFromPoint may return a Range or a Shape, so both selections are tried. A
@@ -119,7 +120,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.Word
                 // Zero-length marker line. GetPoint reports its screen position, which is the
                 // reference subtracted from the annotation's screen coordinates. It is deleted
                 // further down.
-                Word.Shape pointShape = _wordDocument.Shapes.AddLine(0f, 0f, 0f, 0f);
+                pointShape = _wordDocument.Shapes.AddLine(0f, 0f, 0f, 0f);
                 int left,top,offsetX,offsetY;
                 
                 //目前此代码仅仅支持大于office2003的版本
@@ -166,6 +167,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.Word
                 }
 
                 pointShape.Delete();
+                pointShape = null;
 
                 if (isSave)
                 {
@@ -175,6 +177,17 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.Word
             catch (Exception e)
             {
                 Log.Error(e);
+                if (pointShape != null)
+                {
+                    try
+                    {
+                        pointShape.Delete();
+                    }
+                    catch (Exception deleteException)
+                    {
+                        Log.Error(deleteException);
+                    }
+                }
                 return OfficePlayResult.InsertAnnotationError;
             }
             return OfficePlayResult.Success;
