@@ -47,6 +47,7 @@ namespace Sytazo.Office.OfficeShow
                 OfficeOpenProgressViewModel viewModel = new OfficeOpenProgressViewModel(window);
                 viewModel.CancelProgressWindowHandler = CancelFileOpen;
                 window.DataContext = viewModel;
+                window.Closed += (s, e) => window.Dispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
                 window.Show();
                 // Blocks this thread, pumping its messages until its dispatcher shuts down.
                 Dispatcher.Run();
