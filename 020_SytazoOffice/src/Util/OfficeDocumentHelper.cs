@@ -184,9 +184,10 @@ namespace Sytazo.Office.Util
                 bmp.Clear();
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Any exception yields false, which SaveAnnotationImg turns into null.
+                Log.Error(ex);
                 return false;
             }
             finally
@@ -370,14 +371,20 @@ namespace Sytazo.Office.Util
                 // CaptureBlt also copies layered windows, which SourceCopy alone leaves out.
                 BitBlt(dcMem, 0, 0, s.Width, s.Height, dcDesktop, 0, 0, System.Drawing.CopyPixelOperation.SourceCopy | System.Drawing.CopyPixelOperation.CaptureBlt);
                 var img = System.Drawing.Image.FromHbitmap(bmp);
-                img.Save(fullName);
-                // The original bitmap is selected back before the new one is deleted, because a
-                // GDI object still selected into a DC should not be deleted.
-                SelectObject(dcMem, preBmp);
-                DeleteObject(bmp);
-                DeleteDC(dcMem);
-                ReleaseDC(ptr, dcDesktop);
-                img.Dispose();
+                try
+                {
+                    img.Save(fullName);
+                }
+                finally
+                {
+                    // The original bitmap is selected back before the new one is deleted, because a
+                    // GDI object still selected into a DC should not be deleted.
+                    SelectObject(dcMem, preBmp);
+                    DeleteObject(bmp);
+                    DeleteDC(dcMem);
+                    ReleaseDC(ptr, dcDesktop);
+                    img.Dispose();
+                }
                 return fullName;
             }
             catch (Exception e)
