@@ -160,7 +160,7 @@ namespace Sytazo.Office.Util
             var list = new List<string>();
             var tempDic = _tempFolder + "\\" + Guid.NewGuid() + "\\";
             Directory.CreateDirectory(tempDic);
-            var doc = new XpsDocument(fileName, FileAccess.Read);
+            using var doc = new XpsDocument(fileName, FileAccess.Read);
             var fds = doc.GetFixedDocumentSequence();
             // A document with no sequence gives an empty list, though the folder has already been
             // created.
