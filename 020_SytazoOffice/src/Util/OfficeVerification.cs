@@ -86,8 +86,8 @@ namespace Sytazo.Office.Util
                 //office2003
                 if (objOffice == null)
                 {
-                    objOffice = SimpleVerifyOfficeInstall("SOFTWARE\\Microsoft\\Office\\12.0\\Common\\InstallRoot");
-                    officeVersion = "office2007";
+                    objOffice = SimpleVerifyOfficeInstall("SOFTWARE\\Microsoft\\Office\\11.0\\Common\\InstallRoot");
+                    officeVersion = "office2003";
                 }
 
                 //office2002
@@ -270,6 +270,11 @@ namespace Sytazo.Office.Util
                 }
             }
 
+            if (localKey != null)
+            {
+                localKey.Close();
+            }
+
             return objOffice;
         }
 
@@ -312,6 +317,11 @@ namespace Sytazo.Office.Util
                 }
             }
 
+            if (localKey != null)
+            {
+                localKey.Close();
+            }
+
             return objOffice;
         }
 
@@ -345,9 +355,12 @@ namespace Sytazo.Office.Util
         private static bool IsWpsNodeExist(RegistryKey registryKey, string rootPath)
         {
             // The ?. operator makes a missing key yield null instead of throwing.
-            object objOffice = registryKey.OpenSubKey(rootPath)?.GetValue("InstallRoot");
-            // A key whose InstallRoot folder has no office6\wpp.exe on disk does not count.
-            return objOffice != null && System.IO.File.Exists(objOffice + "\\office6\\wpp.exe");
+            using (RegistryKey subKey = registryKey.OpenSubKey(rootPath))
+            {
+                object objOffice = subKey?.GetValue("InstallRoot");
+                // A key whose InstallRoot folder has no office6\wpp.exe on disk does not count.
+                return objOffice != null && System.IO.File.Exists(objOffice + "\\office6\\wpp.exe");
+            }
         }
     }
 }
