@@ -122,7 +122,6 @@ namespace Sytazo.Start
                 ["OpenFileErrorTitle"] = "打开文件失败",
                 ["OpenOfficeFileError"] = "未检测到 Microsoft Office，无法打开 Office 文件。",
                 ["OpenOfficeFileErrorWithWPS"] = "无法打开 Office 文件：请使用 Microsoft Office 2007 或更高版本（不支持 WPS）。",
-                ["Import.PowerPointAsPictureFailed"] = "PowerPoint 文件打开失败。",
                 ["ImportOfficeFileWarn"] = "文件内容与 {0} 文档不符，无法打开。",
                 ["ImportOfficeUnknownError"] = "打开 {0} 文件时发生未知错误。",
                 ["ImportXlsError"] = "{0} 文件过大，内存不足，无法打开。",

@@ -28,8 +28,8 @@ namespace Sytazo.EasiNote.Office
         public event Action<PptSlideChangedEventArgs> OnPptSlideChanged;
         public event Action<OfficeClosedEventArgs> OnPptClosed;
         /// <summary>
-        /// Returns true once the file is handed off. For decks that means Process.Start returned a
-        /// process; for other files, only when the player reports Success. id goes to the player
+        /// Returns true once the file is handed off. For decks that means Process.Start did not
+        /// throw; for other files, only when the player reports Success. id goes to the player
         /// only.
         /// </summary>
         public bool OpenOffice(string filePath, string id = "")
@@ -43,14 +43,9 @@ namespace Sytazo.EasiNote.Office
                 {
                     //检测PPT服务程序是否运行，没有运行起来相应的PPT不会启动
                     CheckPptService();
-                    // Opens the deck through its shell association. A null result means no process
-                    // was started and is treated as failure.
-                    if (Process.Start(filePath) == null)
-                    {
-                        ShowMessage(Sytazo.Windows.Lang.Get("Import.PowerPointAsPictureFailed"),
-                                     Sytazo.Windows.Lang.Get("OpenFileErrorTitle"), MessageBoxButton.OK);
-                        return false;
-                    }
+                    // Opens the deck through its shell association. A null result means the file
+                    // was handed to an already running instance, which is not a failure.
+                    Process.Start(filePath);
                 }
                 catch (Exception exception)
                 {
@@ -70,7 +65,7 @@ namespace Sytazo.EasiNote.Office
                 return;
 
             string pptSrvStartPath = string.Empty;
-            var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subKey);
+            using var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subKey);
             // When the key is not visible in this registry view, the 64-bit view is read instead.
             if (key == null)
             {
