@@ -151,7 +151,9 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
             //筛选出所有多媒体元素
             var imgIter =
                 sldDoc.Descendants(picKey)
-                .Where(picture => picture.Element(nvPicPrKey).Element(cNvPrKey).Element(hlinkClickKey) != null)
+                .Where(picture => picture.Element(nvPicPrKey).Element(cNvPrKey).Element(hlinkClickKey) != null
+                    && (picture.Element(nvPicPrKey).Element(nvPrKey).Element(videoFileKey) != null
+                        || picture.Element(nvPicPrKey).Element(nvPrKey).Element(audioFileKey) != null))
                     .Select(picture => new //select投射
                     {
                         Index = index++, //第几个多媒体
