@@ -19,12 +19,13 @@ namespace Microsoft.Office.Interop.PowerPoint
     public interface CustomLayout
     {
         /// <summary>
-        /// Shapes and Index are what the layout cache in PowerPointInfo reads.
+        /// Shapes, Index and Design are what the layout cache in PowerPointInfo reads.
         /// </summary>
         [DispId(2003)]
         Shapes Shapes { [return: MarshalAs(UnmanagedType.Interface)] [MethodImpl(MethodImplOptions.InternalCall)] [DispId(2003)] get; }
         [DispId(2016)]
         int Index { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(2016)] get; }
+        Design Design { get; }
     }
 
     [Guid("91493489-5A91-11CF-8700-00AA0060263B")]

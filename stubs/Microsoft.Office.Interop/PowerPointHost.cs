@@ -38,6 +38,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         Application Application { get; }
         Slides Slides { get; }
         PageSetup PageSetup { get; }
+        Designs Designs { get; }
         SlideShowWindow SlideShowWindow { get; }
         void Save();
         void SaveAs(string FileName, PpSaveAsFileType FileFormat, MsoTriState EmbedTrueTypeFonts);
@@ -55,6 +56,27 @@ namespace Microsoft.Office.Interop.PowerPoint
         Shapes Shapes { get; }
         CustomLayout CustomLayout { get; }
         ShapeRange Background { get; }
+    }
+
+    public interface Designs
+    {
+        Design this[int Index] { get; }
+    }
+
+    public interface Design
+    {
+        int Index { get; }
+        Master SlideMaster { get; }
+    }
+
+    public interface Master
+    {
+        CustomLayouts CustomLayouts { get; }
+    }
+
+    public interface CustomLayouts
+    {
+        int Count { get; }
     }
 
     public interface ShapeRange

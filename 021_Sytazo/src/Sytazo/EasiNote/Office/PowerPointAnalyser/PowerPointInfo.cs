@@ -137,9 +137,12 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
         /// <returns></returns>
         private List<Shape> GetCustomLayoutShapesBySlide(Slide slide)
         {
-            // Layout shapes are cached per layout index. Only copies reach callers through
-            // AddRange, so the cached list itself is never handed out.
+            // Layout shapes are cached per layout position counted across all masters. Only copies
+            // reach callers through AddRange, so the cached list itself is never handed out.
             int customLayoutIndex = slide.CustomLayout.Index;
+            int designIndex = slide.CustomLayout.Design.Index;
+            for (int i = 1; i < designIndex; i++)
+                customLayoutIndex += _presentation.Designs[i].SlideMaster.CustomLayouts.Count;
             //存储母版
             if (!_materDictionary.ContainsKey(customLayoutIndex))
             {
