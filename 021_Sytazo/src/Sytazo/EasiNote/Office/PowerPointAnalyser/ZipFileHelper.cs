@@ -71,7 +71,7 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                     // An empty file name marks a directory entry, so only its folder is created.
                     if (!string.Equals(fileNameStr, string.Empty))
                     {
-                        FileStream streamWriter = File.Create(Path.Combine(directory, theEntry.Name));
+                        using FileStream streamWriter = File.Create(Path.Combine(directory, theEntry.Name));
                         int size = 2048;
                         byte[] data = new byte[2048];
                         while (true)
@@ -86,7 +86,6 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                                 break;
                             }
                         }
-                        streamWriter.Close();
                     }
                 }
                return true;
