@@ -615,6 +615,7 @@ namespace EasiNote.UI.SlideBallManagement
             // Blocks until the button is released or the drag is cancelled, and calls
             // SlideListBox_QueryContinueDrag repeatedly in the meantime.
             DragDrop.DoDragDrop(this, data, DragDropEffects.Move);
+            DragDrop.RemoveQueryContinueDragHandler(this, SlideListBox_QueryContinueDrag);
             selectedItem.Opacity = 1;
 
             // Every finished drag zooms the preview, wherever it was dropped.
@@ -633,7 +634,7 @@ namespace EasiNote.UI.SlideBallManagement
 
         private Window _currentPreviewWindow;
         /// <summary>
-        /// Animates the preview window toward a centred position and the full target size over 0.3
+        /// Animates the preview window toward the target's top-left corner and full size over 0.3
         /// seconds, and sets _isAnimation so mouse input is ignored until
         /// StopPreviewWindowStoryboard clears it.
         /// </summary>
@@ -679,16 +680,16 @@ namespace EasiNote.UI.SlideBallManagement
             _storyBoardCompletedTimer.Tick += storyBoardCompletedTimer_Tick;
 
             // attach
-            DoubleAnimation topAni = new DoubleAnimation(bounds.Top + ((bounds.Height - previewWindow.Height) / 2), new Duration(TimeSpan.FromSeconds(0.3)));
-            // Top and Left head for the position that centres the window at its starting size:
-            // bounds top 0, height 1080 and a window 200 high give Top 440.
+            DoubleAnimation topAni = new DoubleAnimation(bounds.Top, new Duration(TimeSpan.FromSeconds(0.3)));
+            // Top and Left head for the bounds' top-left corner, so that at full size the window
+            // fills the bounds: bounds top 0 gives Top 0.
             Storyboard.SetTarget(topAni, previewWindow);
             Storyboard.SetTargetProperty(topAni, new PropertyPath("Top"));
 
             sb.Children.Add(topAni);
 
             DoubleAnimation leftAni =
-                new DoubleAnimation(bounds.Left + ((bounds.Width - previewWindow.Width) / 2), new Duration(TimeSpan.FromSeconds(0.3)));
+                new DoubleAnimation(bounds.Left, new Duration(TimeSpan.FromSeconds(0.3)));
             Storyboard.SetTarget(leftAni, previewWindow);
             Storyboard.SetTargetProperty(leftAni, new PropertyPath("Left"));
 
