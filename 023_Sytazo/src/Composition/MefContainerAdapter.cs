@@ -64,11 +64,15 @@ namespace Sytazo.Composition
 
             // AddOrUpdate keeps an existing source, so every waiter on the same type shares one
             // task and one result.
-            var result = await 
+            var source =
                 AsyncDictionary.AddOrUpdate(type,
                         o=>new TaskCompletionSource<object>(),
-                        (t,o)=>o)
-                    .Task.ConfigureAwait(false);
+                        (t,o)=>o);
+            if (LazyDictionary.TryGetValue(type, out lazyResult))
+            {
+                return (TService)lazyResult.Value;
+            }
+            var result = await source.Task.ConfigureAwait(false);
             return (TService)result;
         }
 
@@ -91,7 +95,17 @@ namespace Sytazo.Composition
             // pool thread, not on the caller's thread.
             if (AsyncDictionary.TryGetValue(typeof(T), out var tcs) && !tcs.Task.IsCompleted)
             {
-                Task.Run(() => { tcs.SetResult(lazy.Value); });
+                Task.Run(() =>
+                {
+                    try
+                    {
+                        tcs.TrySetResult(lazy.Value);
+                    }
+                    catch (Exception e)
+                    {
+                        tcs.TrySetException(e);
+                    }
+                });
             }
         }
 
@@ -110,10 +124,25 @@ namespace Sytazo.Composition
             // Reuses any source a waiting GetAsync created, so those waiters receive this result.
             var tcs = AsyncDictionary.AddOrUpdate(typeof(T),
                 o => new TaskCompletionSource<object>(),
-                (t, o) => o);
-            // If the creator faults, t.Result throws inside the continuation; the returned task
-            // faults and waiters stay pending.
-            return asyncCreator().ContinueWith(t => { tcs.SetResult(t.Result); });
+                (t, o) => o.Task.IsCompleted ? new TaskCompletionSource<object>() : o);
+            // If the creator faults or is cancelled, waiters receive that outcome and the returned
+            // task faults.
+            return asyncCreator().ContinueWith(t =>
+            {
+                if (t.IsCanceled)
+                {
+                    tcs.TrySetCanceled();
+                }
+                else if (t.IsFaulted)
+                {
+                    tcs.TrySetException(t.Exception.InnerExceptions);
+                }
+                else
+                {
+                    tcs.TrySetResult(t.Result);
+                }
+                t.GetAwaiter().GetResult();
+            });
         }
 
         public void LazySet<T>() where T : new()
