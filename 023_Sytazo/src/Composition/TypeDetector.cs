@@ -32,9 +32,17 @@ namespace Sytazo.Composition
 
             var localMapping = new Dictionary<Type, Lazy<object>>();
 
-            // GetTypes throws ReflectionTypeLoadException when any type fails to load, and the
-            // assembly then stays marked as processed.
-            var types = assembly.GetTypes();
+            // GetTypes throws ReflectionTypeLoadException when any type fails to load; the
+            // types that did load are still used.
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                types = ex.Types.Where(t => t != null).ToArray();
+            }
 
             foreach (var type in types)
             {
