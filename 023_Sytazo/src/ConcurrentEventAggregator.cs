@@ -101,10 +101,10 @@ namespace Sytazo
             if (callback == null)
                 return;
 
-            Type type = callback.Method.GetParameters()[1].ParameterType;
+            Type type = typeof(T);
             // Removing the last handler leaves a null entry, which the null check in Publish
             // skips.
-            _typeCallbackMapping.AddOrUpdate(type, null, (_, d) => Delegate.Remove(d, callback));
+            _typeCallbackMapping.AddOrUpdate(type, (Delegate)null, (_, d) => Delegate.Remove(d, callback));
         }
 
         public void Unsubscribe(string key, EventHandler handler)
