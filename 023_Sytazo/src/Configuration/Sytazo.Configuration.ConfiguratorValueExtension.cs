@@ -202,7 +202,7 @@ namespace Sytazo.Configuration
         [Obsolete("同步读写配置值的方法将于 2017年6月18日 删除；请使用 GetAsync<T> 替代。")]
         public static Single GetSingle(this Configurator config, string key)
         {
-            return Single.Parse(config.Get(key, null));
+            return Single.Parse(config.Get(key, null), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -218,7 +218,7 @@ namespace Sytazo.Configuration
             Single value;
             // An empty string or an unparsable value makes TryParse return false and the default
             // is returned.
-            return Single.TryParse(config.Get(key, String.Empty), out value) ? value : defaultValue;
+            return Single.TryParse(config.Get(key, String.Empty), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace Sytazo.Configuration
         /// <summary>
         /// These are cached invariant spellings of the special values. SetDouble writes them the
         /// same way, as "NaN", "Infinity" and "-Infinity", and they are matched literally before
-        /// any culture-dependent parse runs.
+        /// the numeric parse runs.
         /// </summary>
         [Obsolete("同步读写配置的方法将于 2017年6月18日 删除；请在方法名称后加上 Async 替代。")]
         private static readonly String DoubleNaN = Double.NaN.ToString(CultureInfo.InvariantCulture);
@@ -280,14 +280,14 @@ namespace Sytazo.Configuration
             Double value;
             // Special values are tried first. Double.Parse only runs when the text is not one of
             // the cached spellings, and it throws FormatException or OverflowException as usual.
-            return TryParseSpecialDouble(s, out value) ? value : Double.Parse(s);
+            return TryParseSpecialDouble(s, out value) ? value : Double.Parse(s, CultureInfo.InvariantCulture);
         }
         [Obsolete("同步读写配置的方法将于 2017年6月18日 删除；请在方法名称后加上 Async 替代。")]
         private static Boolean TryParseDouble(String s, out Double result)
         {
             // Short-circuit order matters here. If the special match succeeds, TryParse is never
             // called and cannot overwrite result.
-            return TryParseSpecialDouble(s, out result) || Double.TryParse(s, out result);
+            return TryParseSpecialDouble(s, out result) || Double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
         }
 
         [Obsolete("同步读写配置的方法将于 2017年6月18日 删除；请在方法名称后加上 Async 替代。")]
@@ -297,15 +297,15 @@ namespace Sytazo.Configuration
             Double v = 0.0d;
             // The comparison is exact and case-sensitive, so "nan" or " NaN" is not matched here
             // and falls through to the general parser.
-            if (s.Equals(DoubleNaN))
+            if (DoubleNaN.Equals(s))
             {
                 v = Double.NaN;
             }
-            else if (s.Equals(DoublePositiveInfinity))
+            else if (DoublePositiveInfinity.Equals(s))
             {
                 v = Double.PositiveInfinity;
             }
-            else if (s.Equals(DoubleNegativeInfinity))
+            else if (DoubleNegativeInfinity.Equals(s))
             {
                 v = Double.NegativeInfinity;
             }
@@ -397,7 +397,7 @@ namespace Sytazo.Configuration
         [Obsolete("同步读写配置值的方法将于 2017年6月18日 删除；请使用 GetAsync<T> 替代。")]
         public static Decimal GetDecimal(this Configurator config, string key)
         {
-            return Decimal.Parse(config.Get(key, null));
+            return Decimal.Parse(config.Get(key, null), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -412,7 +412,7 @@ namespace Sytazo.Configuration
         {
             Decimal value;
             // A missing key gives empty text, which makes TryParse fail and return the default.
-            return Decimal.TryParse(config.Get(key, String.Empty), out value) ? value : defaultValue;
+            return Decimal.TryParse(config.Get(key, String.Empty), NumberStyles.Number, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
         }
 
         /// <summary>
