@@ -47,6 +47,10 @@ namespace Sytazo.Configuration
             {
                 return defaultValue;
             }
+            catch (FormatException)
+            {
+                return defaultValue;
+            }
         }
 
         /// <summary>
@@ -58,7 +62,7 @@ namespace Sytazo.Configuration
         [Obsolete("同步读写配置值的方法将于 2017年6月18日 删除；请使用 SetAsync<T> 替代。")]
         public static void SetVector(this Configurator config, string key, Vector value)
         {
-            config.Set(key, value.ToString());
+            config.Set(key, value.ToString(CultureInfo.InvariantCulture));
         }
         #endregion 
         #region 点的读取与存储
@@ -97,8 +101,10 @@ namespace Sytazo.Configuration
             }
             catch (InvalidOperationException)
             {
-                // Only this exception type maps to the default. Others thrown by Point.Parse
-                // propagate to the caller.
+                return defaultValue;
+            }
+            catch (FormatException)
+            {
                 return defaultValue;
             }
         }
@@ -112,7 +118,7 @@ namespace Sytazo.Configuration
         [Obsolete("同步读写配置值的方法将于 2017年6月18日 删除；请使用 SetAsync<T> 替代。")]
         public static void SetPoint(this Configurator config, string key, Point value)
         {
-            config.Set(key, value.ToString());
+            config.Set(key, value.ToString(CultureInfo.InvariantCulture));
         }
         #endregion
         #region 大小的读取与存储
@@ -149,6 +155,10 @@ namespace Sytazo.Configuration
                 return Size.Parse(s);
             }
             catch (InvalidOperationException)
+            {
+                return defaultValue;
+            }
+            catch (FormatException)
             {
                 return defaultValue;
             }
@@ -203,6 +213,10 @@ namespace Sytazo.Configuration
                 return Rect.Parse(s);
             }
             catch (InvalidOperationException)
+            {
+                return defaultValue;
+            }
+            catch (FormatException)
             {
                 return defaultValue;
             }
