@@ -170,7 +170,7 @@ namespace Sytazo.Contracts
         /// 初始化 <see cref="ReturnNullException"/> 类的新实例。
         /// </summary>
         public ReturnNullException(string memberName)
-            : base("成员的返回值为 null，但 null 返回值不符合契约约束。成员名称是：" + memberName + "。")
+            : base("成员的返回值为 null，但 null 返回值不符合契约约束。成员名称是：" + memberName + "。", memberName)
         {
         }
 
