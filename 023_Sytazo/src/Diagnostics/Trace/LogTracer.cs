@@ -143,7 +143,7 @@ namespace Sytazo.Diagnostics.Trace
 
             if (this.TraceLevel >= TraceLevel.Warning)
             {
-                this.Trace(Context.Warning, exception.ToString(), tags);
+                this.Trace(Context.Warning, exception.ToString(), this.BuildTags(tags, Context.Warning));
             }
         }
 
