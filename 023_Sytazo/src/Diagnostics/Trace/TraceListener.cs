@@ -32,15 +32,18 @@ namespace Sytazo.Diagnostics.Trace
         public static ITracerReporter GetTracerReporters<T>()
             where T : ITracerReporter, new()
         {
-            if (_tracerReporters.ContainsKey(typeof(T)))
+            lock (_tracerReporters)
             {
+                if (_tracerReporters.ContainsKey(typeof(T)))
+                {
+                    return _tracerReporters[typeof(T)];
+                }
+
+                // One reporter per type is created with its parameterless constructor and reused by
+                // every later call.
+                _tracerReporters[typeof(T)] = new T();
                 return _tracerReporters[typeof(T)];
             }
-
-            // One reporter per type is created with its parameterless constructor and reused by
-            // every later call.
-            _tracerReporters[typeof(T)] = new T();
-            return _tracerReporters[typeof(T)];
         }
     }
 }
