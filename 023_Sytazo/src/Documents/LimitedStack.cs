@@ -25,6 +25,11 @@ namespace Sytazo.Documents
         /// <inheritdoc />
         public T Peek()
         {
+            if (_linkedList.Count == 0)
+            {
+                throw new InvalidOperationException("栈为空，不能查看值");
+            }
+
             return _linkedList.Last.Value;
         }
 
