@@ -401,10 +401,11 @@ namespace Sytazo.Reflection
             // exactly when instance is null.
             MethodInfo[] candidates = GetAllTypesInHierarchy(type)
                                       .SelectMany(t =>
-                                                  t.GetMethods(instance == null
+                                                  t.GetMethods((instance == null
                                                                    ? StaticBindFlags
-                                                                   : InstanceBindFlags))
-                                      .Where(x => x.Name == methodName && CanMatch(x, parameters))
+                                                                   : InstanceBindFlags) | BindingFlags.DeclaredOnly))
+                                      .Where(x => x.Name == methodName && CanMatch(x, parameters)
+                                                  && x.GetBaseDefinition().DeclaringType == x.DeclaringType)
                                       .ToArray();
 
             // No overload ranking is attempted: exactly one candidate is invoked, zero throws
@@ -462,6 +463,10 @@ namespace Sytazo.Reflection
                 instance.GetType(),
                 t => t.GetMethod(methodName, InstanceBindFlags, null, parameterTypes, null));
             }
+            if (mi == null)
+            {
+                throw new MissingMethodException(methodName);
+            }
             return mi.Invoke(instance, parameters);
         }
 
@@ -486,9 +491,9 @@ namespace Sytazo.Reflection
 
                 if (parameter == null)
                 {
-                    // Type.IsClass is false for interfaces and Nullable<T>, so a null argument in
-                    // such a position rules the method out.
-                    if (!methodParameter.ParameterType.IsClass)
+                    // A null argument rules the method out only for non-nullable value types.
+                    if (methodParameter.ParameterType.IsValueType
+                        && Nullable.GetUnderlyingType(methodParameter.ParameterType) == null)
                     {
                         return false;
                     }
