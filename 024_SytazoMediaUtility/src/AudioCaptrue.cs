@@ -29,11 +29,13 @@ namespace Sytazo.MediaUtility
                 {
                     Duration = mediaPlayer.NaturalDuration.HasTimeSpan ? mediaPlayer.NaturalDuration.TimeSpan : TimeSpan.Zero
                 }));
+                mediaPlayer.Close();
             };
 
             mediaPlayer.MediaFailed += (s, e) =>
             {
                 OnCaptured(new CapturedEventArgs(1, null));
+                mediaPlayer.Close();
             };
 
             mediaPlayer.Open(new Uri(filePath));
