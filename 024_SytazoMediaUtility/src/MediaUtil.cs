@@ -40,7 +40,7 @@ namespace Sytazo.MediaUtility
                 return null;
             }
 
-            Process process = new Process
+            using (Process process = new Process
             {
                 StartInfo =
                 {
@@ -53,26 +53,27 @@ namespace Sytazo.MediaUtility
                     RedirectStandardOutput = true
                 },
                 EnableRaisingEvents = true
-            };
-
-            process.Start();
-            // The helper stops itself after ten seconds if nothing is captured. This wait caps the
-            // caller at about the same time.
-            process.WaitForExit(10000);
-            var err = process.StandardError.ReadToEnd();
-            // The helper always exits with code 0 and writes "open failed" to standard error on
-            // failure, so the error stream decides the state.
-            if (string.IsNullOrEmpty(err))
+            })
             {
-                openState = OpenState.Succeed;
+                process.Start();
+                // The helper stops itself after ten seconds if nothing is captured. This wait caps the
+                // caller at about the same time.
+                process.WaitForExit(10000);
+                var err = process.StandardError.ReadToEnd();
+                // The helper always exits with code 0 and writes "open failed" to standard error on
+                // failure, so the error stream decides the state.
+                if (string.IsNullOrEmpty(err))
+                {
+                    openState = OpenState.Succeed;
+                }
+                else
+                {
+                    openState = OpenState.Failed;
+                    return null;
+                }
+                var outputs = process.StandardOutput.ReadToEnd();
+                return ExtractMediaInfo(outputs);
             }
-            else
-            {
-                openState = OpenState.Failed;
-                return null;
-            }
-            var outputs = process.StandardOutput.ReadToEnd();
-            return ExtractMediaInfo(outputs);
         }
 
         /// <summary>
