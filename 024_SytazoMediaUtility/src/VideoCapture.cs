@@ -51,7 +51,7 @@ namespace Sytazo.MediaUtility
             };
 
             //试图打开文件
-            _mediaPlayer.Open(new Uri(filePath));
+            _mediaPlayer.Open(new Uri(Path.GetFullPath(filePath)));
             // Negative seconds are clamped to zero.
             if (seconds <= 0)
             {
