@@ -47,6 +47,7 @@ namespace Sytazo.MediaUtility
             };
             _mediaPlayer.MediaFailed += (s, e) =>
             {
+                _mediaPlayer.Close();
                 OnThumbnailCaptured(2, null);
             };
 
@@ -68,7 +69,9 @@ namespace Sytazo.MediaUtility
                 }
                 else
                 {
-                    OnThumbnailCaptured(3, GetMediaInfo());
+                    MediaInfo info = GetMediaInfo();
+                    _mediaPlayer.Close();
+                    OnThumbnailCaptured(3, info);
                 }
             };
             #endregion
