@@ -22,6 +22,8 @@ namespace Sytazo.EasiNote.Pipe.Core
 
         private Task _heartbeatTask;
 
+        private CancellationTokenSource _heartbeatCts;
+
         private const bool DefaultIsHeartbeat = false;
 
         private const int DefaultHeartbeatInterval = 5000;
@@ -54,6 +56,7 @@ namespace Sytazo.EasiNote.Pipe.Core
 
             if (IsHeartbeat && _heartbeatTask == null)
             {
+                _heartbeatCts = new CancellationTokenSource();
                 _heartbeatTask = new Task(DoHeartbeat);
                 _heartbeatTask.Start();
             }
@@ -61,6 +64,7 @@ namespace Sytazo.EasiNote.Pipe.Core
 
         public void Close()
         {
+            _heartbeatCts?.Cancel();
             try
             {
                 _heartbeatTask?.Dispose();
@@ -70,6 +74,7 @@ namespace Sytazo.EasiNote.Pipe.Core
             }
             finally
             {
+                _heartbeatTask = null;
                 _socketListener.Close();
             }
         }
@@ -81,7 +86,8 @@ namespace Sytazo.EasiNote.Pipe.Core
 
         public void AddOrUpdateSession(TSession session)
         {
-            if (_sessionDicts.ContainsKey(session.SessionId))
+            TSession existing;
+            if (_sessionDicts.TryGetValue(session.SessionId, out existing) && !ReferenceEquals(existing, session))
             {
                 RemoveSession(session.SessionId);
             }
@@ -154,8 +160,9 @@ namespace Sytazo.EasiNote.Pipe.Core
         private void DoHeartbeat()
         {
             IList<TSession> errorSessions = new List<TSession>();
+            CancellationToken token = _heartbeatCts.Token;
 
-            while (IsHeartbeat)
+            while (IsHeartbeat && !token.IsCancellationRequested)
             {
                 try
                 {
