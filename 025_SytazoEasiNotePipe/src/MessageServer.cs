@@ -84,7 +84,7 @@ namespace Sytazo.EasiNote.Pipe
             }
             catch (TargetInvocationException ex)
             {
-                throw ex.InnerException;
+                Log.Error(ex.InnerException ?? ex);
             }
             catch (Exception ex)
             {
