@@ -102,7 +102,7 @@ namespace Sytazo.EasiNote.Pipe
                 return;
             }
 
-            foreach (Delegate callback in callbackList)
+            foreach (Delegate callback in new List<Delegate>(callbackList))
             {
                 object genericMsg = Activator.CreateInstance(typeof(MessageEventArgs<>).MakeGenericType(message.GetType()), new object[] { args.From, message });
                 try
