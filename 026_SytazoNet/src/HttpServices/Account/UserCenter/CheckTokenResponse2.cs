@@ -19,6 +19,7 @@ public class CheckTokenResponse2 : HttpJsonResponse
     /// 状态代码
     /// </summary>
     [JsonPropertyName("statusCode")]
+    [JsonInclude]
     internal int ResponseCode { get; init; }
     
     /// <summary>
