@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Sytazo.Net.Http;
@@ -25,6 +26,9 @@ public class QrLogin2 : IQRLogin2
     private const string AppCookieName      = "x-auth-app";
     private const string AppBrandCookieName = "x-auth-brand";
     private const string QrCookieKey        = "qrkey";
+
+    // Filters created by this class, so that a shared configuration does not collect them.
+    private static readonly ConditionalWeakTable<IHttpRequestMessageFilter, object> AppCookieFilters = new();
 
     private DirectoryInfo? _cachePath;
 
@@ -70,19 +74,27 @@ public class QrLogin2 : IQRLogin2
 
         if (config.HttpRequestMessageFilterList != null)
         {
-            requestMessageFilters.AddRange(config.HttpRequestMessageFilterList);
+            foreach (var filter in config.HttpRequestMessageFilterList)
+            {
+                if (filter == null || !AppCookieFilters.TryGetValue(filter, out _))
+                {
+                    requestMessageFilters.Add(filter!);
+                }
+            }
         }
 
         // This filter is added after the caller's own filters, so the app and brand cookies are
         // appended last on every request.
-        requestMessageFilters.Add(new DelegateHttpRequestMessageFilter(requestMessage =>
+        var appCookieFilter = new DelegateHttpRequestMessageFilter(requestMessage =>
         {
             requestMessage.AppendCookies(new[]
             {
                 new Cookie { Name = AppCookieName, Value = appName },
                 new Cookie { Name = AppBrandCookieName, Value = appBrand },
             });
-        }));
+        });
+        AppCookieFilters.Add(appCookieFilter, AppCookieName);
+        requestMessageFilters.Add(appCookieFilter);
         
         config.HttpRequestMessageFilterList = requestMessageFilters;
 
