@@ -142,7 +142,14 @@ internal static class ConvertHelper
             }
 
             // 添加Cookie
-            response.Cookies = httpResponseMessageWrapper.HttpResponseMessage.GetCookie();
+            try
+            {
+                response.Cookies = httpResponseMessageWrapper.HttpResponseMessage.GetCookie();
+            }
+            catch (CookieException e)
+            {
+                response.Error = e;
+            }
 
             // 存入Content
             if (withContent)
