@@ -481,8 +481,8 @@ namespace Sytazo.Paint.Inks
             _boundsOrigin.Inflate(Thickness / 2, Thickness / 2);
             _bounds = _boundsOrigin;
             _lazyBounds = _bounds;
-            // _rotation is not reset, so a new inner stroke keeps the old rotation value while its
-            // points start unrotated.
+            // A new inner stroke starts unrotated, so the rotation starts from zero as well.
+            _rotation = 0;
             _lazyRotation = _rotation;
         }
         #endregion Event
