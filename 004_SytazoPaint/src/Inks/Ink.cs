@@ -373,6 +373,7 @@ namespace Sytazo.Paint.Inks
 
             _bounds = _originalBounds;
             _transformingBounds = _bounds;
+            _rotation = 0;
             _transformingRotation = _rotation;
         }
 
