@@ -28,6 +28,7 @@ public sealed class Audio : MediaBase, IMedia, ISavable<AudioSaveInfo>, IPermitt
     private IAudioMediaAdapter _mediaPlayer;
 
     private PlayState _playState;
+    private TimeSpan? _pendingPlayToPosition;
 
     private Window _ownerWindow;
 
@@ -190,7 +191,11 @@ public sealed class Audio : MediaBase, IMedia, ISavable<AudioSaveInfo>, IPermitt
         //仅当播放或暂停时才执行跳转
         //多数情况下用于操作进度条，活动在热点内控制进度时将使音频进入播放状态
         //当方法调用时音频未处于播放状态，则先简单跳转到指定的时间
-        if (MediaState != PlayState.Play) Play();
+        if (MediaState != PlayState.Play)
+        {
+            _pendingPlayToPosition = time;
+            Play();
+        }
         Position = time;
     }
 
@@ -313,6 +318,8 @@ public sealed class Audio : MediaBase, IMedia, ISavable<AudioSaveInfo>, IPermitt
         _mediaPlayer.Play();
         // The seek follows Play because the player may ignore a position set before it starts.
         if (beginPlay) _mediaPlayer.Position = ClipStart;
+        if (_pendingPlayToPosition is TimeSpan pendingPosition) _mediaPlayer.Position = pendingPosition;
+        _pendingPlayToPosition = null;
     }
 
     /// <summary>
