@@ -35,6 +35,15 @@ namespace Sytazo.Paint.Ink.Tests
 
             Assert.False(CurveRecognizer.TryRecognizeLine(points, out _));
         }
+
+        [Fact]
+        public void A_slowly_drawn_straight_stroke_with_dense_samples_is_still_a_line()
+        {
+            var points = Enumerable.Range(0, 401).Select(i => new Point(i * 0.3, 50)).ToList();
+
+            Assert.True(CurveRecognizer.TryRecognizeLine(points, out var line));
+            Assert.Equal(120, line.End.X, 0);
+        }
     }
 
     public class CircleEraserGeometryTests
