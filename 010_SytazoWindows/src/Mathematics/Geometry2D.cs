@@ -407,6 +407,12 @@ namespace Sytazo.Windows.Mathematics.Geometries
             // result covers outerRect.
             bool innerRectIsWiderThanOuterRect = innerRect.Width / innerRect.Height > outerRect.Width / outerRect.Height;
 
+            // A zero side cannot be scaled to cover outerRect, so the shape is fitted as in Uniform.
+            if (innerRect.Width.Equals(0d) || innerRect.Height.Equals(0d))
+            {
+                return innerRect.FillIntoByUniform(outerRect);
+            }
+
             if (innerRectIsWiderThanOuterRect)
             {
                 // innerRect 相对比较"宽"，需要使得innerRect的高=outterRect的高。
