@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.MediaUtility.Interface;
@@ -38,7 +39,7 @@ namespace Sytazo.MediaUtility
                 mediaPlayer.Close();
             };
 
-            mediaPlayer.Open(new Uri(filePath));
+            mediaPlayer.Open(new Uri(Path.GetFullPath(filePath)));
         }
 
         protected virtual void OnCaptured(CapturedEventArgs e)
