@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows;
 using Sytazo.MediaUtility.Interface;
 using Sytazo.Windows.Media.Controls;
@@ -36,7 +37,7 @@ namespace Sytazo.MediaUtility
                 OnCaptured(new CapturedEventArgs(1, null));
             };
 
-            mediaPlayer.Source = new Uri(filePath);
+            mediaPlayer.Source = new Uri(Path.GetFullPath(filePath));
         }
 
         protected virtual void OnCaptured(CapturedEventArgs e)
