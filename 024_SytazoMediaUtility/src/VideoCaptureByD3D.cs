@@ -84,7 +84,7 @@ namespace Sytazo.MediaUtility
             _captureSeconds = seconds;
             _thumbnailPath = thumbnailPath;
             //试图打开文件
-            _mediaPlayer.Source = new Uri(filePath);
+            _mediaPlayer.Source = new Uri(Path.GetFullPath(filePath));
             //将视频跳转到指定位置
             _mediaPlayer.MediaPosition = TimeSpan.FromSeconds(_captureSeconds);
             _mediaPlayer.Play();
