@@ -42,11 +42,14 @@ namespace Sytazo.MediaUtility
                 }
                 else
                 {
-                    OnThumbnailCaptured(3, GetMediaInfo());
+                    MediaInfo info = GetMediaInfo();
+                    _mediaPlayer.Close();
+                    OnThumbnailCaptured(3, info);
                 }
             };
             _mediaPlayer.MediaFailed += (s, e) =>
             {
+                _mediaPlayer.Close();
                 OnThumbnailCaptured(2, null);
             };
 
