@@ -30,11 +30,13 @@ namespace Sytazo.MediaUtility
                 {
                     Duration = mediaPlayer.MediaDuration != TimeSpan.Zero ? mediaPlayer.MediaDuration : TimeSpan.Zero
                 }));
+                mediaPlayer.Close();
             };
 
             mediaPlayer.MediaFailed += (s, e) =>
             {
                 OnCaptured(new CapturedEventArgs(1, null));
+                mediaPlayer.Close();
             };
 
             mediaPlayer.Source = new Uri(Path.GetFullPath(filePath));
