@@ -91,7 +91,7 @@ namespace Sytazo.Pipe.Protocol
             IList<Delegate> callbackObj;
             if (!_callbackDict.TryGetValue(type, out callbackObj)) return;
 
-            foreach (var callback in callbackObj)
+            foreach (var callback in new List<Delegate>(callbackObj))
             {
                 var messageArgs = Activator.CreateInstance(typeof(MessageEventArgs<>).MakeGenericType(type), new object[] { args.From, message });
                 try
