@@ -115,7 +115,7 @@ namespace Sytazo
             }
 
             // Unsubscribing from an unknown key adds that key with a null handler.
-            _keyCallbackMapping.AddOrUpdate(key, null, (_, d) => (EventHandler)Delegate.Remove(d, handler));
+            _keyCallbackMapping.AddOrUpdate(key, (EventHandler)null, (_, d) => (EventHandler)Delegate.Remove(d, handler));
         }
     }
 }
