@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Sytazo.Configuration;
@@ -29,6 +31,26 @@ namespace Sytazo.Core.Tests
             Assert.Equal(new Rect(1.5, 2, 3, 4), read.GetRect("bounds", Rect.Empty));
             Assert.Equal("a=b", read.GetString("name"));
             Assert.Equal(7, read.GetInt32("missing", 7));
+        }
+
+        [Fact]
+        public void NumbersAreReadBackUnderACommaDecimalCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var config = new Configurator(_file);
+                config.SetDouble("ratio", 1.5);
+                config.SetDecimal("price", 2.25m);
+
+                Assert.Equal(1.5, config.GetDouble("ratio", 0));
+                Assert.Equal(2.25m, config.GetDecimal("price"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
