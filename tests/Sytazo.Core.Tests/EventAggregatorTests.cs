@@ -42,5 +42,25 @@ namespace Sytazo.Core.Tests
 
             Assert.Equal(new[] { "typed me" }, calls);
         }
+
+        private int _calls;
+
+        private void Count(object sender, EventArgs e) => _calls++;
+
+        [Fact]
+        public void ConcurrentAggregatorUnsubscribesAHandlerTakingBaseArgs()
+        {
+            var hub = new ConcurrentEventAggregator();
+            EventHandler<NamedEventArgs> handler = Count;
+            hub.Subscribe(handler);
+            hub.Subscribe("saved", Count);
+
+            hub.Unsubscribe(handler);
+            hub.Unsubscribe("saved", Count);
+            hub.Publish(new NamedEventArgs());
+            hub.Publish("saved");
+
+            Assert.Equal(0, _calls);
+        }
     }
 }
