@@ -30,6 +30,15 @@ namespace Sytazo.Core.Tests
         }
 
         [Fact]
+        public void ALineIsFittedWhenFillingUniformly()
+        {
+            var outer = new Rect(0, 0, 100, 50);
+
+            Assert.Equal(new Rect(0, 25, 100, 0), new Rect(0, 0, 10, 0).FillInto(outer, RectStretch.UniformToFill));
+            Assert.Equal(new Rect(50, 0, 0, 50), new Rect(0, 0, 0, 10).FillInto(outer, RectStretch.UniformToFill));
+        }
+
+        [Fact]
         public void VectorIsRotatedCounterclockwiseOnScreen()
         {
             // The Y axis grows downward, so (0, -2) points up and a quarter turn brings it left.
