@@ -239,6 +239,14 @@ namespace Sytazo.Paint.Framework
 						}
 					});
 			}
+			// With multi-touch off, the last device up may not be the main one; the input still
+			// completes then.
+			else if (!this.deviceInputs.Any())
+			{
+				this.OnInputCompleted(e);
+				this.isUpCanceled = false;
+				this.EventConverterList?.ForEach(e1 => e1.InputCompleted(e));
+			}
 		}
 
 		/// <summary>
