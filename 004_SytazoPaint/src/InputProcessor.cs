@@ -210,6 +210,11 @@ namespace Sytazo.Paint
                             }
                         });
             }
+            else if (!_devices.Any())
+            {
+                this.OnInputCompleted(e);
+                this._isCanceled = false;
+            }
         }
 
         internal virtual void SwitchOn()
