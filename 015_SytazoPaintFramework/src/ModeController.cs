@@ -501,7 +501,7 @@ namespace Sytazo.Paint.Framework
                     {
                         if (!suppressUnselect)
                         {
-                            _currentMode?.CurrentSlide.Unselect();
+                            _currentMode?.CurrentSlide?.Unselect();
                         }
 
                         //不然就把当前的模式SwitchOff  |  【就算是None模式，也会 SwitchOff】
@@ -643,10 +643,10 @@ namespace Sytazo.Paint.Framework
                 {
                     _modifiers = modifiers;
                     // Key handlers are hooked only for modes that declare modifiers. Stale last
-                    // positions are cleared so that only the gesture in progress is replayed.
+                    // positions are cleared between gestures, so a gesture in progress is still replayed.
                     currentMode.CurrentSlide.PreviewKeyDown += ModeSlide_KeyDownOrUp;
                     currentMode.CurrentSlide.PreviewKeyUp += ModeSlide_KeyDownOrUp;
-                    _pressedDataLastTime.Clear();
+                    if (!_pressedData.Any()) { _pressedDataLastTime.Clear(); }
                 }
             }
         }
@@ -750,7 +750,8 @@ namespace Sytazo.Paint.Framework
             }
 
             _inputSources.Add(inputSource);
-            AttachSource(inputSource);
+            // Without an event source, setting EventSource attaches it later.
+            if (_eventSource != null) { AttachSource(inputSource); }
         }
 
         /// <summary>
