@@ -309,7 +309,7 @@ namespace Sytazo.Paint
                {
                   if (!suppressUnselect)
                   {
-                     _currentMode?.CurrentSlide.Unselect();
+                     _currentMode?.CurrentSlide?.Unselect();
                   }
                   if (_currentMode != null)
                   {
@@ -401,7 +401,7 @@ namespace Sytazo.Paint
          }
 
          _dataSources.Add(inputSource);
-         AttachSource(inputSource);
+         if (!ReferenceEquals(_eventSource, null)) { AttachSource(inputSource); }
       }
 
       /// <summary>
