@@ -122,7 +122,7 @@ namespace Sytazo.Paint
             elementSaveInfo.IsErased = element.IsErased;
             elementSaveInfo.IsErasable = element.IsErasable;
             elementSaveInfo.HasMask = element.HasMask;
-            elementSaveInfo.ClipGeometry = element.ClipGeometry?.ToString();
+            elementSaveInfo.ClipGeometry = element.ClipGeometry?.ToString(System.Globalization.CultureInfo.InvariantCulture);
             elementSaveInfo.ClipMatrix = ((System.Windows.Media.MatrixTransform)element.ClipGeometry?.Transform)?.Matrix;
             elementSaveInfo.RotateOrigin = element.LogicalOriginPoint;
             element.Extensions.ForEach(extension =>
