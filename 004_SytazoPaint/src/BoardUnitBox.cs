@@ -13,7 +13,7 @@ namespace Sytazo.Paint
     public class BoardUnitBox : Decorator
     {
         static readonly DependencyProperty ContentScaleProperty =
-            DependencyProperty.Register("ContentScale", typeof(double), typeof(BoardUnitBox), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsArrange));
+            DependencyProperty.Register("ContentScale", typeof(double), typeof(BoardUnitBox), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsMeasure));
 
         private Board _board;
         private bool _hasBinded;
@@ -161,13 +161,19 @@ namespace Sytazo.Paint
                     _hasBinded = true;
                     BindForScale(_board);
                     scale = _board.ContentScale;
-                    return !Equals(scale, 0.0);
+                    if (!Equals(scale, 0.0))
+                        return true;
+                    scale = 1.0;
+                    return false;
                 }
                 return false;
             }
 
             scale = _board.ContentScale;
-            return !Equals(scale, 0.0);
+            if (!Equals(scale, 0.0))
+                return true;
+            scale = 1.0;
+            return false;
         }
 
         void BindForScale(Board board)
