@@ -81,7 +81,7 @@ namespace Sytazo.Paint
       }
       Element hitResult = null;
       if ( allowance > 0 ) {
-        hitResult = slide.HitElement ( hitPoint );
+        hitResult = slide.HitElement ( hitPoint, 0, level, hitInner );
         if ( hitResult != null ) {
           return hitResult;
         }
