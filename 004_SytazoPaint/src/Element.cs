@@ -450,7 +450,7 @@ namespace Sytazo.Paint
             if (Child == null)
             {
                 //没有 Child 的时候只有 Size 属性在发挥作用，这时候 Size 应该是 Bounds
-                arrange = Bounds;
+                arrange = Rect.Offset(Bounds, -_translateTransform.X, -_translateTransform.Y);
             }
             else
             {
