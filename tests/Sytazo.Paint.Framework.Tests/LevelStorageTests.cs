@@ -93,6 +93,18 @@ namespace Sytazo.Paint.Framework.Tests
         }
 
         [Fact]
+        public void ANoMoveCombinedWithAMoveUndoesTheMove()
+        {
+            var slide = new Container("a", "b", "c");
+            var none = slide.Storage.MoveToTop(new[] { slide["c"] });
+            var move = slide.Storage.MoveToTop(new[] { slide["a"] });
+
+            LevelMoveResultCollection.Combine(none, move).Undo();
+
+            Assert.Equal("abc", slide.Order);
+        }
+
+        [Fact]
         public void ElementsOutsideTheSlideAreRejected()
         {
             var slide = new Container("a", "b");
