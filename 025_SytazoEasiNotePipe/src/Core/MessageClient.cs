@@ -44,6 +44,10 @@ namespace Sytazo.EasiNote.Pipe.Core
         public void Connect(string ip, int port)
         {
             this.IsConnected = this.TryConnect(ip, port);
+            if (!this.IsConnected)
+            {
+                throw new InvalidOperationException("Unable to connect to " + ip + ":" + port);
+            }
         }
 
         public bool TryConnect(string ip, int port)
