@@ -36,10 +36,9 @@ namespace Sytazo.DordaVan.Controls
         private void Button_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // The button's DataContext holds the command set by InitializeButton, so the click
-            // maps straight to its command. A button bound to null or to another IMessageCommand
-            // type would fail this cast.
+            // maps straight to its command.
             var button = (System.Windows.Controls.Button)e.Source;
-            var cmd = (MessageCommand)button.DataContext;
+            var cmd = (IMessageCommand)button.DataContext;
 
             // Setting Result before Close lets OnClosed tell a button close from a forced one.
             Result = cmd;
