@@ -41,7 +41,7 @@ public partial class NormalEasiMessageBoxWindow : Window
         // e.Source is the button because the grid's click handler only receives clicks from its
         // three buttons; a null command would throw here, but hidden buttons cannot be clicked.
         var btn = (Button)e.Source;
-        var cmd = (MessageCommand)btn.DataContext;
+        var cmd = (IMessageCommand)btn.DataContext;
         Result = cmd;
         this.Close();
     }
