@@ -65,6 +65,27 @@ namespace Sytazo.Pipe.Protocol.Tests
         private class UnmarkedMessage : JsonBodyMessage { }
 
         [Fact]
+        public void AChunkEndingInsideTheNextLengthKeepsTheStream()
+        {
+            var parser = NewParser();
+            var stream = Frame(parser, "hello").Concat(Frame(parser, "world")).ToArray();
+            var cut = Frame(parser, "hello").Length + 2;
+            var reader = new MessageReader();
+            var entities = reader.Read(stream.Take(cut).ToArray()).Concat(reader.Read(stream.Skip(cut).ToArray()));
+
+            var texts = entities.Select(e => ((NoteMessage)parser.ParseMessage(e.MessageData)).Text);
+            Assert.Equal(new[] { "hello", "world" }, texts);
+        }
+
+        [Fact]
+        public void ABodyThatDoesNotDecodeGivesNoMessage()
+        {
+            var data = BitConverter.GetBytes(7).Concat(System.Text.Encoding.UTF8.GetBytes("{\"Text\":")).ToArray();
+            Assert.Null(NewParser().ParseMessage(data));
+            Assert.False(NewParser().TryParseMessage(data, out _));
+        }
+
+        [Fact]
         public void ClientAndServerExchangeMessagesAndAGoneClientIsDropped()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
