@@ -166,6 +166,7 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK
                     }
                     else
                     {
+                        isEraser = false;
                         _blackboard.StartEnsurePenMode();
                     }
                 }
