@@ -203,7 +203,7 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater
             catch (COMException ex)
             {
                 Log.Error(ex);
-                return;
+                throw;
             }
         }
 
