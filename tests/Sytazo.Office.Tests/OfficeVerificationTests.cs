@@ -59,6 +59,13 @@ namespace Sytazo.Office.Tests
         }
 
         [MonoFact]
+        public void Office2003IsReportedUnderItsOwnName()
+        {
+            SetValue(Office + @"11.0\Common\InstallRoot", "Path", @"C:\Office11\");
+            Assert.Equal("office2003", Detect());
+        }
+
+        [MonoFact]
         public void AKeyWithoutItsPathValueDoesNotCountButOffice365IsFoundByItsId()
         {
             SetValue(Office + @"15.0\Common\InstallRoot", "Other", "x");
