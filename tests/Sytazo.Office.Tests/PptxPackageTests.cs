@@ -131,6 +131,17 @@ namespace Sytazo.Office.Tests
         }
 
         [Fact]
+        public void APictureWithAHyperlinkIsNoMedia()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "SytazoOfficeTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string slide = Path.Combine(folder, "slide1.xml");
+            File.WriteAllText(slide, SlideXml.Replace(@"name=""Picture 1"">", @"name=""Picture 1""><a:hlinkClick r:id=""rId6""/>"));
+            Assert.Equal(new Dictionary<int, string> { { 1, "1*rId3*rId4*Clip" }, { 2, "0*rId5*rId4*Sound 1" } },
+                OpenXmlAnalysis.ReadSlideMedias(slide));
+        }
+
+        [Fact]
         public void AnUnknownOrMissingAppVersionIsTakenFor2010()
         {
             string folder = Path.Combine(Path.GetTempPath(), "SytazoOfficeTests", Guid.NewGuid().ToString("N"));
