@@ -44,8 +44,8 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CornerRadiusRectangleErasing
         }
 
         /// <summary>
-        /// Bounds cover the polygon vertices only; the corner circles can extend past these bounds.
-        /// Requires at least one vertex.
+        /// Bounds cover the polygon vertices and the six corner circles, which can reach past the
+        /// vertices. Requires at least one vertex.
         /// </summary>
         public Rect GetBounds()
         {
@@ -54,6 +54,11 @@ namespace Sytazo.Paint.Inks.HighPrecision.Erasing.CornerRadiusRectangleErasing
             {
                 var point = 十二边形顶点[i];
                 rect.Union(point);
+            }
+
+            foreach (var center in 补齐十二边形顶点空隙的六个圆的圆心)
+            {
+                rect.Union(new Rect(center.X - 圆角半径, center.Y - 圆角半径, 圆角半径 * 2, 圆角半径 * 2));
             }
 
             return rect;
