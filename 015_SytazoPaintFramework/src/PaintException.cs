@@ -158,7 +158,7 @@ namespace Sytazo.Paint.Framework
                     Environment.NewLine,
                     "The source" + (exceptions.Count > 1 ? "s are" : " is"),
                     ": ",
-                    string.Join(", ", exceptions.Select(p => p.Key.GetType().FullName)),
+                    string.Join(", ", exceptions.Select(p => p.Key?.GetType().FullName)),
                     "."
                 };
 
