@@ -83,7 +83,7 @@ namespace Sytazo.Paint
                 : exceptionMessage;
             var message = $"{header}{Environment.NewLine}"
                           + $"The source{plural}: "
-                          + $"{string.Join(", ", exceptions.Select(p => p.Key.GetType().FullName))}.";
+                          + $"{string.Join(", ", exceptions.Select(p => p.Key?.GetType().FullName))}.";
             throw new PaintAggregateException(message, exceptions.Select(p => p.Value).ToList());
         }
 
