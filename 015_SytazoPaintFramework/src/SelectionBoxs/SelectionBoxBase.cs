@@ -203,7 +203,7 @@ namespace Sytazo.Paint.Framework.SelectionBoxs
             nameof(Bounds),
             typeof(Rect),
             typeof(SelectionBoxBase),
-            new FrameworkPropertyMetadata(Rect.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+            new FrameworkPropertyMetadata(Rect.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.AffectsMeasure,
                 (o, args) =>
                 {
                     var thiz = (SelectionBoxBase)o;
