@@ -410,7 +410,7 @@ namespace Sytazo.Paint.Framework
                 return;
             }
 
-            OnPropertyChanged(nameof(Count));
+            OnPropertyChanged(nameof(CurrentIndex));
             RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(
                 NotifyCollectionChangedAction.Move, new[] { slide }, index, oldIndex));
         }
