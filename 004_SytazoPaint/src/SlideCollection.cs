@@ -353,7 +353,7 @@ namespace Sytazo.Paint
             {
                 return;
             }
-            OnPropertyChanged(nameof(Count));
+            OnPropertyChanged(nameof(CurrentIndex));
             RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, new[] { slide }, index, oldIndex));
         }
 
