@@ -46,12 +46,13 @@ namespace Sytazo.Paint
         public IList<string> AnimationOrders { get; set; }
         
         /// <summary>
-        /// Assigns a new Id to this instance and returns it; no copy is made.
+        /// A shallow copy with a new Id; the source keeps its own Id.
         /// </summary>
         public SlideSaveInfo Clone()
         {
-            this.Id = Guid.NewGuid().ToString();
-            return this;
+            var clone = (SlideSaveInfo)MemberwiseClone();
+            clone.Id = Guid.NewGuid().ToString();
+            return clone;
         }
     }
 }
