@@ -132,11 +132,11 @@ namespace Sytazo.Paint {
             var scale = delta.Scale.Length;
             if (double.IsNaN(delta.Scale.X))
             {
-                scale = delta.Scale.Y;
+                scale = delta.Scale.Y * Sqrt2;
             }
             if (double.IsNaN(delta.Scale.Y))
             {
-                scale = delta.Scale.X;
+                scale = delta.Scale.X * Sqrt2;
             }
             var zoom = scale / Sqrt2;
             if (double.IsNaN(zoom))
@@ -161,11 +161,11 @@ namespace Sytazo.Paint {
             var scale = delta.Scale.Length;
             if (double.IsNaN(delta.Scale.X))
             {
-                scale = delta.Scale.Y;
+                scale = delta.Scale.Y * Sqrt2;
             }
             if (double.IsNaN(delta.Scale.Y))
             {
-                scale = delta.Scale.X;
+                scale = delta.Scale.X * Sqrt2;
             }
             var zoom = scale / Sqrt2;
             if (double.IsNaN(zoom))
