@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Sytazo.Paint.Framework;
 using Xunit;
 
@@ -18,6 +20,23 @@ namespace Sytazo.Paint.Framework.Tests
             var sorted = cells.OrderBy(text => new SortingString(text)).ToArray();
 
             Assert.Equal(new[] { "Row -3", "Row 1.5", "Row 2", "Row 10" }, sorted);
+        }
+
+        [Fact]
+        public void DecimalNumbersSortByValueWhereTheDotGroupsDigits()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var sorted = new[] { "Row 10", "Row 1.5", "Row 2" }.OrderBy(text => new SortingString(text)).ToArray();
+
+                Assert.Equal(new[] { "Row 1.5", "Row 2", "Row 10" }, sorted);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
