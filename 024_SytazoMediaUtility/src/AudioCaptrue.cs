@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.MediaUtility.Interface;
@@ -29,14 +30,16 @@ namespace Sytazo.MediaUtility
                 {
                     Duration = mediaPlayer.NaturalDuration.HasTimeSpan ? mediaPlayer.NaturalDuration.TimeSpan : TimeSpan.Zero
                 }));
+                mediaPlayer.Close();
             };
 
             mediaPlayer.MediaFailed += (s, e) =>
             {
                 OnCaptured(new CapturedEventArgs(1, null));
+                mediaPlayer.Close();
             };
 
-            mediaPlayer.Open(new Uri(filePath));
+            mediaPlayer.Open(new Uri(Path.GetFullPath(filePath)));
         }
 
         protected virtual void OnCaptured(CapturedEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows;
 using Sytazo.MediaUtility.Interface;
 using Sytazo.Windows.Media.Controls;
@@ -29,14 +30,16 @@ namespace Sytazo.MediaUtility
                 {
                     Duration = mediaPlayer.MediaDuration != TimeSpan.Zero ? mediaPlayer.MediaDuration : TimeSpan.Zero
                 }));
+                mediaPlayer.Close();
             };
 
             mediaPlayer.MediaFailed += (s, e) =>
             {
                 OnCaptured(new CapturedEventArgs(1, null));
+                mediaPlayer.Close();
             };
 
-            mediaPlayer.Source = new Uri(filePath);
+            mediaPlayer.Source = new Uri(Path.GetFullPath(filePath));
         }
 
         protected virtual void OnCaptured(CapturedEventArgs e)

@@ -42,16 +42,19 @@ namespace Sytazo.MediaUtility
                 }
                 else
                 {
-                    OnThumbnailCaptured(3, GetMediaInfo());
+                    MediaInfo info = GetMediaInfo();
+                    _mediaPlayer.Close();
+                    OnThumbnailCaptured(3, info);
                 }
             };
             _mediaPlayer.MediaFailed += (s, e) =>
             {
+                _mediaPlayer.Close();
                 OnThumbnailCaptured(2, null);
             };
 
             //试图打开文件
-            _mediaPlayer.Open(new Uri(filePath));
+            _mediaPlayer.Open(new Uri(Path.GetFullPath(filePath)));
             // Negative seconds are clamped to zero.
             if (seconds <= 0)
             {

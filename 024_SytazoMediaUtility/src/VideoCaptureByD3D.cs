@@ -47,6 +47,7 @@ namespace Sytazo.MediaUtility
             };
             _mediaPlayer.MediaFailed += (s, e) =>
             {
+                _mediaPlayer.Close();
                 OnThumbnailCaptured(2, null);
             };
 
@@ -68,7 +69,9 @@ namespace Sytazo.MediaUtility
                 }
                 else
                 {
-                    OnThumbnailCaptured(3, GetMediaInfo());
+                    MediaInfo info = GetMediaInfo();
+                    _mediaPlayer.Close();
+                    OnThumbnailCaptured(3, info);
                 }
             };
             #endregion
@@ -81,7 +84,7 @@ namespace Sytazo.MediaUtility
             _captureSeconds = seconds;
             _thumbnailPath = thumbnailPath;
             //试图打开文件
-            _mediaPlayer.Source = new Uri(filePath);
+            _mediaPlayer.Source = new Uri(Path.GetFullPath(filePath));
             //将视频跳转到指定位置
             _mediaPlayer.MediaPosition = TimeSpan.FromSeconds(_captureSeconds);
             _mediaPlayer.Play();
