@@ -199,9 +199,11 @@ namespace Sytazo.Net.WebServices.Files.Download
             IProgress<DownloadProgress> downloadProgress, CancellationToken cancellationToken)
         {
             var tempPath = filePath + ".tmp";
+            // A server that ignores the range sends the whole file, which then starts the .tmp.
+            if (response.StatusCode != HttpStatusCode.PartialContent) rangeFrom = 0;
             // The expected total is the remaining length plus the resume offset, e.g. 600 returned
-            // after a 400 offset gives 1000; with no length this is rangeFrom - 1, not -1.
-            var fileSize = response.ContentLength + rangeFrom;
+            // after a 400 offset gives 1000; with no length this stays -1.
+            var fileSize = response.ContentLength == -1 ? -1 : response.ContentLength + rangeFrom;
             var html = string.Empty;
             using (var stream = response.GetResponseStream())
             {
@@ -222,10 +224,12 @@ namespace Sytazo.Net.WebServices.Files.Download
                         Directory.CreateDirectory(dirname);
                     }
 
-                    // FileMode.Create rewrites the .tmp from zero, so only the bytes from
-                    // rangeFrom onward land in it, while progress counts start at rangeFrom.
-                    using (var writer = new FileStream(tempPath, FileMode.Create))
+                    // The .tmp keeps its first rangeFrom bytes and new bytes are written after
+                    // them, while progress counts start at rangeFrom.
+                    using (var writer = new FileStream(tempPath, FileMode.OpenOrCreate))
                     {
+                        writer.SetLength(rangeFrom);
+                        writer.Position = rangeFrom;
                         long num = rangeFrom;
                         int num2;
                         var eventArgs = new DownloadProgress(num, fileSize);
