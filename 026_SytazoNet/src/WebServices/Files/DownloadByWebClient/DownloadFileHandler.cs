@@ -178,11 +178,13 @@ namespace Sytazo.Net.WebServices.Files.DownloadByWebClient
                 var filePath = entry.FilePath;
                 var directoryInfo = CommonFileHelper.GetTempPathDirectory(filePath);
                 string temppath = entry.FilePath + Guid.NewGuid() + ".tmp";
+                long downloadedSize = 0;
                 if (resume)
                 {
                     //获取已下载文件大小
-                    finishedSize = await SpliceFileHelper.GetDownloadedSize(directoryInfo, filePath).ConfigureAwait(false);
-                    client.SetHeaderRange(finishedSize);
+                    downloadedSize = await SpliceFileHelper.GetDownloadedSize(directoryInfo, filePath).ConfigureAwait(false);
+                    finishedSize += downloadedSize;
+                    client.SetHeaderRange(downloadedSize);
                 }
                 try
                 {
@@ -208,6 +210,7 @@ namespace Sytazo.Net.WebServices.Files.DownloadByWebClient
                 }
 
                 CommonFileHelper.DeleteTempFile(temppath);
+                finishedSize += entry.Size - downloadedSize;
             }
 
             return result;
