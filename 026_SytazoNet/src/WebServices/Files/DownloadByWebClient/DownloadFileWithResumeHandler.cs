@@ -54,7 +54,7 @@ internal class DownloadFileWithResumeHandler
                     // The existing length is handed to the client so the download continues from
                     // that offset.
                     fileSize = new FileInfo(patternFile).Length;
-                    finishedSize = fileSize;
+                    finishedSize += fileSize;
                     // A complete, matching file needs no network request and is moved into place
                     // directly.
                     if (SecurityUtility.GetMd5HashFromFile(patternFile) == entry.Hash)
@@ -63,7 +63,7 @@ internal class DownloadFileWithResumeHandler
                         {
                             File.Copy(patternFile, filePath, true);
                             File.Delete(patternFile);
-                            return new AsyncCompletedEventArgs(null, false, null);
+                            continue;
                         }
                         catch (Exception e)
                         {
@@ -100,7 +100,7 @@ internal class DownloadFileWithResumeHandler
                     };
                     client.DownloadFileCompleted += (s, e) =>
                     {
-                        if (e.Error == null && !e.Cancelled) finishedSize += (e.UserState as FileEntry)?.Size ?? 0;
+                        if (e.Error == null && !e.Cancelled) finishedSize += ((e.UserState as FileEntry)?.Size ?? 0) - fileSize;
 
                         result = e;
                         manualResetEvent?.Set();
@@ -108,9 +108,13 @@ internal class DownloadFileWithResumeHandler
                     };
                     manualResetEvent.Reset();
                     client.DownloadFileAsync(entry.DownloadUri, tempPath, entry);
-                    manualResetEvent.WaitOne();
+                    WaitHandle.WaitAny(new WaitHandle[] { manualResetEvent, cancellationToken.WaitHandle });
                     if (cancellationToken.IsCancellationRequested)
                     {
+                        client.CancelAsync();
+                        // Waits for the completed handler, so the piece is closed and the handler does
+                        // not set the event after it is disposed.
+                        manualResetEvent.WaitOne();
                         // In resume mode the partial piece is kept so a later call can continue
                         // from it.
                         if (!resume) CommonFileHelper.DeleteTempFile(tempPath);
