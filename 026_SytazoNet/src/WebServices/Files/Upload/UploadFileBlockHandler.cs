@@ -35,11 +35,11 @@ namespace Sytazo.Net.WebServices.Files.Upload
             BlockTaskManager? blockTaskManager = null;
             UploadFileByBlockResponse response = new UploadFileByBlockResponse();
             var taskId = uploadFileInfo.TaskId;
-            // Check-then-read is not atomic, so a concurrent TryRemove between ContainsKey and the
-            // indexer throws KeyNotFoundException.
-            if (_blockTaskManagers.ContainsKey(taskId))
+            // The lookup and read happen in one atomic step, so a concurrent TryRemove cannot
+            // make the read fail.
+            if (_blockTaskManagers.TryGetValue(taskId, out var existingManager))
             {
-                blockTaskManager = _blockTaskManagers[taskId];
+                blockTaskManager = existingManager;
             }
             else
             {
