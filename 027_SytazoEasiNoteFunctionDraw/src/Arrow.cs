@@ -28,8 +28,8 @@ namespace Sytazo.EasiNote.FunctionDraw
                 new FrameworkPropertyMetadata(15d, FrameworkPropertyMetadataOptions.AffectsRender));
 
         /// <summary>
-        /// Length is computed from the two points, so a change of EndPoint is also reported to
-        /// INotifyPropertyChanged listeners as a "Length" change.
+        /// Length is computed from the two points, so a change of EndPoint or StartPoint is also
+        /// reported to INotifyPropertyChanged listeners as a "Length" change.
         /// </summary>
         public static readonly DependencyProperty EndPointProperty =
             DependencyProperty.Register(nameof(EndPoint), typeof(Point), typeof(Arrow),
@@ -38,7 +38,8 @@ namespace Sytazo.EasiNote.FunctionDraw
 
         public static readonly DependencyProperty StartPointProperty =
             DependencyProperty.Register(nameof(StartPoint), typeof(Point), typeof(Arrow),
-                new FrameworkPropertyMetadata(new Point(), FrameworkPropertyMetadataOptions.AffectsRender));
+                new FrameworkPropertyMetadata(new Point(), FrameworkPropertyMetadataOptions.AffectsRender,
+                    EndPointPropertyChangedCallback));
 
         public static readonly DependencyProperty UnitProperty =
             DependencyProperty.Register(nameof(Unit), typeof(double), typeof(Arrow),
@@ -66,7 +67,7 @@ namespace Sytazo.EasiNote.FunctionDraw
 
         public static readonly DependencyProperty IsScaleReverseProperty =
             DependencyProperty.Register(nameof(IsScaleReverse), typeof(bool), typeof(Arrow),
-                new PropertyMetadata(false));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
         public static readonly DependencyProperty IsNagetiveProperty =
             DependencyProperty.Register(nameof(IsNagetive), typeof(bool), typeof(Arrow),
                 new FrameworkPropertyMetadata(false,FrameworkPropertyMetadataOptions.AffectsRender));
@@ -188,7 +189,7 @@ namespace Sytazo.EasiNote.FunctionDraw
 
         /// <summary>
         /// This is not a dependency property, so bindings see changes only through the "Length"
-        /// notification raised when EndPoint changes.
+        /// notification raised when EndPoint or StartPoint changes.
         /// </summary>
         public double Length
         {
