@@ -60,9 +60,9 @@ namespace Sytazo.EasiNote.FunctionDraw
                 throw new System.ArgumentNullException(Express);
             }
 
-            // Only NaN counts as unset here. Interval must also be positive, or X never passes
-            // MaxVauleX and the loop does not end.
-            if (Double.IsNaN(Interval))
+            // NaN or a non-positive Interval counts as unset here, since X would never pass
+            // MaxVauleX and the loop would not end.
+            if (Double.IsNaN(Interval) || Interval <= 0)
             {
                 throw new System.Exception("Do not Set Interval");
             }
@@ -108,10 +108,10 @@ namespace Sytazo.EasiNote.FunctionDraw
                 }
             }
 
-            // After the loop X already exceeds MaxVauleX, so the right endpoint is evaluated once
+            // Unless the last sample (X - Interval) landed on MaxVauleX, the right endpoint is evaluated once
             // more and appended if it is in range. An out-of-range endpoint is dropped rather than
             // added as a break.
-            if ((Math.Abs(MaxVauleX - X) > 0))
+            if ((Math.Abs(MaxVauleX - (X - Interval)) > 0))
             {
                 object Y;
 

@@ -34,7 +34,7 @@ namespace Sytazo.Examples
                 MinValueY = -10,
                 MaxValueY = 10
             };
-            // As the coordinate settings' IntervalValueValidationRule: (0, 200]; at 0 or less the sampling never ends.
+            // As the coordinate settings' IntervalValueValidationRule: (0, 200]; Calculating refuses 0 or less.
             if (!(calculating.Interval > 0 && calculating.Interval <= 200))
             {
                 Console.WriteLine("the interval must be more than 0 and at most 200");

@@ -23,14 +23,14 @@ namespace Sytazo.EasiNote.FunctionDraw.Tests
         }
 
         [Fact]
-        public void A_polynomial_is_sampled_over_the_range_and_its_right_end_once_more()
+        public void A_polynomial_is_sampled_over_the_range_with_its_right_end_once()
         {
             var points = Sample("X*X-1", -2, 2, 0.5, -10, 10).CalculatAction();
 
-            Assert.Equal(10, points.Count);
+            Assert.Equal(9, points.Count);
             Assert.All(points, p => Assert.False(p.IsBreak));
-            Assert.Equal(new[] { -2, -1.5, -1, -0.5, 0, 0.5, 1, 1.5, 2, 2 }, points.Select(p => p.X));
-            Assert.Equal(new[] { 3, 1.25, 0, -0.75, -1, -0.75, 0, 1.25, 3, 3 }, points.Select(p => p.Y));
+            Assert.Equal(new[] { -2, -1.5, -1, -0.5, 0, 0.5, 1, 1.5, 2 }, points.Select(p => p.X));
+            Assert.Equal(new[] { 3, 1.25, 0, -0.75, -1, -0.75, 0, 1.25, 3 }, points.Select(p => p.Y));
         }
 
         [Fact]
@@ -39,7 +39,7 @@ namespace Sytazo.EasiNote.FunctionDraw.Tests
             var points = Sample("1/X", -1, 1, 0.25, -3, 3).CalculatAction();
 
             // x = -0.25 gives -4 and x = 0.25 gives 4 (out of range), x = 0 gives infinity.
-            Assert.Equal(new[] { false, false, false, true, true, true, false, false, false, false },
+            Assert.Equal(new[] { false, false, false, true, true, true, false, false, false },
                 points.Select(p => p.IsBreak));
             Assert.Equal(-2, points[2].Y);
             Assert.Equal(2, points[6].Y);
