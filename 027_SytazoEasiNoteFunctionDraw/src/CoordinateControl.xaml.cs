@@ -229,6 +229,7 @@ namespace Sytazo.EasiNote.FunctionDraw
         public void ClearShapes()
         {
             foreach (Path path in _dictionary.Select(pathList => pathList.Value)
+                                             .Where(paths => paths != null)
                                              .SelectMany(paths => paths))
             {
                 RootCanvas.Children.Remove(path);
@@ -431,15 +432,42 @@ namespace Sytazo.EasiNote.FunctionDraw
             layer.Add(_zTopAdorner);
 
             // The Unloaded handler removes the adorners from the same layer they were added to.
-            Unloaded += (o, args) =>
+            RoutedEventHandler onUnloaded = null;
+            onUnloaded = (o, args) =>
             {
+                Unloaded -= onUnloaded;
                 layer.Remove(_leftAdorner);
                 layer.Remove(_rightAdorner);
                 layer.Remove(_topAdorner);
                 layer.Remove(_bottomAdorner);
                 layer.Remove(_zBottomAdorner);
                 layer.Remove(_zTopAdorner);
+
+                LeftImage.MouseLeftButtonDown -= Zoom_MouseLeftButtonDown;
+                LeftImage.MouseMove -= HorizontalImage_MouseMove;
+                LeftImage.MouseLeftButtonUp -= Zoom_MouseLeftButtonUp;
+
+                RightImage.MouseLeftButtonDown -= Zoom_MouseLeftButtonDown;
+                RightImage.MouseMove -= HorizontalImage_MouseMove;
+                RightImage.MouseLeftButtonUp -= Zoom_MouseLeftButtonUp;
+
+                TopImage.MouseLeftButtonDown -= Zoom_MouseLeftButtonDown;
+                TopImage.MouseMove -= VerticalImage_MouseMove;
+                TopImage.MouseLeftButtonUp -= Zoom_MouseLeftButtonUp;
+
+                BottomImage.MouseLeftButtonDown -= Zoom_MouseLeftButtonDown;
+                BottomImage.MouseMove -= VerticalImage_MouseMove;
+                BottomImage.MouseLeftButtonUp -= Zoom_MouseLeftButtonUp;
+
+                ZBottomImage.MouseLeftButtonDown -= Zoom_MouseLeftButtonDown;
+                ZBottomImage.MouseMove -= ZDirection_MouseMove;
+                ZBottomImage.MouseLeftButtonUp -= Zoom_MouseLeftButtonUp;
+
+                ZTopImage.MouseLeftButtonDown -= Zoom_MouseLeftButtonDown;
+                ZTopImage.MouseMove -= ZDirection_MouseMove;
+                ZTopImage.MouseLeftButtonUp -= Zoom_MouseLeftButtonUp;
             };
+            Unloaded += onUnloaded;
 
             UpdateBackBorder();
         }
