@@ -71,7 +71,7 @@ namespace Sytazo.EasiNote.FunctionDraw
                 Predicate = elements => elements.IsOne<MathCoordinateControl>(),
                 Click = args =>
                 {
-                    // Any exception while building or showing the settings dialog is swallowed, so
+                    // Any exception while building or showing the settings dialog is logged, so
                     // the click then simply does nothing.
                     try
                     {
@@ -88,8 +88,9 @@ namespace Sytazo.EasiNote.FunctionDraw
                         };
                         window.ShowDialog();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Sytazo.IO.Log.Error(ex);
                     }
                 }
             });
