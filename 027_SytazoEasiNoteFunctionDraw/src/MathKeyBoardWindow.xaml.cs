@@ -261,10 +261,10 @@ namespace Sytazo.EasiNote.FunctionDraw
         /// <param name="e"></param>
         private void SpecialPiBtn_OnClick(object sender, RoutedEventArgs e)
         {
-            FunGraphEditHelper.InsertCharToEqml(Eqml, "π");
-            // π bypasses the multiplication handling used by number keys and adds Math.PI as it
-            // is.
-            _cSharpMathExpressCollection.Add("Math.PI");
+            char lastChar = FunGraphEditHelper.GetLastChar(_cSharpMathExpressCollection);
+            FunGraphEditHelper.InsertCharToEqml(Eqml, FunGraphEditHelper.AddMultiplyToCompress(lastChar, "π"));
+            // π uses the same multiplication handling as number keys before adding Math.PI.
+            _cSharpMathExpressCollection.Add(FunGraphEditHelper.AddMultiplyToCompress(lastChar, "Math.PI"));
 
 
         }
@@ -346,9 +346,8 @@ namespace Sytazo.EasiNote.FunctionDraw
 
             //添加绘图的逻辑（后台绘图）
             this.Hide();
-            // The expression was already copied into csharpStr, so resetting the input here does
-            // not affect the check and plotting below.
-            Clear();
+            // The input is reset only once the expression has passed the check, so a rejected
+            // expression stays in the window.
             if (!csharpStr.CanCompile())
             {
                 DispatcherTask.Start(() =>
@@ -359,6 +358,7 @@ namespace Sytazo.EasiNote.FunctionDraw
                 return;
             }
 
+            Clear();
             AddInputExpress(csharpStr);
 
         }
