@@ -76,7 +76,7 @@ namespace Sytazo.EasiNote.FunctionDraw
                     sb.Append("M");
                     point = new MathPoint(points[count * pointRangeCount].X * scaleX, points[count * pointRangeCount].Y * scaleY);
                     sb.Append(point);
-                    isNewPath = false;
+                    isNewPath = points[count * pointRangeCount].IsBreak;
                 }
             } while (count <= points.Count / pointRangeCount);
 
