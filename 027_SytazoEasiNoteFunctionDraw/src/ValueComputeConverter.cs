@@ -21,8 +21,12 @@ namespace Sytazo.EasiNote.FunctionDraw
             }
             var v2 = string.Format(CultureInfo.InvariantCulture, "{0}", parameter);
             var v1 = double.Parse(string.Format(CultureInfo.InvariantCulture, "{0}", value), CultureInfo.InvariantCulture);
-            var v3 = double.Parse(v2.Substring(1), CultureInfo.InvariantCulture);
             var c = v2.FirstOrDefault(t => OperatorChars.Contains(t));
+            if (c == default(char))
+            {
+                return v1;
+            }
+            var v3 = double.Parse(v2.Substring(1), CultureInfo.InvariantCulture);
             switch (c)
             {
                 case '+':
