@@ -60,8 +60,8 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK
         }
 
         /// <summary>
-        /// The read loop runs for the life of the process. Each report is handled on the pool
-        /// thread that completes the read.
+        /// The read loop runs until a read fails, as when the controller is unplugged. Each report is
+        /// handled on the pool thread that completes the read.
         /// </summary>
         private void DoWork()
         {
@@ -74,17 +74,28 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK
                 }
                 byte[] package = new byte[PackageLength];
                 int offset = 0;
-                while (true)
+                try
                 {
-                    // A read may return fewer bytes than asked for, so the offset carries the
-                    // partial report into the next read.
-                    var n = await fileStream.ReadAsync(package, offset, PackageLength - offset).ConfigureAwait(true);
-                    offset += n;
-                    if (offset == PackageLength)
+                    while (true)
                     {
-                        ProcessPackage(package);
-                        offset = 0;
+                        // A read may return fewer bytes than asked for, so the offset carries the
+                        // partial report into the next read.
+                        var n = await fileStream.ReadAsync(package, offset, PackageLength - offset).ConfigureAwait(true);
+                        offset += n;
+                        if (offset == PackageLength)
+                        {
+                            ProcessPackage(package);
+                            offset = 0;
+                        }
                     }
+                }
+                catch (IOException ex)
+                {
+                    System.Diagnostics.Trace.WriteLine("MCU read loop stopped: " + ex);
+                }
+                finally
+                {
+                    fileStream.Dispose();
                 }
             });
         }
