@@ -135,6 +135,7 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK
                     OnTouchImpl(new TouchEventArgs(e.X, e.Y, e.W, e.H, e.Region, e.ID, TouchStatus.DOWN));
                 }
                 InputMove?.Invoke(this, CreateModeInputEventArgs(e.ID, realPoint));
+                _touchStatusDic[e.ID] = (true, _touchStatusDic[e.ID].isEraser, e.X, e.Y, e.Region);
             }
             else if (e.TouchStatus == TouchStatus.DOWN)
             {
