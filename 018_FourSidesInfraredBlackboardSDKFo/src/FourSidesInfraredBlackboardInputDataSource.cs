@@ -122,6 +122,7 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard
                 }
 
                 InputMove?.Invoke(this, CreateModeInputEventArgs(e.ID, position));
+                _touchStatusDic[e.ID] = (true, _touchStatusDic[e.ID].isEraser, e.X, e.Y, e.Region);
                 NotifyInput(e, "move");
             }
             else if (e.TouchStatus == TouchStatus.DOWN)
