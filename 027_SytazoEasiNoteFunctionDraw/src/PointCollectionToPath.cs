@@ -24,10 +24,10 @@ namespace Sytazo.EasiNote.FunctionDraw
             StringBuilder sb = new StringBuilder();
             sb.Append("M");
             // points must not be empty, because index 0 is read unconditionally. The first point
-            // always opens with M, even when it is a break.
+            // always opens with M; when it is a break, the next real point opens with M too.
             MathPoint point = new MathPoint(points[0].X * scaleX, points[0].Y * scaleY);
             sb.Append(point);
-            bool isNewPath = false;
+            bool isNewPath = points[0].IsBreak;
             List<Path> paths = new List<Path>();
 
             int pointRangeCount = 5000;
