@@ -240,7 +240,7 @@ namespace Sytazo.EasiNote.FunctionDraw
         public void ClearShape(string inputExpress)
         {
             // This throws KeyNotFoundException when the expression is not plotted.
-            _dictionary[inputExpress].ForEach(x => RootCanvas.Children.Remove(x));
+            _dictionary[inputExpress]?.ForEach(x => RootCanvas.Children.Remove(x));
             _dictionary.Remove(inputExpress);
         }
 
@@ -252,7 +252,7 @@ namespace Sytazo.EasiNote.FunctionDraw
         {
             Dictionary<string, List<Path>> temp = new Dictionary<string, List<Path>>();
 
-            foreach (string key in _dictionary.Keys)
+            foreach (string key in _dictionary.Keys.Where(key => _dictionary[key] != null))
             {
                 Path[] arrary = new Path[_dictionary[key].Count];
                 _dictionary[key].CopyTo(arrary, 0);
