@@ -3,6 +3,7 @@ using Stubs;
 using Sytazo.Net.Http;
 using Sytazo.Net.Http.HostBackup;
 using Sytazo.Net.WebServices.BlockFile;
+using Sytazo.Net.WebServices.Files.Download;
 using Sytazo.Net.WebServices.Files.DownloadByWebClient;
 using Sytazo.Net.WebServices.Files.Upload;
 
@@ -53,6 +54,22 @@ public class FileTransferTests
 
         Assert.IsType<InvalidOperationException>(result.Error);
         Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(target)!));
+    }
+
+    [Fact]
+    public async Task ResumedUnitDownloadKeepsTheBytesTheTmpFileAlreadyHolds()
+    {
+        var content = RandomBytes(300_000);
+        await using var server = await FileStorageServer.StartAsync(Directory.CreateTempSubdirectory().FullName, "t");
+        await File.WriteAllBytesAsync(Path.Combine(server.Root, "data.bin"), content);
+        var target = Path.Combine(Directory.CreateTempSubdirectory().FullName, "data.bin");
+        await File.WriteAllBytesAsync(target + ".tmp", content[..100_000]);
+
+        var result = await UnitFileDownloadUtility.DownloadFile(new Uri(server.BaseAddress, "files/data.bin").ToString(), null, null, target,
+            100_000, new SyncProgress<DownloadProgress>(_ => { }), default, new HttpRequest());
+
+        Assert.Null(result.Exception);
+        Assert.Equal(content, await File.ReadAllBytesAsync(target));
     }
 
     [Fact]
