@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using Stubs;
 using Sytazo.Net.Http;
@@ -70,6 +71,26 @@ public class FileTransferTests
 
         Assert.Null(result.Exception);
         Assert.Equal(content, await File.ReadAllBytesAsync(target));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task ProgressOfAFileListCountsTheFilesAlreadyDone(bool resume)
+    {
+        await using var server = await FileStorageServer.StartAsync(Directory.CreateTempSubdirectory().FullName, "t");
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        var entries = new[] { "one.bin", "two.bin" }.Select(name =>
+        {
+            File.WriteAllBytes(Path.Combine(server.Root, name), RandomBytes(100_000));
+            return new DownloadFileEntry { FilePath = Path.Combine(dir, name), Size = 100_000, DownloadUri = new Uri(server.BaseAddress, "files/" + name) };
+        }).ToList();
+        var seen = new ConcurrentBag<long>();
+
+        var result = await DownloadFileHandler.DownloadFileListAsync(entries, new SyncProgress<DownloadProgress>(p => seen.Add(p.CurrentProgress)), default, resume);
+
+        Assert.Null(result.Error);
+        Assert.Contains(seen, p => p is > 100_000 and < 200_000); // the second file counts on from the first
     }
 
     [Fact]
