@@ -94,6 +94,33 @@ public class FileTransferTests
     }
 
     [Fact]
+    public async Task ResumeGoesOnAfterACompleteFirstFileAndCountsIt()
+    {
+        var one = RandomBytes(100_000);
+        var two = RandomBytes(100_000);
+        await using var server = await FileStorageServer.StartAsync(Directory.CreateTempSubdirectory().FullName, "t");
+        await File.WriteAllBytesAsync(Path.Combine(server.Root, "two.bin"), two);
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        // An earlier run finished one.bin and left the first 40 000 bytes of two.bin.
+        await File.WriteAllBytesAsync(Path.Combine(dir, "one.bin" + Guid.NewGuid() + ".tmp"), one);
+        await File.WriteAllBytesAsync(Path.Combine(dir, "two.bin" + Guid.NewGuid() + ".tmp"), two[..40_000]);
+        FileEntry Entry(string name, byte[] content) => new()
+        {
+            FilePath = Path.Combine(dir, name), Size = content.Length, Hash = Convert.ToHexStringLower(MD5.HashData(content)),
+            DownloadUri = new Uri(server.BaseAddress, "files/" + name),
+        };
+        var seen = new ConcurrentBag<long>();
+
+        var result = await DownloadFileWithResumeHandler.DownloadFileWithResume([Entry("one.bin", one), Entry("two.bin", two)],
+            new SyncProgress<DownloadProgress>(p => seen.Add(p.CurrentProgress)), default, resume: true);
+
+        Assert.Null(result.Error);
+        Assert.Equal(one, await File.ReadAllBytesAsync(Path.Combine(dir, "one.bin")));
+        Assert.Equal(two, await File.ReadAllBytesAsync(Path.Combine(dir, "two.bin")));
+        Assert.True(seen.Max() >= 200_000); // counts on from one.bin and the 40 000 bytes kept
+    }
+
+    [Fact]
     public async Task UploadsAFileInBlocks()
     {
         var content = RandomBytes(200_000);
