@@ -1,4 +1,6 @@
 using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using Stubs;
 using Sytazo.Net.Http;
@@ -118,6 +120,24 @@ public class FileTransferTests
         Assert.Equal(one, await File.ReadAllBytesAsync(Path.Combine(dir, "one.bin")));
         Assert.Equal(two, await File.ReadAllBytesAsync(Path.Combine(dir, "two.bin")));
         Assert.True(seen.Max() >= 200_000); // counts on from one.bin and the 40 000 bytes kept
+    }
+
+    [Fact]
+    public async Task CancellingADownloadFromAStalledServerReturns()
+    {
+        using var stalled = new TcpListener(IPAddress.Loopback, 0); // takes the connection and never answers
+        stalled.Start();
+        var entry = new DownloadFileEntry
+        {
+            FilePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "data.bin"), Size = 1000,
+            DownloadUri = new Uri($"http://127.0.0.1:{((IPEndPoint)stalled.LocalEndpoint).Port}/files/data.bin"),
+        };
+        using var cancel = new CancellationTokenSource(300);
+
+        var download = DownloadFileWithResumeHandler.DownloadFileWithResume([entry], new SyncProgress<DownloadProgress>(_ => { }), cancel.Token, resume: false);
+
+        Assert.Same(download, await Task.WhenAny(download, Task.Delay(10_000)));
+        Assert.True((await download).Cancelled);
     }
 
     [Fact]
