@@ -1,8 +1,12 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using Stubs;
 using Sytazo.Net.Http;
 using Sytazo.Net.Http.HostBackup;
 using Sytazo.Net.WebServices.BlockFile;
+using Sytazo.Net.WebServices.Files.Download;
 using Sytazo.Net.WebServices.Files.DownloadByWebClient;
 using Sytazo.Net.WebServices.Files.Upload;
 
@@ -53,6 +57,87 @@ public class FileTransferTests
 
         Assert.IsType<InvalidOperationException>(result.Error);
         Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(target)!));
+    }
+
+    [Fact]
+    public async Task ResumedUnitDownloadKeepsTheBytesTheTmpFileAlreadyHolds()
+    {
+        var content = RandomBytes(300_000);
+        await using var server = await FileStorageServer.StartAsync(Directory.CreateTempSubdirectory().FullName, "t");
+        await File.WriteAllBytesAsync(Path.Combine(server.Root, "data.bin"), content);
+        var target = Path.Combine(Directory.CreateTempSubdirectory().FullName, "data.bin");
+        await File.WriteAllBytesAsync(target + ".tmp", content[..100_000]);
+
+        var result = await UnitFileDownloadUtility.DownloadFile(new Uri(server.BaseAddress, "files/data.bin").ToString(), null, null, target,
+            100_000, new SyncProgress<DownloadProgress>(_ => { }), default, new HttpRequest());
+
+        Assert.Null(result.Exception);
+        Assert.Equal(content, await File.ReadAllBytesAsync(target));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task ProgressOfAFileListCountsTheFilesAlreadyDone(bool resume)
+    {
+        await using var server = await FileStorageServer.StartAsync(Directory.CreateTempSubdirectory().FullName, "t");
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        var entries = new[] { "one.bin", "two.bin" }.Select(name =>
+        {
+            File.WriteAllBytes(Path.Combine(server.Root, name), RandomBytes(100_000));
+            return new DownloadFileEntry { FilePath = Path.Combine(dir, name), Size = 100_000, DownloadUri = new Uri(server.BaseAddress, "files/" + name) };
+        }).ToList();
+        var seen = new ConcurrentBag<long>();
+
+        var result = await DownloadFileHandler.DownloadFileListAsync(entries, new SyncProgress<DownloadProgress>(p => seen.Add(p.CurrentProgress)), default, resume);
+
+        Assert.Null(result.Error);
+        Assert.Contains(seen, p => p is > 100_000 and < 200_000); // the second file counts on from the first
+    }
+
+    [Fact]
+    public async Task ResumeGoesOnAfterACompleteFirstFileAndCountsIt()
+    {
+        var one = RandomBytes(100_000);
+        var two = RandomBytes(100_000);
+        await using var server = await FileStorageServer.StartAsync(Directory.CreateTempSubdirectory().FullName, "t");
+        await File.WriteAllBytesAsync(Path.Combine(server.Root, "two.bin"), two);
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        // An earlier run finished one.bin and left the first 40 000 bytes of two.bin.
+        await File.WriteAllBytesAsync(Path.Combine(dir, "one.bin" + Guid.NewGuid() + ".tmp"), one);
+        await File.WriteAllBytesAsync(Path.Combine(dir, "two.bin" + Guid.NewGuid() + ".tmp"), two[..40_000]);
+        FileEntry Entry(string name, byte[] content) => new()
+        {
+            FilePath = Path.Combine(dir, name), Size = content.Length, Hash = Convert.ToHexStringLower(MD5.HashData(content)),
+            DownloadUri = new Uri(server.BaseAddress, "files/" + name),
+        };
+        var seen = new ConcurrentBag<long>();
+
+        var result = await DownloadFileWithResumeHandler.DownloadFileWithResume([Entry("one.bin", one), Entry("two.bin", two)],
+            new SyncProgress<DownloadProgress>(p => seen.Add(p.CurrentProgress)), default, resume: true);
+
+        Assert.Null(result.Error);
+        Assert.Equal(one, await File.ReadAllBytesAsync(Path.Combine(dir, "one.bin")));
+        Assert.Equal(two, await File.ReadAllBytesAsync(Path.Combine(dir, "two.bin")));
+        Assert.True(seen.Max() >= 200_000); // counts on from one.bin and the 40 000 bytes kept
+    }
+
+    [Fact]
+    public async Task CancellingADownloadFromAStalledServerReturns()
+    {
+        using var stalled = new TcpListener(IPAddress.Loopback, 0); // takes the connection and never answers
+        stalled.Start();
+        var entry = new DownloadFileEntry
+        {
+            FilePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "data.bin"), Size = 1000,
+            DownloadUri = new Uri($"http://127.0.0.1:{((IPEndPoint)stalled.LocalEndpoint).Port}/files/data.bin"),
+        };
+        using var cancel = new CancellationTokenSource(300);
+
+        var download = DownloadFileWithResumeHandler.DownloadFileWithResume([entry], new SyncProgress<DownloadProgress>(_ => { }), cancel.Token, resume: false);
+
+        Assert.Same(download, await Task.WhenAny(download, Task.Delay(10_000)));
+        Assert.True((await download).Cancelled);
     }
 
     [Fact]
