@@ -200,7 +200,10 @@ namespace Sytazo.Net.WebServices.Files.Download
         {
             var tempPath = filePath + ".tmp";
             // A server that ignores the range sends the whole file, which then starts the .tmp.
-            if (response.StatusCode != HttpStatusCode.PartialContent) rangeFrom = 0;
+            if (response.StatusCode != HttpStatusCode.PartialContent)
+            {
+                rangeFrom = 0;
+            }
             // The expected total is the remaining length plus the resume offset, e.g. 600 returned
             // after a 400 offset gives 1000; with no length this stays -1.
             var fileSize = response.ContentLength == -1 ? -1 : response.ContentLength + rangeFrom;
