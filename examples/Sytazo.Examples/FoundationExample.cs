@@ -10,7 +10,7 @@ namespace Sytazo.Examples
 {
     /// <summary>
     /// The shell framework's jobs that run without a screen: the plug-in modules of a folder in the order the
-    /// program initializes them, and the function of X that the plotting keyboard compiles (000_Start/Foundation).
+    /// program initializes them, and the function of X that the plotting keyboard compiles (Sytazo.Foundation).
     /// </summary>
     public static class FoundationExample
     {

@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using System.Globalization;
+using Sytazo.Windows.Localization;
+
+namespace Sytazo.Start
+{
+    /// <summary>
+    /// The program's texts that the parts look up through Lang and that no part's own source holds: the utilities'
+    /// names on the toolbar (their class names), then the keys by part. Chinese, as the program's other texts, under
+    /// the invariant language, so that any interface language finds them (as 008's table menu does).
+    /// </summary>
+    internal static class ProgramTexts
+    {
+        public static DictionaryLanguageSource Source { get; } = new DictionaryLanguageSource
+        {
+            [CultureInfo.InvariantCulture] = new Dictionary<string, string>
+            {
+                // The utilities (Foundation's ToolContainerService).
+                ["FunctionDrawUtilies"] = "函数绘图",
+                ["OfficeUtilities"] = "打开 Office 文档",
+                // The start's utilities and their menus (Sytazo.Start).
+                ["PenUtilities"] = "笔",
+                ["EraserUtilities"] = "橡皮",
+                ["SelectorUtilities"] = "选择",
+                ["MediaUtilities"] = "图片/媒体",
+                ["TextUtilities"] = "文本",
+                ["ShapeUtilities"] = "形状",
+                ["Geometry3DUtilities"] = "3D",
+                ["TableUtilities"] = "表格",
+                ["NewSlideUtilities"] = "新建页面",
+                ["DesktopUtilities"] = "桌面批注",
+                ["SoftPenInputFromBoardWritingMode"] = "软笔",
+                ["HardPenInputFromBoardWritingMode"] = "硬笔",
+                ["HighlighterWritingMode"] = "荧光笔",
+                ["MagicPenMode"] = "魔法笔",
+                ["FastCreateShapeInkRecognizerMode"] = "形状笔",
+                ["EraserMode"] = "橡皮擦",
+                ["LassoEraserMode"] = "整笔擦除",
+                ["SelectEraseMode"] = "选择擦除",
+                ["CubeElement"] = "正方体",
+                ["CylinderElement"] = "圆柱",
+                ["ConeElement"] = "圆锥",
+                ["PrismElement"] = "棱柱",
+                ["PyramidElement"] = "棱锥",
+                ["DesktopBoardWindow.GotoInk"] = "桌面书写",
+                ["DesktopBoardWindow.GotoEraser"] = "桌面擦除",
+                ["ShapeType.Line"] = "线段",
+                ["ShapeType.LineArrowEnd"] = "箭头线",
+                ["ShapeType.LineArrowStartEnd"] = "双向箭头线",
+                ["ShapeType.DashLine"] = "虚线",
+                ["ShapeType.Rectangle"] = "矩形",
+                ["ShapeType.RoundRectangle"] = "圆角矩形",
+                ["ShapeType.RectangleMark"] = "内切矩形标记",
+                ["ShapeType.Circle"] = "圆形",
+                ["ShapeType.Fan"] = "扇形",
+                ["ShapeType.Sun"] = "弧形",
+                ["ShapeType.Moon"] = "月牙",
+                ["ShapeType.Triangle"] = "三角形",
+                ["ShapeType.RightTriangle"] = "直角三角形",
+                ["ShapeType.Rhomboid"] = "平行四边形",
+                ["ShapeType.Rhombus"] = "菱形",
+                ["ShapeType.CurveRhombus"] = "曲菱形",
+                ["ShapeType.Polygon"] = "正多边形",
+                ["ShapeType.Trapezoid"] = "梯形",
+                ["ShapeType.ArrowEnd"] = "箭头",
+                ["ShapeType.ArrowStartEnd"] = "两端箭头",
+                ["ShapeType.ArrowSwallow"] = "燕尾",
+                ["ShapeType.CurveArrow"] = "弯曲箭头",
+                ["ShapeType.CircleBubble"] = "圆角气泡",
+                ["ShapeType.RectangleBubble"] = "直角气泡",
+                ["ShapeType.Star"] = "星型",
+                ["ShapeType.Brace"] = "大括号",
+                ["ShapeType.Bracket"] = "中括号",
+                ["ShapeType.Flag"] = "旗帜",
+                ["ShapeType.Love"] = "心形",
+                ["ShapeType.Cloud"] = "云朵",
+                ["ShapeType.Bomb"] = "炸弹",
+                ["ShapeType.Thunder"] = "闪电",
+                ["ShapeType.Bubble"] = "对话框",
+                ["ShapeType.Fire"] = "火",
+                ["ShapeType.SmilingFace"] = "微笑脸",
+                ["ShapeType.Medal"] = "勋章",
+                ["ShapeType.Scroll"] = "滚动卷轴",
+                ["ShapeType.Banner"] = "横幅",
+                ["ShapeType.RotationArrow"] = "旋转箭头",
+                // Sytazo.GurnetUI, 017: message buttons.
+                ["Lang.Ok"] = "确定",
+                ["Lang.Cancel"] = "取消",
+                ["Lang.Windows.OK"] = "确定",
+                ["Lang.Windows.Yes"] = "是",
+                ["Lang.Windows.No"] = "否",
+                ["Lang.Windows.Cancel"] = "取消",
+                ["Lang.AutomationUI.ContentDialog"] = "对话框",
+                // 014: the shape being drawn.
+                ["Lang.Shapes.Angle"] = "角度",
+                ["Lang.Shapes.Length"] = "长度",
+                // 017: the file explorer.
+                ["Lang.EasiExplorer.Name"] = "名称",
+                ["Lang.EasiExplorer.Size"] = "大小",
+                ["Lang.EasiExplorer.DateTime"] = "修改日期",
+                ["Lang.EasiExplorer.GroupName.MyFile"] = "我的文件",
+                ["Lang.EasiExplorer.GroupName.SystemFolder"] = "系统文件夹",
+                ["Lang.EasiExplorer.GroupName.LocalFile"] = "本地磁盘",
+                ["Lang.EasiExplorer.GroupName.Usb"] = "U 盘",
+                ["Lang.EasiExplorer.Media"] = "媒体",
+                ["Lang.EasiExplorer.Image"] = "图片",
+                ["Lang.EasiExplorer.Audio"] = "音频",
+                ["Lang.EasiExplorer.Video"] = "视频",
+                ["Lang.EasiExplorer.AudioVideo"] = "音视频",
+                ["Lang.EasiExplorer.Enb"] = "文件文档",
+                ["Lang.EasiExplorer.Ppt"] = "PowerPoint",
+                ["Lang.EasiExplorer.Doc"] = "Word",
+                ["Lang.EasiExplorer.Pdf"] = "PDF",
+                ["Lang.EasiExplorer.Xls"] = "Excel",
+                ["Lang.EasiExplorer.EditingAll"] = "全部",
+                ["Lang.EasiExplorer.DisplayAll"] = "全部",
+                ["Lang.EasiExplorer.EditingFile"] = "文档",
+                ["Lang.EasiExplorer.DisplayFile"] = "图片和音视频",
+                ["Lang.EasiExplorer.InnerBoardFile"] = "全部",
+                // 020, 021: Office documents.
+                ["Lang.File.WaitForClosingFile"] = "正在关闭文件，请稍候……",
+                ["OpenFileErrorTitle"] = "打开文件失败",
+                ["OpenOfficeFileError"] = "未检测到 Microsoft Office，无法打开 Office 文件。",
+                ["OpenOfficeFileErrorWithWPS"] = "无法打开 Office 文件：请使用 Microsoft Office 2007 或更高版本（不支持 WPS）。",
+                ["ImportOfficeFileWarn"] = "文件内容与 {0} 文档不符，无法打开。",
+                ["ImportOfficeUnknownError"] = "打开 {0} 文件时发生未知错误。",
+                ["ImportXlsError"] = "{0} 文件过大，内存不足，无法打开。",
+                ["InitThumbnailFailed"] = "无法生成 {0} 文件的缩略图，文件未能打开。",
+                ["Warn_Title"] = "提示",
+                ["FileImporting"] = "正在导入文件，请稍候……",
+                ["Lang.Office.SupportPPTOnly"] = "仅支持导入 .ppt 和 .pptx 文件。",
+                ["Lang.File.ImportError"] = "以上媒体文件不存在，未能导入。",
+                ["Lang.File.ImportErrorTitle"] = "导入提示",
+                ["Lang.File.WarnTitle"] = "提示",
+                ["MediaPlayingProblem"] = "媒体文件播放失败。",
+                ["MediaPlayUnknownProblem"] = "加载媒体文件时发生未知问题，请尝试重新打开。",
+                // 027: function plotting.
+                ["MathematicalFormulaEditorTitle"] = "数学公式编辑器",
+                ["Lang.FunctionDraw.ExpressError"] = "函数表达式有误，请重新输入。",
+                ["Lang.FunctionDraw.IsNotNumber"] = "请输入数字。",
+                ["Lang.IntervalValueValidationRule.InputError"] = "请输入大于 0 且不大于 200 的数值。",
+            }
+        };
+    }
+}
