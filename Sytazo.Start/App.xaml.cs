@@ -39,7 +39,7 @@ namespace Sytazo.Start
             AuthorizationService.UpdateActivationState();
             AuthorizationService.VerifyAuthorization();
 
-            // The save infos of the engine's elements and of 027's coordinate system, so that slides save and load.
+            // The save infos of the engine's elements and of Sytazo.EasiNote.FunctionDraw's coordinate system, so that slides save and load.
             SaveInfoProvider.Load(typeof(Board).Assembly);
             SaveInfoProvider.Load(typeof(SaveInfoProvider).Assembly);
             SaveInfoProvider.Load(typeof(TableElement).Assembly);

@@ -13,8 +13,8 @@ using Sytazo.Windows.TextEditorPlus.Storage;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// The board's document file: 014's <see cref="DocumentStorageModel"/> (the board and its slides as save infos)
-    /// in a zip through 005's compound-document storage, with the parser version in its "version" entry.
+    /// The board's document file: Sytazo.Paint's <see cref="DocumentStorageModel"/> (the board and its slides as save infos)
+    /// in a zip through Sytazo.Storage's compound-document storage, with the parser version in its "version" entry.
     /// </summary>
     public class BoardDocument
     {
@@ -35,7 +35,7 @@ namespace Sytazo.Start
         }
 
         /// <summary>
-        /// The save infos of the board's elements (015, the text of 011, 014 and the tables of 008), which the
+        /// The save infos of the board's elements (Sytazo.Paint.Framework, the text of Sytazo.Windows.TextEditorPlus, Sytazo.Paint and the tables of Sytazo.Paint.Table), which the
         /// document's parser reads and writes.
         /// </summary>
         public SaveInfoManager SaveInfoManager { get; }

@@ -32,7 +32,7 @@ namespace Sytazo.Start
         }
 
         /// <summary>
-        /// A menu of modes: a click switches the board to the mode, made on first use and kept, as 014's
+        /// A menu of modes: a click switches the board to the mode, made on first use and kept, as Sytazo.Paint's
         /// DefaultDesktopBoardModesProvider keeps its pen and eraser.
         /// </summary>
         public static void ShowModes(IEnumerable<(string Key, Lazy<Mode> Mode)> modes)

@@ -7,7 +7,7 @@ using Sytazo.Paint.DesktopMode;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// "Desktop": 014's transparent board over the desktop, writing or erasing. While it is open, Ctrl+Z and Ctrl+Y
+    /// "Desktop": Sytazo.Paint's transparent board over the desktop, writing or erasing. While it is open, Ctrl+Z and Ctrl+Y
     /// undo and redo its ink and Escape closes it.
     /// </summary>
     [UtilitiesExport(typeof(DesktopUtilities), Type = UtilitiesType.Painting)]

@@ -7,7 +7,7 @@ using Sytazo.Paint.Inks;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// "Eraser": 014's erasers for the main board: the area eraser, the one that erases whole strokes it sweeps over,
+    /// "Eraser": Sytazo.Paint's erasers for the main board: the area eraser, the one that erases whole strokes it sweeps over,
     /// and the one that erases the ink it selects.
     /// </summary>
     [UtilitiesExport(typeof(EraserUtilities), Type = UtilitiesType.Painting)]

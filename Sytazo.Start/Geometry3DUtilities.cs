@@ -6,7 +6,7 @@ using Sytazo.Paint.Features.Elements.Geometry3D;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// "3D": a menu of 014's solids.
+    /// "3D": a menu of Sytazo.Paint's solids.
     /// </summary>
     [UtilitiesExport(typeof(Geometry3DUtilities), Type = UtilitiesType.Painting)]
     public class Geometry3DUtilities : UtilitiesBase

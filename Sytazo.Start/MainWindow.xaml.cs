@@ -27,7 +27,7 @@ namespace Sytazo.Start
 
             // Created here, so that this assembly is on the call stack when the board collects its initializers.
             Board = new Board();
-            // Two adorner layers of the board's own: 027's coordinate system puts its handles two layers above its nearest.
+            // Two adorner layers of the board's own: Sytazo.EasiNote.FunctionDraw's coordinate system puts its handles two layers above its nearest.
             Host.Children.Insert(0, new System.Windows.Documents.AdornerDecorator { Child = new System.Windows.Documents.AdornerDecorator { Child = Board } });
             ServiceManager.Initialize(Board);
             ServiceManager.ToolContainerService.PanelHost = PanelHost;
@@ -57,8 +57,8 @@ namespace Sytazo.Start
                 new ElementAligner(), new SlideCenterAligner(), new SlideGridAligner(), new ElementSizeAligner(),
                 new SelfSizeAligner(), new Element3DEdgeAligner(), new Element3DPlaneAligner(),
             });
-            // A right click or a long press opens the menu of an element that carries one (e.g. 008's TableContextMenu);
-            // 014's default provider gives none for the board or a plain selection.
+            // A right click or a long press opens the menu of an element that carries one (e.g. Sytazo.Paint.Table's TableContextMenu);
+            // Sytazo.Paint's default provider gives none for the board or a plain selection.
             Board.AddFilter(new BoardContextMenuFilter());
             _transitions = new SlideTransitionPlayer(Board);
             Board.CurrentSlideChanged += OnCurrentSlideChanged;

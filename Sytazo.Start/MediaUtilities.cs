@@ -14,7 +14,7 @@ using Sytazo.Windows;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// "Picture/media": a file of the program's media types (017's file filters) becomes 014's element for it: an
+    /// "Picture/media": a file of the program's media types (Sytazo.DordaVan's file filters) becomes Sytazo.Paint's element for it: an
     /// audio file an Audio, a Flash movie a Flash element, any other video a Video, an image a Picture.
     /// </summary>
     [UtilitiesExport(typeof(MediaUtilities), Type = UtilitiesType.Painting)]

@@ -9,7 +9,7 @@ using Sytazo.Paint.Inks.InkRecognizerWinRT;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// "Pen": 014's pens for the main board, one instance of each (a pen mode belongs to one board). The soft pen is
+    /// "Pen": Sytazo.Paint's pens for the main board, one instance of each (a pen mode belongs to one board). The soft pen is
     /// the one the board starts writing with; the shape pen recognises nothing with the ink-analysis stand-in.
     /// </summary>
     [UtilitiesExport(typeof(PenUtilities), Type = UtilitiesType.Painting)]
@@ -25,7 +25,7 @@ namespace Sytazo.Start
         };
 
         /// <summary>
-        /// 014's soft pen, as its DefaultDesktopBoardModesProvider makes it.
+        /// Sytazo.Paint's soft pen, as its DefaultDesktopBoardModesProvider makes it.
         /// </summary>
         internal static Mode SoftPen => Pens[0].Mode.Value;
 

@@ -7,7 +7,7 @@ namespace Sytazo.Start
     /// <summary>
     /// The program's texts that the parts look up through Lang and that no part's own source holds: the utilities'
     /// names on the toolbar (their class names), then the keys by part. Chinese, as the program's other texts, under
-    /// the invariant language, so that any interface language finds them (as 008's table menu does).
+    /// the invariant language, so that any interface language finds them (as Sytazo.Paint.Table's table menu does).
     /// </summary>
     internal static class ProgramTexts
     {
@@ -83,7 +83,7 @@ namespace Sytazo.Start
                 ["ShapeType.Scroll"] = "滚动卷轴",
                 ["ShapeType.Banner"] = "横幅",
                 ["ShapeType.RotationArrow"] = "旋转箭头",
-                // Sytazo.GurnetUI, 017: message buttons.
+                // Sytazo.GurnetUI, Sytazo.DordaVan: message buttons.
                 ["Lang.Ok"] = "确定",
                 ["Lang.Cancel"] = "取消",
                 ["Lang.Windows.OK"] = "确定",
@@ -91,10 +91,10 @@ namespace Sytazo.Start
                 ["Lang.Windows.No"] = "否",
                 ["Lang.Windows.Cancel"] = "取消",
                 ["Lang.AutomationUI.ContentDialog"] = "对话框",
-                // 014: the shape being drawn.
+                // Sytazo.Paint: the shape being drawn.
                 ["Lang.Shapes.Angle"] = "角度",
                 ["Lang.Shapes.Length"] = "长度",
-                // 017: the file explorer.
+                // Sytazo.DordaVan: the file explorer.
                 ["Lang.EasiExplorer.Name"] = "名称",
                 ["Lang.EasiExplorer.Size"] = "大小",
                 ["Lang.EasiExplorer.DateTime"] = "修改日期",
@@ -117,7 +117,7 @@ namespace Sytazo.Start
                 ["Lang.EasiExplorer.EditingFile"] = "文档",
                 ["Lang.EasiExplorer.DisplayFile"] = "图片和音视频",
                 ["Lang.EasiExplorer.InnerBoardFile"] = "全部",
-                // 020, 021: Office documents.
+                // Sytazo.Office, Sytazo.EasiNote.Office: Office documents.
                 ["Lang.File.WaitForClosingFile"] = "正在关闭文件，请稍候……",
                 ["OpenFileErrorTitle"] = "打开文件失败",
                 ["OpenOfficeFileError"] = "未检测到 Microsoft Office，无法打开 Office 文件。",
@@ -134,7 +134,7 @@ namespace Sytazo.Start
                 ["Lang.File.WarnTitle"] = "提示",
                 ["MediaPlayingProblem"] = "媒体文件播放失败。",
                 ["MediaPlayUnknownProblem"] = "加载媒体文件时发生未知问题，请尝试重新打开。",
-                // 027: function plotting.
+                // Sytazo.EasiNote.FunctionDraw: function plotting.
                 ["MathematicalFormulaEditorTitle"] = "数学公式编辑器",
                 ["Lang.FunctionDraw.ExpressError"] = "函数表达式有误，请重新输入。",
                 ["Lang.FunctionDraw.IsNotNumber"] = "请输入数字。",

@@ -7,7 +7,7 @@ using Sytazo.Paint.Features.Elements.Shapes;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// "Shape": a menu of 014's preset shapes, each a new ShapeElement of its type.
+    /// "Shape": a menu of Sytazo.Paint's preset shapes, each a new ShapeElement of its type.
     /// </summary>
     [UtilitiesExport(typeof(ShapeUtilities), Type = UtilitiesType.Painting)]
     public class ShapeUtilities : UtilitiesBase

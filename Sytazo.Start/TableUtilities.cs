@@ -5,7 +5,7 @@ using Sytazo.Paint.Table;
 namespace Sytazo.Start
 {
     /// <summary>
-    /// "Table": 008's table of three rows and three columns, in 008's default sizes (a taller header row) and the
+    /// "Table": Sytazo.Paint.Table's table of three rows and three columns, in Sytazo.Paint.Table's default sizes (a taller header row) and the
     /// default skin type, Gray; the cells are made from the skin, so it is set first.
     /// </summary>
     [UtilitiesExport(typeof(TableUtilities), Type = UtilitiesType.Painting)]

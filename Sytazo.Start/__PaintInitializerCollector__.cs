@@ -5,8 +5,8 @@ using Sytazo.Paint.Framework;
 namespace Sytazo.Paint
 {
     /// <summary>
-    /// The collector 015's PaintInitializationManager looks for by name in the assemblies on the call stack when a
-    /// board is created; the board is created in this assembly, so this one is found, and it hands on to 014's.
+    /// The collector Sytazo.Paint.Framework's PaintInitializationManager looks for by name in the assemblies on the call stack when a
+    /// board is created; the board is created in this assembly, so this one is found, and it hands on to Sytazo.Paint's.
     /// </summary>
     // ReSharper disable once InconsistentNaming
     public class __PaintInitializerCollector__ : IPaintInitializerCollector

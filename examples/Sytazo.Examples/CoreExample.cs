@@ -8,7 +8,7 @@ using Sytazo.Security;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// 023 Sytazo.Core: file hashes, a configuration file, and undo/redo of typed words.
+    /// Sytazo.Core: file hashes, a configuration file, and undo/redo of typed words.
     /// </summary>
     internal static class CoreExample
     {

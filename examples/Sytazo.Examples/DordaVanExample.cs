@@ -14,7 +14,7 @@ using Sytazo.GurnetUI.EasiNote;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// 017 (Sytazo.DordaVan): which files of a folder an explorer filter (Image, Media, DisplayAll, ...) lets through,
+    /// Sytazo.DordaVan: which files of a folder an explorer filter (Image, Media, DisplayAll, ...) lets through,
     /// by their extensions; and, on Windows, its toasts, notification contents and file explorer controls.
     /// </summary>
     public static class DordaVanExample
@@ -25,7 +25,7 @@ namespace Sytazo.Examples
             {
                 if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                 {
-                    Console.WriteLine($"dordavan {args[0]} needs Windows: 017's toasts, dialogs and explorer are WPF");
+                    Console.WriteLine($"dordavan {args[0]} needs Windows: Sytazo.DordaVan's toasts, dialogs and explorer are WPF");
                     return 1;
                 }
                 return DordaVanWindows.Run(args[0], args[1]);
@@ -56,7 +56,7 @@ namespace Sytazo.Examples
     }
 
     /// <summary>
-    /// 017's WPF jobs, each in a WPF application of its own on an STA thread; what the user picks is printed.
+    /// Sytazo.DordaVan's WPF jobs, each in a WPF application of its own on an STA thread; what the user picks is printed.
     /// Kept apart from <see cref="DordaVanExample"/> so that nothing here is loaded where WPF is missing.
     /// </summary>
     internal static class DordaVanWindows

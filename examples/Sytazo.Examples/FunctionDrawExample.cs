@@ -7,7 +7,7 @@ using Sytazo.EasiNote.Utils;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// The function plotter's sampling (027): checks a C# expression of X as the math keyboard's OK does, then
+    /// The function plotter's sampling (Sytazo.EasiNote.FunctionDraw): checks a C# expression of X as the math keyboard's OK does, then
     /// samples it over [min, max] at the interval, as the coordinate system does before drawing; "-" marks a break.
     /// </summary>
     public static class FunctionDrawExample

@@ -4,7 +4,7 @@ using Sytazo.Platform;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// The licence check (028) with the program's client: the activation state, the trial time left, and with a
+    /// The licence check (Sytazo.Platform) with the program's client: the activation state, the trial time left, and with a
     /// serial, an activation (the serial given here instead of in ActivationWindow). The licence SDK is a stand-in
     /// that refuses everything.
     /// </summary>

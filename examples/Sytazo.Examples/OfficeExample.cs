@@ -8,7 +8,7 @@ using Sytazo.Office.Util;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// 020 Sytazo.Office and 021 Office plug-in: Office and WPS detection from the registry, and what a PowerPoint
+    /// Sytazo.Office and the Office plug-in (Sytazo.EasiNote.Office): Office and WPS detection from the registry, and what a PowerPoint
     /// package holds, read without Office (the deck import reads embedded media this way).
     /// </summary>
     internal static class OfficeExample

@@ -9,7 +9,7 @@ namespace Sytazo.Examples
 {
     /// <summary>
     /// The whiteboard features' rules that run without a screen: how a shape's path data is read
-    /// command by command, and how a hyperlink is stored in a document and read back (014).
+    /// command by command, and how a hyperlink is stored in a document and read back (Sytazo.Paint).
     /// </summary>
     public static class PaintExample
     {

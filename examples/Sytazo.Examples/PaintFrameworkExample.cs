@@ -8,7 +8,7 @@ namespace Sytazo.Examples
 {
     /// <summary>
     /// The whiteboard engine's rules that run without a screen: the order a table column is
-    /// sorted in, and the z-order moves of elements on a slide (015).
+    /// sorted in, and the z-order moves of elements on a slide (Sytazo.Paint.Framework).
     /// </summary>
     public static class PaintFrameworkExample
     {

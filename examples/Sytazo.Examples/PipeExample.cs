@@ -41,7 +41,7 @@ namespace Sytazo.Examples
             return routed ? 0 : 1;
         }
 
-        /// <summary>The body of a parameters message, as 025's ParametersMessage reads it.</summary>
+        /// <summary>The body of a parameters message, as Sytazo.EasiNote.Pipe's ParametersMessage reads it.</summary>
         [DataContract]
         private sealed class Parameters
         {

@@ -8,7 +8,7 @@ using Sytazo.Storage.Encryption;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// 005 Sytazo.Storage: save a small note document, add to it with a delta save, open it, and
+    /// Sytazo.Storage: save a small note document, add to it with a delta save, open it, and
     /// print a save info as XML or JSON text. "-k key" encrypts or decrypts the parts with AES.
     /// </summary>
     internal static class StorageExample

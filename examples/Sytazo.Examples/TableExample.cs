@@ -8,7 +8,7 @@ using Sytazo.Storage;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// 008 Sytazo.Paint.Table: read a table as the program saves it (its &lt;Table&gt; XML) and print its grid: row
+    /// Sytazo.Paint.Table: read a table as the program saves it (its &lt;Table&gt; XML) and print its grid: row
     /// heights, column widths, merged, covered and remarked cells.
     /// </summary>
     public static class TableExample

@@ -9,7 +9,7 @@ using Sytazo.Windows.Mathematics;
 namespace Sytazo.Examples
 {
     /// <summary>
-    /// Runs the device-neutral jobs of 010 (Sytazo.Windows) that need no window:
+    /// Runs the device-neutral jobs of Sytazo.Windows that need no window:
     /// telling a tap from a drag, and splitting a transform into scale, rotation and translation.
     /// </summary>
     public static class WindowsExample

@@ -9,7 +9,7 @@ using Sytazo.Net.WebServices.Files.Utils;
 namespace Sytazo.Net.Examples;
 
 /// <summary>
-/// 026's file transfer against the stand-in file storage service, started in-process on 127.0.0.1.
+/// Sytazo.Net's file transfer against the stand-in file storage service, started in-process on 127.0.0.1.
 /// download &lt;file&gt; &lt;target&gt; [&lt;file&gt; &lt;target&gt;]...: the service serves each file from its folder and the file is
 /// downloaded to the target with resume on: after an interrupted run (Ctrl+C), the part received stays beside the
 /// target and the same command goes on from there. One file goes through DownloadFileWithResume, several through the list download.

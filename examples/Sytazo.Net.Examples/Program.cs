@@ -7,7 +7,7 @@ using Sytazo.Net.HttpServices.Account.Velsatec.QrCode;
 namespace Sytazo.Net.Examples;
 
 /// <summary>
-/// Runs a job of 026 Sytazo.Net on the user's input: Sytazo.Net.Examples &lt;command&gt; [arguments].
+/// Runs a job of Sytazo.Net on the user's input: Sytazo.Net.Examples &lt;command&gt; [arguments].
 /// Without a gateway or host of the user's, each command starts its stand-in server on 127.0.0.1.
 /// </summary>
 internal static class Program

@@ -6,7 +6,7 @@ namespace Sytazo.Net.Examples
 {
     /// <summary>
     /// webservice &lt;folder&gt; [add &lt;id&gt; &lt;name&gt; &lt;password&gt;]: saves a login in the folder's User.db (copied
-    /// from 006's empty seed when missing, the password DES-encrypted), then lists the saved logins, newest first. It
+    /// from Sytazo.WebService's empty seed when missing, the password DES-encrypted), then lists the saved logins, newest first. It
     /// needs a .NET (net10.0) examples host: the net48 one cannot restore System.Data.SQLite's .NET Framework natives, and linq2db fails
     /// under Mono.
     /// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for the servers that 012 Briviro posts to: the analytics server (POST /api/v1/analyze and
+// Stand-in for the servers that Briviro posts to: the analytics server (POST /api/v1/analyze and
 // /api/v1/monitor) and the statistics server (POST /stat/api/v1/channels/stats). It listens on 127.0.0.1
 // only; the SDK reaches it as its HTTP proxy (WebRequest.DefaultWebProxy, app.config defaultProxy or
 // http_proxy), so the hosts the code names are never called. Each body is checked as the protocol defines

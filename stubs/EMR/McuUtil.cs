@@ -1,6 +1,6 @@
 // Stand-in for the board MCU library (namespace EMR), which talks to the microcontroller of an
 // electromagnetic-pen board that draws ink in hardware. There is no such device here, so FindMcu reports
-// none and 014's HardwareAccelaratedInkProvider never picks the hardware ink; the writing calls do nothing.
+// none and Sytazo.Paint's HardwareAccelaratedInkProvider never picks the hardware ink; the writing calls do nothing.
 using System.Windows.Media;
 
 namespace EMR

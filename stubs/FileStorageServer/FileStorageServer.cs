@@ -1,4 +1,4 @@
-// Stand-in for the file storage service (download CDN and block upload) that 026 Sytazo.Net's
+// Stand-in for the file storage service (download CDN and block upload) that Sytazo.Net's
 // download and upload helpers call. It listens on 127.0.0.1 only, over plain HTTP, and keeps its
 // files in one folder: files/{name} serves them with byte ranges; mkblk/{length} takes one block and
 // answers its ctx; mkfile/{size}/key/{urlsafe base64 key} joins the listed blocks into the file

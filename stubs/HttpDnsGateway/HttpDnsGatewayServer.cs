@@ -1,4 +1,4 @@
-// Stand-in for the HttpDNS gateway and the monitoring server that 026 Sytazo.Net calls (the real ones
+// Stand-in for the HttpDNS gateway and the monitoring server that Sytazo.Net calls (the real ones
 // are outside services). It listens on 127.0.0.1 only, over HTTPS with a self-signed certificate made
 // at start, checks the HMAC signature of each resolve request, answers from its own record table
 // (hosts outside it get 403, as a whitelist does) and checks and keeps the monitoring reports.

@@ -1,5 +1,5 @@
 // Stand-in for the WPF ink analysis library (IAWinFX, namespace System.Windows.Ink), an operating-system
-// handwriting recogniser that cannot be had here. It holds only the members 014's
+// handwriting recogniser that cannot be had here. It holds only the members Sytazo.Paint's
 // NewTabletKitRecognizerAdapter calls. It recognises nothing: Analyze reports no success, and the adapter
 // then answers "no recognition".
 using System.Collections;

@@ -1,6 +1,6 @@
 // Stand-in for MediaInfoWrapper, the wrapper over the native MediaInfo library, which cannot be had here.
 // It hands on to the served TagLibSharp: a file in which TagLib finds a video gives its length and frame size;
-// one that TagLib cannot read has no streams, and 014's video falls back to 024's media helper.
+// one that TagLib cannot read has no streams, and Sytazo.Paint's video falls back to Sytazo.MediaUtility's media helper.
 using System;
 using TagLib;
 

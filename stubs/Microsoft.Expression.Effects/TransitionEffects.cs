@@ -1,4 +1,4 @@
-// Stand-in for the four Blend SDK transitions that 014 uses (Microsoft.Expression.Media.Effects). Their
+// Stand-in for the four Blend SDK transitions that Sytazo.Paint uses (Microsoft.Expression.Media.Effects). Their
 // compiled pixel shaders cannot be had and no shader compiler runs here, so each one draws through a
 // pass-through shader that shows its input, the image the transition ends on; the settings the callers
 // give are kept.

@@ -1,5 +1,5 @@
 // Stand-in for the Tablet PC SDK (Microsoft.Ink) handwriting recogniser, which is an operating-system
-// component that cannot be had here. It holds only the members 014's OldTabletKitRecognizerAdapter calls.
+// component that cannot be had here. It holds only the members Sytazo.Paint's OldTabletKitRecognizerAdapter calls.
 // No recogniser is installed: Recognizers.GetDefaultRecognizer throws, as it does on a machine without the
 // Tablet PC components, and the adapter then answers "no recognition".
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the Office core interop (office.dll, Microsoft.Office.Core): the enums that 020 and 021 use.
+// Stand-in for the Office core interop (office.dll, Microsoft.Office.Core): the enums that Sytazo.Office and Sytazo.EasiNote.Office use.
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
@@ -65,7 +65,7 @@ namespace Microsoft.Office.Core
     }
 
     /// <summary>
-    /// Holds only the command that 020 sends.
+    /// Holds only the command that Sytazo.Office sends.
     /// </summary>
     public enum MsoZOrderCmd
     {

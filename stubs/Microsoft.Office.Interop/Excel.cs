@@ -1,4 +1,4 @@
-// Stand-in for the Excel interop (Microsoft.Office.Interop.Excel) with the members 020 calls. Excel is a host that
+// Stand-in for the Excel interop (Microsoft.Office.Interop.Excel) with the members Sytazo.Office calls. Excel is a host that
 // cannot be had here: the viewer gets workbooks only from the DSOFramer control, which opens none without Office.
 using Microsoft.Office.Core;
 

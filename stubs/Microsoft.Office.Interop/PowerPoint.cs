@@ -1,5 +1,5 @@
 // Stand-in for the PowerPoint interop (Microsoft.Office.Interop.PowerPoint), with PowerPointHost.cs: the
-// declarations that 020 and 021 call. PowerPoint is a host that cannot be had here.
+// declarations that Sytazo.Office and Sytazo.EasiNote.Office call. PowerPoint is a host that cannot be had here.
 using System;
 using System.Collections;
 using System.ComponentModel;

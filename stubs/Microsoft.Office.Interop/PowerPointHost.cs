@@ -1,4 +1,4 @@
-// Stand-in for the rest of the PowerPoint interop that 020 and 021 call (Office is a host that cannot be had
+// Stand-in for the rest of the PowerPoint interop that Sytazo.Office and Sytazo.EasiNote.Office call (Office is a host that cannot be had
 // here). Application stands for a PowerPoint that is not installed: creating it fails the way COM does when the
 // class is not registered, so the callers take their own "no Office" paths.
 using System;

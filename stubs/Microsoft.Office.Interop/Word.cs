@@ -1,4 +1,4 @@
-// Stand-in for the Word interop (Microsoft.Office.Interop.Word) with the members 020 calls. Word is a host that
+// Stand-in for the Word interop (Microsoft.Office.Interop.Word) with the members Sytazo.Office calls. Word is a host that
 // cannot be had here: the viewer gets documents only from the DSOFramer control, which opens none without Office.
 using Microsoft.Office.Core;
 

@@ -1,4 +1,4 @@
-// Stand-in for the ink prediction library (namespace Prediction) that 014's predictor tip builders call;
+// Stand-in for the ink prediction library (namespace Prediction) that Sytazo.Paint's predictor tip builders call;
 // the library is not served by any registry. It predicts by carrying the pen's latest velocity forward in a
 // straight line, no longer than the predict duration (in pixels) allows.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the QR-code login server that 026 Sytazo.Net's QrLogin2 calls (an outside sign-in
+// Stand-in for the QR-code login server that Sytazo.Net's QrLogin2 calls (an outside sign-in
 // service). It listens on 127.0.0.1 only, over plain HTTP. The PC side: scan/qrcode issues a code
 // (a QR code PNG of the qrkey, drawn by QRCoder, plus the qrkey cookie), scan/pcCheckQrcode and scan/confirmStatus long-poll its state,
 // auth/checkToken trades the token for the user's record. The phone side, which a test or the

@@ -1,5 +1,5 @@
 // Stand-in for SharpVectors' WPF drawing settings (SharpVectors is not served): only the culture that
-// 014's VectogramAdapter sets.
+// Sytazo.Paint's VectogramAdapter sets.
 using System.Globalization;
 
 namespace SharpVectors.Renderers.Wpf

@@ -1,5 +1,5 @@
 // Stand-in for the Windows Runtime ink analysis API (Windows.UI.Input.Inking.Analysis), an operating-system
-// shape recogniser that cannot be had here. It holds only the members 014's InkRecognizerHelper and
+// shape recogniser that cannot be had here. It holds only the members Sytazo.Paint's InkRecognizerHelper and
 // FastCreateShapeInkRecognizerMode use. It recognises nothing: after AnalyzeAsync the analysis root has no
 // drawing nodes, so no shape is created and the stroke stays ink.
 using System.Collections.Generic;

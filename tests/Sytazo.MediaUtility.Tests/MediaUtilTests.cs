@@ -6,7 +6,7 @@ using Xunit;
 namespace Sytazo.MediaUtility.Tests
 {
     /// <summary>
-    /// How the program reads the media helper process (MediaUtil, as 014 calls it). The helper itself is WPF and
+    /// How the program reads the media helper process (MediaUtil, as Sytazo.Paint calls it). The helper itself is WPF and
     /// cannot run here, so a script in its place answers by its contract: for a file it prints the progress lines
     /// and "mediaInfo:duration*width*height" on standard output, for a file it cannot open "open failed" on
     /// standard error. MediaUtilityInitializer is set once a process, so these tests share one class.

@@ -18,7 +18,7 @@ namespace Sytazo.WebService.Tests
         }
 
         /// <summary>
-        /// The folder of the seed User.db that 006 ships (copied to the output).
+        /// The folder of the seed User.db that Sytazo.WebService ships (copied to the output).
         /// </summary>
         private static readonly string Seed = AppContext.BaseDirectory;
 

@@ -16,7 +16,7 @@ namespace Sytazo.EasiNote.Office
 {
     /// <summary>
     /// Opens an Office file from the toolbar: a PowerPoint deck is imported into new board slides, Word and Excel open
-    /// in 020's viewer, through the services that <see cref="OfficeModule"/> brings into the module container.
+    /// in Sytazo.Office's viewer, through the services that <see cref="OfficeModule"/> brings into the module container.
     /// </summary>
     [UtilitiesExport(typeof(OfficeUtilities), Type = UtilitiesType.Painting)]
     public class OfficeUtilities : UtilitiesBase
