@@ -69,7 +69,7 @@ namespace ThumbnailGenerator
 
                 // At 96 DPI, one unit equals one pixel, so the bitmap matches the native frame
                 // size.
-                RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap((int)videoWidth, (int)videoHeight, 96, 96, PixelFormats.Pbgra32);
+                RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(videoWidth, videoHeight, 96, 96, PixelFormats.Pbgra32);
                 Rect videoRect = new Rect(0, 0, videoWidth, videoHeight);
                 DrawingVisual drawingVisual = new DrawingVisual();
 
