@@ -24,8 +24,7 @@ namespace ThumbnailGenerator
 
         public VideoCaptrue(string filePath, string thumbnailPath, double seconds)
         {
-            MediaPlayer mediaPlayer = new MediaPlayer { Volume = 0, ScrubbingEnabled = true };
-            _mediaPlayer = mediaPlayer;
+            _mediaPlayer = new MediaPlayer { Volume = 0, ScrubbingEnabled = true };
             // Capture waits for MediaOpened because the duration and natural size are only known
             // after opening.
             _mediaPlayer.MediaOpened += (s, e) =>
