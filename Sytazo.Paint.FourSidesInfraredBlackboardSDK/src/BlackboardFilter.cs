@@ -39,7 +39,7 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK
         /// </summary>
         protected override void OnInputStarting(ModeInputEventArgs e)
         {
-            if (e.Id < 256)
+            if (e.Id < MCUConnector.TouchPointIDOffset)
             {
                 IsMainScreenFirstInputing = true;
             }
