@@ -106,8 +106,8 @@ namespace Sytazo.Paint.FourSidesInfraredBlackboardSDK
             // or a left or right button press. Other reports are ignored.
             if (package[0] == 0xFA)
             {
-                var height = BitConverter.ToInt16(package, 1);
-                switch (height)
+                var reportType = BitConverter.ToInt16(package, 1);
+                switch (reportType)
                 {
                     case 0x100:
                         OnTouch(package, TouchRegion.LeftBoard);
