@@ -109,16 +109,16 @@ namespace Sytazo.MediaUtility
                     // The size comes from the grabbed image rather than from NaturalVideoWidth and
                     // NaturalVideoHeight, so the bitmap matches the frame. Convert.ToInt32 rounds
                     // half to even.
-                    var player = _mediaPlayer.GetVideoImage();
-                    var x = Convert.ToInt32(player.Width);
-                    var y = Convert.ToInt32(player.Height);
+                    var videoImage = _mediaPlayer.GetVideoImage();
+                    var x = Convert.ToInt32(videoImage.Width);
+                    var y = Convert.ToInt32(videoImage.Height);
                     info = GetMediaInfo();
                     RenderTargetBitmap bitmap = new RenderTargetBitmap(x, y, 96, 96, PixelFormats.Pbgra32);
 
                     DrawingVisual drawingVisual = new DrawingVisual();
                     using (DrawingContext drawingContext = drawingVisual.RenderOpen())
                     {
-                        drawingContext.DrawImage(player, new Rect(0, 0, x, y));
+                        drawingContext.DrawImage(videoImage, new Rect(0, 0, x, y));
                     }
 
                     bitmap.Render(drawingVisual);
