@@ -172,9 +172,9 @@ namespace Sytazo.EasiNote.Office.PowerPointAnalyser
                 case Microsoft.Office.Core.MsoFillType.msoFillSolid:
                     // RGB is a Win32 COLORREF with red in the low byte, which is why FromWin32 is
                     // used rather than FromArgb.
-                    var red = s.Background.Fill.ForeColor.RGB;
+                    var rgb = s.Background.Fill.ForeColor.RGB;
                     var tran = s.Background.Fill.Transparency;
-                    Color color = ColorTranslator.FromWin32(red);
+                    Color color = ColorTranslator.FromWin32(rgb);
                     // Transparency runs from 0 to 1 and is inverted into alpha. For example, 0.25
                     // gives (1 - 0.25) * 255 = 191.25, which the cast truncates to 191.
                     return new SolidColorBrush(System.Windows.Media.Color.FromArgb((byte) ((1 - tran) * 255), color.R, color.G, color.B));
