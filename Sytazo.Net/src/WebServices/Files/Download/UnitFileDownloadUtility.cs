@@ -233,23 +233,23 @@ namespace Sytazo.Net.WebServices.Files.Download
                     {
                         writer.SetLength(rangeFrom);
                         writer.Position = rangeFrom;
-                        long num = rangeFrom;
-                        int num2;
-                        var eventArgs = new DownloadProgress(num, fileSize);
-                        while ((num2 = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        long downloaded = rangeFrom;
+                        int bytesRead;
+                        var eventArgs = new DownloadProgress(downloaded, fileSize);
+                        while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
                         {
                             // Cancellation is checked only after a read returns, so a read that is
                             // blocked waits for the ReadWriteTimeout.
                             cancellationToken.ThrowIfCancellationRequested();
-                            writer.Write(buffer, 0, num2);
-                            num += num2;
+                            writer.Write(buffer, 0, bytesRead);
+                            downloaded += bytesRead;
                             // The same DownloadProgress instance is reused for every report, so a
                             // consumer that keeps it sees later values.
-                            eventArgs.CurrentProgress = num;
+                            eventArgs.CurrentProgress = downloaded;
                             downloadProgress.Report(eventArgs);
                         }
 
-                        if (fileSize != -1 && fileSize != num)
+                        if (fileSize != -1 && fileSize != downloaded)
                         {
                             try
                             {
