@@ -19,26 +19,26 @@ namespace Sytazo.EasiNote.FunctionDraw
             {
                 return null;
             }
-            var v2 = string.Format(CultureInfo.InvariantCulture, "{0}", parameter);
-            var v1 = double.Parse(string.Format(CultureInfo.InvariantCulture, "{0}", value), CultureInfo.InvariantCulture);
-            var c = v2.FirstOrDefault(t => OperatorChars.Contains(t));
-            if (c == default(char))
+            var parameterText = string.Format(CultureInfo.InvariantCulture, "{0}", parameter);
+            var number = double.Parse(string.Format(CultureInfo.InvariantCulture, "{0}", value), CultureInfo.InvariantCulture);
+            var operatorChar = parameterText.FirstOrDefault(t => OperatorChars.Contains(t));
+            if (operatorChar == default(char))
             {
-                return v1;
+                return number;
             }
-            var v3 = double.Parse(v2.Substring(1), CultureInfo.InvariantCulture);
-            switch (c)
+            var operand = double.Parse(parameterText.Substring(1), CultureInfo.InvariantCulture);
+            switch (operatorChar)
             {
                 case '+':
-                    return v1 + v3;
+                    return number + operand;
                 case '-':
-                    return v1 - v3;
+                    return number - operand;
                 case '*':
-                    return v1*v3;
+                    return number*operand;
                 case '/':
-                    return v1/v3;
+                    return number/operand;
                 default:
-                    return v1;
+                    return number;
             }
         }
 
