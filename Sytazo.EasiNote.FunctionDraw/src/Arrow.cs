@@ -131,8 +131,8 @@ namespace Sytazo.EasiNote.FunctionDraw
         /// </summary>
         private static bool ValidateValueCallback(object value)
         {
-            var ret = (int)value;
-            return (ret >= 20) && (ret <= 1000);
+            var gap = (int)value;
+            return (gap >= 20) && (gap <= 1000);
         }
 
         public int Gap
