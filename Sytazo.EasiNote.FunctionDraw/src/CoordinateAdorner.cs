@@ -147,8 +147,7 @@ namespace Sytazo.EasiNote.FunctionDraw
         {
             get
             {
-                var children = new[] { Child }.GetEnumerator();
-                return children;
+                return new[] { Child }.GetEnumerator();
             }
         }
 

@@ -40,8 +40,7 @@ namespace Briviro.Utils
                 byte[] buffer = new byte[ms.Length];
                 // A single Read call is trusted to fill the whole buffer.
                 ms.Read(buffer, 0, buffer.Length);
-                var asm = Assembly.Load(buffer);
-                return asm;
+                return Assembly.Load(buffer);
             }
         }
 
