@@ -21,10 +21,9 @@ namespace Sytazo.Pipe.Protocol
 
             GetType().GetProperties().ToList().ForEach(p =>
             {
-                var message1 = message;
                 foreach (var prop in message.GetType().GetProperties().Where(prop => p.Name == prop.Name))
                 {
-                    p.SetValue(this, prop.GetValue(message1, null), null);
+                    p.SetValue(this, prop.GetValue(message, null), null);
                 }
             });
         }

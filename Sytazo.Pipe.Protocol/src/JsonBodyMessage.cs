@@ -17,10 +17,9 @@ namespace Sytazo.Pipe.Protocol
             var message = JsonUtility.Deserialize(GetType(), data);
             GetType().GetProperties().ToList().ForEach(p =>
             {
-                var message1 = message;
                 foreach (var prop in message.GetType().GetProperties().Where(prop => p.Name == prop.Name))
                 {
-                    p.SetValue(this, prop.GetValue(message1, null), null);
+                    p.SetValue(this, prop.GetValue(message, null), null);
                 }
             });
         }
