@@ -57,15 +57,15 @@ namespace Sytazo.Pipe.Protocol
             var newBytes = new byte[targetBytes.Length + appendBytes.Where(t => t != null).Sum(t => t.Length)];
 
             Buffer.BlockCopy(targetBytes, 0, newBytes , 0, targetBytes.Length);
-            var copyFlag = targetBytes.Length;
+            var copyOffset = targetBytes.Length;
 
             foreach (var bytes in appendBytes)
             {
                 if (bytes == null)
                     continue;
 
-                Buffer.BlockCopy(bytes, 0, newBytes, copyFlag, bytes.Length);
-                copyFlag += bytes.Length;
+                Buffer.BlockCopy(bytes, 0, newBytes, copyOffset, bytes.Length);
+                copyOffset += bytes.Length;
             }
 
             return newBytes;
