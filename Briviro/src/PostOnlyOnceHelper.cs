@@ -45,8 +45,8 @@ namespace Briviro
                    ChannelName = channelEntry.ChannelName
                };
                alreadyPostInfo.AlreadyPostItems.Add(alreadyPostItem);
-               string aFinal = System.Text.Encoding.UTF8.GetString(JsonUtil.ToJson(alreadyPostInfo));
-               IniUtility.Write(Section,Key,aFinal,alreadyPostPath);
+               string recordItem = System.Text.Encoding.UTF8.GetString(JsonUtil.ToJson(alreadyPostInfo));
+               IniUtility.Write(Section,Key,recordItem,alreadyPostPath);
              
             }
             else
