@@ -43,7 +43,7 @@ namespace Sytazo.Office.Util
         private static void GetOfficePath(out string path, out string version)
         {
             // Stays empty when no probe yields a value, and IsInstall then returns false.
-            string temp = string.Empty;
+            string officePath = string.Empty;
             string officeVersion;
             try
             {
@@ -169,7 +169,7 @@ namespace Sytazo.Office.Util
                 if (objOffice != null)
                 {
                     // Any registry value type is turned into text here.
-                    temp = objOffice.ToString();
+                    officePath = objOffice.ToString();
                 }
             }
             catch (SecurityException ex)
@@ -185,7 +185,7 @@ namespace Sytazo.Office.Util
                 throw new Exception("读取注册表出错!", ex);
             }
 
-            path = temp;
+            path = officePath;
             version = officeVersion;
         }
 
