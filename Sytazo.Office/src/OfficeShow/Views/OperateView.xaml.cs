@@ -230,10 +230,10 @@ namespace Sytazo.Office.OfficeShow.Views
                 // from the OnDisposed callback.
                 disposableExension.OnDisposed += delegate(Rect rect)
                 {
-                    var obj = e.Data.GetData(DataFormats.Text);
-                    if (obj != null)
+                    var droppedText = e.Data.GetData(DataFormats.Text);
+                    if (droppedText != null)
                     {
-                        HandleThumbnailDrop(obj);
+                        HandleThumbnailDrop(droppedText);
                     }
                 };
                 disposableExension.Dispose();
@@ -245,10 +245,10 @@ namespace Sytazo.Office.OfficeShow.Views
         /// Text that does not parse as an int is ignored. Nothing happens unless the DataContext is
         /// an OperatingViewModel.
         /// </summary>
-        private void HandleThumbnailDrop(object obj)
+        private void HandleThumbnailDrop(object droppedText)
         {
             int index;
-            if (int.TryParse((string) obj, out index))
+            if (int.TryParse((string) droppedText, out index))
             {
                 var vm = this.DataContext as OperatingViewModel;
                 if (vm != null)

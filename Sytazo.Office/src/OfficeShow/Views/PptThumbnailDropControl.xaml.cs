@@ -28,10 +28,10 @@ namespace Sytazo.Office.OfficeShow.Views
                 // callback.
                 disposableExension.OnDisposed += delegate(Rect rect)
                 {
-                    var obj = e.Data.GetData(DataFormats.Text);
-                    if (obj != null)
+                    var droppedText = e.Data.GetData(DataFormats.Text);
+                    if (droppedText != null)
                     {
-                        HandleThumbnailDrop(obj);
+                        HandleThumbnailDrop(droppedText);
                     }
                 };
                 disposableExension.Dispose();
@@ -39,12 +39,12 @@ namespace Sytazo.Office.OfficeShow.Views
 
         }
 
-        private void HandleThumbnailDrop(object obj)
+        private void HandleThumbnailDrop(object droppedText)
         {
             int index;
             // The parsed index goes to GotoPptPageByIndex unchanged. Non-numeric text, or a
             // DataContext other than OperatingViewModel, does nothing.
-            if (int.TryParse((string)obj, out index))
+            if (int.TryParse((string)droppedText, out index))
             {
                 var vm = this.DataContext as OperatingViewModel;
                 if (vm != null)
