@@ -105,8 +105,8 @@ namespace Briviro
                     ManagementObjectSearcher mySearch = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMemory");
                     // Sums the module capacities in decimal gigabytes; for example two modules of
                     // 8589934592 bytes give "17.2G".
-                    double strArm = mySearch.Get().Cast<ManagementObject>().Sum(wmi => Convert.ToDouble(wmi.GetPropertyValue("Capacity").ToString()) / Math.Pow(10, 9));
-                    return strArm.ToString("F1") + "G";
+                    double capacityGigabytes = mySearch.Get().Cast<ManagementObject>().Sum(wmi => Convert.ToDouble(wmi.GetPropertyValue("Capacity").ToString()) / Math.Pow(10, 9));
+                    return capacityGigabytes.ToString("F1") + "G";
                 }
                 catch (Exception)
                 {
