@@ -916,10 +916,10 @@ namespace Sytazo.Office.OfficeShow.ViewModel
             if (powerPointOperater != null)
             {
                 powerPointOperater.PptGotoPageByIndex(index);
-                int i = powerPointOperater.GetCurrentPageIndex();
-                if (i != -1)
+                int currentPageIndex = powerPointOperater.GetCurrentPageIndex();
+                if (currentPageIndex != -1)
                 {
-                    this.CurrentPageIndex = i;
+                    this.CurrentPageIndex = currentPageIndex;
                 }
                 else
                 {
