@@ -80,11 +80,11 @@ namespace Sytazo.Office.OfficeShow.Views
         private void SetImgBtnInitStyle(string currentImgBtn)
         {
             if (_modeImgBtnList != null && _modeImgBtnList.Count > 0)
-                foreach (ImageButton temp in _allImgBtnList)
+                foreach (ImageButton imageBtn in _allImgBtnList)
                 {
-                    if (!_modeBtnList.Contains(temp.Name) || (string.CompareOrdinal(temp.Tag.ToString(), "1")) != 0 ||
+                    if (!_modeBtnList.Contains(imageBtn.Name) || (string.CompareOrdinal(imageBtn.Tag.ToString(), "1")) != 0 ||
                         _modeBtnList.Contains(currentImgBtn))
-                        temp.Tag = "0";
+                        imageBtn.Tag = "0";
                 }
         }
 
