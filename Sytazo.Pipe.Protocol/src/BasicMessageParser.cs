@@ -40,9 +40,9 @@ namespace Sytazo.Pipe.Protocol
             if (_messageLoader == null) throw new NullReferenceException("MessageLoader");
 
             var key = BitConverter.ToInt32(data, default(int));
-            if (_messageLoader.TryGetMessage(key, out var obj))
+            if (_messageLoader.TryGetMessage(key, out var template))
             {
-                var message = (IMessage)Activator.CreateInstance(obj.GetType());
+                var message = (IMessage)Activator.CreateInstance(template.GetType());
                 var bytes = BytesUtility.SelectBytes(data, 4);
                 try
                 {
