@@ -156,7 +156,7 @@ namespace Sytazo.Office.Util
 
                 for (var i = 0; i < count; i++)
                 {
-                    var children = (UIElement)cvtInkCanvas.Children[0];
+                    var children = cvtInkCanvas.Children[0];
                     cvtInkCanvas.Children.Remove(children);
                     inkcanvas.Children.Add(children);
                 }
