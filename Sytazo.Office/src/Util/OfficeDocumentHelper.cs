@@ -156,9 +156,9 @@ namespace Sytazo.Office.Util
 
                 for (var i = 0; i < count; i++)
                 {
-                    var children = cvtInkCanvas.Children[0];
-                    cvtInkCanvas.Children.Remove(children);
-                    inkcanvas.Children.Add(children);
+                    var child = cvtInkCanvas.Children[0];
+                    cvtInkCanvas.Children.Remove(child);
+                    inkcanvas.Children.Add(child);
                 }
                 bmp = new RenderTargetBitmap((int)inkcanvas.Width, (int)inkcanvas.Height, 0d, 0d, PixelFormats.Default);
 
