@@ -389,15 +389,15 @@ namespace Sytazo.EasiNote.FunctionDraw
         /// <param name="e"></param>
         private void DeleteBtn_OnClick(object sender, RoutedEventArgs e)
         {
-            string str = "";
+            string eqmlStr = "";
             //删除函数的最后一项
             //向删除的容器中添加表达式
             for (int i = 0; i < EqmlExpress.Count - 1; i++)
             {
-                str += EqmlExpress[i];
+                eqmlStr += EqmlExpress[i];
             }
             Eqml.pub_LoadXML("<math xmlns=\"http://www.w3.org/1998/Math/MathML\"></math>");
-            FunGraphEditHelper.InsertCharToEqml(Eqml, str);
+            FunGraphEditHelper.InsertCharToEqml(Eqml, eqmlStr);
             if (EqmlExpress.Count > 0)
             {
                 EqmlExpress.RemoveAt(EqmlExpress.Count - 1);
