@@ -224,8 +224,7 @@ namespace Sytazo.Linq
                 // null.
                 if (item is T)
                 {
-                    var result = (T)item;
-                    return result;
+                    return (T)item;
                 }
             }
 
@@ -252,8 +251,7 @@ namespace Sytazo.Linq
             {
                 if (item is T)
                 {
-                    var current = (T)item;
-                    result = current;
+                    result = (T)item;
                 }
             }
 
