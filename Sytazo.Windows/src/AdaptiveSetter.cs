@@ -70,8 +70,7 @@ namespace Sytazo.Windows
             {
                 // Each assignment wraps the binding with a fresh converter carrying the current
                 // Adaptive; any converter already on the binding is replaced.
-                var newValue = new AdaptiveConverter {Adaptive = Adaptive};
-                value.Converter = newValue;
+                value.Converter = new AdaptiveConverter {Adaptive = Adaptive};
                 Binding = value;
             }
         }
