@@ -16,9 +16,9 @@ namespace Sytazo.DordaVan.Explorer
         {
             string str = (string) value;
             int length = MaxNameLength;
-            int num;
-            if (int.TryParse(parameter?.ToString(), out num))
-                length = num;
+            int parsedLength;
+            if (int.TryParse(parameter?.ToString(), out parsedLength))
+                length = parsedLength;
             // With the default limit, a 40-character name becomes its first 32 characters plus
             // "…", 33 in all. Null passes through as null.
             if (str != null && str.Length > length)
