@@ -13,13 +13,13 @@ internal static class ItemsControlExtensions
     internal static T? GetContainerFromChildElement<T>(this ItemsControl itemsControl, UIElement? child) where T : UIElement
     {
         if (itemsControl == null || itemsControl.Items.Count <= 0 || child == null) return null;
-        if (child is T obj1) return obj1;
+        if (child is T container) return container;
 
         UIElement? uiElement;
         do
         {
             uiElement = VisualTreeHelper.GetParent(child) as UIElement;
-            if (uiElement is T obj2) return obj2;
+            if (uiElement is T ancestor) return ancestor;
             child = uiElement;
         } while (uiElement != null && uiElement != itemsControl);
 
