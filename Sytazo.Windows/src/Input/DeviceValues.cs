@@ -165,12 +165,12 @@ public class DeviceInputDoubleDifferentialValueConverter : TypeConverter
     /// <param name="destinationType">要将值转换成的目标类型。</param>
     public override object? ConvertTo(ITypeDescriptorContext? context, CultureInfo? culture, object value, Type destinationType)
     {
-        var value1 = (DeviceInputDoubleDifferentialValue)value;
+        var differentialValue = (DeviceInputDoubleDifferentialValue)value;
         if (value != null)
         {
             // Always writes the three-part form, even when all values are equal: (1, 16, 4)
             // becomes "1,16,4", which ConvertFrom reads back as three parts.
-            return FormattableString.Invariant($"{value1.Mouse},{value1.Touch},{value1.Stylus}");
+            return FormattableString.Invariant($"{differentialValue.Mouse},{differentialValue.Touch},{differentialValue.Stylus}");
         }
         // A null value converts to null rather than throwing.
         return null;
