@@ -269,11 +269,11 @@ namespace Sytazo.Windows.Controls
             var length = _gifData[_offset + 2];
             //parse block offset
             var blockOffset = _offset + length + 2 + 1;
-            var flag = _gifData[_offset + 3];
-            _dispose = (flag & 0x1c) >> 2;
+            var packed = _gifData[_offset + 3];
+            _dispose = (packed & 0x1c) >> 2;
             if (_dispose == 0)
                 _dispose = 1;
-            _transparency = (flag & 1) != 0;
+            _transparency = (packed & 1) != 0;
             _delay = BitConverter.ToUInt16(_gifData, _offset + 4);
             if (_delay <= 1)
                 _delay = 10;
@@ -538,9 +538,9 @@ namespace Sytazo.Windows.Controls
                         for (var i = 0; i < _lastFrameHeight; i++)
                         {
                             // Fill in starting at the top line.
-                            var n1 = (_lastFrameTop + i) * LogicalWidth + _lastFrameLeft;
-                            var n2 = n1 + _lastFrameWidth;
-                            for (var index = n1; index < n2; index++)
+                            var lineStart = (_lastFrameTop + i) * LogicalWidth + _lastFrameLeft;
+                            var lineEnd = lineStart + _lastFrameWidth;
+                            for (var index = lineStart; index < lineEnd; index++)
                                 _dest[index] = fillColor;
                         }
                     }
@@ -584,11 +584,11 @@ namespace Sytazo.Windows.Controls
                 {
                     var k = line * LogicalWidth;
                     var index = k + _frameLeft;
-                    var n2 = index + _frameWidth;
-                    if (k + LogicalWidth < n2)
-                        n2 = k + LogicalWidth;
+                    var lineEnd = index + _frameWidth;
+                    if (k + LogicalWidth < lineEnd)
+                        lineEnd = k + LogicalWidth;
                     var j = i * _frameWidth;
-                    while (index < n2)
+                    while (index < lineEnd)
                     {
                         var colorIndex = _pixels[j++] & 0xff;
                         var color = _activeColorTable[colorIndex];
