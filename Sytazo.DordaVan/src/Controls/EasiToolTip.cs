@@ -3,7 +3,6 @@ using Sytazo.Windows.Input;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 namespace Sytazo.DordaVan.Controls;
@@ -72,10 +71,10 @@ public class EasiToolTip : Control
         // AttachedElement is used only if it is a Button; otherwise the nearest logical Button
         // ancestor.
         var control = AttachedElement as Button ?? this.LogicalAncestor<Button>();
-        if (((ButtonBase?)control)?.Command == null) return;
+        if (control?.Command == null) return;
 
         if (window.InputBindings.OfType<KeyBinding>().FirstOrDefault(x =>
-                x.Command == ((ButtonBase)control).Command)?.Gesture is KeyGesture gesture)
+                x.Command == control.Command)?.Gesture is KeyGesture gesture)
         {
             Gesture = gesture;
             return;
@@ -84,7 +83,7 @@ public class EasiToolTip : Control
         // No direct key binding: find the DelegatedCommandBinding whose DelegatedCommand is the
         // button's command, then use the gesture bound to its Command.
         var command = window.CommandBindings.OfType<DelegatedCommandBinding>()
-            .FirstOrDefault(x => x.DelegatedCommand == ((ButtonBase)control).Command)
+            .FirstOrDefault(x => x.DelegatedCommand == control.Command)
             ?.Command;
 
         if (command == null) return;
