@@ -568,7 +568,7 @@ public static class PopupHelper
         // GetPopupRoot throws ArgumentException when the parent chain ends without a PopupRoot.
         // That exception is not caught here.
         if (root == null) return Rect.Empty;
-        var popupSize = (Vector)transform.Transform(
+        var popupSize = transform.Transform(
             new Vector(root.ActualWidth, root.ActualHeight));
         var size = new Size(
             popupSize.X - child.Margin.Left - child.Margin.Right,
