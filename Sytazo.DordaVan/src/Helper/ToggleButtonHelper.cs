@@ -11,7 +11,7 @@ public static class ToggleButtonHelper
 {
     public static readonly DependencyProperty GroupProperty =
         DependencyProperty.RegisterAttached("Group", typeof(string), typeof(ToggleButtonHelper),
-            new PropertyMetadata((string?)null, OnGroupChanged));
+            new PropertyMetadata(null, OnGroupChanged));
 
     public static string GetGroup(DependencyObject obj)
     {
