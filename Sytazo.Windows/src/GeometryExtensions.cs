@@ -18,7 +18,7 @@ namespace Sytazo.Windows
 
             // Points are returned in the outline's order, figure by figure.
             var result = paths.SelectMany(f => new[] { f.StartPoint }.Concat(f.Segments.SelectMany(x =>
-                x is PolyLineSegment ? (IEnumerable<Point>)((PolyLineSegment)x).Points
+                x is PolyLineSegment ? ((PolyLineSegment)x).Points
                 : x is LineSegment ? new[] { ((LineSegment)x).Point } : Enumerable.Empty<Point>())));
 
             return result;

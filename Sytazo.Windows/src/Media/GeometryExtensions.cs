@@ -20,7 +20,7 @@ public static class GeometryExtensions
                          return x.Segments.SelectMany(
                                           s =>
                                           {
-                                            return s is PolyLineSegment polyLine ? (IEnumerable<Point>)polyLine.Points
+                                            return s is PolyLineSegment polyLine ? polyLine.Points
                                                    : s is LineSegment line ? new[] { line.Point }
                                                    : Enumerable.Empty<Point>();
                                           }
