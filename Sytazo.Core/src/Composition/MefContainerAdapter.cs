@@ -45,8 +45,7 @@ namespace Sytazo.Composition
         {
             var type = typeof(TService);
 
-            var result = Get(type);
-            return (TService)result;
+            return (TService)Get(type);
         }
 
         /// <summary>
