@@ -357,18 +357,18 @@ namespace Sytazo.Windows.Controls
         private int[] CreateColorTable(byte packedField)
         {
             var rgbSize = packedField & 0x07;
-            var n = (int)Math.Pow(2, rgbSize + 1);
-            rgbSize = n * 3;
-            var byteCount = new int[rgbSize];
-            Array.Copy(_gifData, _offset, byteCount, 0, rgbSize);
+            var colorCount = (int)Math.Pow(2, rgbSize + 1);
+            rgbSize = colorCount * 3;
+            var rgbValues = new int[rgbSize];
+            Array.Copy(_gifData, _offset, rgbValues, 0, rgbSize);
             var colorTable = new int[256];
             var i = 0;
             var arrayIndex = 0;
-            while (i < n)
+            while (i < colorCount)
             {
-                var r = byteCount[arrayIndex++] & 0xFF;
-                var g = byteCount[arrayIndex++] & 0xFF;
-                var b = byteCount[arrayIndex++] & 0xFF;
+                var r = rgbValues[arrayIndex++] & 0xFF;
+                var g = rgbValues[arrayIndex++] & 0xFF;
+                var b = rgbValues[arrayIndex++] & 0xFF;
                 colorTable[i++] = r << 16 | g << 8 | b | unchecked((int)0xFF000000);
             }
 
