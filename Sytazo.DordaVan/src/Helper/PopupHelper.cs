@@ -1026,7 +1026,7 @@ public static class PopupHelper
     /// </summary>
     private static void SetTopmostState(Popup popup)
     {
-        var isBottom = !GetTopmostInCurrentWindow(popup);
+        var isSystemTopmost = !GetTopmostInCurrentWindow(popup);
 
         if (popup?.Child == null) return;
 
@@ -1037,7 +1037,7 @@ public static class PopupHelper
         var rectangle = default(Rectangle);
         if (!CW.GetWindowRect(handle, ref rectangle)) return;
 
-        if (isBottom)
+        if (isSystemTopmost)
         {
             SetWindowPos(handle, HWND_TOPMOST, rectangle.Left, rectangle.Top, (int)popup.Width,
                 (int)popup.Height, TOPMOST_FLAGS);
