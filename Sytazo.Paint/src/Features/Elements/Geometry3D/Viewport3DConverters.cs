@@ -38,9 +38,9 @@ internal class DifferenceConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        var num = (double)value;
-        var num2 = (double)parameter;
-        return num + num2;
+        var number = (double)value;
+        var addend = (double)parameter;
+        return number + addend;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
