@@ -28,10 +28,10 @@ public static class SurfaceModel3DBuilder
         {
             // Linear search, so a repeated index reuses the vertex already added instead of
             // duplicating it.
-            var num = intList.FindIndex(x => x == indice);
-            if (num >= 0)
+            var vertexIndex = intList.FindIndex(x => x == indice);
+            if (vertexIndex >= 0)
             {
-                int32Collection.Add(num);
+                int32Collection.Add(vertexIndex);
             }
             else
             {
