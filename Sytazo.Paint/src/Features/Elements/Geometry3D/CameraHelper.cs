@@ -55,20 +55,20 @@ public static class CameraHelper
         var nearPlaneDistance = camera.NearPlaneDistance;
         var farPlaneDistance = camera.FarPlaneDistance;
         // Cotangent of half the field of view; 90° gives 1.
-        var num1 = 1.0 / Math.Tan(radians / 2.0);
+        var xscale = 1.0 / Math.Tan(radians / 2.0);
 
-        var xscale = aspectRatio * num1;
+        var yscale = aspectRatio * xscale;
 
         // An infinite far plane uses the limit of far/(near-far), which is -1.
-        var num2 = double.IsPositiveInfinity(camera.FarPlaneDistance) ? -1.0 : farPlaneDistance / (nearPlaneDistance - farPlaneDistance);
+        var m33 = double.IsPositiveInfinity(camera.FarPlaneDistance) ? -1.0 : farPlaneDistance / (nearPlaneDistance - farPlaneDistance);
 
-        var num3 = nearPlaneDistance * num2;
+        var m43 = nearPlaneDistance * m33;
 
         return new Matrix3D(
-            num1, 0.0, 0.0, 0.0, 
-            0.0, xscale, 0.0, 0.0, 
-            0.0, 0.0, num2, -1.0, 
-            0.0, 0.0, num3, 0.0);
+            xscale, 0.0, 0.0, 0.0, 
+            0.0, yscale, 0.0, 0.0, 
+            0.0, 0.0, m33, -1.0, 
+            0.0, 0.0, m43, 0.0);
     }
 
     public static Matrix3D GetProjectionMatrix(this OrthographicCamera camera, double aspectRatio)
@@ -82,18 +82,18 @@ public static class CameraHelper
         if (double.IsPositiveInfinity(farPlaneDistance))
         {
             // An infinite far plane is replaced by a finite one so the depth scale stays non-zero;
-            // near 0 makes it 0 and num1 then divides by zero.
+            // near 0 makes it 0 and m33 then divides by zero.
             farPlaneDistance = nearPlaneDistance * 100000;
         }
 
-        var num1 = 1.0 / (nearPlaneDistance - farPlaneDistance);
-        var num2 = nearPlaneDistance * num1;
+        var m33 = 1.0 / (nearPlaneDistance - farPlaneDistance);
+        var m43 = nearPlaneDistance * m33;
 
         return new Matrix3D(
             2.0 / width, 0.0, 0.0, 0.0, 
             0.0, 2.0 / h1, 0.0, 0.0,
-            0.0, 0.0, num1, 0.0, 
-            0.0, 0.0, num2, 1.0);
+            0.0, 0.0, m33, 0.0, 
+            0.0, 0.0, m43, 1.0);
     }
 
     public static Matrix3D GetViewMatrix(this Camera camera)
@@ -118,20 +118,20 @@ public static class CameraHelper
     public static Matrix3D GetViewTransform(this ProjectionCamera camera)
     {
         // 根据lookDirection和upDirection计算
-        var vector3D1 = -camera.LookDirection;
-        vector3D1.Normalize();
-        var vector3D2 = Vector3D.CrossProduct(camera.UpDirection, vector3D1);
-        vector3D2.Normalize();
-        var vector2 = Vector3D.CrossProduct(vector3D1, vector3D2);
-        var vector3D3 = (Vector3D)camera.Position;
-        var offsetX = -Vector3D.DotProduct(vector3D2, vector3D3);
-        var offsetY = -Vector3D.DotProduct(vector2, vector3D3);
-        var offsetZ = -Vector3D.DotProduct(vector3D1, vector3D3);
+        var zAxis = -camera.LookDirection;
+        zAxis.Normalize();
+        var xAxis = Vector3D.CrossProduct(camera.UpDirection, zAxis);
+        xAxis.Normalize();
+        var yAxis = Vector3D.CrossProduct(zAxis, xAxis);
+        var position = (Vector3D)camera.Position;
+        var offsetX = -Vector3D.DotProduct(xAxis, position);
+        var offsetY = -Vector3D.DotProduct(yAxis, position);
+        var offsetZ = -Vector3D.DotProduct(zAxis, position);
 
         return new Matrix3D(
-            vector3D2.X, vector2.X, vector3D1.X, 0.0,
-            vector3D2.Y, vector2.Y, vector3D1.Y, 0.0,
-            vector3D2.Z, vector2.Z, vector3D1.Z, 0.0, 
+            xAxis.X, yAxis.X, zAxis.X, 0.0,
+            xAxis.Y, yAxis.Y, zAxis.Y, 0.0,
+            xAxis.Z, yAxis.Z, zAxis.Z, 0.0, 
             offsetX, offsetY, offsetZ, 1.0);
     }
 }
