@@ -142,12 +142,12 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         private Point3D AdornerCenterToElement(Geometry3DElement element)
         {
             var point = new Point(this.ActualWidth / 2, this.ActualHeight / 2);
-            var point2 = this.TranslatePoint(point, element.Viewport3D);
-            var nullable = Viewport3DHelper.UnProject(element.Viewport3D, point2, new Point3D(), new Vector3D(0.0, 0.0, 1.0));
+            var viewportPoint = this.TranslatePoint(point, element.Viewport3D);
+            var planePoint = Viewport3DHelper.UnProject(element.Viewport3D, viewportPoint, new Point3D(), new Vector3D(0.0, 0.0, 1.0));
             Point3D origPos = default(Point3D);
-            if (nullable.HasValue)
+            if (planePoint.HasValue)
             {
-                origPos = nullable.Value;
+                origPos = planePoint.Value;
             }
             return origPos;
         }
