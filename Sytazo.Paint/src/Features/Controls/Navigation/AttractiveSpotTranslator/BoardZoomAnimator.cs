@@ -264,20 +264,20 @@ public class BoardZoomAnimator
 	{
 		double x = _board.ContentOffset.X;
 		double y = _board.ContentOffset.Y;
-		double x2;
-		double y2;
+		double centerX;
+		double centerY;
 		if (!center.HasValue)
 		{
-			x2 = _board.ActualWidth / 2.0;
-			y2 = _board.ActualHeight / 2.0;
+			centerX = _board.ActualWidth / 2.0;
+			centerY = _board.ActualHeight / 2.0;
 		}
 		else
 		{
-			x2 = center.Value.X;
-			y2 = center.Value.Y;
+			centerX = center.Value.X;
+			centerY = center.Value.Y;
 		}
-		Vector obj = new Vector(x2 - newScale / oldScale * (x2 - x), y2 - newScale / oldScale * (y2 - y));
-		update(newScale, obj);
+		Vector newOffset = new Vector(centerX - newScale / oldScale * (centerX - x), centerY - newScale / oldScale * (centerY - y));
+		update(newScale, newOffset);
 	}
 
 	/// <summary>
@@ -306,12 +306,12 @@ public class BoardZoomAnimator
 			Rect screenRect = new Rect(_board.TranslatePoint(default(Point), currentSlide), _board.TranslatePoint(new Point(_board.ActualWidth, _board.ActualHeight), currentSlide));
 			screenRect.Scale(1.0 / size.Width, 1.0 / size.Height);
 			ScaleShaderEffect scaleShaderEffect = ScaleShaderEffect;
-			VisualBrush obj = new VisualBrush(currentSlide)
+			VisualBrush slideBrush = new VisualBrush(currentSlide)
 			{
 				Viewbox = new Rect(size)
 			};
-			obj.ViewboxUnits = BrushMappingMode.Absolute;
-			scaleShaderEffect.Virtual = obj;
+			slideBrush.ViewboxUnits = BrushMappingMode.Absolute;
+			scaleShaderEffect.Virtual = slideBrush;
 			ScaleShaderEffect.VirtualBounds = screenRect;
 			_board.Effect = ScaleShaderEffect;
 		}
