@@ -1058,11 +1058,11 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
 		/// </summary>
 		private Point PointToViewport3D(Point3D point)
 		{
-			Point point1 = Content.VisualToScreen(point);
+			Point screenPoint = Content.VisualToScreen(point);
 			Transform transform = GeometryVisual.Transform;
 			if (transform != null)
-				point1 = transform.Transform(point1);
-			return point1;
+				screenPoint = transform.Transform(screenPoint);
+			return screenPoint;
 		}
 		#endregion
 
