@@ -35,8 +35,8 @@ namespace Sytazo.Paint.Features.Elements
                 }
 
                 // 新旧元素是同一对象，说明GroupElement数量大于等于3
-                var newSaveInfo2 = groupElement.GetSaveInfo();
-                return new ElementsDeltaOperation(slide, groupElement, originSaveInfo, newSaveInfo2);
+                var newSaveInfo = groupElement.GetSaveInfo();
+                return new ElementsDeltaOperation(slide, groupElement, originSaveInfo, newSaveInfo);
             }
 
             // Nothing is left of the group. The delta keeps the original state on both sides, and
