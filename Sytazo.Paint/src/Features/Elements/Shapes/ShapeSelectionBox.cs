@@ -314,9 +314,9 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             corner.StylusUp += (s, e) => OnDeviceUp(e.GetPosition(this));
         }
 
-        private void OnDeviceDown(object obj, Point point)
+        private void OnDeviceDown(object sender, Point point)
         {
-            if (!(obj is Border clickedElement))
+            if (!(sender is Border clickedElement))
             {
                 return;
             }
