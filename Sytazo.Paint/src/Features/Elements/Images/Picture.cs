@@ -491,7 +491,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 				});
 
 			// 构造椭圆形图片
-			var size = new System.Windows.Size((double)viewbox.Width, (double)viewbox.Height);
+			var size = new System.Windows.Size(viewbox.Width, viewbox.Height);
 			// The ellipse fills the cropped viewbox exactly: for a 400x300 crop the centre is
 			// (200, 150) with radii 200 and 150.
 			var xc = viewbox.Width / 2.0;
@@ -524,7 +524,7 @@ namespace Sytazo.Paint.Features.Elements.Images
 				});
 
 			// 构造矩形形图片
-			var size = new System.Windows.Size((double)viewbox.Width, (double)viewbox.Height);
+			var size = new System.Windows.Size(viewbox.Width, viewbox.Height);
 			var rectangle = new System.Windows.Shapes.Rectangle { Fill = new ImageBrush(bitmap) { Opacity = opacity } };
 			rectangle.Measure(size);
 			rectangle.Arrange(new System.Windows.Rect(size));
