@@ -31,7 +31,7 @@ public readonly struct IntegerPreciseDouble
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
 	public double ToDouble()
 	{
-		return (double)_value / Scale;
+		return _value / Scale;
 	}
 
 	/// <summary>
