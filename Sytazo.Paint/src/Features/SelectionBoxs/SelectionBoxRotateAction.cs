@@ -68,7 +68,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private void AddAdorner(Point p)
         {
-            var _ = (FrameworkElement)(object)SelectionBox;
+            var _ = (FrameworkElement)SelectionBox;
             var brush = BrushStyleCreator.GetOrCreate(BrushStyle.RotateOrigin);
             if (brush is null)
             {
