@@ -20,8 +20,7 @@ namespace Sytazo.Paint.Features
             }
             else
             {
-                var outline = element.Outline.GetExternalBounds(false);
-                return outline;
+                return element.Outline.GetExternalBounds(false);
             }
         }
 
