@@ -428,8 +428,7 @@ namespace Sytazo.Paint.Features
           mergeData(verticalAlignData.AlignmentData);
         }
       }
-      var result = new AlignResult(horizontalAlignData, verticalAlignData);
-      return result;
+      return new AlignResult(horizontalAlignData, verticalAlignData);
     }
     /// <summary>
     /// 清除与绘制对齐辅助线相关的内部状态。
