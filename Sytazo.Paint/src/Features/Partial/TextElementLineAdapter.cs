@@ -167,8 +167,7 @@ public class TextElementLineAdapter : ElementLineAdapter
         var rotatedOriginalCenter = this.RotatePoint(originalCenter, offset, element.Rotation);
         // 最终相对Textelement坐标, rotatedOriginalCenter避免offset的影响
 
-        var result = new Point(point.X + rotatedOriginalCenter.X, point.Y + rotatedOriginalCenter.Y);
-        return result;
+        return new Point(point.X + rotatedOriginalCenter.X, point.Y + rotatedOriginalCenter.Y);
     }
 
     
