@@ -29,8 +29,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         private Rectangle GetFrameLine()
         {
-            var line = new Rectangle { StrokeThickness = 1, Stroke = Brushes.Red };
-            return line;
+            return new Rectangle { StrokeThickness = 1, Stroke = Brushes.Red };
         }
 
         private SelectionBoxCorner GetLeftTopCorner()
