@@ -45,12 +45,12 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
 			// The cut circle starts at radius 65.97, centred at 124.03, so its left edge lands on
 			// the handle at 58.06 (124.03 - 65.97).
 			InvisibleCircleSize = new Size(65.97, 65.97);
-			CenterCircleSize = new Size(75, 75);
+			CenterCircleSize = new Size(CenterCircleRadius, CenterCircleRadius);
 
 			KeyPoints = new PointCollection {
-				new Point(58.06, 75),
+				new Point(DefaultControlX, 75),
 				new Point(75, 75),
-				new Point(124.03, 75)
+				new Point(DefaultInvisibleCircleX, 75)
 			};
 		}
 
@@ -76,8 +76,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
 			isPreviewing = true;
 			// Unmirrored with the centre at 75, the handle is held between 38 and 112.5; mirrored,
 			// the same span is measured back from the settled width.
-			double minX = IsMirror ? originalWidth - 1.5 * CenterCircleSize.Width : KeyPoints[1].X * 0.5066666666666667;
-			double maxX = IsMirror ? originalWidth - 0.5066666666666667 * CenterCircleSize.Width : KeyPoints[1].X * 1.5;
+			double minX = IsMirror ? originalWidth - MaxControlScale * CenterCircleSize.Width : KeyPoints[1].X * MinControlScale;
+			double maxX = IsMirror ? originalWidth - MinControlScale * CenterCircleSize.Width : KeyPoints[1].X * MaxControlScale;
 			double placeX = point.X < minX ? minX : point.X > maxX ? maxX : point.X;
 			// Half the handle's move: the cut circle's centre shifts by this and its radius
 			// shrinks by it, which keeps its left edge on the handle.
