@@ -229,7 +229,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 				double y = Math.Round( e.Position.Y, _roundDigits );
 				// Moves below 0.1 on both axes after rounding are dropped, so at whole-number
 				// rounding only a change of at least one unit goes through.
-				if( Math.Abs( _previous.X - x ) < 0.1 && Math.Abs( _previous.Y - y ) < 0.1 )
+				if( Math.Abs( _previous.X - x ) < MinMoveToForceMove && Math.Abs( _previous.Y - y ) < MinMoveToForceMove )
 				{
 					return;
 				}
