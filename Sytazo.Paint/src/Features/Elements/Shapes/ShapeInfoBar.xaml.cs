@@ -36,8 +36,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             this.Show();
         }
 
-        private const int MAX_NUM_ALLOWED = 2147483647;
-        private const int MIN_NUM_ALLOWED = -2147483648;
+        private const int MAX_NUM_ALLOWED = int.MaxValue;
+        private const int MIN_NUM_ALLOWED = int.MinValue;
         private bool IsNeededNum(double x)
         {
             return x > MIN_NUM_ALLOWED && x < MAX_NUM_ALLOWED;
