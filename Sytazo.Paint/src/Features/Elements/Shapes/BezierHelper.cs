@@ -306,13 +306,13 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         /// <summary>
         /// 拖动插入后 将后面的节点都修改
         /// </summary>
-        public static void RefreshBezierIndexInfo(BezierInfos bezierInfo, int editIndex, int num)
+        public static void RefreshBezierIndexInfo(BezierInfos bezierInfo, int editIndex, int insertedCount)
         {
             for (int index = 0; index < bezierInfo.BezierIndexList.Count; index++)
             {
                 if (bezierInfo.BezierIndexList[index] >= editIndex)
                 {
-                    bezierInfo.BezierIndexList[index] += num;
+                    bezierInfo.BezierIndexList[index] += insertedCount;
                 }
             }
 
@@ -320,7 +320,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             {
                 if (bezierInfo.ControlIndex[index] >= editIndex && bezierInfo.ControlIndex[index] > 0)
                 {
-                    bezierInfo.ControlIndex[index] += num;
+                    bezierInfo.ControlIndex[index] += insertedCount;
                 }
             }
         }
