@@ -467,14 +467,12 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             {
                 if (IsCenterCornerLoaded)
                 {
-                    var visibility = CanHorizontalCenterScale ? Visibility.Visible : Visibility.Collapsed;
-                    var verticalBoxVisibility = visibility;
-                    var visibility1 = CanVerticalCenterScale ? Visibility.Visible : Visibility.Collapsed;
-                    var boxVisibility = visibility1;
+                    var horizontalVisibility = CanHorizontalCenterScale ? Visibility.Visible : Visibility.Collapsed;
+                    var verticalVisibility = CanVerticalCenterScale ? Visibility.Visible : Visibility.Collapsed;
                     // The argument order is left, top, right, bottom, so the horizontal flag
                     // drives left and right, and the vertical flag drives top and bottom.
-                    SetCenterCornerVisible(visibility, visibility1, verticalBoxVisibility,
-                        boxVisibility);
+                    SetCenterCornerVisible(horizontalVisibility, verticalVisibility, horizontalVisibility,
+                        verticalVisibility);
                 }
                 else
                 {
