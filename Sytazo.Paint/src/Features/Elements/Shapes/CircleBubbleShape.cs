@@ -138,8 +138,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             var pointA = new Point(CircleWidth / 4, CircleHeight / 2);
             var pointB = new Point(CircleWidth * 3 / 4, CircleHeight / 2);
             // 参考点与控制点连接后的向量
-            var lineA = (Vector) (pointA - point);
-            var lineB = (Vector) (pointB - point);
+            var lineA = pointA - point;
+            var lineB = pointB - point;
             // x轴方向的向量
             var xAxisDir = new Vector(1, 0);
             // 各向量与x轴方向的夹角，以度为单位
