@@ -13,9 +13,9 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         public bool Show = false;
 
         /// <summary>
-        /// obj becomes the event source, and show sets Show.
+        /// source becomes the event source, and show sets Show.
         /// </summary>
-        public ShapeRoutedEventArgs(RoutedEvent myEvent, object obj, bool show):base(myEvent, obj)
+        public ShapeRoutedEventArgs(RoutedEvent myEvent, object source, bool show):base(myEvent, source)
         {
             Show = show;
         }
