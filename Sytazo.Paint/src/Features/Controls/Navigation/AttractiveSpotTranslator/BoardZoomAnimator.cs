@@ -447,15 +447,15 @@ public class BoardZoomAnimator
 		/// </summary>
 		private void OnStoryboardCompleted()
 		{
-			double? to = ((DoubleAnimation)_storyboard.Children[0]).To;
-			if (to.HasValue && !Nearly.Equals(AnimatedScale, to.Value, 1E-05))
+			double? toScale = ((DoubleAnimation)_storyboard.Children[0]).To;
+			if (toScale.HasValue && !Nearly.Equals(AnimatedScale, toScale.Value, 1E-05))
 			{
-				_onScaleChanged?.Invoke(to.Value);
+				_onScaleChanged?.Invoke(toScale.Value);
 			}
-			Vector? to2 = ((VectorAnimation)_storyboard.Children[1]).To;
-			if (to2.HasValue && !Nearly.Equals(AnimatedOffset, to2.Value, 1E-05))
+			Vector? toOffset = ((VectorAnimation)_storyboard.Children[1]).To;
+			if (toOffset.HasValue && !Nearly.Equals(AnimatedOffset, toOffset.Value, 1E-05))
 			{
-				_onOffsetChanged?.Invoke(to2.Value);
+				_onOffsetChanged?.Invoke(toOffset.Value);
 			}
 			if (_onCompleted != null)
 			{
