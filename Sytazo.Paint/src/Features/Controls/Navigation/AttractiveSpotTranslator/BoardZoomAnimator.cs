@@ -372,12 +372,11 @@ public class BoardZoomAnimator
 			_onScaleChanged = onScaleChanged;
 			_onOffsetChanged = onOffsetChanged;
 			_onCompleted = onCompleted;
-			VectorAnimation obj = new VectorAnimation
+			VectorAnimation vectorAnimation = new VectorAnimation
 			{
 				Duration = new Duration(AnimationDuration),
 				EasingFunction = AnimationEasing
 			};
-			VectorAnimation vectorAnimation = obj;
 			Storyboard.SetTarget(vectorAnimation, this);
 			Storyboard.SetTargetProperty(vectorAnimation, new PropertyPath("AnimatedOffset"));
 			DoubleAnimation scaleAnimation = new DoubleAnimation
