@@ -20,26 +20,26 @@ namespace Sytazo.Paint.Framework
 
     internal class CoTransformer
     {
-        private readonly Slide aml;
-        private TransformBehavior amn;
-        private ITransformAdapter amo;
-        private Rect amp;  // 最初选中元素的外接矩形
-        private double amq;
-        private ITransformAdapter[] amr;
-        private Rect[] ams;   // 最初选中元素的外接矩形的数组
-        private double[] amt;
-        private Element[] amu;
-        private Element[] amv;
-        private Element[] amw;
-        private Dictionary<Element, Rect> amx;   // 选中元素及其最初外接矩形的字典
-        private TransformElementsOperation.Builder amy;
-        private IUndoRedoTransaction amz;
-        private TransformProxy ana;
-        private TransformProxyBehavior anb;
+        private readonly Slide _slide;
+        private TransformBehavior _behavior;
+        private ITransformAdapter _primaryTarget;
+        private Rect _primaryOriginBounds;  // 最初选中元素的外接矩形
+        private double _primaryOriginAngle;
+        private ITransformAdapter[] _secondaryTargets;
+        private Rect[] _secondaryOriginBounds;   // 最初选中元素的外接矩形的数组
+        private double[] _secondaryOriginAngles;
+        private Element[] _allElements;
+        private Element[] _primaryElements;
+        private Element[] _secondaryElements;
+        private Dictionary<Element, Rect> _originBoundsDictionary;   // 选中元素及其最初外接矩形的字典
+        private TransformElementsOperation.Builder _operationBuilder;
+        private IUndoRedoTransaction _transaction;
+        private TransformProxy _transformProxy;
+        private TransformProxyBehavior _proxyBehavior;
 
         internal CoTransformer(Slide slide)
         {
-            aml = slide;
+            _slide = slide;
         }
 
         private bool HasAnyChanged
@@ -49,20 +49,21 @@ namespace Sytazo.Paint.Framework
                 // Bounds and rotation are compared with a 1e-05 tolerance, so rounding noise alone
                 // does not count as a change; when nothing moved, CompleteTransform records no
                 // undo step.
-                var isChanged = !Nearly.Equals(amo.Bounds, amp, 1e-05)
+                var isChanged = !Nearly.Equals(_primaryTarget.Bounds, _primaryOriginBounds, 1e-05)
                     // For PerformRotate 等可能不会更新 Bounds 的函数，
                     // 需要额外对 Rotation 做对比
-                    || !Nearly.Equals(amo.Rotation, amq, 1e-05);
+                    || !Nearly.Equals(_primaryTarget.Rotation, _primaryOriginAngle, 1e-05);
 
                 if (!isChanged)
                 {
                     var changedIndex = 0;
-                    // Secondary targets are compared index by index with the snapshots in ams and
-                    // amt, which StartTransform captured in the same order as amr.
-                    foreach (var transformAdapter in amr)
+                    // Secondary targets are compared index by index with the snapshots in
+                    // _secondaryOriginBounds and _secondaryOriginAngles, which StartTransform
+                    // captured in the same order as _secondaryTargets.
+                    foreach (var transformAdapter in _secondaryTargets)
                     {
-                        isChanged = !Nearly.Equals(transformAdapter.Bounds, ams[changedIndex], 1e-05)
-                            || !Nearly.Equals(transformAdapter.Rotation, amt[changedIndex], 1e-05);
+                        isChanged = !Nearly.Equals(transformAdapter.Bounds, _secondaryOriginBounds[changedIndex], 1e-05)
+                            || !Nearly.Equals(transformAdapter.Rotation, _secondaryOriginAngles[changedIndex], 1e-05);
                         if (isChanged)
                         {
                             break;
@@ -77,25 +78,25 @@ namespace Sytazo.Paint.Framework
 
         internal TransformProxyBehavior ProxyBehavior
         {
-            get => anb;
+            get => _proxyBehavior;
             set
             {
-                if (anb == value)
+                if (_proxyBehavior == value)
                     return;
-                anb = value;
+                _proxyBehavior = value;
                 switch (value)
                 {
                     case TransformProxyBehavior.None:
-                        ana?.Hide();
-                        ana = null;
+                        _transformProxy?.Hide();
+                        _transformProxy = null;
                         break;
                     case TransformProxyBehavior.ProxyWithBody:
-                        // The proxy is built from amx, the original bounds of every transforming
-                        // element, and the real elements are then restored to their start state,
-                        // so only the translucent preview shows the move.
-                        ana = new TransformProxy(aml, amx);
+                        // The proxy is built from _originBoundsDictionary, the original bounds of
+                        // every transforming element, and the real elements are then restored to
+                        // their start state, so only the translucent preview shows the move.
+                        _transformProxy = new TransformProxy(_slide, _originBoundsDictionary);
                         RestoreTransform();
-                        ana.Show();
+                        _transformProxy.Show();
                         break;
                     default:
                         break;
@@ -105,7 +106,7 @@ namespace Sytazo.Paint.Framework
 
         internal bool IsTransforming
         {
-            get { return amo != null; }
+            get { return _primaryTarget != null; }
         }
 
         internal void StartTransform
@@ -117,11 +118,11 @@ namespace Sytazo.Paint.Framework
             bool isInOuterTransaction
         )
         {
-            aml.SuspendKeyEvents();
+            _slide.SuspendKeyEvents();
 
-            amn = behavior;
-            amo = primaryTarget;
-            amq = amo.Rotation;  // 获取primaryTarget当前的旋转角度
+            _behavior = behavior;
+            _primaryTarget = primaryTarget;
+            _primaryOriginAngle = _primaryTarget.Rotation;  // 获取primaryTarget当前的旋转角度
 
             // Throws NotSupportedException when the primary target mixes group-inner and outside
             // elements; an empty element list counts as not group-inner.
@@ -156,7 +157,7 @@ namespace Sytazo.Paint.Framework
                     secondaryTargets = (secondaryTargets ?? Enumerable.Empty<ITransformAdapter>())
                         .Union
                         (
-                            from x in aml
+                            from x in _slide
                                 .GetSelectionOperators()
                                 .Where(x => !Equals(x, primarySelection.Owner))
                                 .Where
@@ -168,42 +169,43 @@ namespace Sytazo.Paint.Framework
                 }
             }
 
-            // Materialised once so that amr, ams and amt share the same indexing for the whole
-            // gesture.
-            amr = secondaryTargets as ITransformAdapter[] ?? secondaryTargets?.ToArray() ?? new ITransformAdapter[0];
-            ams = amr.Select(x => x.Bounds).ToArray();
-            amt = amr.Select(x => x.Rotation).ToArray();
+            // Materialised once so that _secondaryTargets, _secondaryOriginBounds and
+            // _secondaryOriginAngles share the same indexing for the whole gesture.
+            _secondaryTargets = secondaryTargets as ITransformAdapter[] ?? secondaryTargets?.ToArray() ?? new ITransformAdapter[0];
+            _secondaryOriginBounds = _secondaryTargets.Select(x => x.Bounds).ToArray();
+            _secondaryOriginAngles = _secondaryTargets.Select(x => x.Rotation).ToArray();
 
             CheckDuplicatedElementsInTransformAdapters();
             // Distinct guards against an element reached through two adapters; in debug builds
             // such a duplicate already throws in CheckDuplicatedElementsInTransformAdapters.
-            amx = new[] { amo }.Union(amr).SelectMany(x => x.Elements).Distinct().ToDictionary(x => x, x => x.Bounds);
-            amv = amo.Elements.ToArray();
-            amw = amr.SelectMany(x => x.Elements).ToArray();
-            amu = amv.Union(amw).ToArray();
+            _originBoundsDictionary = new[] { _primaryTarget }.Union(_secondaryTargets).SelectMany(x => x.Elements).Distinct().ToDictionary(x => x, x => x.Bounds);
+            _primaryElements = _primaryTarget.Elements.ToArray();
+            _secondaryElements = _secondaryTargets.SelectMany(x => x.Elements).ToArray();
+            _allElements = _primaryElements.Union(_secondaryElements).ToArray();
 
-            // Inside an outer transaction the caller owns commit and rollback, so amz stays null.
+            // Inside an outer transaction the caller owns commit and rollback, so _transaction stays
+            // null.
             if (!isInOuterTransaction)
             {
-                amz = aml.GetUndoRedoProvider().BeginTransaction();
+                _transaction = _slide.GetUndoRedoProvider().BeginTransaction();
             }
-            amy = new TransformElementsOperation.Builder(aml);
+            _operationBuilder = new TransformElementsOperation.Builder(_slide);
             // For a group-inner transform the group itself is recorded as the undo source, not its
             // children.
             if (isGroupInnerTransform)
             {
-                amy.RecordSource(new Element[] { groupElement });
+                _operationBuilder.RecordSource(new Element[] { groupElement });
             }
             else
             {
-                amy.RecordSource(amu);
+                _operationBuilder.RecordSource(_allElements);
             }
 
-            var args = new ManipulateStartRoutedEventArgs(aml, amv)
+            var args = new ManipulateStartRoutedEventArgs(_slide, _primaryElements)
             {
                 PrimaryBehavior = behavior,
                 CurrentBehavior = behavior,
-                TransformingElements = amu,
+                TransformingElements = _allElements,
                 IsAbsoluteMatrix = true
             };
 
@@ -212,11 +214,11 @@ namespace Sytazo.Paint.Framework
                 primaryTransformer.Owner.NotifyTransformStarting(args);
                 // For a selection, the starting bounds are read after NotifyTransformStarting has
                 // run, from the owner's box rather than from the adapter.
-                amp = primaryTransformer.Owner.Bounds;
+                _primaryOriginBounds = primaryTransformer.Owner.Bounds;
             }
             else
             {
-                amp = amo.Bounds;
+                _primaryOriginBounds = _primaryTarget.Bounds;
             }
 
             // Steps run in order: primary elements, primary adapter, secondary elements, secondary
@@ -225,29 +227,29 @@ namespace Sytazo.Paint.Framework
             PaintAggregateExceptionBuilder.DoActionsWithException
                 (() =>
                  {
-                     amv.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformStarted(args));
+                     _primaryElements.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformStarted(args));
                      if (isGroupInnerTransform && groupElement is ITransformSensitive t) t.TransformStarted(args);
                  },
-                 () => amo.StartTransform(args),
+                 () => _primaryTarget.StartTransform(args),
                  () =>
                  {
                      args.CurrentBehavior = TransformBehavior.Secondary;
-                     amw.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformStarted(args));
+                     _secondaryElements.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformStarted(args));
                      if (isGroupInnerTransform && groupElement is ITransformSensitive t) t.TransformStarted(args);
                  },
-                 () => amr.ForEachWithPaintException(x => x.StartTransform(args)),
+                 () => _secondaryTargets.ForEachWithPaintException(x => x.StartTransform(args)),
                  () =>
                  {
                      args.CurrentBehavior = args.PrimaryBehavior;
-                     aml.RaiseEvent(args);
+                     _slide.RaiseEvent(args);
                  });
         }
 
         private void CheckDuplicatedElementsInTransformAdapters()
         {
             if (!DebuggingProperties.IsDebug) return;
-            var container = new HashSet<Element>(amo.Elements);
-            foreach (var elementsTarget in amr)
+            var container = new HashSet<Element>(_primaryTarget.Elements);
+            foreach (var elementsTarget in _secondaryTargets)
             {
                 foreach (var element in elementsTarget.Elements)
                 {
@@ -291,9 +293,9 @@ namespace Sytazo.Paint.Framework
         {
             // Key events resume before the precondition check, so they are not left suspended even
             // when this throws.
-            aml.ResumeKeyEvents();
+            _slide.ResumeKeyEvents();
 
-            if (amo == null)
+            if (_primaryTarget == null)
             {
                 throw new InvalidOperationException("在 CompleteTransform 之前，必须先 StartTransform。");
             }
@@ -303,20 +305,20 @@ namespace Sytazo.Paint.Framework
                 RestoreTransform();
             }
 
-            var args = new ManipulateEndRoutedEventArgs(aml, amv)
+            var args = new ManipulateEndRoutedEventArgs(_slide, _primaryElements)
             {
-                PrimaryBehavior = amn,
-                CurrentBehavior = amn,
+                PrimaryBehavior = _behavior,
+                CurrentBehavior = _behavior,
                 IsCanceled = isCanceled,
                 CancelReason = cancelResReason,
-                TransformingElements = amu,
+                TransformingElements = _allElements,
                 IsAbsoluteMatrix = true
             };
-            var isGroupInnerTransform = AreAllGroupInnerElements(amv);
+            var isGroupInnerTransform = AreAllGroupInnerElements(_primaryElements);
             GroupElementBase groupElement = null;
             if (isGroupInnerTransform)
             {
-                groupElement = amv.First().VisualAncestor<GroupElementBase>();
+                groupElement = _primaryElements.First().VisualAncestor<GroupElementBase>();
             }
 
             try
@@ -325,30 +327,30 @@ namespace Sytazo.Paint.Framework
                     (
                      () =>
                      {
-                         amv.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformCompleted(args));
+                         _primaryElements.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformCompleted(args));
                          if (isGroupInnerTransform && groupElement is ITransformSensitive t) t.TransformCompleted(args);
                      },
                      () => args.CurrentBehavior = TransformBehavior.Secondary,
                      () =>
                      {
-                         amw.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformCompleted(args));
+                         _secondaryElements.OfType<ITransformSensitive>().ForEachWithPaintException(x => x.TransformCompleted(args));
                          if (isGroupInnerTransform && groupElement is ITransformSensitive t) t.TransformCompleted(args);
                      },
                      () => { if (!isCanceled && args.IsCanceled) { RestoreTransform(); } },
                      () =>
                      {
                          args.CurrentBehavior = args.PrimaryBehavior;
-                         amo.CompleteTransform(args);
+                         _primaryTarget.CompleteTransform(args);
                      },
                      () =>
                      {
                          args.CurrentBehavior = TransformBehavior.Secondary;
-                         amr.ForEachWithPaintException(x => x.CompleteTransform(args));
+                         _secondaryTargets.ForEachWithPaintException(x => x.CompleteTransform(args));
                      },
                      () =>
                      {
                          args.CurrentBehavior = args.PrimaryBehavior;
-                         aml.RaiseEvent(args);
+                         _slide.RaiseEvent(args);
                      }
                     );
             }
@@ -358,61 +360,61 @@ namespace Sytazo.Paint.Framework
                 // back, otherwise the step is recorded only if a bound or angle really changed.
                 if (isCanceled)
                 {
-                    amy.CancelRecording();
-                    amz?.Rollback();
+                    _operationBuilder.CancelRecording();
+                    _transaction?.Rollback();
                 }
                 else if (HasAnyChanged)
                 {
                     // Elements suppressed by event handlers are left out of the recorded
                     // operation.
-                    amy.IgnoreRecordingSource(args.ElementsThatOperationHasSuppressed);
-                    if (amy.AnyElementsChanged)
+                    _operationBuilder.IgnoreRecordingSource(args.ElementsThatOperationHasSuppressed);
+                    if (_operationBuilder.AnyElementsChanged)
                     {
-                        var op = amy.RecordTarget();
-                        if (amz != null)
+                        var op = _operationBuilder.RecordTarget();
+                        if (_transaction != null)
                         {
-                            amz.Insert(op);
+                            _transaction.Insert(op);
                         }
                         else
                         {
                             // With no own transaction, the operation goes straight into the
                             // slide's undo provider, if there is one.
-                            aml.GetUndoRedoProvider()?.Insert(op);
+                            _slide.GetUndoRedoProvider()?.Insert(op);
                         }
                     }
                 }
                 // All state is cleared here, so IsTransforming is false again and the next
                 // StartTransform starts fresh.
-                amz?.Commit();
+                _transaction?.Commit();
 
-                amy = null;
-                amz?.Dispose();
-                amz = null;
-                amo = null;
-                amv = null;
-                amr = null;
-                amw = null;
-                amu = null;
-                amx = null;
+                _operationBuilder = null;
+                _transaction?.Dispose();
+                _transaction = null;
+                _primaryTarget = null;
+                _primaryElements = null;
+                _secondaryTargets = null;
+                _secondaryElements = null;
+                _allElements = null;
+                _originBoundsDictionary = null;
             }
         }
 
         public void PerformTransform(Rect targetBounds, object[] args)
         {
-            if (amv == null) return;
+            if (_primaryElements == null) return;
 
-            amo.PerformTransform(targetBounds, args);
-            amo.Apply(amo.DesiredBounds, amo.DesiredRotation);
+            _primaryTarget.PerformTransform(targetBounds, args);
+            _primaryTarget.Apply(_primaryTarget.DesiredBounds, _primaryTarget.DesiredRotation);
 
             PerformSecondaryTransform();
         }
 
         internal void PerformTransform(Vector movedOffset, object[] args)
         {
-            if (amv == null || amo.Elements.Count <= 0)
+            if (_primaryElements == null || _primaryTarget.Elements.Count <= 0)
                 return;
 
-            var firstElement = amo.Elements.First();
+            var firstElement = _primaryTarget.Elements.First();
             var groupElement = firstElement.VisualAncestor<GroupElementBase>();
             if (groupElement != null)
             {
@@ -421,33 +423,33 @@ namespace Sytazo.Paint.Framework
                 movedOffset *= new RotateTransform(-groupElement.Rotation).Value;
             }
 
-            amo.PerformTransform(movedOffset, args);
+            _primaryTarget.PerformTransform(movedOffset, args);
 
             // With a proxy shown, only the preview moves during the drag; dif is measured from the
             // starting bounds, not from the last step.
-            var dif = amo.DesiredBounds.Location - amp.Location;
+            var dif = _primaryTarget.DesiredBounds.Location - _primaryOriginBounds.Location;
 
             switch (ProxyBehavior)
             {
                 case TransformProxyBehavior.None:
                     // Values are rounded to 3 decimals so the local and remote states come out
                     // identical.
-                    amo.Apply(amo.DesiredBounds.ToRemote(), amo.DesiredRotation.ToRemote());
+                    _primaryTarget.Apply(_primaryTarget.DesiredBounds.ToRemote(), _primaryTarget.DesiredRotation.ToRemote());
                     PerformSecondaryTransform();
-                    var manipulating = new ManipulatingRoutedEventArgs(aml, amv)
+                    var manipulating = new ManipulatingRoutedEventArgs(_slide, _primaryElements)
                     {
-                        PrimaryBehavior = amn,
-                        CurrentBehavior = amn,
-                        DesiredBounds = amo.DesiredBounds.ToRemote(),
-                        DesiredRotation = amo.DesiredRotation.ToRemote(),
+                        PrimaryBehavior = _behavior,
+                        CurrentBehavior = _behavior,
+                        DesiredBounds = _primaryTarget.DesiredBounds.ToRemote(),
+                        DesiredRotation = _primaryTarget.DesiredRotation.ToRemote(),
                         IsAbsoluteMatrix = true,
                         TransformMatrix = GetTransformMatrix(movedOffset)
                     };
                     manipulating.CurrentBehavior = manipulating.PrimaryBehavior;
-                    aml.RaiseEvent(manipulating);
+                    _slide.RaiseEvent(manipulating);
                     break;
                 default:
-                    ana.Offset = dif;
+                    _transformProxy.Offset = dif;
                     break;
             }
         }
@@ -459,34 +461,34 @@ namespace Sytazo.Paint.Framework
 
         internal void PerformTransform(double rotatedAngle, object[] args)
         {
-            amo.PerformTransform(rotatedAngle, args);
-            amo.Apply(amo.DesiredBounds.ToRemote(), amo.DesiredRotation.ToRemote());
+            _primaryTarget.PerformTransform(rotatedAngle, args);
+            _primaryTarget.Apply(_primaryTarget.DesiredBounds.ToRemote(), _primaryTarget.DesiredRotation.ToRemote());
 
             PerformSecondaryTransform();
         }
 
-        private static readonly object[] amm = new object[0];
+        private static readonly object[] EmptyArgs = new object[0];
 
         private void RestoreTransform()
         {
-            amo.Apply(amp, amq);
+            _primaryTarget.Apply(_primaryOriginBounds, _primaryOriginAngle);
             // Old and new values are equal, so each secondary target returns to its saved
             // snapshot.
-            PerformSecondaryTransform(amp, amp, amq, amq);
+            PerformSecondaryTransform(_primaryOriginBounds, _primaryOriginBounds, _primaryOriginAngle, _primaryOriginAngle);
         }
 
         private void PerformSecondaryTransform()
         {
-            PerformSecondaryTransform(amp, amo.DesiredBounds.ToRemote(), amq, amo.DesiredRotation.ToRemote());
+            PerformSecondaryTransform(_primaryOriginBounds, _primaryTarget.DesiredBounds.ToRemote(), _primaryOriginAngle, _primaryTarget.DesiredRotation.ToRemote());
         }
 
         private void PerformSecondaryTransform(Rect oldBounds, Rect newBounds, double oldAngle, double newAngle)
         {
-            if (amn == TransformBehavior.Rotate)
+            if (_behavior == TransformBehavior.Rotate)
             {
                 PerformSecondaryRotation(oldAngle, newAngle, PerformSecondaryTransformForRotation);
             }
-            else if (amn == TransformBehavior.Translate)
+            else if (_behavior == TransformBehavior.Translate)
             {
                 PerformSecondaryTranslation(oldBounds, newBounds, PerformSecondaryTransformForBounds);
             }
@@ -501,7 +503,7 @@ namespace Sytazo.Paint.Framework
             Rect oldBounds,
             Rect newBounds)
         {
-            target.PerformTransform(newBounds, amm);
+            target.PerformTransform(newBounds, EmptyArgs);
             target.Apply(newBounds, target.DesiredRotation);
         }
 
@@ -510,7 +512,7 @@ namespace Sytazo.Paint.Framework
             double oldAngle,
             double newAngle)
         {
-            target.PerformTransform(newAngle, amm);
+            target.PerformTransform(newAngle, EmptyArgs);
             target.Apply(target.DesiredBounds, newAngle);
         }
 
@@ -522,12 +524,12 @@ namespace Sytazo.Paint.Framework
             // Every secondary moves by the primary's top-left delta, added to its own starting
             // bounds, so no error builds up from step to step.
             var offset = newBounds.TopLeft - oldBounds.TopLeft;
-            amr.ForEach((target, i) =>
+            _secondaryTargets.ForEach((target, i) =>
             {
                 if (!FilterTransform(target))
                     return;
 
-                var originBounds = ams[i];
+                var originBounds = _secondaryOriginBounds[i];
 
                 var beforeBounds = originBounds;
                 var afterBounds = originBounds;
@@ -551,14 +553,14 @@ namespace Sytazo.Paint.Framework
                 newBounds.Width / oldBounds.Width,
                 newBounds.Height / oldBounds.Height);
 
-            amr.ForEach((target, i) =>
+            _secondaryTargets.ForEach((target, i) =>
             {
                 if (!FilterTransform(target))
                 {
                     return;
                 }
 
-                var originBounds = ams[i];
+                var originBounds = _secondaryOriginBounds[i];
                 var beforeBounds = originBounds;
                 var afterBounds = new Rect(
                     originBounds.X + originBounds.Width * boundsRatio.X,
@@ -578,12 +580,12 @@ namespace Sytazo.Paint.Framework
             // angle.
             var angleDelta = newAngle - oldAngle;
 
-            amr.ForEach((target, i) =>
+            _secondaryTargets.ForEach((target, i) =>
             {
                 if (!FilterTransform(target))
                     return;
 
-                var originAngle = amt[i];
+                var originAngle = _secondaryOriginAngles[i];
 
                 var beforeAngle = originAngle;
                 var afterAngle = originAngle + angleDelta;
@@ -600,7 +602,7 @@ namespace Sytazo.Paint.Framework
                     e =>
                     {
                         var transforms = e.GetPermittedTransform();
-                        return transforms.HasFlag(amn.ToPermittedTransforms());
+                        return transforms.HasFlag(_behavior.ToPermittedTransforms());
                     }
                 );
         }
