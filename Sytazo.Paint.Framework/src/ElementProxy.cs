@@ -17,29 +17,29 @@ namespace Sytazo.Paint.Framework
         // 调试过程中发现，当 Adorner 加入后删除，再次添加可能会导致一些异常。
         // 因此修改为 Lazy 的方式，确保对象至多被创建一次。
 
-        private readonly Lazy<AdornerLayer> apj;
-        private bool apk;
-        private readonly VisualBrush[] apl;
-        private readonly Dictionary<Element, Rect> apm;
-        private readonly TranslateTransform apn;
+        private readonly Lazy<AdornerLayer> _layer;
+        private bool _isAttached;
+        private readonly VisualBrush[] _elementBrushes;
+        private readonly Dictionary<Element, Rect> _elementOriginBoundsDictionary;
+        private readonly TranslateTransform _translateTransform;
 
         public ElementProxy(Slide slide, IEnumerable<Element> elements)
             : base(slide)
         {
             // The adorner layer is looked up only once per proxy, so repeated Show and Hide calls
             // reuse the same layer.
-            apj = new Lazy<AdornerLayer>(() => AdornerLayer.GetAdornerLayer(slide.GetRenderSource()), false);
+            _layer = new Lazy<AdornerLayer>(() => AdornerLayer.GetAdornerLayer(slide.GetRenderSource()), false);
 
-            apm = new Dictionary<Element, Rect>();
-            apl = LevelManager.GetLevelSortedElements(slide)
+            _elementOriginBoundsDictionary = new Dictionary<Element, Rect>();
+            _elementBrushes = LevelManager.GetLevelSortedElements(slide)
                 .Where(x => elements.Contains(x))
                 .Select(x =>
                 {
-                    apm[x] = x.Bounds;
+                    _elementOriginBoundsDictionary[x] = x.Bounds;
                     return new VisualBrush(x) { ViewboxUnits = BrushMappingMode.Absolute };
                 })
                 .ToArray();
-            apn = new TranslateTransform();
+            _translateTransform = new TranslateTransform();
             Opacity = 0.75;
             IsHitTestVisible = false;
         }
@@ -47,17 +47,17 @@ namespace Sytazo.Paint.Framework
         public ElementProxy(Slide slide, Dictionary<Element, Rect> elementOriginBoundsDictionary)
             : base(slide)
         {
-            apj = new Lazy<AdornerLayer>(() => AdornerLayer.GetAdornerLayer(slide.GetRenderSource()), false);
+            _layer = new Lazy<AdornerLayer>(() => AdornerLayer.GetAdornerLayer(slide.GetRenderSource()), false);
 
             // Brushes are ordered by the slide's level storage so the preview keeps the elements'
             // stacking order.
-            apl = elementOriginBoundsDictionary
+            _elementBrushes = elementOriginBoundsDictionary
                 .OrderBy<KeyValuePair<Element, Rect>, ILevelElement>(x => x.Key, slide.LevelStorage)
                 .Select(pair => new VisualBrush(pair.Key) { ViewboxUnits = BrushMappingMode.Absolute })
                 .ToArray();
-            apm = elementOriginBoundsDictionary;
+            _elementOriginBoundsDictionary = elementOriginBoundsDictionary;
 
-            apn = new TranslateTransform();
+            _translateTransform = new TranslateTransform();
             Opacity = 0.75;
             // Hit testing is off so the preview does not capture pointer input meant for the page.
             IsHitTestVisible = false;
@@ -65,36 +65,36 @@ namespace Sytazo.Paint.Framework
 
         public void Show()
         {
-            if (apk)
+            if (_isAttached)
                 return;
 
-            apj.Value.Add(this);
-            apk = true;
+            _layer.Value.Add(this);
+            _isAttached = true;
         }
 
         public void Hide()
         {
-            if (!apk)
+            if (!_isAttached)
                 return;
 
-            apj.Value.Remove(this);
-            apk = false;
+            _layer.Value.Remove(this);
+            _isAttached = false;
         }
 
         public Vector Offset
         {
-            get { return new Vector(apn.X, apn.Y); }
+            get { return new Vector(_translateTransform.X, _translateTransform.Y); }
             set
             {
-                apn.X = value.X;
-                apn.Y = value.Y;
+                _translateTransform.X = value.X;
+                _translateTransform.Y = value.Y;
             }
         }
 
         public override GeneralTransform GetDesiredTransform(GeneralTransform transform)
         {
             var group = new TransformGroup();
-            group.Children.Add(apn);
+            group.Children.Add(_translateTransform);
             // The offset is applied before the layer's own transform, moving the whole preview
             // together.
             group.Children.Add(transform as Transform);
@@ -104,10 +104,10 @@ namespace Sytazo.Paint.Framework
 
         protected override void OnRender(DrawingContext dc)
         {
-            foreach (var brush in apl)
+            foreach (var brush in _elementBrushes)
             {
                 var element = (Element)brush.Visual;
-                var originBounds = apm[element];
+                var originBounds = _elementOriginBoundsDictionary[element];
                 var bounds = VisualTreeHelper.GetDescendantBounds(element);
 
                 // Drawn at the element's starting position, widened on every side by its shadow
