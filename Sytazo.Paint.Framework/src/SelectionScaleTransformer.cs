@@ -208,7 +208,7 @@ namespace Sytazo.Paint.Framework
 
         private AlignResult AlignScale(Vector offset)
         {
-            var temp = this._originalScalingPoint + offset;
+            var scalingPoint = this._originalScalingPoint + offset;
             // Edge handles on a box rotated off the right angles are not snapped; an empty result
             // stands for "no alignment".
             if (Math.Abs(this._originalRotation % 90) > 0.1 && Math.Abs(this._originalRotation % 90) < 90 - 0.1 && !IsCornerScale)
@@ -216,7 +216,7 @@ namespace Sytazo.Paint.Framework
                 return new AlignResult(new SingleAlignResult(), new SingleAlignResult());
             }
             
-            return this.Aligner.Align(this.Scale(offset).Rotate(this._originalRotation), temp);
+            return this.Aligner.Align(this.Scale(offset).Rotate(this._originalRotation), scalingPoint);
         }
 
         /// <summary>
@@ -271,11 +271,11 @@ namespace Sytazo.Paint.Framework
         private Rect Scale(Vector offset)
         {
             var textOffset = offset;
-            var a = textOffset.X * this._cosOriginalRotation + textOffset.Y * this._sinOriginalRotation;
-            var b = -textOffset.X * this._sinOriginalRotation + textOffset.Y * this._cosOriginalRotation;
-            Rect rect = this.ExpandBounds(new Vector(a, b));
-            var c = (rect.Center() - this._originalCenter).Rotate(-this._originalRotation) + this._originalCenter;
-            return new Rect(c.X - rect.Width / 2, c.Y - rect.Height / 2, rect.Width, rect.Height);
+            var unrotatedX = textOffset.X * this._cosOriginalRotation + textOffset.Y * this._sinOriginalRotation;
+            var unrotatedY = -textOffset.X * this._sinOriginalRotation + textOffset.Y * this._cosOriginalRotation;
+            Rect rect = this.ExpandBounds(new Vector(unrotatedX, unrotatedY));
+            var center = (rect.Center() - this._originalCenter).Rotate(-this._originalRotation) + this._originalCenter;
+            return new Rect(center.X - rect.Width / 2, center.Y - rect.Height / 2, rect.Width, rect.Height);
         }
 
         /// <summary>
@@ -286,28 +286,28 @@ namespace Sytazo.Paint.Framework
         {
             var center = (newBounds.Center() - this._originalCenter).Rotate(this._originalRotation) + this._originalCenter;
             Rect rect = new Rect(center.X - newBounds.Width / 2, center.Y - newBounds.Height / 2, newBounds.Width, newBounds.Height);
-            double num = rect.Left;
-            double num2 = rect.Top;
-            double num3 = rect.Right;
-            double num4 = rect.Bottom;
-            if (num >= this._originalCenter.X - 1.0)
+            double leftEdge = rect.Left;
+            double topEdge = rect.Top;
+            double rightEdge = rect.Right;
+            double bottomEdge = rect.Bottom;
+            if (leftEdge >= this._originalCenter.X - 1.0)
             {
-                num = this._originalCenter.X - 1.0;
+                leftEdge = this._originalCenter.X - 1.0;
             }
 
-            if (num2 >= this._originalCenter.Y - 1.0)
+            if (topEdge >= this._originalCenter.Y - 1.0)
             {
-                num2 = this._originalCenter.Y - 1.0;
+                topEdge = this._originalCenter.Y - 1.0;
             }
 
-            if (num3 <= this._originalCenter.X + 1.0)
+            if (rightEdge <= this._originalCenter.X + 1.0)
             {
-                num3 = this._originalCenter.X + 1.0;
+                rightEdge = this._originalCenter.X + 1.0;
             }
 
-            if (num4 <= this._originalCenter.Y + 1.0)
+            if (bottomEdge <= this._originalCenter.Y + 1.0)
             {
-                num4 = this._originalCenter.Y + 1.0;
+                bottomEdge = this._originalCenter.Y + 1.0;
             }
 
             double width = newBounds.Width;
@@ -315,32 +315,32 @@ namespace Sytazo.Paint.Framework
             switch (this.Behavior)
             {
                 case TransformBehavior.ScaleLeftCenter:
-                    width = Math.Abs(num - this._originalCenter.X) * 2.0;
+                    width = Math.Abs(leftEdge - this._originalCenter.X) * 2.0;
                     break;
                 case TransformBehavior.ScaleTopCenter:
-                    height = Math.Abs(num2 - this._originalCenter.Y) * 2.0;
+                    height = Math.Abs(topEdge - this._originalCenter.Y) * 2.0;
                     break;
                 case TransformBehavior.ScaleRightCenter:
-                    width = Math.Abs(num3 - this._originalCenter.X) * 2.0;
+                    width = Math.Abs(rightEdge - this._originalCenter.X) * 2.0;
                     break;
                 case TransformBehavior.ScaleBottomCenter:
-                    height = Math.Abs(num4 - this._originalCenter.Y) * 2.0;
+                    height = Math.Abs(bottomEdge - this._originalCenter.Y) * 2.0;
                     break;
                 case TransformBehavior.ScaleTopLeft:
-                    width = Math.Abs(num - this._originalCenter.X) * 2.0;
-                    height = Math.Abs(num2 - this._originalCenter.Y) * 2.0;
+                    width = Math.Abs(leftEdge - this._originalCenter.X) * 2.0;
+                    height = Math.Abs(topEdge - this._originalCenter.Y) * 2.0;
                     break;
                 case TransformBehavior.ScaleTopRight:
-                    width = Math.Abs(num3 - this._originalCenter.X) * 2.0;
-                    height = Math.Abs(num2 - this._originalCenter.Y) * 2.0;
+                    width = Math.Abs(rightEdge - this._originalCenter.X) * 2.0;
+                    height = Math.Abs(topEdge - this._originalCenter.Y) * 2.0;
                     break;
                 case TransformBehavior.ScaleBottomRight:
-                    width = Math.Abs(num3 - this._originalCenter.X) * 2.0;
-                    height = Math.Abs(num4 - this._originalCenter.Y) * 2.0;
+                    width = Math.Abs(rightEdge - this._originalCenter.X) * 2.0;
+                    height = Math.Abs(bottomEdge - this._originalCenter.Y) * 2.0;
                     break;
                 case TransformBehavior.ScaleBottomLeft:
-                    width = Math.Abs(num - this._originalCenter.X) * 2.0;
-                    height = Math.Abs(num4 - this._originalCenter.Y) * 2.0;
+                    width = Math.Abs(leftEdge - this._originalCenter.X) * 2.0;
+                    height = Math.Abs(bottomEdge - this._originalCenter.Y) * 2.0;
                     break;
             }
             double left = this._originalCenter.X - width / 2.0;
