@@ -19,9 +19,9 @@ internal class NotificationUIElementCollection : UIElementCollection
     /// Indexer assignment is not overridden, so replacing a child this way raises no notification.
     /// </summary>
     public override int Add(UIElement element) {
-        var num = base.Add(element);
+        var index = base.Add(element);
         _onChanged?.Invoke(this, EventArgs.Empty);
-        return num;
+        return index;
     }
     public override void Insert(int index, UIElement element) {
         base.Insert(index, element);
