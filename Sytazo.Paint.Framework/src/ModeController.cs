@@ -54,10 +54,10 @@ namespace Sytazo.Paint.Framework
 
         private static void ControllerPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as Slide;
+            var slide = d as Slide;
             var old = (ModeController)e.OldValue;
             var current = (ModeController)e.NewValue;
-            if (obj != null)
+            if (slide != null)
             {
                 // The old controller is detached only if a Slide was its event source. A
                 // controller attached to some other UIElement keeps that element.
@@ -67,16 +67,16 @@ namespace Sytazo.Paint.Framework
                     old._getSlide = null;
                 }
             }
-            if (obj != null && current != null)
+            if (slide != null && current != null)
             {
                 // The controller is bound only when it has no event source yet or already uses a
                 // slide. An existing event source is kept, and only _getSlide and the mode's slide
                 // are updated.
                 if (current.EventSource == null || current.EventSource is Slide)
                 {
-                    current._getSlide = () => obj;
-                    current.UpdateCurrentMode(x => { x.CurrentSlide = obj; });
-                    current.EventSource = current.EventSource ?? obj;
+                    current._getSlide = () => slide;
+                    current.UpdateCurrentMode(x => { x.CurrentSlide = slide; });
+                    current.EventSource = current.EventSource ?? slide;
                 }
             }
         }
