@@ -467,11 +467,11 @@ namespace Sytazo.Paint.Framework
             if (glowInfo != null)
             {
                 //让倒影需要裁剪而只显示光晕部分
-                double tmp = glowInfo.BlurRadius; //倒影裁剪矩形的大小多增加一点。
-                rect.Width += tmp * 4;
-                rect.Height += tmp * 4;
-                rect.X -= tmp * 2;
-                rect.Y -= tmp * 2;
+                double blurRadius = glowInfo.BlurRadius; //倒影裁剪矩形的大小多增加一点。
+                rect.Width += blurRadius * 4;
+                rect.Height += blurRadius * 4;
+                rect.X -= blurRadius * 2;
+                rect.Y -= blurRadius * 2;
             }
             // The clip rotates with the element about its center, and only its axis-aligned Bounds
             // are passed on.
