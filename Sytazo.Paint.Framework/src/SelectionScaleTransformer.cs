@@ -270,9 +270,8 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         private Rect Scale(Vector offset)
         {
-            var textOffset = offset;
-            var unrotatedX = textOffset.X * this._cosOriginalRotation + textOffset.Y * this._sinOriginalRotation;
-            var unrotatedY = -textOffset.X * this._sinOriginalRotation + textOffset.Y * this._cosOriginalRotation;
+            var unrotatedX = offset.X * this._cosOriginalRotation + offset.Y * this._sinOriginalRotation;
+            var unrotatedY = -offset.X * this._sinOriginalRotation + offset.Y * this._cosOriginalRotation;
             Rect rect = this.ExpandBounds(new Vector(unrotatedX, unrotatedY));
             var center = (rect.Center() - this._originalCenter).Rotate(-this._originalRotation) + this._originalCenter;
             return new Rect(center.X - rect.Width / 2, center.Y - rect.Height / 2, rect.Width, rect.Height);
