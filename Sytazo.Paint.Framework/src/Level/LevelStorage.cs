@@ -612,8 +612,7 @@ namespace Sytazo.Paint.Framework.Level
             var beforeLevel = LevelElementDictionary[element];
             action();
             var newLevel = LevelElementDictionary[element];
-            var result = new LevelMoveResult(element, newLevel, beforeLevel);
-            return result;
+            return new LevelMoveResult(element, newLevel, beforeLevel);
         }
 
         /// <summary>
