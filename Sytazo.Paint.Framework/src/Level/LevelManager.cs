@@ -57,21 +57,18 @@ namespace Sytazo.Paint.Framework.Level
         {
             // Every element must be stored in the container's storage; the cast needs the stored
             // elements to be Element instances.
-            var list = elementLevelContainer.LevelStorage.GetLevelSortedElements(elements).Cast<Element>().ToList();
-            return list;
+            return elementLevelContainer.LevelStorage.GetLevelSortedElements(elements).Cast<Element>().ToList();
         }
 
         public static List<Element> GetLevelSortedElements(this ILevelContainer elementLevelContainer)
         {
-            var list = elementLevelContainer.LevelStorage.GetLevelSortedElements().Cast<Element>().ToList();
-            return list;
+            return elementLevelContainer.LevelStorage.GetLevelSortedElements().Cast<Element>().ToList();
         }
 
         public static List<ILevelElement> GetLevelSortedElementList(this ILevelContainer elementLevelContainer)
         {
             // Cast to the interface so the call goes through the ILevelManager implementation.
-            var list = ((ILevelManager)elementLevelContainer.LevelStorage).GetLevelSortedElements().ToList();
-            return list;
+            return ((ILevelManager)elementLevelContainer.LevelStorage).GetLevelSortedElements().ToList();
         }
 
         /// <summary>
