@@ -51,8 +51,7 @@ namespace Sytazo.Paint.Framework
                 var allowance = GetAllowance(type);
                 // Element depends on Slide. With no hit slide, the element is null and no hit test
                 // runs.
-                var element = ElementHitTester.HitElement(slide, position, allowance, ElementHitTestLevel.Normal, false);
-                return element;
+                return ElementHitTester.HitElement(slide, position, allowance, ElementHitTestLevel.Normal, false);
             }, false);
         }
 
