@@ -44,8 +44,7 @@ namespace Sytazo.Paint.Framework
 
         public static DrawingVisual CreateShadow(Geometry geometry, ShadowInfo shadowInfo, double rotation, Point center, double thickness, bool isTransparent, double opacity)
         {
-            var shadow = CreateShadowInner(GetShadowGeometry(geometry, shadowInfo, rotation, center), shadowInfo, thickness, isTransparent, opacity);
-            return shadow;
+            return CreateShadowInner(GetShadowGeometry(geometry, shadowInfo, rotation, center), shadowInfo, thickness, isTransparent, opacity);
         }
 
         /// <summary>
