@@ -14,8 +14,7 @@ namespace Sytazo.Paint.Framework.GeometryMath
         {
             var oriPoint = point - origin;
             var v1 = oriPoint.GetRotateVector(angle);
-            var v2 = v1 + origin;
-            return v2;
+            return v1 + origin;
         }
 
         /// <summary>
