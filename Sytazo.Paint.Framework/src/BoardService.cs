@@ -814,8 +814,7 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         private void Raise<T>(EventHandler<T> eventDelegate, T e) where T : EventArgs
         {
-            var temp = eventDelegate;
-            temp?.Invoke(this, e);
+            eventDelegate?.Invoke(this, e);
         }
 
         #endregion
