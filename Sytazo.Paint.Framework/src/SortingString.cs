@@ -72,9 +72,9 @@ namespace Sytazo.Paint.Framework
             {
                 return 1;
             }
-            var a = GetContent(Content);
-            var b = GetContent(other.Content);
-            var result = NumberStringComparer.CompareNumber(a, b);
+            var content = GetContent(Content);
+            var otherContent = GetContent(other.Content);
+            var result = NumberStringComparer.CompareNumber(content, otherContent);
             if (result != 0)
             {
                 return result;
@@ -92,17 +92,17 @@ namespace Sytazo.Paint.Framework
                     return CompareStringEx(
                         lang,
                         0,
-                        a,
-                        a.Length,
-                        b,
-                        b.Length,
+                        content,
+                        content.Length,
+                        otherContent,
+                        otherContent.Length,
                         IntPtr.Zero,
                         IntPtr.Zero,
                         IntPtr.Zero) - 2;
                 }
             }
             catch { }
-            return string.Compare(a, b, StringComparison.CurrentCulture);
+            return string.Compare(content, otherContent, StringComparison.CurrentCulture);
         }
         #endregion
 
