@@ -514,18 +514,18 @@ namespace Sytazo.Paint.Framework
 		{
 			// An explicit allowance is used first, then the slide hit-test tolerance; before
 			// SwitchOn neither exists and 1 is returned.
-			var a = allowance ?? this.hitTestTolerance?.Value;
-			if (a == null) return 1;
+			var effectiveAllowance = allowance ?? this.hitTestTolerance?.Value;
+			if (effectiveAllowance == null) return 1;
 			switch (type)
 			{
 				case DeviceType.Mouse:
-					return a.Mouse;
+					return effectiveAllowance.Mouse;
 
 				case DeviceType.Touch:
-					return a.Touch;
+					return effectiveAllowance.Touch;
 
 				case DeviceType.Stylus:
-					return a.Stylus;
+					return effectiveAllowance.Stylus;
 			}
 			// Any device type other than mouse, touch or stylus gets zero allowance.
 			return 0;
