@@ -172,44 +172,43 @@ namespace Sytazo.Paint.Framework.Controls
             // value must be the boxed double scale. parameter is the unscaled amount from the
             // extension.
             var scale = (double) value;
-            var val = parameter;
             if (targetType == typeof(GridLength))
             {
                 // For GridLength, the parameter must be a double. Any other type throws on the
                 // cast.
-                return new GridLength((double) val / scale);
+                return new GridLength((double) parameter / scale);
             }
 
             if (targetType == typeof(Thickness))
             {
                 // A double is applied to all four sides. Example: 4 at scale 2 gives Thickness(2).
-                if (val is double d)
+                if (parameter is double d)
                 {
                     return new Thickness(d / scale);
                 }
                 else
                 {
-                    var thickness = (Thickness) val;
+                    var thickness = (Thickness) parameter;
                     return new Thickness(thickness.Left / scale, thickness.Top / scale, thickness.Right / scale, thickness.Bottom / scale);
                 }
             }
 
             if (targetType == typeof(CornerRadius))
             {
-                if (val is double d)
+                if (parameter is double d)
                 {
                     return new CornerRadius(d / scale);
                 }
                 else
                 {
-                    var cornerRadius = (CornerRadius) val;
+                    var cornerRadius = (CornerRadius) parameter;
                     return new CornerRadius(cornerRadius.TopLeft / scale, cornerRadius.TopRight / scale, cornerRadius.BottomRight / scale, cornerRadius.BottomLeft / scale);
                 }
             }
 
             // Any other target type gets parameter/scale when the parameter is a double, and 0
             // otherwise.
-            if (val is double) return (double) val / (double) value;
+            if (parameter is double) return (double) parameter / (double) value;
 
             return 0d;
         }
