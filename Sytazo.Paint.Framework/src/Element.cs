@@ -257,7 +257,7 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         public Visual GetChildrenVisual()
         {
-            return (Visual) logicalChild;
+            return logicalChild;
         }
 
         /// <summary>
