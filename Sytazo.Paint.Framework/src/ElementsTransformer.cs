@@ -361,24 +361,24 @@ namespace Sytazo.Paint.Framework
 
     private static void SetElementTransformingBoundsAndRotationInfo(Element element, ElementBoundsAndRotationInfo value)
     {
-      ((DependencyObject)element).SetValue(TransformingLayoutInfoProperty, value);
+      element.SetValue(TransformingLayoutInfoProperty, value);
     }
 
     private static ElementBoundsAndRotationInfo GetElementTransformingBoundsAndRotationInfo(Element element)
     {
       // Falls back to taking a snapshot now if StartTransform was not called for this element.
-      return (ElementBoundsAndRotationInfo)((DependencyObject)element).GetValue(TransformingLayoutInfoProperty)
+      return (ElementBoundsAndRotationInfo)element.GetValue(TransformingLayoutInfoProperty)
         ?? InitElementTransformingBoundsAndRotationInfo(element);
     }
 
     private static void SetElementOriginTransformScaleAndRotationInfo(Element element, ElementScaleAndRotationInfo value)
     {
-      ((DependencyObject)element).SetValue(OriginTransformProperty, value);
+      element.SetValue(OriginTransformProperty, value);
     }
 
     private static ElementScaleAndRotationInfo GetElementOriginTransformScaleAndRotationInfo(Element element)
     {
-      return (ElementScaleAndRotationInfo)((DependencyObject)element).GetValue(OriginTransformProperty)
+      return (ElementScaleAndRotationInfo)element.GetValue(OriginTransformProperty)
         ?? InitElementOriginTransformScaleAndRotationInfo(element);
     }
 
