@@ -67,8 +67,7 @@ namespace Sytazo.Paint.Framework.Level
 
         public static List<ILevelElement> GetLevelSortedElementList(this ILevelContainer elementLevelContainer)
         {
-            // Cast to the interface so the call goes through the ILevelManager implementation.
-            return ((ILevelManager)elementLevelContainer.LevelStorage).GetLevelSortedElements().ToList();
+            return elementLevelContainer.LevelStorage.GetLevelSortedElements().ToList();
         }
 
         /// <summary>
