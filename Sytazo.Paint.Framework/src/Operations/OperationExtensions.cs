@@ -60,9 +60,7 @@ namespace Sytazo.Paint.Framework.Operations
             var slideId = slideOperation.SlideId;
             if (slideId == null)
                 throw new MemberNullException("SlideId", $"调用GetSlide时，SlideId不能为空，不规范的类型是 {slideOperation.GetType().FullName}");
-            // The cast assumes every ISlideOperationBase also implements IInjectBoardOperation; a
-            // type that does not will throw InvalidCastException.
-            var board = ((IInjectBoardOperation) slideOperation).Board;
+            var board = slideOperation.Board;
             if (board == null)
                 throw new MemberNullException("找不到 Board，请检查是否注入Board，是否使用 BoardUndoRedoProvider ");
             var slide = board.GetSlideById(slideId);
