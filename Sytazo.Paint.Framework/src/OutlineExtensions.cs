@@ -93,7 +93,7 @@ namespace Sytazo.Paint.Framework
         {
             // The walk includes the slide itself and stops after the first TShallow, so clipping
             // above the viewbox is not considered.
-            for (Visual visual = child as Visual; visual != null; visual = VisualTreeHelper.GetParent(visual) as Visual)
+            for (Visual visual = child; visual != null; visual = VisualTreeHelper.GetParent(visual) as Visual)
             {
                 yield return visual;
 
