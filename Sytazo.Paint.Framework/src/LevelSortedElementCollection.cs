@@ -169,8 +169,8 @@ namespace Sytazo.Paint.Framework
 
         public IEnumerator<Element> GetEnumerator()
         {
-            // List<T>.Enumerator is a struct, so this cast boxes it.
-            return (IEnumerator<Element>)this.sortedElements.GetEnumerator();
+            // List<T>.Enumerator is a struct, so returning it boxes it.
+            return this.sortedElements.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
