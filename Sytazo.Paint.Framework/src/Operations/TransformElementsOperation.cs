@@ -102,26 +102,26 @@ namespace Sytazo.Paint.Framework.Operations
         protected override void OnRedo()
         {
             // 变换某一项元素
-            void action(Element i, ElementData o)
+            void action(Element element, ElementData data)
             {
-                i.Bounds = o.Bounds;
-                i.Rotation = o.Rotation;
-                i.LogicalOriginPoint = o.LogicalOriginPoint;
+                element.Bounds = data.Bounds;
+                element.Rotation = data.Rotation;
+                element.LogicalOriginPoint = data.LogicalOriginPoint;
                 // 当变换没有改变时取消掉这次变换
-                if (!Equals(i.Transform, o.Transform))
+                if (!Equals(element.Transform, data.Transform))
                 {
-                    i.Transform = o.Transform;
+                    element.Transform = data.Transform;
                 }
             }
             // 变换某一项元素及其所有层级的子元素
-            void actionDeep(Element i, ElementData o)
+            void actionDeep(Element element, ElementData data)
             {
-                action(i, o);
-                if (i is GroupElementBase innerGroup)
+                action(element, data);
+                if (element is GroupElementBase innerGroup)
                 {
                     foreach (Element child in innerGroup.Elements)
                     {
-                        ElementData childData = o.GroupSubElements.FirstOrDefault(subElement => subElement.ElementId == child.Id);
+                        ElementData childData = data.GroupSubElements.FirstOrDefault(subElement => subElement.ElementId == child.Id);
                         if (childData == null)
                         {
                             throw new InvalidOperationException("撤销重做栈中找不到Id为" + child.Id + "的元素");
