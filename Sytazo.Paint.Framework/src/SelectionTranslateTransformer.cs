@@ -35,7 +35,7 @@ namespace Sytazo.Paint.Framework
         {
             Rect rect = new Rect(this._bounds.Left + userOffset.X, this._bounds.Top + userOffset.Y,
                 this._bounds.Width, this._bounds.Height);
-            Rect rect2 = new Rect(this._alignmentBounds.Left + userOffset.X,
+            Rect alignmentBounds = new Rect(this._alignmentBounds.Left + userOffset.X,
                 this._alignmentBounds.Top + userOffset.Y, this._alignmentBounds.Width,
                 this._alignmentBounds.Height);
             Rect bounds = new Rect(this._transformingBounds.Left + userOffset.X,
@@ -51,27 +51,27 @@ namespace Sytazo.Paint.Framework
             }
             else
             {
-                bool flag = IsWithCtrl;
+                bool isCtrlPressed = IsWithCtrl;
                 // Targets are prepared again only when Ctrl changes state, not on every delta.
-                if (flag && !this._alignForFull)
+                if (isCtrlPressed && !this._alignForFull)
                 {
                     this.Aligner.Prepair(this.Slide, this.Slide.Elements, base.TransformingElements);
                 }
-                else if (!flag && this._alignForFull)
+                else if (!isCtrlPressed && this._alignForFull)
                 {
                     this.Aligner.Prepair(this.Slide, this.Slide.Elements.Except(TransformingElements),
                         base.TransformingElements);
                 }
 
-                this._alignForFull = flag;
+                this._alignForFull = isCtrlPressed;
                 this._notAlign = false;
 
                 // When the alignment bounds of all elements and of the moving ones coincide, a
                 // single rectangle is aligned.
-                bool flag2 = bounds.Nearly(rect2);
-                Vector offset = (flag2
-                    ? this.Aligner.Align(rect2)
-                    : this.Aligner.Align(bounds, rect2)).Offset;
+                bool isSameBounds = bounds.Nearly(alignmentBounds);
+                Vector offset = (isSameBounds
+                    ? this.Aligner.Align(alignmentBounds)
+                    : this.Aligner.Align(bounds, alignmentBounds)).Offset;
                 // With Shift the snap is kept only on the axis with the larger drag, so the
                 // perpendicular snap is dropped.
                 if (this.IsWithShift)
@@ -87,15 +87,15 @@ namespace Sytazo.Paint.Framework
                 }
 
                 rect.Offset(offset);
-                rect2.Offset(offset);
+                alignmentBounds.Offset(offset);
                 bounds.Offset(offset);
-                if (flag2)
+                if (isSameBounds)
                 {
-                    this.Aligner.Draw(rect2);
+                    this.Aligner.Draw(alignmentBounds);
                 }
                 else
                 {
-                    this.Aligner.Draw(bounds, rect2);
+                    this.Aligner.Draw(bounds, alignmentBounds);
                 }
             }
 
