@@ -338,10 +338,10 @@ namespace Sytazo.Paint.Framework
       matrix.Rotate(rotation);
 
       var rootBounds = new Rect(0, 0, 1, 1);
-      var pMin = rootBounds;
-      pMin.Transform(matrix);
+      var transformedBounds = rootBounds;
+      transformedBounds.Transform(matrix);
 
-      return (new Vector(pMin.Width / rootBounds.Width, pMin.Height / rootBounds.Height), rotation);
+      return (new Vector(transformedBounds.Width / rootBounds.Width, transformedBounds.Height / rootBounds.Height), rotation);
     }
 
     private static ElementScaleAndRotationInfo InitElementOriginTransformScaleAndRotationInfo(Element element)
