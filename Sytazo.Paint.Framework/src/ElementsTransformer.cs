@@ -111,9 +111,8 @@ namespace Sytazo.Paint.Framework
 
     public void PerformTransform(Vector movedOffset, object[] args)
     {
-      var tOffset = movedOffset;
       var oBounds = originBounds;
-      oBounds.Offset(tOffset);
+      oBounds.Offset(movedOffset);
       DesiredBounds = oBounds;
       DesiredRotation = originAngle;
     }
