@@ -26,8 +26,8 @@ namespace Sytazo.Paint.Framework
             // Builds one StreamGeometry in which every index listed in StartIndex opens a new
             // figure, so several subpaths come out as a single geometry. Needs at least one point,
             // since index 0 is read unconditionally.
-            StreamGeometry f = new StreamGeometry();
-            using (StreamGeometryContext ctx = f.Open())
+            StreamGeometry geometry = new StreamGeometry();
+            using (StreamGeometryContext ctx = geometry.Open())
             {
                 ctx.BeginFigure(freeLinePoints[0], isClosed, isClosed);
 
@@ -51,7 +51,7 @@ namespace Sytazo.Paint.Framework
                     }
                 }
 
-                return f;
+                return geometry;
             }
         }
 
@@ -79,8 +79,8 @@ namespace Sytazo.Paint.Framework
                         index += 1;
                         break;
                     case BezierType.Cubic:
-                        int index1 = (index + 3 >= points.Count) ? 0 : (index + 3);
-                        ctx.BezierTo(points[index + 1], points[index + 2], points[index1], true, true);
+                        int endIndex = (index + 3 >= points.Count) ? 0 : (index + 3);
+                        ctx.BezierTo(points[index + 1], points[index + 2], points[endIndex], true, true);
                         // Skips both control points, so the next iteration starts at the cubic's
                         // end point.
                         index += 2;
@@ -320,8 +320,8 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         private static Geometry GetGeometry(List<Point> points, PathResolveInfos info, bool isClosed, bool isSmoothJoin)
         {
-            StreamGeometry f = new StreamGeometry();
-            using (StreamGeometryContext ctx = f.Open())
+            StreamGeometry geometry = new StreamGeometry();
+            using (StreamGeometryContext ctx = geometry.Open())
             {
                 ctx.BeginFigure(points[0], isClosed, isClosed);
                 for (int i = 0; i < points.Count - 1; i++)
@@ -353,7 +353,7 @@ namespace Sytazo.Paint.Framework
                     }
                 }
 
-                return f;
+                return geometry;
             }
         }
 
