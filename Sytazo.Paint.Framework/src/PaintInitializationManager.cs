@@ -121,7 +121,7 @@ public class PaintInitializationManager : IPaintInitializerCollectionContext
         // Frames are searched from the nearest caller outward; the first assembly defining the
         // collector type wins.
         foreach (Assembly assbembly in EnumerateStackAssemblies()) {
-            Type t = assbembly.GetType("Sytazo.Paint.__PaintInitializerCollector__", false);
+            Type t = assbembly.GetType(InitializerCollectorName, false);
             if (t != null) {
                 // The collector type needs a public parameterless constructor and must implement
                 // IPaintInitializerCollector, or this throws.
