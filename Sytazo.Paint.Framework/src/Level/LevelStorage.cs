@@ -202,15 +202,15 @@ namespace Sytazo.Paint.Framework.Level
             var list = new List<LevelMoveResult>();
             // Going bottom to top and appending each in turn keeps the group's relative order,
             // e.g. slots 1 and 3 become the top two with 1 below 3.
-            foreach (var temp in this.GetLevelSortedElements(elementList))
+            foreach (var element in this.GetLevelSortedElements(elementList))
             {
                 // GetLevelMoveResult records the old and new slot around the change so undo and
                 // redo can swap them back.
-                list.Add(GetLevelMoveResult(temp, () =>
+                list.Add(GetLevelMoveResult(element, () =>
                 {
                     var level = new LevelInfo();
                     LevelList.Add(level);
-                    LevelElementDictionary[temp] = level;
+                    LevelElementDictionary[element] = level;
                 }));
             }
 
@@ -244,13 +244,13 @@ namespace Sytazo.Paint.Framework.Level
             var list = new List<LevelMoveResult>();
             // Reversed so that each insert at 0 pushes the previous one up, keeping the group's
             // relative order at the bottom.
-            foreach (var temp in GetLevelSortedElements(elementList).ToArray().ReverseAsEnumerable())
+            foreach (var element in GetLevelSortedElements(elementList).ToArray().ReverseAsEnumerable())
             {
-                list.Add(GetLevelMoveResult(temp, () =>
+                list.Add(GetLevelMoveResult(element, () =>
                 {
                     var level = new LevelInfo();
                     LevelList.Insert(0, level);
-                    LevelElementDictionary[temp] = level;
+                    LevelElementDictionary[element] = level;
                 }));
             }
 
