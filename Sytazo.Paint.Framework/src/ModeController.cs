@@ -455,11 +455,11 @@ namespace Sytazo.Paint.Framework
 
             SwitchModeCore(oldMode, newMode, suppressUnselect);
 
-            var sourceArgs1 = new ModeSwitchedArgs { SourceMode = oldMode, TargetMode = newMode };
-            var targetArgs1 = new ModeSwitchedArgs { SourceMode = oldMode, TargetMode = newMode };
+            var sourceSwitchedArgs = new ModeSwitchedArgs { SourceMode = oldMode, TargetMode = newMode };
+            var targetSwitchedArgs = new ModeSwitchedArgs { SourceMode = oldMode, TargetMode = newMode };
 
-            (oldMode as IModeSwitched)?.OnSwitchedFrom(sourceArgs1);
-            (newMode as IModeSwitched)?.OnSwitchedTo(targetArgs1);
+            (oldMode as IModeSwitched)?.OnSwitchedFrom(sourceSwitchedArgs);
+            (newMode as IModeSwitched)?.OnSwitchedTo(targetSwitchedArgs);
         }
 
         private void SwitchModeCore(Mode oldMode, Mode newMode, bool suppressUnselect)
