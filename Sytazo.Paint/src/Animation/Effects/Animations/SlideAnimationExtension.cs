@@ -52,8 +52,8 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             {
                 foreach (var animation in this.animationList.Where(x => ((x != null))))
                 {
-                    int num = this.animationList.IndexOf(animation);
-                    AnimationExtension.SetNumber(animation, num + 1);
+                    int index = this.animationList.IndexOf(animation);
+                    AnimationExtension.SetNumber(animation, index + 1);
                 }
             };
 
