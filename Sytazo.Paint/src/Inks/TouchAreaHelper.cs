@@ -123,9 +123,9 @@ namespace Sytazo.Paint.Inks
                 return true;
             // The tolerance is roughly ten machine epsilons, scaled up with the size of the
             // operands.
-            double num = (Math.Abs(value1) + Math.Abs(value2) + 10.0) * 2.2204460492503131E-16;
-            double num2 = value1 - value2;
-            return -num < num2 && num > num2;
+            double tolerance = (Math.Abs(value1) + Math.Abs(value2) + 10.0) * 2.2204460492503131E-16;
+            double difference = value1 - value2;
+            return -tolerance < difference && tolerance > difference;
         }
     }
 }
