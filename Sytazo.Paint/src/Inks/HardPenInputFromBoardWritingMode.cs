@@ -381,10 +381,10 @@ public class HardPenInputFromBoardWritingMode : WritingPenMode, IPenMode, IDispo
 		InkToStaticInk inkToStaticInk = null;
 		foreach (InkSynchronizer.StrokeSynchronizer item in e.BeginDry())
 		{
-			int num = (collectingStrokes.Contains(item.StylusDeviceId) ? 1 : 0);
-			int num2 = ((((item.StylusPointCollection != null) ? item.StylusPointCollection.Count : 0) > 50) ? 1 : 0);
-			bool flag = item.LostCapture;
-			if (num != 0 || num2 != 0 || flag)
+			int isCollecting = (collectingStrokes.Contains(item.StylusDeviceId) ? 1 : 0);
+			int isLongStroke = ((((item.StylusPointCollection != null) ? item.StylusPointCollection.Count : 0) > 50) ? 1 : 0);
+			bool lostCapture = item.LostCapture;
+			if (isCollecting != 0 || isLongStroke != 0 || lostCapture)
 			{
 				Element element = StrokeSynchronizerToElement(item);
 				if (element != null)
