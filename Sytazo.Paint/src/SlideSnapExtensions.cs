@@ -88,10 +88,10 @@ namespace Sytazo.Paint {
             int width = (int)Math.Round(slide.RenderSize.Width);
             int height = (int)Math.Round(slide.RenderSize.Height);
             using (FileStream stream = new FileStream(path, FileMode.Create)) {
-                RenderTargetBitmap obj = new RenderTargetBitmap(width, height, 96.0, 96.0, PixelFormats.Pbgra32);
-                obj.Render(slide);
+                RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(width, height, 96.0, 96.0, PixelFormats.Pbgra32);
+                renderTargetBitmap.Render(slide);
                 BitmapEncoder encoder = format.CreateEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(obj));
+                encoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
                 encoder.Save(stream);
             }
             TriggerGc();
@@ -134,16 +134,16 @@ namespace Sytazo.Paint {
         private static void TakeSlideFillPrivate(this Slide slide, string path, ImageFormat format, Size imageSize) {
             int pixelWidth = (int)Math.Round(imageSize.Width);
             int pixelHeight = (int)Math.Round(imageSize.Height);
-            var obj = CreateScaledSlideBitmap(slide, pixelWidth, pixelHeight);
-            obj.Render(slide);
+            var renderTargetBitmap = CreateScaledSlideBitmap(slide, pixelWidth, pixelHeight);
+            renderTargetBitmap.Render(slide);
 
             BitmapEncoder encoder = ImageFormat.Png.CreateEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(obj));
+            encoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
             BitmapImage bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();
             bitmapImage.DecodePixelWidth = pixelWidth;
             bitmapImage.DecodePixelHeight = pixelHeight;
-            bitmapImage.StreamSource = obj.ToMemoryStream(format);
+            bitmapImage.StreamSource = renderTargetBitmap.ToMemoryStream(format);
             bitmapImage.EndInit();
             bitmapImage.Freeze();
             bitmapImage.SaveToFile(path, true);
@@ -158,7 +158,7 @@ namespace Sytazo.Paint {
             // The Rectangle is the slide's own size and is painted by a brush on the slide. The
             // Viewbox then stretches it into imageSize by the given mode, and the Border
             // background shows in any uncovered margin.
-            var border1 = new Border {
+            var border = new Border {
                 Child = new Viewbox {
                     Stretch = stretch,
                     Child = new Rectangle {
@@ -174,10 +174,10 @@ namespace Sytazo.Paint {
 
             // The border is never measured or added to a tree. Arranging it to imageSize is what
             // gives it a layout before rendering.
-            border1.Arrange(new Rect(imageSize));
-            RenderTargetBitmap obj = new RenderTargetBitmap(imageWidth, imageHeight, 96.0, 96.0, PixelFormats.Pbgra32);
-            obj.Render(border1);
-            obj.SaveToFile(format, path, true);
+            border.Arrange(new Rect(imageSize));
+            RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(imageWidth, imageHeight, 96.0, 96.0, PixelFormats.Pbgra32);
+            renderTargetBitmap.Render(border);
+            renderTargetBitmap.SaveToFile(format, path, true);
             TriggerGc();
         }
 
@@ -241,11 +241,11 @@ namespace Sytazo.Paint {
             double dpiX = 96.0 * scaleX;
             double dpiY = 96.0 * scaleY;
 
-            var obj = new RenderTargetBitmap(pixelWidth, pixelHeight, dpiX, dpiY, PixelFormats.Pbgra32);
-            obj.Render(slide);
+            var renderTargetBitmap = new RenderTargetBitmap(pixelWidth, pixelHeight, dpiX, dpiY, PixelFormats.Pbgra32);
+            renderTargetBitmap.Render(slide);
             BitmapEncoder encoder = ImageFormat.Png.CreateEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(obj));
-            return obj;
+            encoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
+            return renderTargetBitmap;
         }
 
         private static void TriggerGc() {
