@@ -32,8 +32,8 @@ namespace Sytazo.Paint {
             // Each protocol is registered in order. A duplicate throws after the earlier ones are
             // already added.
             if (otherProtocols != null) {
-                foreach (var protocol2 in otherProtocols) {
-                    Register(protocol2);
+                foreach (var otherProtocol in otherProtocols) {
+                    Register(otherProtocol);
                 }
             }
         }
