@@ -141,17 +141,17 @@ public class BounceAnimation : MagnitudeAnimation
 
         Storyboard.SetTarget(translateY, Owner);
         Storyboard.SetTargetProperty(translateY, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[2].(TranslateTransform.Y)"));
-        var storyboard1 = new Storyboard()
+        var bounceStoryboard = new Storyboard()
         {
             RepeatBehavior = new RepeatBehavior(RepeatTimes)
         };
-        storyboard1.Children.Clear();
-        storyboard1.Children.Add(scaleXAnimate);
-        storyboard1.Children.Add(scaleYAnimate);
-        storyboard1.Children.Add(translateY);
+        bounceStoryboard.Children.Clear();
+        bounceStoryboard.Children.Add(scaleXAnimate);
+        bounceStoryboard.Children.Add(scaleYAnimate);
+        bounceStoryboard.Children.Add(translateY);
 
         CustomStoryboard.Children.Clear();
-        CustomStoryboard.Children.Add(storyboard1);
+        CustomStoryboard.Children.Add(bounceStoryboard);
 
         CustomStoryboard.AccelerationRatio = 0.1;
         CustomStoryboard.DecelerationRatio = 0.6;
