@@ -320,8 +320,8 @@ namespace Sytazo.Paint.SelectionBoxs
                 return 0;
             }
             var vector = new Vector(0, 1);
-            var vector2 = matrix.Transform(vector);
-            return Vector.AngleBetween(vector, vector2);
+            var transformedVector = matrix.Transform(vector);
+            return Vector.AngleBetween(vector, transformedVector);
         }
     }
 }
