@@ -41,8 +41,8 @@ public static class InkRecognizerHelper
             var rect = node.BoundingRect;
             // Builds the rect from its two corners, so it is normalised even if the source edges
             // are reversed.
-            var rect2 = new Rect(new System.Windows.Point(rect.Left, rect.Top), new System.Windows.Point(rect.Right, rect.Bottom));
-            ret.Add(new(kind, rect2, points));
+            var boundingRect = new Rect(new System.Windows.Point(rect.Left, rect.Top), new System.Windows.Point(rect.Right, rect.Bottom));
+            ret.Add(new(kind, boundingRect, points));
         }
 
         return ret;
