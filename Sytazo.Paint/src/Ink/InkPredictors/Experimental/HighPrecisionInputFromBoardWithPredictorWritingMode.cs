@@ -132,15 +132,15 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
                     var accelerateXAvg = accelerateXList.Sum() / (averageCount - 2);
                     var accelerateYAvg = accelerateYList.Sum() / (averageCount - 2);
 
-                    var point4 = lastChars.LastOrDefault();
+                    var lastPoint = lastChars.LastOrDefault();
                     // Starts at 1, so NumberOfPredictPoint − 1 points are added; a value of 1 or
                     // less adds none.
                     for (int i = 1; i < numberOfPredictPoint; i++)
                     {
-                        StylusPoint newPoint = point4;
+                        StylusPoint newPoint = lastPoint;
                         var t = predictDeltaTime * i;
-                        newPoint.X = point4.X + (double) (speedXAvg * t) + (accelerateXAvg * (t * t) / 2.0);
-                        newPoint.Y = point4.Y + (double) (speedYAvg * t) + (accelerateYAvg * (t * t) / 2.0);
+                        newPoint.X = lastPoint.X + (double) (speedXAvg * t) + (accelerateXAvg * (t * t) / 2.0);
+                        newPoint.Y = lastPoint.Y + (double) (speedYAvg * t) + (accelerateYAvg * (t * t) / 2.0);
                         strokeTipCollection.Add(newPoint);
                     }
                 }
