@@ -139,8 +139,8 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
                     {
                         StylusPoint newPoint = lastPoint;
                         var t = predictDeltaTime * i;
-                        newPoint.X = lastPoint.X + (double) (speedXAvg * t) + (accelerateXAvg * (t * t) / 2.0);
-                        newPoint.Y = lastPoint.Y + (double) (speedYAvg * t) + (accelerateYAvg * (t * t) / 2.0);
+                        newPoint.X = lastPoint.X + (speedXAvg * t) + (accelerateXAvg * (t * t) / 2.0);
+                        newPoint.Y = lastPoint.Y + (speedYAvg * t) + (accelerateYAvg * (t * t) / 2.0);
                         strokeTipCollection.Add(newPoint);
                     }
                 }
