@@ -215,8 +215,7 @@ public class AnimationPartialOpacityMaskAdorner : Adorner
         var count = VisualTreeHelper.GetChildrenCount(element);
         if (count == 0)
         {
-            var rect = element.Bounds;
-            return rect;
+            return element.Bounds;
         }
         var descendantBounds = Rect.Empty;
         for (var i = 0; i < count; i++)
