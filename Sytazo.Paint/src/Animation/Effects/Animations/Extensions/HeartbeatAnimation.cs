@@ -74,8 +74,7 @@ public class HeartbeatAnimation : MagnitudeAnimation
             {
                 // This rounds to the nearest whole number rather than taking the ceiling, so 2.5
                 // becomes 2 under banker's rounding.
-                var ceilCount = Math.Round(count);
-                return ceilCount;
+                return Math.Round(count);
             }
         }
     }
