@@ -175,8 +175,7 @@ namespace Sytazo.Paint.Inks
             // list.
             if (visualBrushMap is IDictionary { Keys: IEnumerable keys }) {
                 // Only VisualBrush keys are kept. Other brush types in the map are ignored.
-                var visualBrushList = keys.OfType<VisualBrush>().ToList();
-                return visualBrushList;
+                return keys.OfType<VisualBrush>().ToList();
             }
 
             return new List<VisualBrush>(0);
