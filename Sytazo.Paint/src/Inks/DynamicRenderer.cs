@@ -1391,8 +1391,7 @@ namespace Sytazo.Paint.Inks
             private static int GetProcessId()
             {
                 using Process thisProcess = Process.GetCurrentProcess();
-                int processId = thisProcess.Id;
-                return processId;
+                return thisProcess.Id;
             }
         }
 
