@@ -438,8 +438,7 @@ public class HardPenInputFromBoardWritingMode : WritingPenMode, IPenMode, IDispo
 		CombinedStroke combinedStroke = new CombinedStroke(stylusPointCollection, drawingAttributes);
 		// The geometry is built here, during the dry, instead of when the ink is first drawn.
 		combinedStroke.GetGeometry(combinedStroke.DrawingAttributes);
-		Ink ink = new Ink(combinedStroke);
-		return ink;
+		return new Ink(combinedStroke);
 	}
 
 	protected virtual void UpdateInkBoardSettings()
