@@ -191,8 +191,7 @@ public static class PointExtensions
             pathFigure.Segments.Add(new LineSegment {Point = point,});
         }
 
-        var pathGeometry = new PathGeometry(new PathFigure[] {pathFigure});
-        return pathGeometry;
+        return new PathGeometry(new PathFigure[] {pathFigure});
     }
 
     /// <summary>
