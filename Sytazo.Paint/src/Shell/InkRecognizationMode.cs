@@ -76,12 +76,12 @@ namespace Sytazo.Paint.Shell
                     _toRecognizationInks.Select(x => x.InnerStroke));
                 // "zh-CNS" matches no case in GetLanguageId, so the new-kit adapter falls back to
                 // the Simplified Chinese ID.
-                string str = InkRecognizationService.Recognize(strokeCollection, "zh-CNS");
+                string recognizedText = InkRecognizationService.Recognize(strokeCollection, "zh-CNS");
                 // A null or empty result leaves the strokes as ink; they are still dropped from
                 // the batch below.
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(recognizedText))
                 {
-                    var textElements = GetTextElement(strokeCollection, str);
+                    var textElements = GetTextElement(strokeCollection, recognizedText);
                     // The slide is changed directly, and one combined operation is recorded so a
                     // single undo reverts both the add and the remove.
                     CurrentSlide.Add(textElements);
@@ -104,7 +104,7 @@ namespace Sytazo.Paint.Shell
             { 150, (195, 150) }, { 200, (260, 200) }, { 300, (390, 300) }, { 400, (520, 400) },
         };
 
-        private List<TextBlockElement> GetTextElement(StrokeCollection strokeCollection, string str)
+        private List<TextBlockElement> GetTextElement(StrokeCollection strokeCollection, string text)
         {
             var textBlockElements = new List<TextBlockElement>();
             // Example: strokes 100 high at content scale 1.0 give height 80, so font size 100 and
@@ -116,7 +116,7 @@ namespace Sytazo.Paint.Shell
             // a fixed pitch.
             var wide = PredefinedFontSizeValues[fontSize].wide;
             var firstCharPosition = GetFirstCharPosition(boundRect, fontSize);
-            foreach (var ch in str)
+            foreach (var ch in text)
             {
                 var textElement = new TextBlockElement(ch.ToString());
                 textElement.TextBlock.Foreground = new SolidColorBrush(_inkBoardSetting.InkColor);
