@@ -91,8 +91,8 @@ namespace Sytazo.Paint.Media
 
         private static uint ReadUInt32(BinaryReader reader)
         {
-            var b = reader.ReadBytes(4);
-            return (uint)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
+            var bytes = reader.ReadBytes(4);
+            return (uint)(bytes[0] << 24 | bytes[1] << 16 | bytes[2] << 8 | bytes[3]);
         }
 
         private static ulong ReadUInt64(BinaryReader reader) => (ulong)ReadUInt32(reader) << 32 | ReadUInt32(reader);
