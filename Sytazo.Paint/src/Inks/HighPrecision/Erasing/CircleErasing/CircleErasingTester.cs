@@ -254,16 +254,16 @@ internal class CircleErasingTester : ErasingTesterBase, IErasingTester
             }
 
             // Flattening tolerance of 0.05 units turns the curves into polylines before combining.
-            const double a = 0.05;
+            const double flatteningTolerance = 0.05;
 
             var circleGeometry1 = new EllipseGeometry(当前轨迹线.圆1.Bounds);
-            var path1 = circleGeometry1.GetFlattenedPathGeometry(a, ToleranceType.Absolute);
+            var path1 = circleGeometry1.GetFlattenedPathGeometry(flatteningTolerance, ToleranceType.Absolute);
 
             var circleGeometry2 = new EllipseGeometry(当前轨迹线.圆2.Bounds);
-            var path2 = circleGeometry2.GetFlattenedPathGeometry(a, ToleranceType.Absolute);
+            var path2 = circleGeometry2.GetFlattenedPathGeometry(flatteningTolerance, ToleranceType.Absolute);
 
             var tempGeometry = (Geometry)streamGeometry;
-            var path3 = tempGeometry.GetFlattenedPathGeometry(a, ToleranceType.Absolute);
+            var path3 = tempGeometry.GetFlattenedPathGeometry(flatteningTolerance, ToleranceType.Absolute);
 
             // Circle, quadrilateral, circle unioned into one outline, cached until the next move.
             var 一个平四加上两边圆的图形 = Geometry.Combine(path1,
