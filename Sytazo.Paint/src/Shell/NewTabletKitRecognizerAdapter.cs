@@ -45,10 +45,8 @@ namespace Sytazo.Paint.Shell
 
                 using InkAnalyzer inkAnalyzer = AnalyzeInternal(strokeCollection, language);
                 if (inkAnalyzer == null) return null;
-                var t = inkAnalyzer.GetAlternates();
-                var s = t.OfType<AnalysisAlternate>().Select(alt => alt.RecognizedString);
-
-                return s;
+                var alternates = inkAnalyzer.GetAlternates();
+                return alternates.OfType<AnalysisAlternate>().Select(alt => alt.RecognizedString);
             }
             catch
             {
