@@ -262,8 +262,7 @@ internal class CircleErasingTester : ErasingTesterBase, IErasingTester
             var circleGeometry2 = new EllipseGeometry(当前轨迹线.圆2.Bounds);
             var path2 = circleGeometry2.GetFlattenedPathGeometry(flatteningTolerance, ToleranceType.Absolute);
 
-            var tempGeometry = (Geometry)streamGeometry;
-            var path3 = tempGeometry.GetFlattenedPathGeometry(flatteningTolerance, ToleranceType.Absolute);
+            var path3 = streamGeometry.GetFlattenedPathGeometry(flatteningTolerance, ToleranceType.Absolute);
 
             // Circle, quadrilateral, circle unioned into one outline, cached until the next move.
             var 一个平四加上两边圆的图形 = Geometry.Combine(path1,
