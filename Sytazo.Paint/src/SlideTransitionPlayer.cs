@@ -283,7 +283,7 @@ namespace Sytazo.Paint
                 AccelerationRatio = AccelerationRatio,  DecelerationRatio = DecelerationRatio
             };
 
-            var host = (UIElement)Host ?? current;
+            var host = Host ?? current;
 
             // Original clip, cache mode and effect are saved before being changed so Release can
             // put them back.
