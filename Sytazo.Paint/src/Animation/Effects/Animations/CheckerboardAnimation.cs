@@ -137,7 +137,7 @@ public class CheckerboardAnimation : DirectAnimation
         // row spans the whole time; with 2 seconds, rect 1 runs 0-2 s, rect 3 runs 0-1 s and rect
         // 2 runs 1-2 s.
         double sec = Duration.TotalSeconds;
-        var storyboard1 = new RectAnimation
+        var rectAnimation1 = new RectAnimation
         {
             To = toDefaultRect1,
             Duration = TimeSpan.FromSeconds(sec),
@@ -145,7 +145,7 @@ public class CheckerboardAnimation : DirectAnimation
             AccelerationRatio = AccelerationRatio,
             DecelerationRatio = DecelerationRatio
         };
-        var storyboard2 = new RectAnimation
+        var rectAnimation2 = new RectAnimation
         {
             To = toDefaultRect2,
             Duration = TimeSpan.FromSeconds(sec / 2),
@@ -153,7 +153,7 @@ public class CheckerboardAnimation : DirectAnimation
             AccelerationRatio = AccelerationRatio,
             DecelerationRatio = DecelerationRatio
         };
-        var storyboard3 = new RectAnimation
+        var rectAnimation3 = new RectAnimation
         {
             To = toDefaultRect3,
             Duration = TimeSpan.FromSeconds(sec / 2),
@@ -164,23 +164,23 @@ public class CheckerboardAnimation : DirectAnimation
         //从有到无
         if (Effect == AnimationEffect.Out)
         {
-            storyboard2.BeginTime = TimeSpan.FromSeconds(0);
-            storyboard3.BeginTime = TimeSpan.FromSeconds(sec / 2);
+            rectAnimation2.BeginTime = TimeSpan.FromSeconds(0);
+            rectAnimation3.BeginTime = TimeSpan.FromSeconds(sec / 2);
         }
         //设置三个矩阵运动，从toDefaultRect1---toDefaultRect3
-        Storyboard.SetTarget(storyboard1, Owner);
-        Storyboard.SetTarget(storyboard2, Owner);
-        Storyboard.SetTarget(storyboard3, Owner);
+        Storyboard.SetTarget(rectAnimation1, Owner);
+        Storyboard.SetTarget(rectAnimation2, Owner);
+        Storyboard.SetTarget(rectAnimation3, Owner);
         // These paths index Children[0..2] of the group built above, so the order of the three
         // geometries must not change.
-        Storyboard.SetTargetProperty(storyboard1, new PropertyPath("OpacityMask.Drawing.Geometry.Children[0].Rect"));
-        Storyboard.SetTargetProperty(storyboard2, new PropertyPath("OpacityMask.Drawing.Geometry.Children[1].Rect"));
-        Storyboard.SetTargetProperty(storyboard3, new PropertyPath("OpacityMask.Drawing.Geometry.Children[2].Rect"));
+        Storyboard.SetTargetProperty(rectAnimation1, new PropertyPath("OpacityMask.Drawing.Geometry.Children[0].Rect"));
+        Storyboard.SetTargetProperty(rectAnimation2, new PropertyPath("OpacityMask.Drawing.Geometry.Children[1].Rect"));
+        Storyboard.SetTargetProperty(rectAnimation3, new PropertyPath("OpacityMask.Drawing.Geometry.Children[2].Rect"));
 
         CustomStoryboard.Children.Clear();
-        CustomStoryboard.Children.Add(storyboard1);
-        CustomStoryboard.Children.Add(storyboard2);
-        CustomStoryboard.Children.Add(storyboard3);
+        CustomStoryboard.Children.Add(rectAnimation1);
+        CustomStoryboard.Children.Add(rectAnimation2);
+        CustomStoryboard.Children.Add(rectAnimation3);
     }
 
     protected override void OnCompleted()
