@@ -139,10 +139,10 @@ public class HardPenInputFromBoardWritingMode : WritingPenMode, IPenMode, IDispo
 				// off did not pair up, so this throws instead of quietly moving it.
 				if (DebuggingProperties.IsDebug)
 				{
-					Board board2 = slide.Parent as Board;
-					if (board2 != null && board2 != board)
+					Board slideBoard = slide.Parent as Board;
+					if (slideBoard != null && slideBoard != board)
 					{
-						throw new ArgumentException($"跨Board使用笔模式，一个笔模式实例只能在一个 Board 使用，当前的笔模式已经在 Board = {board2.Name} {board2.GetHashCode()} 使用{(isOnSwitchOn ? "，同时这个笔模式还在开启过程中" : "")}，此时在 Board = {board.Name} {board.GetHashCode()} 上使用了这个笔模式，如果你不知道当前发生了什么，请将李雷叫过去");
+						throw new ArgumentException($"跨Board使用笔模式，一个笔模式实例只能在一个 Board 使用，当前的笔模式已经在 Board = {slideBoard.Name} {slideBoard.GetHashCode()} 使用{(isOnSwitchOn ? "，同时这个笔模式还在开启过程中" : "")}，此时在 Board = {board.Name} {board.GetHashCode()} 上使用了这个笔模式，如果你不知道当前发生了什么，请将李雷叫过去");
 					}
 					ArgumentException ex = new ArgumentException("在重新打开笔模式，发现切换模式" + (isOnSwitchOn ? "不成对，上一次的笔模式没有关闭" : "成对，上一次的笔模式已经关闭但没有预期从页面移除"));
 					ex.Data["笔迹所在的页面"] = slide.Id;
