@@ -89,9 +89,9 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
                         _predictTimestamps.RemoveAt(0);
                     }
 
-                    var lastChars = strokeTipCollection.Skip(Math.Max(0, strokeTipCollection.Count - averageCount)).ToList();
+                    var recentPoints = strokeTipCollection.Skip(Math.Max(0, strokeTipCollection.Count - averageCount)).ToList();
                     // With fewer than 5 real points nothing is predicted.
-                    if (lastChars.Count < averageCount)
+                    if (recentPoints.Count < averageCount)
                     {
                         return;
                     }
@@ -101,12 +101,12 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
                     var accelerateXList = new double[averageCount - 2];
                     var accelerateYList = new double[averageCount - 2];
 
-                    var point = lastChars[0];
-                    var point2 = lastChars[1];
+                    var point = recentPoints[0];
+                    var point2 = recentPoints[1];
 
                     for (int i = 2; i < averageCount; i++)
                     {
-                        var point3 = lastChars[i];
+                        var point3 = recentPoints[i];
                         var speedX = (point3.X - point.X);
                         var speedY = (point3.Y - point.Y);
                         // Central difference over two steps of predictDeltaTime, e.g. X 0 then 4
@@ -132,7 +132,7 @@ namespace Sytazo.Paint.Ink.InkPredictors.Experimental
                     var accelerateXAvg = accelerateXList.Sum() / (averageCount - 2);
                     var accelerateYAvg = accelerateYList.Sum() / (averageCount - 2);
 
-                    var lastPoint = lastChars.LastOrDefault();
+                    var lastPoint = recentPoints.LastOrDefault();
                     // Starts at 1, so NumberOfPredictPoint − 1 points are added; a value of 1 or
                     // less adds none.
                     for (int i = 1; i < numberOfPredictPoint; i++)
