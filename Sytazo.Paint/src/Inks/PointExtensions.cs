@@ -115,13 +115,11 @@ public static class PointExtensions
     {
         var points = CalcEndSidePoints(point1, point2, width);
 
-        var points1 = new[]
+        return new[]
         {
             IntegerPoint(points[0]),
             IntegerPoint(points[1])
         };
-
-        return points1;
     }
 
     /// <summary>
@@ -158,12 +156,11 @@ public static class PointExtensions
         var points = CalcBothUpPoints(point1, point2, height);
 
         // 转换为整数
-        var points1 = new[]
+        return new[]
         {
             IntegerPoint(points[0]),
             IntegerPoint(points[1])
         };
-        return points1;
     }
 
     /// <summary>
