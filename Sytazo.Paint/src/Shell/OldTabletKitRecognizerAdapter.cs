@@ -41,8 +41,7 @@ namespace Sytazo.Paint.Shell
                 {
                     stylusPoints.Add(new StylusPointCollection(stroke.StylusPoints));
                 }
-                StrokeCollection inkStrokes1 = new StrokeCollection() { new Stroke(stylusPoints) };
-                StrokeCollection inkStrokes = inkStrokes1;
+                StrokeCollection inkStrokes = new StrokeCollection() { new Stroke(stylusPoints) };
                 var recognitionResult = RecognizeInternal(inkStrokes, language);
                 if (recognitionResult != null)
                 {
