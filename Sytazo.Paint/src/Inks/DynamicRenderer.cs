@@ -157,8 +157,8 @@ namespace Sytazo.Paint.Inks
                 do
                 {
                     comparand = handler;
-                    EventHandler? value2 = (EventHandler?)Delegate.Combine(comparand, value);
-                    handler = Interlocked.CompareExchange(ref _strokesCollected, value2, comparand);
+                    EventHandler? combined = (EventHandler?)Delegate.Combine(comparand, value);
+                    handler = Interlocked.CompareExchange(ref _strokesCollected, combined, comparand);
                 } while (handler != comparand);
             }
             remove
@@ -168,8 +168,8 @@ namespace Sytazo.Paint.Inks
                 do
                 {
                     comparand = handler;
-                    EventHandler? value2 = (EventHandler?)Delegate.Remove(comparand, value);
-                    handler = Interlocked.CompareExchange(ref _strokesCollected, value2, comparand);
+                    EventHandler? remaining = (EventHandler?)Delegate.Remove(comparand, value);
+                    handler = Interlocked.CompareExchange(ref _strokesCollected, remaining, comparand);
                 } while (handler != comparand);
             }
         }
