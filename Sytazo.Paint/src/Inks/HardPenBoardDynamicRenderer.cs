@@ -55,14 +55,12 @@ namespace Sytazo.Paint.Inks
         /// <param name="stylusPlugInCollection"></param>
         private void CollectPoints(StylusPointCollection stylusPlugInCollection)
         {
-            StylusPointCollection points = stylusPlugInCollection;
-            TransformPoints(points, TransformFromBoard);
+            TransformPoints(stylusPlugInCollection, TransformFromBoard);
             // Matrix is a struct, so inverting this copy leaves TransformFromBoard untouched.
             // Invert throws if the matrix has no inverse.
             Matrix inverse = TransformFromBoard;
             inverse.Invert();
-            StylusPointCollection stylusPoints = points;
-            TransformPoints(stylusPoints, inverse);
+            TransformPoints(stylusPlugInCollection, inverse);
         }
 
         private void TransformPoints(StylusPointCollection points, Matrix matrix)
