@@ -44,8 +44,7 @@ public class HardPenInputFromBoardDynamicRenderer : DynamicRenderer
 
     private void CollectPoints(StylusPointCollection stylusPlugInCollection)
     {
-        var originalPoints = stylusPlugInCollection;
-        TransformPoints(originalPoints, TransformFromBoard);
+        TransformPoints(stylusPlugInCollection, TransformFromBoard);
     }
 
     private void TransformPoints(StylusPointCollection points, Matrix matrix)
