@@ -181,8 +181,7 @@ namespace Sytazo.Paint.Inks.HardPenSlideWritingMode_
 
         private void RemoveInkCanvasInSlide()
         {
-            Slide slide = CurrentSlide;
-            slide.RemoveUtilities(InkCanvas);
+            CurrentSlide.RemoveUtilities(InkCanvas);
         }
 
         /// <summary>
