@@ -68,8 +68,8 @@ public class DynamicPressureFactorInputFromBoardWritingMode : HardPenInputFromBo
             return null ;
         }
 
-        var c = synchronizer.DrawingAttributes.Clone() ;
-        return new Ink(new CombinedStroke(stylusPoints , c)) ;
+        var drawingAttributes = synchronizer.DrawingAttributes.Clone() ;
+        return new Ink(new CombinedStroke(stylusPoints , drawingAttributes)) ;
     }
     
     /// <summary>
