@@ -68,14 +68,12 @@ namespace Sytazo.Paint.Inks.HardPenSlideWritingMode_
         /// </summary>
         private void CollectPoints(StylusPointCollection stylusPlugInCollection)
         {
-            StylusPointCollection points = stylusPlugInCollection;
-            TransformPoints(points, TransformFromBoard);
+            TransformPoints(stylusPlugInCollection, TransformFromBoard);
 
-            Matrix m = TransformFromBoard;
-            m.Invert();
+            Matrix inverse = TransformFromBoard;
+            inverse.Invert();
 
-            StylusPointCollection newPoints = points;
-            TransformPoints(newPoints, m);
+            TransformPoints(stylusPlugInCollection, inverse);
         }
 
         /// <summary>
