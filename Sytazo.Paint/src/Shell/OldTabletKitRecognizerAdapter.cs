@@ -97,8 +97,8 @@ namespace Sytazo.Paint.Shell
             Microsoft.Ink.Ink ink = new Microsoft.Ink.Ink();
             ink.Load(fs.ToArray());
 
-            var r = new Recognizers();
-            var defaultRecognizier = r.GetDefaultRecognizer(LanguageConstants.GetLanguageId(language));
+            var recognizers = new Recognizers();
+            var defaultRecognizier = recognizers.GetDefaultRecognizer(LanguageConstants.GetLanguageId(language));
 
             using (RecognizerContext context = defaultRecognizier.CreateRecognizerContext())
             {
