@@ -287,7 +287,7 @@ public class HardPenInputFromBoardWritingMode : WritingPenMode, IPenMode, IDispo
 	/// </summary>
 	private static bool IsMouse(int id)
 	{
-		return id == -1;
+		return id == DynamicRenderer.MouseId;
 	}
 
 	private void UpdateBoardContentLocation(object sender, EventArgs e)

@@ -117,7 +117,7 @@ internal class WritingInkRecorder
 
     private static bool IsMouse(int id)
     {
-        return id == -1;
+        return id == DynamicRenderer.MouseId;
     }
 
     private static void AddStrokePointCollection(StrokePointCollection strokePointCollection,
