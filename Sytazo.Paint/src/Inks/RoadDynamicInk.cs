@@ -68,7 +68,7 @@ namespace Sytazo.Paint.Inks
                 var strokeVector = (Point)point - previousPoint;
                 var strokeDistance = strokeVector.Length;
                 strokeVector.Normalize();
-                var segmentDist = 10d * magicStrokeInfo.Scale;
+                var segmentDist = SEGMENT_DISTANCE * magicStrokeInfo.Scale;
                 // For example, with Scale 1.5 the step is 15, so a 40-unit move gives 2 points and
                 // the last 10 units carry over to the next call.
                 var segmentCount = (int)(strokeDistance / segmentDist);
