@@ -409,7 +409,7 @@ namespace Sytazo.Paint.Media
                 // [HACK] 0xC00D36E5 是 NAudio 封装 WMF 失败的问题
                 // 因为 WMF 播放文件已经结束，所以出现这种播放结束获取 position 失败。这种情况因该认为解码成功。
                 // 目前发现 mp3 文件会出现这种情况，后续其他格式的文件也可能会遇到不同错误码。
-                if (e.Exception is COMException ex0 && ex0.HResult == unchecked((int)0xC00D36E5)
+                if (e.Exception is COMException comException && comException.HResult == unchecked((int)0xC00D36E5)
                     && audioFile != null && audioFile.Position >= audioFile.Length)
                 {
                     this.ended?.Invoke(this, EventArgs.Empty);
