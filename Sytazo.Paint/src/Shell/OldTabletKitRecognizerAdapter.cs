@@ -90,12 +90,12 @@ namespace Sytazo.Paint.Shell
             }
             // Microsoft.Ink cannot take WPF strokes directly; saving to the serialized format and
             // loading it into an Ink object bridges the two.
-            MemoryStream fs = new MemoryStream();
-            strokes.Save(fs);
+            MemoryStream stream = new MemoryStream();
+            strokes.Save(stream);
 
             // Ink now will have the strokes
             Microsoft.Ink.Ink ink = new Microsoft.Ink.Ink();
-            ink.Load(fs.ToArray());
+            ink.Load(stream.ToArray());
 
             var recognizers = new Recognizers();
             var defaultRecognizier = recognizers.GetDefaultRecognizer(LanguageConstants.GetLanguageId(language));
