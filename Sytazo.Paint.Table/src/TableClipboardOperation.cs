@@ -49,12 +49,12 @@ namespace Sytazo.Paint.Table
             TableSaveInfo tableSaveInfoFromOwner = GetTableSaveInfoFromOwner();
             // A GUID gives each copy its own file. The file is not removed here.
             string path = System.IO.Path.Combine(TableService.TempFolder, Guid.NewGuid().ToString());
-            ElementSaveInfoCollection saveInfo1 = new ElementSaveInfoCollection();
-            saveInfo1.Elements = (IList<ElementSaveInfo>)new List<ElementSaveInfo>()
+            ElementSaveInfoCollection saveInfoCollection = new ElementSaveInfoCollection();
+            saveInfoCollection.Elements = (IList<ElementSaveInfo>)new List<ElementSaveInfo>()
             {
                 (ElementSaveInfo) tableSaveInfoFromOwner
             };
-            string content = TableService.SaveInfoParser.Deparse(saveInfo1);
+            string content = TableService.SaveInfoParser.Deparse(saveInfoCollection);
             File.WriteAllText(path, content);
             // The clipboard holds only the path of the temp file, keyed by the collection type.
             // Pasting reads it back through GetTableSaveInfoFromClipboard.
@@ -75,8 +75,8 @@ namespace Sytazo.Paint.Table
             List<List<TableCell>> tableCellsList = _owner.SortTableCells(_owner.SelectedCells);
             saveInfo.X = element.Bounds.X;
             saveInfo.Y = element.Bounds.Y;
-            int num1 = int.MaxValue;
-            int num2 = int.MinValue;
+            int minColumn = int.MaxValue;
+            int maxColumn = int.MinValue;
             foreach (List<TableCell> source in tableCellsList)
             {
                 RowSaveInfo rowSaveInfo = new RowSaveInfo();
@@ -86,19 +86,19 @@ namespace Sytazo.Paint.Table
                 foreach (TableCell tableCell in source)
                 {
                     rowSaveInfo.Cells.Add(tableCell.GetCellSaveInfo());
-                    if (num1 > tableCell.Column)
-                        num1 = tableCell.Column;
-                    if (num2 < tableCell.Column)
-                        num2 = tableCell.Column;
+                    if (minColumn > tableCell.Column)
+                        minColumn = tableCell.Column;
+                    if (maxColumn < tableCell.Column)
+                        maxColumn = tableCell.Column;
                 }
                 saveInfo.Rows.Add(rowSaveInfo);
             }
             // Widths cover columns 1 through the rightmost selected column. Columns left of the
             // selection get -1 so that the list index stays column - 1. For example, selecting
             // columns 3 and 4 gives [-1, -1, w3, w4].
-            for (int index = 0; index < num2; ++index)
+            for (int index = 0; index < maxColumn; ++index)
             {
-                if (index >= num1 - 1)
+                if (index >= minColumn - 1)
                     saveInfo.ColumnWidths.Add(_owner.ColumnWidths[index]);
                 else
                     saveInfo.ColumnWidths.Add(-1.0);
@@ -121,7 +121,7 @@ namespace Sytazo.Paint.Table
                 return false;
             IDataObject dataObjectEx = ClipboardHelper.GetDataObject(3);
             (TableSaveInfo tableSaveInfo, TextSaveInfo textSaveInfo) = GetTableSaveInfoFromClipboard(dataObjectEx);
-            TableSaveInfo tableSaveInfo1 = tableSaveInfo;
+            TableSaveInfo filteredTableSaveInfo = tableSaveInfo;
             foreach (ITableClipboardParsingFilter tableClipboardParsingFilter in _owner.TableConfigure.TableClipboardParsingFilterProvider.GetTableClipboardParsingFilters())
             {
                 // Every filter receives the table read from the clipboard, not an earlier filter's
@@ -132,15 +132,15 @@ namespace Sytazo.Paint.Table
                     return false;
                 if (!elementPastingFilterResult.CanContinueFilter)
                     break;
-                tableSaveInfo1 = elementPastingFilterResult.TableSaveInfo;
+                filteredTableSaveInfo = elementPastingFilterResult.TableSaveInfo;
             }
-            if (tableSaveInfo1 == null)
+            if (filteredTableSaveInfo == null)
             {
                 PasteTextToSelectedCells();
                 return true;
             }
             // The lines are cleared on a clone, so the filter result stays unchanged.
-            TableSaveInfo saveInfo = (TableSaveInfo) tableSaveInfo1.Clone();
+            TableSaveInfo saveInfo = (TableSaveInfo) filteredTableSaveInfo.Clone();
             saveInfo.Rows.ForEach((Action<RowSaveInfo>) (x => x.Cells.ForEach((Action<CellSaveInfo>) (y => y.Text.RichText.Paragraphs.ForEach((Action<ParagraphSaveInfo>) (z => z.Lines = new List<LineSaveInfo>()))))));
             if (_owner.SelectedCells.Count == 1)
                 PasteWithSingleSelected(saveInfo);
@@ -166,44 +166,44 @@ namespace Sytazo.Paint.Table
         private void PasteWithSingleSelected(TableSaveInfo saveInfo)
         {
             TableCell firstCell = (TableCell) _owner.SelectedCells.First();
-            int row1 = firstCell.Row;
-            int column1 = firstCell.Column;
+            int targetRow = firstCell.Row;
+            int targetColumn = firstCell.Column;
             // Source positions are made relative to the first source row and the leftmost source
             // column. For example, source rows 4..5 and columns 2..3 pasted at (1,1) map (4,2) to
             // (1,1) and (5,3) to (2,2).
             int startColumn = GetStartColumn(saveInfo.Rows);
-            int row2 = saveInfo.Rows.First().Cells.First().Row;
+            int sourceStartRow = saveInfo.Rows.First().Cells.First().Row;
             // Slide tables are never grown. Cells that fall outside them are dropped by the breaks
             // below.
             if (!_owner.IsSlideElement)
-                CheckAndCreatePasteCells(saveInfo.Rows, row1, column1);
+                CheckAndCreatePasteCells(saveInfo.Rows, targetRow, targetColumn);
             Dictionary<TableCell, RichTextSaveInfo> prevDic = new Dictionary<TableCell, RichTextSaveInfo>();
             Dictionary<TableCell, RichTextSaveInfo> nextDic = new Dictionary<TableCell, RichTextSaveInfo>();
             ElementUndoRedoProvider undoRedo = _owner.GetUndoRedo();
             using (IUndoRedoTransaction undoRedoTransaction = undoRedo.BeginTransaction())
             {
-                foreach (RowSaveInfo row3 in saveInfo.Rows)
+                foreach (RowSaveInfo rowSaveInfo in saveInfo.Rows)
                 {
-                    int num1 = row3.Cells.First().Row - row2 + row1;
+                    int row = rowSaveInfo.Cells.First().Row - sourceStartRow + targetRow;
                     // Source rows come in ascending order, so once one row falls past the table,
                     // every later row does too.
-                    if (num1 > _owner.RowCount)
+                    if (row > _owner.RowCount)
                         break;
-                    foreach (CellSaveInfo cell in row3.Cells)
+                    foreach (CellSaveInfo cell in rowSaveInfo.Cells)
                     {
-                        int num2 = cell.Column - startColumn + column1;
+                        int column = cell.Column - startColumn + targetColumn;
                         // Stopping here assumes the cells of a row are in ascending column order.
-                        if (num2 > _owner.ColumnCount)
+                        if (column > _owner.ColumnCount)
                             break;
-                        TableCell cell1 = _owner.TableCells[num1 - 1][num2 - 1];
-                        prevDic.Add(cell1, cell1.CellEditor.GetRichText());
-                        nextDic.Add(cell1, cell.Text.RichText);
-                        cell1.CellEditor.SetRichText(cell.Text.RichText, true);
+                        TableCell targetCell = _owner.TableCells[row - 1][column - 1];
+                        prevDic.Add(targetCell, targetCell.CellEditor.GetRichText());
+                        nextDic.Add(targetCell, cell.Text.RichText);
+                        targetCell.CellEditor.SetRichText(cell.Text.RichText, true);
                         if (!(cell.Remark == null))
                         {
                             // Pasted remarks start hidden.
                             cell.Remark.IsShowed = false;
-                            IOperation withOperation = cell1.SetRemarkFromSaveInfoWithOperation(cell.Remark);
+                            IOperation withOperation = targetCell.SetRemarkFromSaveInfoWithOperation(cell.Remark);
                             undoRedoTransaction.Insert(withOperation);
                         }
                     }
@@ -221,60 +221,60 @@ namespace Sytazo.Paint.Table
           int selectedRow,
           int selectColumn)
         {
-            int row1 = saveInfos.First().Cells.First().Row;
+            int startRow = saveInfos.First().Cells.First().Row;
             int startColumn = GetStartColumn(saveInfos);
             // The target bottom row uses the last source row's Row and ignores its RowSpan. For
             // example, source rows 2..4 pasted at row 5 end at row 7. On a 6-row table, one row is
             // inserted.
-            int num1 = saveInfos.Last().Cells.First().Row - row1 + selectedRow;
-            int num2 = GetEndColumn(saveInfos) - startColumn + selectColumn;
-            int num3 = num1 - _owner.RowCount;
-            int num4 = num2 - _owner.ColumnCount;
+            int lastTargetRow = saveInfos.Last().Cells.First().Row - startRow + selectedRow;
+            int lastTargetColumn = GetEndColumn(saveInfos) - startColumn + selectColumn;
+            int rowsToAdd = lastTargetRow - _owner.RowCount;
+            int columnsToAdd = lastTargetColumn - _owner.ColumnCount;
             // RowCount grows with each insert, so every new row is appended at the end.
-            for (int index = 0; index < num3; ++index)
+            for (int index = 0; index < rowsToAdd; ++index)
                 _owner.TableConfigure.WiresOperation.InsertRow(_owner.RowCount + 1, _owner.InitialHeight, CellPosition.Bottom);
-            for (int index = 0; index < num4; ++index)
+            for (int index = 0; index < columnsToAdd; ++index)
                 _owner.TableConfigure.WiresOperation.InsertColumn(_owner.ColumnCount + 1, _owner.InitialWidth, CellPosition.Right);
         }
 
         private void PasteWithMutilSelected(TableSaveInfo saveInfo)
         {
-            List<TableCell> cells1 = new List<TableCell>();
-            _owner.SortTableCells(_owner.SelectedCells).ForEach((Action<List<TableCell>>) (x => cells1.AddRange((IEnumerable<TableCell>) x)));
-            Dictionary<TableCell, RichTextSaveInfo> dictionary1 = new Dictionary<TableCell, RichTextSaveInfo>();
-            Dictionary<TableCell, RichTextSaveInfo> dictionary2 = new Dictionary<TableCell, RichTextSaveInfo>();
+            List<TableCell> targetCells = new List<TableCell>();
+            _owner.SortTableCells(_owner.SelectedCells).ForEach((Action<List<TableCell>>) (x => targetCells.AddRange((IEnumerable<TableCell>) x)));
+            Dictionary<TableCell, RichTextSaveInfo> prevDic = new Dictionary<TableCell, RichTextSaveInfo>();
+            Dictionary<TableCell, RichTextSaveInfo> nextDic = new Dictionary<TableCell, RichTextSaveInfo>();
             List<CellSaveInfo> saveCells = new List<CellSaveInfo>();
             saveInfo.Rows.ForEach((Action<RowSaveInfo>) (x => saveCells.AddRange((IEnumerable<CellSaveInfo>) x.Cells)));
-            for (int index = 0; index < cells1.Count; ++index)
+            for (int index = 0; index < targetCells.Count; ++index)
             {
                 // Source cells are reused cyclically in row order. Two source cells pasted into
                 // five selected cells give A, B, A, B, A. The source must hold at least one cell,
                 // or the modulo divides by zero.
                 CellSaveInfo cell = saveCells[index % saveCells.Count];
-                dictionary1.Add(cells1[index], cells1[index].CellEditor.GetRichText());
-                dictionary2.Add(cells1[index], cell.Text.RichText);
-                cells1[index].CellEditor.SetRichText(cell.Text.RichText, true);
+                prevDic.Add(targetCells[index], targetCells[index].CellEditor.GetRichText());
+                nextDic.Add(targetCells[index], cell.Text.RichText);
+                targetCells[index].CellEditor.SetRichText(cell.Text.RichText, true);
             }
             // Remarks are not pasted here, and the text change is recorded as a single operation
             // without a transaction.
-            _owner.GetUndoRedo()?.Insert((IOperation) new ClipboardOperation(_owner.GetUndoRedo().TheElement, dictionary1, dictionary2));
+            _owner.GetUndoRedo()?.Insert((IOperation) new ClipboardOperation(_owner.GetUndoRedo().TheElement, prevDic, nextDic));
         }
 
         private int GetStartColumn(List<RowSaveInfo> saveInfo)
         {
             // With no rows this returns int.MaxValue. A row with no cells makes Min throw.
-            int num = int.MaxValue;
+            int startColumn = int.MaxValue;
             foreach (RowSaveInfo rowSaveInfo in saveInfo)
-                num = Math.Min(rowSaveInfo.Cells.Min<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), num);
-            return num;
+                startColumn = Math.Min(rowSaveInfo.Cells.Min<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), startColumn);
+            return startColumn;
         }
 
         private int GetEndColumn(List<RowSaveInfo> saveInfos)
         {
-            int num = int.MinValue;
+            int endColumn = int.MinValue;
             foreach (RowSaveInfo saveInfo in saveInfos)
-                num = Math.Max(saveInfo.Cells.Max<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), num);
-            return num;
+                endColumn = Math.Max(saveInfo.Cells.Max<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), endColumn);
+            return endColumn;
         }
 
         public bool TryCut()
@@ -317,41 +317,41 @@ namespace Sytazo.Paint.Table
             // Only positive widths are counted, so the -1 placeholders are skipped. For example,
             // [-1, -1, 80, 90] gives 2 columns.
             int columns = saveInfo.ColumnWidths.Count<double>((Func<double, bool>) (x => x > 0.0));
-            int row1 = saveInfo.Rows.First().Cells.First().Row;
+            int startRow = saveInfo.Rows.First().Cells.First().Row;
             CellSaveInfo cellSaveInfo = saveInfo.Rows.Last().Cells.First();
-            int row2 = cellSaveInfo.Row;
+            int lastRow = cellSaveInfo.Row;
             int rowSpan = cellSaveInfo.RowSpan;
             // The row count reaches the bottom of the last row's span. For example, rows 3..5 with
             // RowSpan 2 on the last row give 5 + 2 - 3 = 4 rows.
-            int rows = row2 + rowSpan - row1;
-            SetTableRowAndColumn(row1, rows, startColumn, columns, saveInfo);
-            int index1 = 0;
-            for (int index2 = 0; index2 < rows; ++index2)
+            int rows = lastRow + rowSpan - startRow;
+            SetTableRowAndColumn(startRow, rows, startColumn, columns, saveInfo);
+            int rowSaveInfoIndex = 0;
+            for (int rowIndex = 0; rowIndex < rows; ++rowIndex)
             {
                 List<TableCell> tableCellList = new List<TableCell>();
-                bool flag = false;
+                bool hasSavedRow = false;
                 // The flag tells whether this table row has a saved row. Rows lying inside a span
                 // get blank cells.
-                if (index1 < saveInfo.Rows.Count)
-                    flag = saveInfo.Rows[index1].Cells.First().Row - row1 == index2;
-                int index3 = 0;
-                for (int index4 = 0; index4 < columns; ++index4)
+                if (rowSaveInfoIndex < saveInfo.Rows.Count)
+                    hasSavedRow = saveInfo.Rows[rowSaveInfoIndex].Cells.First().Row - startRow == rowIndex;
+                int cellSaveInfoIndex = 0;
+                for (int columnIndex = 0; columnIndex < columns; ++columnIndex)
                 {
-                    TableCell cell = _owner.CreateCell(0.0, 0.0, index2 + 1, index4 + 1);
+                    TableCell cell = _owner.CreateCell(0.0, 0.0, rowIndex + 1, columnIndex + 1);
                     // Saved cells are used in order. A grid position with no saved cell keeps the
                     // default cell.
-                    if (flag && saveInfo.Rows[index1].Cells.Count > index3 && saveInfo.Rows[index1].Cells[index3].Column - startColumn == index4)
+                    if (hasSavedRow && saveInfo.Rows[rowSaveInfoIndex].Cells.Count > cellSaveInfoIndex && saveInfo.Rows[rowSaveInfoIndex].Cells[cellSaveInfoIndex].Column - startColumn == columnIndex)
                     {
-                        CellSaveInfo saveInfo1 = saveInfo.Rows[index1].Cells[index3];
-                        cell.SetCellSaveInfo(saveInfo1, _owner.Skin);
-                        ++index3;
+                        CellSaveInfo savedCell = saveInfo.Rows[rowSaveInfoIndex].Cells[cellSaveInfoIndex];
+                        cell.SetCellSaveInfo(savedCell, _owner.Skin);
+                        ++cellSaveInfoIndex;
                     }
                     _owner.UpdateCellLayout(cell, true);
                     tableCellList.Add(cell);
                 }
                 _owner.TableCells.Add(tableCellList);
-                if (flag)
-                    ++index1;
+                if (hasSavedRow)
+                    ++rowSaveInfoIndex;
             }
             // Covered cells are flagged, and their spans count down to the edge of the merge. A
             // RowSpan of 3 at row 1 gives the cells below RowSpan 2 and 1.
@@ -367,27 +367,27 @@ namespace Sytazo.Paint.Table
 
         private void SetHMergedAndVMerged(List<List<TableCell>> cells)
         {
-            for (int index1 = 0; index1 < cells.Count; ++index1)
+            for (int rowIndex = 0; rowIndex < cells.Count; ++rowIndex)
             {
-                for (int index2 = 0; index2 < cells[index1].Count; ++index2)
+                for (int columnIndex = 0; columnIndex < cells[rowIndex].Count; ++columnIndex)
                 {
-                    TableCell tableCell = cells[index1][index2];
+                    TableCell tableCell = cells[rowIndex][columnIndex];
                     if (tableCell.RowSpan > 1)
                     {
-                        for (int index3 = 1; index3 < tableCell.RowSpan; ++index3)
+                        for (int rowOffset = 1; rowOffset < tableCell.RowSpan; ++rowOffset)
                         {
-                            cells[index1 + index3][index2].VerticalMerged = true;
-                            cells[index1 + index3][index2].RowSpan = tableCell.RowSpan - index3;
-                            cells[index1 + index3][index2].ColumnSpan = tableCell.ColumnSpan;
+                            cells[rowIndex + rowOffset][columnIndex].VerticalMerged = true;
+                            cells[rowIndex + rowOffset][columnIndex].RowSpan = tableCell.RowSpan - rowOffset;
+                            cells[rowIndex + rowOffset][columnIndex].ColumnSpan = tableCell.ColumnSpan;
                         }
                     }
                     if (tableCell.ColumnSpan > 1)
                     {
-                        for (int index4 = 1; index4 < tableCell.ColumnSpan; ++index4)
+                        for (int columnOffset = 1; columnOffset < tableCell.ColumnSpan; ++columnOffset)
                         {
-                            cells[index1][index2 + index4].HorizonMerged = true;
-                            cells[index1][index2 + index4].ColumnSpan = tableCell.ColumnSpan - index4;
-                            cells[index1][index2 + index4].RowSpan = tableCell.RowSpan;
+                            cells[rowIndex][columnIndex + columnOffset].HorizonMerged = true;
+                            cells[rowIndex][columnIndex + columnOffset].ColumnSpan = tableCell.ColumnSpan - columnOffset;
+                            cells[rowIndex][columnIndex + columnOffset].RowSpan = tableCell.RowSpan;
                         }
                     }
                 }
@@ -401,16 +401,16 @@ namespace Sytazo.Paint.Table
           int columns,
           TableSaveInfo saveInfo)
         {
-            int index1 = 0;
-            for (int index2 = 0; index2 < rows; ++index2)
+            int rowSaveInfoIndex = 0;
+            for (int rowIndex = 0; rowIndex < rows; ++rowIndex)
             {
                 // Rows without saved data keep 56. Rows that have saved data get their saved
                 // height.
                 _owner.RowHeights.Add(56.0);
-                if (index1 < saveInfo.Rows.Count && saveInfo.Rows[index1].Cells.First().Row - startRow == index2)
+                if (rowSaveInfoIndex < saveInfo.Rows.Count && saveInfo.Rows[rowSaveInfoIndex].Cells.First().Row - startRow == rowIndex)
                 {
-                    _owner.RowHeights[index2] = saveInfo.Rows[index1].Height;
-                    ++index1;
+                    _owner.RowHeights[rowIndex] = saveInfo.Rows[rowSaveInfoIndex].Height;
+                    ++rowSaveInfoIndex;
                 }
             }
             for (int index = 0; index < columns; ++index)
