@@ -30,14 +30,14 @@ namespace Sytazo.Paint.Table
         {
             // A single cell in edit mode is left to the text editor's own copy. A table that is
             // displaying, or has no selection, cannot be copied.
-            return !(_owner.SelectedCells.Count < 1 || _owner.IsDisplaying || (_owner.SelectedCells.Count == 1 && ((TableCell) _owner.SelectedCells.First()).CellEditor.IsEditable));
+            return !(_owner.SelectedCells.Count < 1 || _owner.IsDisplaying || (_owner.SelectedCells.Count == 1 && _owner.SelectedCells.First().CellEditor.IsEditable));
         }
 
         public bool TryCopy()
         {
             if (!CanCopy())
                 return false;
-            System.Windows.Clipboard.SetDataObject((object) GetTableData());
+            System.Windows.Clipboard.SetDataObject(GetTableData());
             return true;
         }
 
@@ -50,15 +50,15 @@ namespace Sytazo.Paint.Table
             // A GUID gives each copy its own file. The file is not removed here.
             string path = System.IO.Path.Combine(TableService.TempFolder, Guid.NewGuid().ToString());
             ElementSaveInfoCollection saveInfoCollection = new ElementSaveInfoCollection();
-            saveInfoCollection.Elements = (IList<ElementSaveInfo>)new List<ElementSaveInfo>()
+            saveInfoCollection.Elements = new List<ElementSaveInfo>()
             {
-                (ElementSaveInfo) tableSaveInfoFromOwner
+                tableSaveInfoFromOwner
             };
             string content = TableService.SaveInfoParser.Deparse(saveInfoCollection);
             File.WriteAllText(path, content);
             // The clipboard holds only the path of the temp file, keyed by the collection type.
             // Pasting reads it back through GetTableSaveInfoFromClipboard.
-            dataObject.SetData(typeof (ElementSaveInfoCollection), (object) path);
+            dataObject.SetData(typeof (ElementSaveInfoCollection), path);
             return dataObject;
         }
 
@@ -82,7 +82,7 @@ namespace Sytazo.Paint.Table
                 RowSaveInfo rowSaveInfo = new RowSaveInfo();
                 rowSaveInfo.Cells = new List<CellSaveInfo>();
                 // Row is 1-based, hence the - 1.
-                rowSaveInfo.Height = _owner.RowHeights[((TableCell) source.First()).Row - 1];
+                rowSaveInfo.Height = _owner.RowHeights[source.First().Row - 1];
                 foreach (TableCell tableCell in source)
                 {
                     rowSaveInfo.Cells.Add(tableCell.GetCellSaveInfo());
@@ -141,7 +141,7 @@ namespace Sytazo.Paint.Table
             }
             // The lines are cleared on a clone, so the filter result stays unchanged.
             TableSaveInfo saveInfo = (TableSaveInfo) filteredTableSaveInfo.Clone();
-            saveInfo.Rows.ForEach((Action<RowSaveInfo>) (x => x.Cells.ForEach((Action<CellSaveInfo>) (y => y.Text.RichText.Paragraphs.ForEach((Action<ParagraphSaveInfo>) (z => z.Lines = new List<LineSaveInfo>()))))));
+            saveInfo.Rows.ForEach(x => x.Cells.ForEach(y => y.Text.RichText.Paragraphs.ForEach(z => z.Lines = new List<LineSaveInfo>())));
             if (_owner.SelectedCells.Count == 1)
                 PasteWithSingleSelected(saveInfo);
             else
@@ -151,21 +151,21 @@ namespace Sytazo.Paint.Table
 
         private void PasteTextToSelectedCells()
         {
-            _owner.SelectedCells.ForEach((Action<TableCell>) (x =>
+            _owner.SelectedCells.ForEach(x =>
             {
                 PaintTextEditor cellEditor = x.CellEditor;
                 // The editor is made editable only for the paste. SelectAll makes the pasted text
                 // replace the old content.
                 cellEditor.IsEditable = true;
                 cellEditor.SelectAll();
-                ApplicationCommands.Paste.Execute((object) null, (IInputElement) cellEditor.TextArea);
+                ApplicationCommands.Paste.Execute(null, cellEditor.TextArea);
                 cellEditor.IsEditable = false;
-            }));
+            });
         }
 
         private void PasteWithSingleSelected(TableSaveInfo saveInfo)
         {
-            TableCell firstCell = (TableCell) _owner.SelectedCells.First();
+            TableCell firstCell = _owner.SelectedCells.First();
             int targetRow = firstCell.Row;
             int targetColumn = firstCell.Column;
             // Source positions are made relative to the first source row and the leftmost source
@@ -240,11 +240,11 @@ namespace Sytazo.Paint.Table
         private void PasteWithMutilSelected(TableSaveInfo saveInfo)
         {
             List<TableCell> targetCells = new List<TableCell>();
-            _owner.SortTableCells(_owner.SelectedCells).ForEach((Action<List<TableCell>>) (x => targetCells.AddRange((IEnumerable<TableCell>) x)));
+            _owner.SortTableCells(_owner.SelectedCells).ForEach(x => targetCells.AddRange(x));
             Dictionary<TableCell, RichTextSaveInfo> prevDic = new Dictionary<TableCell, RichTextSaveInfo>();
             Dictionary<TableCell, RichTextSaveInfo> nextDic = new Dictionary<TableCell, RichTextSaveInfo>();
             List<CellSaveInfo> saveCells = new List<CellSaveInfo>();
-            saveInfo.Rows.ForEach((Action<RowSaveInfo>) (x => saveCells.AddRange((IEnumerable<CellSaveInfo>) x.Cells)));
+            saveInfo.Rows.ForEach(x => saveCells.AddRange(x.Cells));
             for (int index = 0; index < targetCells.Count; ++index)
             {
                 // Source cells are reused cyclically in row order. Two source cells pasted into
@@ -257,7 +257,7 @@ namespace Sytazo.Paint.Table
             }
             // Remarks are not pasted here, and the text change is recorded as a single operation
             // without a transaction.
-            _owner.GetUndoRedo()?.Insert((IOperation) new ClipboardOperation(_owner.GetUndoRedo().TheElement, prevDic, nextDic));
+            _owner.GetUndoRedo()?.Insert(new ClipboardOperation(_owner.GetUndoRedo().TheElement, prevDic, nextDic));
         }
 
         private int GetStartColumn(List<RowSaveInfo> saveInfo)
@@ -265,7 +265,7 @@ namespace Sytazo.Paint.Table
             // With no rows this returns int.MaxValue. A row with no cells makes Min throw.
             int startColumn = int.MaxValue;
             foreach (RowSaveInfo rowSaveInfo in saveInfo)
-                startColumn = Math.Min(rowSaveInfo.Cells.Min<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), startColumn);
+                startColumn = Math.Min(rowSaveInfo.Cells.Min<CellSaveInfo>(x => x.Column), startColumn);
             return startColumn;
         }
 
@@ -273,7 +273,7 @@ namespace Sytazo.Paint.Table
         {
             int endColumn = int.MinValue;
             foreach (RowSaveInfo saveInfo in saveInfos)
-                endColumn = Math.Max(saveInfo.Cells.Max<CellSaveInfo>((Func<CellSaveInfo, int>) (x => x.Column)), endColumn);
+                endColumn = Math.Max(saveInfo.Cells.Max<CellSaveInfo>(x => x.Column), endColumn);
             return endColumn;
         }
 
@@ -284,10 +284,10 @@ namespace Sytazo.Paint.Table
             // The content is copied before the cells are cleared, and prevDic is captured before
             // the clear as well.
             TryCopy();
-            Dictionary<TableCell, RichTextSaveInfo> prevDic = _owner.SelectedCells.ToDictionary<TableCell, TableCell, RichTextSaveInfo>((Func<TableCell, TableCell>) (x => x), (Func<TableCell, RichTextSaveInfo>) (x => x.CellEditor.GetRichText()));
+            Dictionary<TableCell, RichTextSaveInfo> prevDic = _owner.SelectedCells.ToDictionary<TableCell, TableCell, RichTextSaveInfo>(x => x, x => x.CellEditor.GetRichText());
             using (IUndoRedoTransaction transaction = _owner.GetUndoRedo().BeginTransaction())
             {
-                _owner.SelectedCells.ForEach((Action<TableCell>) (x =>
+                _owner.SelectedCells.ForEach(x =>
                 {
                     // Each remark deletion goes into the same transaction, so undo brings back
                     // both the text and the remarks.
@@ -297,8 +297,8 @@ namespace Sytazo.Paint.Table
                         transaction.Insert(withIoperation);
                     }
                     x.CellEditor.SetChars(new List<ICharObject>());
-                }));
-                Dictionary<TableCell, RichTextSaveInfo> nextDic = _owner.SelectedCells.ToDictionary<TableCell, TableCell, RichTextSaveInfo>((Func<TableCell, TableCell>) (x => x), (Func<TableCell, RichTextSaveInfo>) (x => x.CellEditor.GetRichText()));
+                });
+                Dictionary<TableCell, RichTextSaveInfo> nextDic = _owner.SelectedCells.ToDictionary<TableCell, TableCell, RichTextSaveInfo>(x => x, x => x.CellEditor.GetRichText());
                 ClipboardOperation clipboardOperation = new ClipboardOperation(_owner.GetUndoRedo().TheElement, prevDic, nextDic);
                 transaction.Insert(clipboardOperation);
                 transaction.Commit();
@@ -316,7 +316,7 @@ namespace Sytazo.Paint.Table
             int startColumn = GetStartColumn(saveInfo.Rows);
             // Only positive widths are counted, so the -1 placeholders are skipped. For example,
             // [-1, -1, 80, 90] gives 2 columns.
-            int columns = saveInfo.ColumnWidths.Count<double>((Func<double, bool>) (x => x > 0.0));
+            int columns = saveInfo.ColumnWidths.Count<double>(x => x > 0.0);
             int startRow = saveInfo.Rows.First().Cells.First().Row;
             CellSaveInfo cellSaveInfo = saveInfo.Rows.Last().Cells.First();
             int lastRow = cellSaveInfo.Row;
@@ -356,13 +356,13 @@ namespace Sytazo.Paint.Table
             // Covered cells are flagged, and their spans count down to the edge of the merge. A
             // RowSpan of 3 at row 1 gives the cells below RowSpan 2 and 1.
             SetHMergedAndVMerged(_owner.TableCells);
-            _owner.TableCells.ForEach((Action<List<TableCell>>) (x => x.ForEach((Action<TableCell>) (y =>
+            _owner.TableCells.ForEach(x => x.ForEach(y =>
             {
                 // Only cells that are not covered by a merge get a visual.
                 if (y.HorizonMerged || y.VerticalMerged)
                     return;
                 _owner.AddCellToVisualTree(y);
-            }))));
+            }));
         }
 
         private void SetHMergedAndVMerged(List<List<TableCell>> cells)
