@@ -119,7 +119,7 @@ namespace Sytazo.Paint.Table
         {
             if (_owner.SelectedCells.Count < 1 || _owner.IsDisplaying)
                 return false;
-            IDataObject dataObjectEx = ClipboardHelper.GetDataObject(3);
+            IDataObject dataObjectEx = ClipboardHelper.GetDataObject(PerfomanceLevel.Handled);
             (TableSaveInfo tableSaveInfo, TextSaveInfo textSaveInfo) = GetTableSaveInfoFromClipboard(dataObjectEx);
             TableSaveInfo filteredTableSaveInfo = tableSaveInfo;
             foreach (ITableClipboardParsingFilter tableClipboardParsingFilter in _owner.TableConfigure.TableClipboardParsingFilterProvider.GetTableClipboardParsingFilters())
