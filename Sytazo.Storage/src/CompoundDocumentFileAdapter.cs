@@ -27,8 +27,7 @@ namespace Sytazo.Storage
             try
             {
                 using var archive = ZipFile.Open(target, ZipArchiveMode.Read);
-                var versionEntry = archive.Entries.Any(z => z.FullName == VersionPath);
-                return versionEntry;
+                return archive.Entries.Any(z => z.FullName == VersionPath);
             }
             catch (FileFormatException)
             {

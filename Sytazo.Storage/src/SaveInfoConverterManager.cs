@@ -25,8 +25,7 @@ namespace Sytazo.Storage
                         // listed under two names gets two instances.
                         _converters.Add(name, new Lazy<ISaveInfoConverter>(() =>
                         {
-                            var converter = (ISaveInfoConverter)Activator.CreateInstance(type);
-                            return converter;
+                            return (ISaveInfoConverter)Activator.CreateInstance(type);
                         }));
                     }
                 }

@@ -226,8 +226,7 @@ namespace Sytazo.Storage
 
         private Func<SaveInfo> BuildCreator(Type type)
         {
-            Func<SaveInfo> creator = () => _constructorCache[type]();
-            return creator;
+            return () => _constructorCache[type]();
         }
 
         #endregion

@@ -91,8 +91,7 @@ namespace Sytazo.Storage
                     {
                         // A converter type that does not implement ISaveInfoMemberConverter gives
                         // null here and is filtered out without an error.
-                        var converter = Activator.CreateInstance(x.ConverterType) as ISaveInfoMemberConverter;
-                        return converter;
+                        return Activator.CreateInstance(x.ConverterType) as ISaveInfoMemberConverter;
                     }
                     catch (Exception e)
                     {

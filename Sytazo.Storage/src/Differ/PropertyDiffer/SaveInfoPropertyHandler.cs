@@ -151,8 +151,7 @@ namespace Sytazo.Storage.Differ.PropertyDiffer
             SaveInfo saveInfo = GetTargetSaveInfo();
             // Reads through the weakly held instance, so this throws if that instance has been
             // collected.
-            object propertyValue = Getter.Invoke(saveInfo, EmptyArray<object>.Value);
-            return propertyValue;
+            return Getter.Invoke(saveInfo, EmptyArray<object>.Value);
         }
 
         private object ParseBaseValue(string origin)
