@@ -1930,24 +1930,21 @@ namespace Sytazo.Paint.Table
             // Exact modifier match: Ctrl+Shift+C and similar are not treated as copy.
             if (e.Key == Key.C && Keyboard.Modifiers == ModifierKeys.Control)
             {
-                bool ret = this.TableClipboard.TryCopy();
                 // The key is handled only when the clipboard operation succeeded, so other
                 // handlers still see it otherwise.
-                e.Handled = ret;
+                e.Handled = this.TableClipboard.TryCopy();
                 return;
             }
 
             if (e.Key == Key.V && Keyboard.Modifiers == ModifierKeys.Control)
             {
-                var ret = this.TableClipboard.TryPaste();
-                e.Handled = ret;
+                e.Handled = this.TableClipboard.TryPaste();
                 return;
             }
 
             if (e.Key == Key.X && Keyboard.Modifiers == ModifierKeys.Control)
             {
-                var ret = this.TableClipboard.TryCut();
-                e.Handled = ret;
+                e.Handled = this.TableClipboard.TryCut();
                 return;
             }
 
