@@ -406,7 +406,7 @@ namespace Sytazo.Paint.Table
             {
                 // Rows without saved data keep 56. Rows that have saved data get their saved
                 // height.
-                _owner.RowHeights.Add(56.0);
+                _owner.RowHeights.Add(TableLayoutHelper.DefaultRowHeight);
                 if (rowSaveInfoIndex < saveInfo.Rows.Count && saveInfo.Rows[rowSaveInfoIndex].Cells.First().Row - startRow == rowIndex)
                 {
                     _owner.RowHeights[rowIndex] = saveInfo.Rows[rowSaveInfoIndex].Height;
