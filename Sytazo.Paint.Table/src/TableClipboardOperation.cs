@@ -77,13 +77,13 @@ namespace Sytazo.Paint.Table
             saveInfo.Y = element.Bounds.Y;
             int minColumn = int.MaxValue;
             int maxColumn = int.MinValue;
-            foreach (List<TableCell> source in tableCellsList)
+            foreach (List<TableCell> rowCells in tableCellsList)
             {
                 RowSaveInfo rowSaveInfo = new RowSaveInfo();
                 rowSaveInfo.Cells = new List<CellSaveInfo>();
                 // Row is 1-based, hence the - 1.
-                rowSaveInfo.Height = _owner.RowHeights[source.First().Row - 1];
-                foreach (TableCell tableCell in source)
+                rowSaveInfo.Height = _owner.RowHeights[rowCells.First().Row - 1];
+                foreach (TableCell tableCell in rowCells)
                 {
                     rowSaveInfo.Cells.Add(tableCell.GetCellSaveInfo());
                     if (minColumn > tableCell.Column)
