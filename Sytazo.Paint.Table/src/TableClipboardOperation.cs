@@ -54,8 +54,7 @@ namespace Sytazo.Paint.Table
             {
                 tableSaveInfoFromOwner
             };
-            string content = TableService.SaveInfoParser.Deparse(saveInfoCollection);
-            File.WriteAllText(path, content);
+            File.WriteAllText(path, TableService.SaveInfoParser.Deparse(saveInfoCollection));
             // The clipboard holds only the path of the temp file, keyed by the collection type.
             // Pasting reads it back through GetTableSaveInfoFromClipboard.
             dataObject.SetData(typeof (ElementSaveInfoCollection), path);
@@ -203,15 +202,13 @@ namespace Sytazo.Paint.Table
                         {
                             // Pasted remarks start hidden.
                             cell.Remark.IsShowed = false;
-                            IOperation withOperation = targetCell.SetRemarkFromSaveInfoWithOperation(cell.Remark);
-                            undoRedoTransaction.Insert(withOperation);
+                            undoRedoTransaction.Insert(targetCell.SetRemarkFromSaveInfoWithOperation(cell.Remark));
                         }
                     }
                 }
                 // The text change is recorded after the remark operations, and both are committed
                 // as one transaction.
-                ClipboardOperation clipboardOperation = new ClipboardOperation(undoRedo.TheElement, prevDic, nextDic);
-                undoRedoTransaction.Insert(clipboardOperation);
+                undoRedoTransaction.Insert(new ClipboardOperation(undoRedo.TheElement, prevDic, nextDic));
                 undoRedoTransaction.Commit();
             }
         }
@@ -293,14 +290,12 @@ namespace Sytazo.Paint.Table
                     // both the text and the remarks.
                     if (x.HasRemark)
                     {
-                        IOperation withIoperation = x.RemarkController.DeleteWithIOperation();
-                        transaction.Insert(withIoperation);
+                        transaction.Insert(x.RemarkController.DeleteWithIOperation());
                     }
                     x.CellEditor.SetChars(new List<ICharObject>());
                 });
                 Dictionary<TableCell, RichTextSaveInfo> nextDic = _owner.SelectedCells.ToDictionary<TableCell, TableCell, RichTextSaveInfo>(x => x, x => x.CellEditor.GetRichText());
-                ClipboardOperation clipboardOperation = new ClipboardOperation(_owner.GetUndoRedo().TheElement, prevDic, nextDic);
-                transaction.Insert(clipboardOperation);
+                transaction.Insert(new ClipboardOperation(_owner.GetUndoRedo().TheElement, prevDic, nextDic));
                 transaction.Commit();
             }
             return true;
