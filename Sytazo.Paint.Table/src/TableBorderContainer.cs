@@ -162,11 +162,11 @@ namespace Sytazo.Paint.Table
             int rowCount = this.Table.RowCount;
             int columnCount = this.Table.ColumnCount;
             var tableCells = this.Table.TableCells;
-            // Despite its name, this is the x of the right edge: the sum of all column widths.
-            double yHeight = this.Table.ColumnWidths.Sum();
+            // The x of the right edge: the sum of all column widths.
+            double rightEdgeX = this.Table.ColumnWidths.Sum();
             double height = 0;
 
-            var equalityComparer2 = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
+            var lineStyleComparer = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
             // Each run starts half a top-line width above row 0, so the first segment covers the
             // top-left and top-right corners.
             double leftFlowHei = GetLineHalf(tableCells[0][0].TableCellBorderStyle?.TopBorderLine);
@@ -189,7 +189,7 @@ namespace Sytazo.Paint.Table
                 {
                     var start2 = tableCells[rowIndex + 1][0].TableCellBorderStyle?.LeftBorderLine;
                     var end2 = tableCells[rowIndex + 1][columnCount - 1].TableCellBorderStyle?.RightBorderLine;
-                    if (!equalityComparer2.Equals(start, start2))
+                    if (!lineStyleComparer.Equals(start, start2))
                     {
                         // The run ends at the style change. It is drawn from its start down to
                         // this row's bottom edge, then the run is reset.
@@ -197,9 +197,9 @@ namespace Sytazo.Paint.Table
                         leftFlowHei = 0;
                     }
 
-                    if (!equalityComparer2.Equals(end, end2))
+                    if (!lineStyleComparer.Equals(end, end2))
                     {
-                        DrawLine(drawingContext, end, new Point(yHeight, height - rightFlowHei), new Point(yHeight, height));
+                        DrawLine(drawingContext, end, new Point(rightEdgeX, height - rightFlowHei), new Point(rightEdgeX, height));
                         rightFlowHei = 0;
                     }
                 }
@@ -207,10 +207,10 @@ namespace Sytazo.Paint.Table
                 {
                     // The last run goes half a bottom-line width past the table's bottom so it
                     // meets the bottom border at the corners.
-                    double lastBottomHalf2 = GetLineHalf(tableCells[rowCount - 1][0].TableCellBorderStyle?.BottomBorderLine);
-                    double lastBottomHalf3 = GetLineHalf(tableCells[rowCount - 1][columnCount - 1].TableCellBorderStyle?.BottomBorderLine);
-                    DrawLine(drawingContext, start, new Point(0, height - leftFlowHei), new Point(0, height + lastBottomHalf2));
-                    DrawLine(drawingContext, end, new Point(yHeight, height - rightFlowHei), new Point(yHeight, height + lastBottomHalf3));
+                    double leftBottomHalf = GetLineHalf(tableCells[rowCount - 1][0].TableCellBorderStyle?.BottomBorderLine);
+                    double rightBottomHalf = GetLineHalf(tableCells[rowCount - 1][columnCount - 1].TableCellBorderStyle?.BottomBorderLine);
+                    DrawLine(drawingContext, start, new Point(0, height - leftFlowHei), new Point(0, height + leftBottomHalf));
+                    DrawLine(drawingContext, end, new Point(rightEdgeX, height - rightFlowHei), new Point(rightEdgeX, height + rightBottomHalf));
                 }
             }
         }
@@ -225,18 +225,16 @@ namespace Sytazo.Paint.Table
             int columnCount = this.Table.ColumnCount;
             var tableCells = this.Table.TableCells;
             double width = 0;
-            // Despite its name, this is the y of the bottom edge: the sum of all row heights.
-            double xWidth = this.Table.RowHeights.Sum();
-            // As named, firstRow holds the last row of cells (bottom edge) and lastRow holds the
-            // first row (top edge).
-            var firstRow = tableCells.Last();
-            var lastRow = tableCells.First();
+            // The y of the bottom edge: the sum of all row heights.
+            double bottomEdgeY = this.Table.RowHeights.Sum();
+            var bottomRow = tableCells.Last();
+            var topRow = tableCells.First();
 
-            var equalityComparer2 = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
+            var lineStyleComparer = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
             // Runs start half a left-line width left of x = 0, so the top and bottom lines cover
             // the left corners.
-            double topFlowWidth = GetLineHalf(lastRow[0].TableCellBorderStyle?.LeftBorderLine);
-            double bottomFlowWidth = GetLineHalf(firstRow[0].TableCellBorderStyle?.LeftBorderLine);
+            double topFlowWidth = GetLineHalf(topRow[0].TableCellBorderStyle?.LeftBorderLine);
+            double bottomFlowWidth = GetLineHalf(bottomRow[0].TableCellBorderStyle?.LeftBorderLine);
 
             for (int colIndex = 0; colIndex < columnCount; colIndex++)
             {
@@ -244,23 +242,23 @@ namespace Sytazo.Paint.Table
                 topFlowWidth += columnWidths[colIndex];
                 bottomFlowWidth += columnWidths[colIndex];
 
-                var top = lastRow[colIndex].TableCellBorderStyle?.TopBorderLine;
-                var bottom = firstRow[colIndex].TableCellBorderStyle?.BottomBorderLine;
+                var top = topRow[colIndex].TableCellBorderStyle?.TopBorderLine;
+                var bottom = bottomRow[colIndex].TableCellBorderStyle?.BottomBorderLine;
                 if (colIndex + 1 < columnCount)
                 {
-                    var top2 = lastRow[colIndex + 1].TableCellBorderStyle?.TopBorderLine;
-                    var bottom2 = firstRow[colIndex + 1].TableCellBorderStyle?.BottomBorderLine;
+                    var top2 = topRow[colIndex + 1].TableCellBorderStyle?.TopBorderLine;
+                    var bottom2 = bottomRow[colIndex + 1].TableCellBorderStyle?.BottomBorderLine;
                     // Columns next to each other with equal styles are joined into one segment. A
                     // change flushes the run up to this column's right edge.
-                    if (!equalityComparer2.Equals(top, top2))
+                    if (!lineStyleComparer.Equals(top, top2))
                     {
                         DrawLine(drawingContext, top, new Point(width - topFlowWidth, 0), new Point(width, 0));
                         topFlowWidth = 0;
                     }
 
-                    if (!equalityComparer2.Equals(bottom, bottom2))
+                    if (!lineStyleComparer.Equals(bottom, bottom2))
                     {
-                        DrawLine(drawingContext, bottom, new Point(width - bottomFlowWidth, xWidth), new Point(width, xWidth));
+                        DrawLine(drawingContext, bottom, new Point(width - bottomFlowWidth, bottomEdgeY), new Point(width, bottomEdgeY));
                         bottomFlowWidth = 0;
                     }
                 }
@@ -268,10 +266,10 @@ namespace Sytazo.Paint.Table
                 {
                     // The last segment goes half a right-line width past the right edge to close
                     // the right corners.
-                    double lastFirstHalf = GetLineHalf(lastRow[columnCount - 1].TableCellBorderStyle?.RightBorderLine);
-                    double firstLastHalf = GetLineHalf(firstRow[columnCount - 1].TableCellBorderStyle?.RightBorderLine);
-                    DrawLine(drawingContext, top, new Point(width - topFlowWidth, 0), new Point(width + lastFirstHalf, 0));
-                    DrawLine(drawingContext, bottom, new Point(width - bottomFlowWidth, xWidth), new Point(width + firstLastHalf, xWidth));
+                    double topRightHalf = GetLineHalf(topRow[columnCount - 1].TableCellBorderStyle?.RightBorderLine);
+                    double bottomRightHalf = GetLineHalf(bottomRow[columnCount - 1].TableCellBorderStyle?.RightBorderLine);
+                    DrawLine(drawingContext, top, new Point(width - topFlowWidth, 0), new Point(width + topRightHalf, 0));
+                    DrawLine(drawingContext, bottom, new Point(width - bottomFlowWidth, bottomEdgeY), new Point(width + bottomRightHalf, bottomEdgeY));
                 }
             }
         }
@@ -285,7 +283,7 @@ namespace Sytazo.Paint.Table
             var tableCells = this.Table.TableCells;
             double height = 0;
 
-            var equalityComparer2 = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
+            var lineStyleComparer = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
 
             //绘制
             for (int rowIndex = 0; rowIndex < rowCount - 1; rowIndex++)
@@ -327,7 +325,7 @@ namespace Sytazo.Paint.Table
                         var nextLine = tableCells[rowIndex][colIndex + 1].TableCellBorderStyle?.BottomBorderLine;
                         // Equal styles in neighbouring cells extend the current run. A different
                         // style draws the run and starts a new one.
-                        if (!equalityComparer2.Equals(pLine, nextLine))
+                        if (!lineStyleComparer.Equals(pLine, nextLine))
                         {
                             DrawLine(drawingContext, pLine, new Point(flowWidth, height), new Point(width, height));
                             lineIndex = 0;
@@ -358,7 +356,7 @@ namespace Sytazo.Paint.Table
             var tableCells = this.Table.TableCells;
             double width = 0;
 
-            var equalityComparer2 = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
+            var lineStyleComparer = new Utils.CommonEqualityComparer<TableCellBorderLineStyle>();
 
             // 绘制
             for (int columnIndex = 0; columnIndex < columnCount - 1; columnIndex++)
@@ -396,7 +394,7 @@ namespace Sytazo.Paint.Table
                         var nextLine = tableCells[rowIndex + 1][columnIndex].TableCellBorderStyle?.RightBorderLine;
                         // Rows whose right-line styles compare equal are joined. A change draws
                         // the run down to this row's bottom edge.
-                        if (!equalityComparer2.Equals(pLine, nextLine))
+                        if (!lineStyleComparer.Equals(pLine, nextLine))
                         {
                             DrawLine(drawingContext, pLine, new Point(width, flowHeight), new Point(width, height));
                             lineIndex = 0;
