@@ -59,7 +59,7 @@ namespace Sytazo.Paint.Table
 					// 3.0 表格文本输入框在画板批注中是只读，直接-null
 					return null;
 
-				var element = (Element)table.ToElement();
+				var element = table.ToElement();
 				// 3.0 只有幻灯片有跟踪数据
 				if (Slide.GetSlide(element) is not { } slide)
 					return null;
