@@ -41,8 +41,7 @@ namespace Sytazo.Storage.AdvancedSaveInfos
 
     protected override void DoDeparse(string name, SaveInfo value, StorableNode node, PropertyInfo property)
     {
-      var saveInfo = (SaveInfo) value;
-      var complexNode = _deparseFunc.Invoke(saveInfo);
+      var complexNode = _deparseFunc.Invoke(value);
       // A complex member keeps its wrapper node named after the member; otherwise the SaveInfo
       // node itself is renamed.
       if (property.IsDefined(typeof(ComplexSaveInfoAttribute)))
