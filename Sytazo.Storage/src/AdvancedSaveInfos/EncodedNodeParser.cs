@@ -20,13 +20,13 @@ namespace Sytazo.Storage.AdvancedSaveInfos
 
     protected override void DoDeparse(string name, EncodedType value, StorableNode node, PropertyInfo property)
     {
-      var decodingName = value.Encode();
+      var encodedValue = value.Encode();
       // A null or empty encoding writes no node at all, so on load the member is simply absent.
-      if (string.IsNullOrEmpty(decodingName))
+      if (string.IsNullOrEmpty(encodedValue))
         return;
       var storableNode = new StorableNode(name)
       {
-        Value = decodingName,
+        Value = encodedValue,
         IsDeltaSupported = property == null || property.GetMemberIsDeltaSupported(), IsStorableType = true
       };
       node.AddChild(storableNode);
