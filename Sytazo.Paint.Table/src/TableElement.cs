@@ -1279,9 +1279,9 @@ namespace Sytazo.Paint.Table
 
                     double targetRowHeight = cell.CellEditor.DocumentSize.Height + cell.CellEditor.Margin.Top + cell.CellEditor.Margin.Bottom;
                     // Row is 1-based, so skipping Row - 1 entries starts at this cell's own row.
-                    double isExsitRowHeight = RowHeights.Skip(cell.Row - 1).Take(cell.RowSpan).Sum();
+                    double existingRowHeight = RowHeights.Skip(cell.Row - 1).Take(cell.RowSpan).Sum();
 
-                    if (isExsitRowHeight >= targetRowHeight)
+                    if (existingRowHeight >= targetRowHeight)
                     {
                         continue;
                     }
@@ -1289,7 +1289,7 @@ namespace Sytazo.Paint.Table
                     // A deficit is spread evenly over the spanned rows. For example, a cell
                     // spanning 2 rows needs 100 while the rows are 30 and 40: each row gains 15
                     // and becomes 45 and 55.
-                    double addRowHeight = (targetRowHeight - isExsitRowHeight) / cell.RowSpan;
+                    double addRowHeight = (targetRowHeight - existingRowHeight) / cell.RowSpan;
 
                     for (int i = cell.Row; i < cell.Row + cell.RowSpan; i++)
                     {
