@@ -317,7 +317,7 @@ namespace Sytazo.Storage
                     {
                         // For a format error, the member's converters are tried in order. A result
                         // is accepted only if its runtime type is exactly PropertyType.
-                        var deal = false;
+                        var converted = false;
                         // 尝试普通字符串转化器
                         foreach (var converter in GetConverters(saveInfoMember, _logger))
                             try
@@ -325,7 +325,7 @@ namespace Sytazo.Storage
                                 propertyValue = converter.Convert(prevNode);
                                 if (propertyValue != null && saveInfoMember.PropertyType == propertyValue.GetType())
                                 {
-                                    deal = true;
+                                    converted = true;
                                     break;
                                 }
                             }
@@ -337,7 +337,7 @@ namespace Sytazo.Storage
                                 throw;
                             }
 
-                        if (!deal)
+                        if (!converted)
                         {
                             propertyValue = null;
                             _logger.Warning(e.Message);
