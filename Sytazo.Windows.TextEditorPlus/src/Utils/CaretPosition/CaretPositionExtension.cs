@@ -48,10 +48,10 @@ namespace Sytazo.Windows.TextEditorPlus.Utils.CaretPosition {
             // document offset 0.
             var curPosition = new DocumentOffset(caretOffset + 1);
             var paragraphNode = editor.GetParagraphNodeByDocumentOffset(curPosition);
-            var num = GetCaretParagraphNumber(paragraphNode);
+            var paragraphNumber = GetCaretParagraphNumber(paragraphNode);
 
-            bool atFirstParagraph = num == 1;
-            bool atEndParagraph = num == editor.ParagraphCount;
+            bool atFirstParagraph = paragraphNumber == 1;
+            bool atEndParagraph = paragraphNumber == editor.ParagraphCount;
             // A middle paragraph cannot be top or bottom, so the render lookup is skipped.
             if (!atFirstParagraph && !atEndParagraph) {
                 return (true, false, false);
@@ -59,7 +59,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils.CaretPosition {
 
             // Needs rendered layout and throws if the paragraph or its caret line is not rendered
             // yet.
-            var paragraph = editor.RenderManager.GetParagraphByParagraphNumber(num);
+            var paragraph = editor.RenderManager.GetParagraphByParagraphNumber(paragraphNumber);
             if (paragraph == null) {
                 throw new System.InvalidOperationException("应在文档渲染之后，调用该函数");
             }
