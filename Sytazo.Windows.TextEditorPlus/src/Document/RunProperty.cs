@@ -319,9 +319,9 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             get => fontWeight;
             set
             {
-                var val = fontWeight;
+                var oldValue = fontWeight;
                 fontWeight = value;
-                if (!value.Equals(val))
+                if (!value.Equals(oldValue))
                 {
                     RaiseOnTextRunPropertyChanged();
                 }
