@@ -286,9 +286,8 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         /// <param name="obj"></param>
         private void DocumentManager_OnDocumentChanged(object sender, CharChangeEventArgs obj)
         {
-            var charsChangeEventArgs = obj;
             // Every character change recomputes the caret from the change args.
-            CaretInfo.CurrentCaretOffset = CharsManager.GetNewCaretOffset(charsChangeEventArgs);
+            CaretInfo.CurrentCaretOffset = CharsManager.GetNewCaretOffset(obj);
         }
 
         private void CaretInfoOnOffsetChanged(object sender, ValueChangeEventArgs<CaretOffset> e)
