@@ -283,11 +283,11 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         /// 当发生字符变化事件时
         /// </summary>
         /// <param name="sender"></param>
-        /// <param name="obj"></param>
-        private void DocumentManager_OnDocumentChanged(object sender, CharChangeEventArgs obj)
+        /// <param name="e"></param>
+        private void DocumentManager_OnDocumentChanged(object sender, CharChangeEventArgs e)
         {
             // Every character change recomputes the caret from the change args.
-            CaretInfo.CurrentCaretOffset = CharsManager.GetNewCaretOffset(obj);
+            CaretInfo.CurrentCaretOffset = CharsManager.GetNewCaretOffset(e);
         }
 
         private void CaretInfoOnOffsetChanged(object sender, ValueChangeEventArgs<CaretOffset> e)

@@ -33,9 +33,9 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         /// Replayed changes are skipped so that undo/redo does not record a new operation. New info
         /// objects are created here so that operations already inserted keep their own snapshots.
         /// </summary>
-        private void DocumentManger_OnDocumentChanging(object sender, CharChangeEventArgs obj)
+        private void DocumentManger_OnDocumentChanging(object sender, CharChangeEventArgs e)
         {
-            if (obj.IsFromUndoRedo)
+            if (e.IsFromUndoRedo)
             {
                 return;
             }
@@ -56,9 +56,9 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         /// Needs a preceding Changing call. Before the first one the info fields are null, and
         /// afterwards they hold that call's snapshot.
         /// </summary>
-        private void DocumentManager_OnDocumentChanged(object sender, CharChangeEventArgs obj)
+        private void DocumentManager_OnDocumentChanged(object sender, CharChangeEventArgs e)
         {
-            if (obj.IsFromUndoRedo)
+            if (e.IsFromUndoRedo)
             {
                 return;
             }
@@ -70,9 +70,9 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             _paragraphPropertyInfo.AfterCurrentParagraphProperty = _documentManager.PropertyManager.CurrentParagraphProperty.Clone();
 
             // The recorded chars are clones, not the event's own objects.
-            var changedArgs = new CharChangeEventArgs(obj.Offset,
-                    obj.RemovedChars.Select(temp => (ICharObject)temp.Clone()).ToList(),
-                    obj.InsertedChars.Select(temp => (ICharObject)temp.Clone()).ToList());
+            var changedArgs = new CharChangeEventArgs(e.Offset,
+                    e.RemovedChars.Select(temp => (ICharObject)temp.Clone()).ToList(),
+                    e.InsertedChars.Select(temp => (ICharObject)temp.Clone()).ToList());
             // Text changes record no DocumentPropertyInfo, so undoing one leaves ArrangingType and
             // TextVerticalAlignment as they are.
             var operation = new TextChangeOperation(changedArgs, _runPropertyInfo, _paragraphPropertyInfo, _documentManager);
@@ -82,9 +82,9 @@ namespace Sytazo.Windows.TextEditorPlus.Document
         /// <summary>
         /// Unlike a text change, this also captures ArrangingType and TextVerticalAlignment.
         /// </summary>
-        private void DocumentManger_OnStyleChanging(object sender, StyleChangeEventArgs obj)
+        private void DocumentManger_OnStyleChanging(object sender, StyleChangeEventArgs e)
         {
-            if (obj.IsFromUndoRedo)
+            if (e.IsFromUndoRedo)
             {
                 return;
             }
@@ -103,9 +103,9 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             _documentPropertyInfo.PreTextVerticalAlignment = _documentManager.TextVerticalAlignment;
         }
 
-        private void DocumentManger_OnStyleChanged(object sender, StyleChangeEventArgs obj)
+        private void DocumentManger_OnStyleChanged(object sender, StyleChangeEventArgs e)
         {
-            if (obj.IsFromUndoRedo)
+            if (e.IsFromUndoRedo)
             {
                 return;
             }
@@ -121,7 +121,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
             // The original event args are kept so that replays reuse their segment and changed
             // property.
-            var operation = new StyleChangeOperation(_runPropertyInfo, _paragraphPropertyInfo, _documentPropertyInfo, obj, _documentManager, obj.ChangedProperty);
+            var operation = new StyleChangeOperation(_runPropertyInfo, _paragraphPropertyInfo, _documentPropertyInfo, e, _documentManager, e.ChangedProperty);
             _documentManager.InsertOperation(operation);
         }
     }

@@ -216,26 +216,26 @@ namespace Sytazo.Windows.TextEditorPlus.Render
         /// <summary>
         /// 当Style改变
         /// </summary>
-        private void DocumentManager_OnStyleChanged(object sender, StyleChangeEventArgs obj)
+        private void DocumentManager_OnStyleChanged(object sender, StyleChangeEventArgs e)
         {
             // Cached glyphs are only dirtied for properties that affect arrangement. Other style
             // changes redraw with the existing geometry.
-            if (Utils.InnerTextContext.AffectArrangePropertyTypes.Contains(obj.ChangedProperty))
-                DocumentManager.CharsManager.GeometryPool.DirtyGeometriesFromStyleChanged(obj);
+            if (Utils.InnerTextContext.AffectArrangePropertyTypes.Contains(e.ChangedProperty))
+                DocumentManager.CharsManager.GeometryPool.DirtyGeometriesFromStyleChanged(e);
 
             TextTracer.Debug("因为样式改变，文本进行重新渲染", "文本渲染");
-            Redraw(obj.ChangedSegment);
+            Redraw(e.ChangedSegment);
         }
 
         /// <summary>
         /// 当Document改变
         /// </summary>
-        private void DocumentManager_OnDocumentChanged(object sender, CharChangeEventArgs obj)
+        private void DocumentManager_OnDocumentChanged(object sender, CharChangeEventArgs e)
         {
             // Glyph caches must be dirtied before the redraw so the rebuilt paragraphs pick up new
             // geometry.
-            DocumentManager.CharsManager.GeometryPool.DirtyGeometriesFromCharChanged(obj);
-            Redraw(new SimpleSegment(obj.Offset, obj.InsertLength));
+            DocumentManager.CharsManager.GeometryPool.DirtyGeometriesFromCharChanged(e);
+            Redraw(new SimpleSegment(e.Offset, e.InsertLength));
         }
 
         private void DocumentManager_OnArrangingTypeChanged(object sender, ValueChangeEventArgs<ArrangingType> e)
