@@ -1112,7 +1112,7 @@ namespace Sytazo.Windows.TextEditorPlus
             }
         }
 
-        private void RenderManager_OnRenderCompleted(object sender, List<ParagraphLayoutData> obj)
+        private void RenderManager_OnRenderCompleted(object sender, List<ParagraphLayoutData> paragraphLayoutDatas)
         {
             // RenderManager measures along the text flow. For vertical text, its width is the
             // screen height, so the pair is swapped: a RenderManager width of 300 and height of 80

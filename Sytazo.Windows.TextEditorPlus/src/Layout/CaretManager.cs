@@ -106,8 +106,8 @@ namespace Sytazo.Windows.TextEditorPlus.Layout
     ///   渲染完成时，更新光标的位置
     /// </summary>
     /// <param name="sender">事件源</param>
-    /// <param name="obj">内容</param>
-    private void RenderManager_OnRenderCompleted(object sender, List<ParagraphLayoutData> obj)
+    /// <param name="paragraphLayoutDatas">内容</param>
+    private void RenderManager_OnRenderCompleted(object sender, List<ParagraphLayoutData> paragraphLayoutDatas)
     {
       Show();
     }

@@ -29,7 +29,7 @@ namespace Sytazo.Windows.TextEditorPlus.Layout
     /// <summary>
     /// 监听渲染完成重绘选区
     /// </summary>
-    private void DocumentManager_OnRenderCompleted(object sender, List<ParagraphLayoutData> obj)
+    private void DocumentManager_OnRenderCompleted(object sender, List<ParagraphLayoutData> paragraphLayoutDatas)
     {
       // 没有选区时，选区改变不重绘
       if (_documentManager.Selection.IsEmpty)

@@ -74,7 +74,7 @@ namespace Sytazo.Windows.TextEditorPlus.Layout
             _initializeUntilEditable = false;
         }
 
-        private void RenderManger_OnRenderCompleted(object sender, List<ParagraphLayoutData> obj)
+        private void RenderManger_OnRenderCompleted(object sender, List<ParagraphLayoutData> paragraphLayoutDatas)
         {
             // Skips layout until initialization clears the flag; the marker and extension layers
             // used below only exist after InitializeUntilNotEmpty.
@@ -83,14 +83,14 @@ namespace Sytazo.Windows.TextEditorPlus.Layout
                 return;
             }
 
-            _lineLayer.LayoutLineVisuals(obj, _renderManager.DocumentManager.EditorWidth);
+            _lineLayer.LayoutLineVisuals(paragraphLayoutDatas, _renderManager.DocumentManager.EditorWidth);
 
             // 左右排版则是横线，不需要传递
-            _markerLayer.LayoutMarkerVisuals(obj,
+            _markerLayer.LayoutMarkerVisuals(paragraphLayoutDatas,
                 _renderManager.DocumentManager.ArrangingType == ArrangingType.Vertical ? _renderManager.DocumentManager.EditorWidth : 0
             );
 
-            LayoutExtensionalVisual(obj);
+            LayoutExtensionalVisual(paragraphLayoutDatas);
         }
 
         private void LayoutExtensionalVisual(List<ParagraphLayoutData> data)
