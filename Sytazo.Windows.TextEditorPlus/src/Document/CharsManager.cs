@@ -108,7 +108,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             return true;
         }
 
-        private void OnCharsChanged(CharChangeEventArgs obj)
+        private void OnCharsChanged(CharChangeEventArgs e)
         {
             // The groups are recomputed from scratch after every change because all stored indexes
             // become stale once text is inserted or removed.

@@ -859,7 +859,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 
         #endregion
 
-        private void CharsChanged(CharChangeEventArgs obj)
+        private void CharsChanged(CharChangeEventArgs e)
         {
             ClearSelection();
         }
