@@ -290,8 +290,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 			}
 
 			var i = RunProperties[offset];
-			var prop = RunPropDic[i];
-			return prop;
+			return RunPropDic[i];
 		}
 
 		internal IEnumerable<RunProperty> GetAllRunProperties()

@@ -1109,8 +1109,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 ArrangingType = arrangingType,
                 ParagraphVisualMappingCache = cacheProvider
             };
-            var data = ParagraphLayoutDataGenerator.GenerateParagraphLayoutDataFromParagraph(generatorContext);
-            return data;
+            return ParagraphLayoutDataGenerator.GenerateParagraphLayoutDataFromParagraph(generatorContext);
         }
 
         [NotNull]
@@ -1251,8 +1250,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
         internal FlowDirection GetRunDirectionByCaretOffset(CaretOffset caretOffset)
         {
             var paragraph = GetParagraphByCaretOffset(caretOffset);
-            var result = paragraph.GetRunDirectionByCaretOffset(caretOffset);
-            return result;
+            return paragraph.GetRunDirectionByCaretOffset(caretOffset);
         }
 
         internal DocumentOffset GetDocumentOffsetByPositionFromRunBounds(Point position)

@@ -24,8 +24,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
 		internal static UIElementContainer CreateTextEffectChar(List<TextCharVisual> textCharVisuals, EffectArgsCollection effectArgs,
 															 double baseLine = 0, ArrangingType arrangingType = ArrangingType.Horizontal)
 		{
-			var textExtensionContainer = CreateEffectChar(textCharVisuals, effectArgs, DrawType.TextChar, null, baseLine, arrangingType);
-			return textExtensionContainer;
+			return CreateEffectChar(textCharVisuals, effectArgs, DrawType.TextChar, null, baseLine, arrangingType);
 		}
 
 

@@ -494,8 +494,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
         {
             // The pattern is one literal character with no regex metacharacters, so this removes
             // every U+FFFD.
-            var ret = Regex.Replace(text, UnkonwnChar.ToString(), string.Empty);
-            return ret;
+            return Regex.Replace(text, UnkonwnChar.ToString(), string.Empty);
         }
 
         public static ITextCharacterSizeBuilderProvider TextCharacterSizeBuilderProvider {
