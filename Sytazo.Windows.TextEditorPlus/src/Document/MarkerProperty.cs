@@ -82,7 +82,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             {
                 return false;
             }
-            if (!Converter.AreEquals((object)MarkerChar, (object)sa.MarkerChar))
+            if (!Converter.AreEquals(MarkerChar, sa.MarkerChar))
             {
                 return false;
             }

@@ -507,7 +507,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 }
 
                 var runProperty = GetRunPropertyInLine(startOffset, i);
-                var group = result.FirstOrDefault(x => Converter.AreEquals((object) x.property, runProperty));
+                var group = result.FirstOrDefault(x => Converter.AreEquals(x.property, runProperty));
                 if (group.indexes == null)
                 {
                     result.Add((runProperty, new List<int> { i }));
@@ -541,7 +541,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
             foreach (var index in indexes)
             {
                 var runProperty = GetRunPropertyInLine(startOffset, index);
-                if (result.Count == 0 || index != lastIndex + 1 || !Converter.AreEquals((object) last, runProperty))
+                if (result.Count == 0 || index != lastIndex + 1 || !Converter.AreEquals(last, runProperty))
                 {
                     result.Add(new List<int>());
                 }
@@ -621,7 +621,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
 
         private static bool IsSameUnderline(RunProperty first, RunProperty second)
         {
-            return Converter.AreEquals((object) first.Hyperlink, second.Hyperlink)
+            return Converter.AreEquals(first.Hyperlink, second.Hyperlink)
                    && Converter.AreEquals(first.TextDecoration, second.TextDecoration)
                    && Converter.AreEquals(first.UnderlineBrush, second.UnderlineBrush)
                    && Converter.AreEquals(first.UnderlineDashStyle, second.UnderlineDashStyle)
