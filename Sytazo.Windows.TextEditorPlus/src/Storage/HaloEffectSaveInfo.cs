@@ -74,7 +74,7 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
             {
                 int hash = this.Weight.GetHashCode();
                 hash = (hash * 397) ^ this.Opacity.GetHashCode();
-                hash = (hash * 397) ^ (((object)this.Color)?.GetHashCode() ?? 0);
+                hash = (hash * 397) ^ (this.Color?.GetHashCode() ?? 0);
                 return hash;
             }
         }
