@@ -45,11 +45,11 @@ namespace Sytazo.Windows.TextEditorPlus
                 // stored as about 18.67 px.
                 Action<RunProperty> propAction = (p) =>
                 {
-                    double result = Math.Round(0.75*p.FontSize) + poundStep;
+                    double result = Math.Round(TextContext.PxToPound*p.FontSize) + poundStep;
                     // Results outside 1 to 500 points leave that run's size unchanged rather than
                     // clamping it.
-                    if (result > 500 || result < 1) return;
-                    p.FontSize = result * 1.333333333;
+                    if (result > TextContext.MaxFontSize || result < TextContext.MinFontSize) return;
+                    p.FontSize = result * TextContext.PoundToPx;
                 };
                 textEditor.DocumentManager.SetRunProperty(propAction, PropertyType.FontSize);
             }
