@@ -64,7 +64,7 @@ namespace Sytazo.Windows.TextEditorPlus.Extensions
         public virtual string ToText()
         {
             // 替换字符
-            return '\uFFFD'.ToString();
+            return TextContext.UnkonwnChar.ToString();
         }
 
         /// <summary>
