@@ -681,7 +681,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
         {
             // Doubles within 0.00001 count as equal, absorbing rounding from arithmetic and
             // storage round trips.
-            return Nearly.Equals(value1, value2, 0.00001);
+            return Nearly.Equals(value1, value2, TextContext.Epsilon);
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils {
                 if (GeometryCaches.TryGetValue(text, out var textCache)) {
                     foreach (var item in textCache)
                         if (item.FontStyle.Equals(runProperty.FontStyle)
-                            && Nearly.Equals(item.FontSize, runProperty.FontSize, 0.00001)
+                            && Nearly.Equals(item.FontSize, runProperty.FontSize, TextContext.Epsilon)
                             && runProperty.FontName.UserFontName.Equals(item.FontName)
                             && runProperty.FontWeight.Equals(item.FontWeight)) return (item.Geometry.Clone(), item.Size, item.Data);
                 }
