@@ -1822,9 +1822,9 @@ namespace Sytazo.Windows.TextEditorPlus
         public double CalcDocumentHeightWithExactWidth(double exactWidth)
         {
             // The width must lie within [0, 32000], or an ArgumentOutOfRangeException is thrown.
-            if (exactWidth < 0 || exactWidth > 32000)
+            if (exactWidth < 0 || exactWidth > InnerTextContext.MaxWidth)
             {
-                throw new ArgumentOutOfRangeException(nameof(exactWidth), $"exactWidth must between 0 to {32000.0}");
+                throw new ArgumentOutOfRangeException(nameof(exactWidth), $"exactWidth must between 0 to {InnerTextContext.MaxWidth}");
             }
 
             // Geometries are updated first so that the paragraphs built below measure against

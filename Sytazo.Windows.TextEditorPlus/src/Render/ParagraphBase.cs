@@ -234,7 +234,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 {
                     // 不换行时按 32000 这个排版时当作不限宽的宽度排版
                     var (newRenderInner, lastOffset, charVisuals, isNeedWrap) = BuildMongolian(documentOffset,
-                        isWrap ? available : 32000, position, isWrap ? notFirstRenderInner : 32000);
+                        isWrap ? available : InnerTextContext.MaxWidth, position, isWrap ? notFirstRenderInner : InnerTextContext.MaxWidth);
                     line.CharVisuals.AddRange(charVisuals);
                     if (line.CharVisuals.Any())
                     {

@@ -313,7 +313,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
         {
             // When the editor sizes to its width, 32000 acts as an effectively unbounded line
             // width, so paragraphs only break at explicit paragraph ends.
-            var renderWidth = 32000d;
+            var renderWidth = InnerTextContext.MaxWidth;
             if (DocumentManager.SizeToContent != SizeToContent.Width &&
                 DocumentManager.SizeToContent != SizeToContent.WidthAndHeight)
             {
@@ -715,7 +715,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
         /// </summary>
         internal double CalcDocumentWidthRenderInOneLine()
         {
-            var renderWidth = 32000d;
+            var renderWidth = InnerTextContext.MaxWidth;
             var currentNode = DocumentManager.CharsManager.ParagraphTree.First();
             // Geometries must be current before measuring, or widths would come from out-of-date
             // glyph sizes.

@@ -996,7 +996,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils {
                 // count, meaning roughly every line holds a single glyph. Only the first character
                 // is measured to decide whether even one glyph fits in the remaining width.
                 text = textBuilder.ToString(0, 1);
-                var firstCharBounds = BuildTextLines(text, runProperty, paragraphProperty, 32000).First()
+                var firstCharBounds = BuildTextLines(text, runProperty, paragraphProperty, InnerTextContext.MaxWidth).First()
                     .GetTextBounds(0, 1).Where(y => y.TextRunBounds != null)
                     .SelectMany(x => x.TextRunBounds).ToList().Select(x => x.Rectangle).ToList().First();
 
@@ -1048,7 +1048,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils {
             var firstLine = lines.First();
             if (lines.Count > 1) {
                 text = textBuilder.ToString(0, firstLine.Length - firstLine.NewlineLength);
-                firstLine = BuildTextLines(text, runProperty, paragraphProperty, 32000).First();
+                firstLine = BuildTextLines(text, runProperty, paragraphProperty, InnerTextContext.MaxWidth).First();
             }
 
             var (geometry0, size0, data) =
