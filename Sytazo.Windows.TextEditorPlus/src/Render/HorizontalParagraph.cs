@@ -273,7 +273,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                                            : ParagraphTextBeforeData.NotFirstLineTextIndent);
                 // When the render width equals 32000 (within 0.001), the line is as wide as its
                 // own text plus indent. Any other render width is used as the line width.
-                renderData.Width = (Math.Abs(InnerTextContext.MaxWidth - renderWidth) < 0.001) ? renderData.TextWidth : renderWidth;
+                renderData.Width = (Math.Abs(InnerTextContext.MaxWidth - renderWidth) < InnerTextContext.RenderEpsilon) ? renderData.TextWidth : renderWidth;
 
                 result.Add(renderData);
             }

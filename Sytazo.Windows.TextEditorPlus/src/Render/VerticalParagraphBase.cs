@@ -100,7 +100,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 lineRenderData.TextWidth = lineRenderData.CharVisuals.Sum(x => x.Bounds.Height) + (newLineInfo.Equals(lines[0]) ? ParagraphTextBeforeData.FirstLineTextIndent : ParagraphTextBeforeData.NotFirstLineTextIndent);
                 // A render width of 32000 (within 0.001) is not used as the line width; the line
                 // takes its own text width instead.
-                lineRenderData.Width = Math.Abs(InnerTextContext.MaxWidth - renderWidth) < 0.001 ? lineRenderData.TextWidth : renderWidth;
+                lineRenderData.Width = Math.Abs(InnerTextContext.MaxWidth - renderWidth) < InnerTextContext.RenderEpsilon ? lineRenderData.TextWidth : renderWidth;
                 lineRenderDatas.Add(lineRenderData);
             }
 
