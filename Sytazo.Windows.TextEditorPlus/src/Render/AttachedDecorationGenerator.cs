@@ -152,7 +152,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render {
                     underlineFontSize = PropertyManager.GetRunProperty(maxFontSizeCharIndexInLine + StartOffset).FontSize / 2;
                 }
                 // Thickness is 6% of the chosen size, e.g. size 20 gives 1.2.
-                double underlineThickness = underlineFontSize * 0.06; //下划线厚度
+                double underlineThickness = underlineFontSize * Utils.InnerTextContext.UnderlineHeightRatio; //下划线厚度
                 int paragraphStartOffset = NewLineInfo.LineProperty.ParagraphOffset;
                 // Turns the document offset back into a line index, e.g. segment at 115 in a line
                 // starting at 112 gives index 3; GetRange throws if the segment runs past the

@@ -649,7 +649,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                     // The line thickness is 6% of the font size. For example, a size of 20 gives
                     // 1.2, and the underline top then sits 20*0.125 = 2.5 above the bottom of the
                     // reference character.
-                    var underlineHeight = maxRunFontSize * 0.06;
+                    var underlineHeight = maxRunFontSize * InnerTextContext.UnderlineHeightRatio;
                     var underlineWidth = charVisuals.GetRange(indexFirst, runIndexes.Length).Sum(x => x.Bounds.Width);
                     var firstCharVisualBounds = charVisuals[indexFirst].Bounds;
                     var lastCharVisualBounds = charVisuals[lastIndex].Bounds;

@@ -591,7 +591,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                 }
 
                 //根据最大字号对应的runProperty，计算出横线宽度
-                var underlineWidth = maxRunFontSize * 0.06;
+                var underlineWidth = maxRunFontSize * InnerTextContext.UnderlineHeightRatio;
 
                 //获取下划线高度，为整个下划线的char高度总和
                 var underlineHeight = newLineInfo.CharVisuals.GetRange(indexFirst, indexes.Length).Sum(x => x.Bounds.Height);
