@@ -1497,10 +1497,10 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                             : TextHelperInner.CreateTailRect(DocumentManager.ArrangingType, paragraph,
                                 DocumentManager.EditorWidth);
                         var lastParagraphTailRect = DocumentManager.ArrangingType == ArrangingType.Horizontal
-                            ? new Rect(tailRect.Right, tailRect.Y, 10d,
+                            ? new Rect(tailRect.Right, tailRect.Y, InnerTextContext.EmptyLineSelectionSize,
                                 tailRect.Height)
                             : new Rect(tailRect.X, tailRect.Bottom, tailRect.Width,
-                                10d);
+                                InnerTextContext.EmptyLineSelectionSize);
                         bounds.Add(lastParagraphTailRect);
                     }
                 }
@@ -1512,9 +1512,9 @@ namespace Sytazo.Windows.TextEditorPlus.Render
                         DocumentManager.EditorWidth);
 
                     if (DocumentManager.ArrangingType == ArrangingType.Horizontal)
-                        tailRect.Width = 10d;
+                        tailRect.Width = InnerTextContext.EmptyLineSelectionSize;
                     else
-                        tailRect.Height = 10d;
+                        tailRect.Height = InnerTextContext.EmptyLineSelectionSize;
 
                     bounds.Add(tailRect);
                 }
