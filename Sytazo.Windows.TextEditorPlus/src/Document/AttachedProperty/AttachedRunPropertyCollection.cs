@@ -62,7 +62,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document.AttachedProperty
         /// <typeparam name="T">属性类型</typeparam>
         [Sytazo.Diagnostics.Annotations.CanBeNull]
         public T GetProperty<T>() where T : IAttachedRunProperty =>
-            (T)(IAttachedRunProperty)this.FirstOrDefault(_ => _ is T);
+            (T)this.FirstOrDefault(_ => _ is T);
 
         /// <summary>
         /// 返回指定类型的属性
