@@ -489,19 +489,19 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             int paragraphOffset = paragraph.StartOffset;
             // Reads from Chars, which must already reflect the edit before this call.
             ICharObject paragraphEndChar = GetCharAt(paragraphOffset + newTotalLength - 1);
-            if (((IEquatable<string>)paragraphEndChar).Equals("\r"))
+            if (paragraphEndChar.Equals("\r"))
             {
                 paragraph.DelimiterLength = 1;
             }
-            else if (((IEquatable<string>)paragraphEndChar).Equals("\n"))
+            else if (paragraphEndChar.Equals("\n"))
             {
                 // 是换行，看看前一个是不是回车
-                if (newTotalLength >= 2 && ((IEquatable<string>)GetCharAt(paragraphOffset + newTotalLength - 2)).Equals("\r"))
+                if (newTotalLength >= 2 && GetCharAt(paragraphOffset + newTotalLength - 2).Equals("\r"))
                 {
                     paragraph.DelimiterLength = 2;
                 }
                 else if (newTotalLength == 1 && paragraphOffset > 0 &&
-                         ((IEquatable<string>)GetCharAt(paragraphOffset - 1)).Equals("\r"))
+                         GetCharAt(paragraphOffset - 1).Equals("\r"))
                 {
                     ParagraphNode prev = paragraph.PreviousNode;
                     this.ParagraphTree.RemoveParagraphNode(paragraph);
