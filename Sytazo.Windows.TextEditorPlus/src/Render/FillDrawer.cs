@@ -38,7 +38,7 @@ namespace Sytazo.Windows.TextEditorPlus.Render
 
 			drawingContext.Close();
 
-			(DrawingVisual as ContainerVisual).Opacity = fillArgs.Opacity;
+			DrawingVisual.Opacity = fillArgs.Opacity;
 		}
 
 		private void DrawUnderline(FillEffectArgs fillArgs, DrawingContext drawingContext)
