@@ -346,13 +346,13 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
 
             paragraphSaveInfo.DefaultRunProperty = new RunSaveInfo()
             {
-                Background = (Brush)(paragraph.Background ?? TextContext.DefaultBackground),
-                Decoration = paragraph.TextDecorations as TextDecorationCollection,
-                FontFamily = paragraph.FontFamily as FontFamily,
+                Background = paragraph.Background ?? TextContext.DefaultBackground,
+                Decoration = paragraph.TextDecorations,
+                FontFamily = paragraph.FontFamily,
                 FontSize = paragraph.FontSize,
                 FontStyle = paragraph.FontStyle,
                 FontWeight = paragraph.FontWeight,
-                Foreground = (Brush)(paragraph.Foreground ?? TextContext.DefaultForeground),
+                Foreground = paragraph.Foreground ?? TextContext.DefaultForeground,
                 Text = Environment.NewLine,
             };
             paragraphSaveInfo.TextRuns = new List<RunSaveInfo> { blankLine };
