@@ -875,7 +875,7 @@ namespace Sytazo.Windows.TextEditorPlus
         {
             DefaultRunProperty =
             {
-                FontSize = 40,
+                FontSize = InnerTextContext.DefaultFontSize,
                 Foreground = InnerTextContext.DefaultForeground,
             },
         };

@@ -129,7 +129,7 @@ namespace Sytazo.Windows.TextEditorPlus.Document
 			// 默认值的段落属性
 			ParagraphProperties.Add(GetParagraphPropertyIndex(defaultParagraphProperty));
 
-			DefaultRunProperty = new RunProperty { FontSize = 40, FontName = Utils.TextContext.FontNameManager.DefaultFontName };
+			DefaultRunProperty = new RunProperty { FontSize = Utils.InnerTextContext.DefaultFontSize, FontName = Utils.TextContext.FontNameManager.DefaultFontName };
 
 
 			// The handlers index ParagraphProperties, so they are subscribed only after the lists

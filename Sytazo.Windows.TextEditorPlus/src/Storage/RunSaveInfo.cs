@@ -41,7 +41,7 @@ namespace Sytazo.Windows.TextEditorPlus.Storage
         /// 40 is used whenever FontSize is never assigned. The range checker on the property
         /// declares 1 to 10000.
         /// </summary>
-        private double fontSize = 40;
+        private double fontSize = InnerTextContext.DefaultFontSize;
 
         /// <summary>
         ///     字号。
