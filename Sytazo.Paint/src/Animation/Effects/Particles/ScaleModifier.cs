@@ -9,6 +9,7 @@ namespace Sytazo.Paint.Animation.Effects.Particles
     public class ScaleModifier : Modifier
     {
         private readonly ConditionalWeakTable<Particle, object> _baseSizes = new ConditionalWeakTable<Particle, object>();
+
         public override void UpdateParticle(Particle particle, double time)
         {
             // The size seen on the first call is kept, and each call scales that base size by time.
