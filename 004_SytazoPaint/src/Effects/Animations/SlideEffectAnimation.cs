@@ -99,6 +99,7 @@ namespace Sytazo.Paint.Effects.Animations
         {
             var saveInfo = base.GetSaveInfoData();
             saveInfo.Effect = this.Effect;
+            saveInfo.Orientation = this.Orientation;
             return saveInfo;
         }
 
@@ -113,6 +114,7 @@ namespace Sytazo.Paint.Effects.Animations
         protected override void SetSaveInfoData(AnimationSaveInfo saveInfo)
         {
             if(saveInfo.Effect.HasValue) Effect = saveInfo.Effect.Value;
+            if(saveInfo.Orientation.HasValue) Orientation = saveInfo.Orientation.Value;
 
             base.SetSaveInfoData(saveInfo);
         }
