@@ -68,6 +68,7 @@ public class SlideEffectAnimation : EffectAnimation
     {
         var info = base.GetSaveInfoData();
         info.Effect = Effect;
+        info.Orientation = Orientation;
         return info;
     }
 
@@ -76,6 +77,10 @@ public class SlideEffectAnimation : EffectAnimation
         if (saveInfo.Effect.HasValue)
         {
             Effect = saveInfo.Effect.Value;
+        }
+        if (saveInfo.Orientation.HasValue)
+        {
+            Orientation = saveInfo.Orientation.Value;
         }
         base.SetSaveInfoData(saveInfo);
     }
