@@ -136,10 +136,10 @@ namespace Sytazo.Paint.Animation.Effects.Animations
 
         protected override void OnCompleted()
         {
-            base.OnCompleted();
-            // The flag is cleared after handlers run, so a Stop called from a Completed handler
-            // still passes the check and raises Completed again.
+            // The flag is cleared before handlers run, so a Stop called from a Completed handler
+            // returns at the check instead of raising Completed again.
             _startSign = false;
+            base.OnCompleted();
         }
     }
 }
