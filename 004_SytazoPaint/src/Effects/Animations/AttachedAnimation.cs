@@ -183,8 +183,8 @@ namespace Sytazo.Paint.Effects.Animations
         /// </summary>
         protected override void OnCompleted()
         {
-            base.OnCompleted();
             this._isAnimating = false;
+            base.OnCompleted();
         }
 
         #endregion
