@@ -104,11 +104,14 @@ public abstract class MagnitudeAnimation : DirectAnimation
 				if (frequencyValue < 1) frequencyValue = 1;
 				var onceMillisecond = Duration.TotalMilliseconds;
 				// A duration of 1 ms or less is read as an Auto duration; Magnitude then keeps its
-				// current value.
-				if (onceMillisecond <= 1) return; // Auto 动画的情况
+				// current value, and the rest of the saved data is still applied below.
+				if (onceMillisecond <= 1)
+				{
+					// Auto 动画的情况
+				}
 				// A once-duration in (100, 200] ms maps to Medium whatever the frequency; for
 				// example 150 ms stays Medium even with frequency 5.
-				if (onceMillisecond <= OnceMediumMilliseconds && onceMillisecond > OnceStrongMilliseconds)
+				else if (onceMillisecond <= OnceMediumMilliseconds && onceMillisecond > OnceStrongMilliseconds)
 				{
 					// 如果是中值范围，那么不变化
 					Magnitude = AnimationMagnitude.Medium;
