@@ -26,14 +26,12 @@ internal static class DashStyleTypeToLineTypeHelper
             return lineType;
         }
 
-        // ShapeBase reads StartDotArrow as an arrow at the end only, and EndDotArrow as
-        // one at the start only.
         bool solid = lineType is LineType.Normal or LineType.None;
         return (start, end) switch
         {
             (true, true) => solid ? LineType.DoubleArrow : LineType.DoubleDotArrow,
-            (true, false) => solid ? LineType.StartArrow : LineType.EndDotArrow,
-            _ => solid ? LineType.EndArrow : LineType.StartDotArrow,
+            (true, false) => solid ? LineType.StartArrow : LineType.StartDotArrow,
+            _ => solid ? LineType.EndArrow : LineType.EndDotArrow,
         };
     }
 }

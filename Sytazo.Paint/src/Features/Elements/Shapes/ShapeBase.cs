@@ -497,13 +497,13 @@ namespace Sytazo.Paint.Features.Elements.Shapes {
                     break;
                 case LineType.StartDotArrow:
                     DashArray = DashCollection.Dash;
-                    StartArrow = ArrowType.None;
-                    EndArrow = ArrowType.Arrow;
+                    StartArrow = ArrowType.Arrow;
+                    EndArrow = ArrowType.None;
                     break;
                 case LineType.EndDotArrow:
                     DashArray = DashCollection.Dash;
-                    StartArrow = ArrowType.Arrow;
-                    EndArrow = ArrowType.None;
+                    StartArrow = ArrowType.None;
+                    EndArrow = ArrowType.Arrow;
                     break;
                 case LineType.DoubleDotArrow:
                     DashArray = DashCollection.Dash;
