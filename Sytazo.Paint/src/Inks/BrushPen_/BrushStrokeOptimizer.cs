@@ -216,8 +216,8 @@ namespace Sytazo.Paint.Inks.BrushPen_
                 StylusPoint right = points[i + 1];
 
                 StylusPoint mid = new StylusPoint((left.X + right.X) / 2, (left.Y + right.Y) / 2, (left.PressureFactor + right.PressureFactor) / 2);
-                newPoints.Add(mid);
                 newPoints.Add(left);
+                newPoints.Add(mid);
             }
             newPoints.Add(points.Last());
 
