@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Sytazo.Pipe.Http;
 using Xunit;
@@ -144,6 +145,21 @@ namespace Sytazo.Pipe.Tests
 
         [Reqeust("slow", ReqeustType.Get, ApiPrefix = "/")]
         private class SlowRequest : RewriteGetRequest { }
+
+        [Reqeust("slow", ReqeustType.Post, ApiPrefix = "/")]
+        [DataContract]
+        private class SlowPostRequest : JsonRequest { }
+
+        [Fact]
+        public void ConcurrentAsyncPostsEachGetTheirOwnReply()
+        {
+            new EchoRequest { Host = _host }; // Host is shared by every request
+            var slow = Task.Run(() => _pipe.PostAync<SlowPostRequest, EchoResponse>(new SlowPostRequest()));
+            Thread.Sleep(500);
+            var fast = _pipe.PostAync<EchoRequest, EchoResponse>(new EchoRequest { Name = "bob" });
+            Assert.Equal("/api/echo", fast.Path);
+            Assert.Equal("/slow", slow.Result.Path);
+        }
 
         [Fact]
         public void UploadSendsFieldsAndFileAndDownloadSavesTheReply()

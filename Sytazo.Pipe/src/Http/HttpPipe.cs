@@ -9,24 +9,6 @@ namespace Sytazo.Pipe.Http
     /// </summary>
     public abstract class HttpPipe : IHttpPipe
     {
-        private static readonly ManualResetEvent ResponseManualResetEvent = new ManualResetEvent(false);
-        private static string _responseHtml;
-
-        /// <summary>
-        /// This runs when the async post finishes. A null or empty reply leaves _responseHtml as
-        /// the empty string set before sending. The event is set either way, so the waiting caller
-        /// wakes.
-        /// </summary>
-        private static readonly HttpUtility.PostCallbackDelagate ResponseCallback = (html) =>
-        {
-            if (!string.IsNullOrEmpty(html))
-            {
-                _responseHtml = html;
-            }
-
-            ResponseManualResetEvent.Set();
-        };
-
         protected abstract TResponse ParseResponse<TResponse>(string html)
             where TResponse : ResponseBase, new();
 
@@ -88,19 +70,29 @@ namespace Sytazo.Pipe.Http
 
         private static string HttpPostAync(string url, byte[] postData, int timeOut)
         {
-            // Clearing the text and resetting the event before sending keeps an earlier call's
-            // reply or signal from being returned here.
-            _responseHtml = string.Empty;
-            ResponseManualResetEvent.Reset();
-            HttpUtility.PostAync(url, postData, timeOut, ResponseCallback);
+            // Each call has its own reply text and event, so a concurrent call, or the late reply
+            // of an earlier call that timed out, cannot signal this one or change its reply.
+            var responseHtml = string.Empty;
+            var responseManualResetEvent = new ManualResetEvent(false);
+            // This runs when the async post finishes. A null or empty reply leaves responseHtml as
+            // the empty string. The event is set either way, so the waiting caller wakes.
+            HttpUtility.PostAync(url, postData, timeOut, (html) =>
+            {
+                if (!string.IsNullOrEmpty(html))
+                {
+                    responseHtml = html;
+                }
+
+                responseManualResetEvent.Set();
+            });
             // WaitOne takes milliseconds, the same unit as TimeOut, so the default 10000 waits 10
             // seconds.
-            if (!ResponseManualResetEvent.WaitOne(timeOut))
+            if (!responseManualResetEvent.WaitOne(timeOut))
             {
                 //如果接收时间超过指定时间，TimeOut设置，抛出WebException
                 throw new System.Net.WebException();
             }
-            return _responseHtml;
+            return responseHtml;
         }
 
         private TResponse HandleRequest<TResponse>(Func<string> requestFunc)
