@@ -123,9 +123,8 @@ namespace Sytazo.Paint.Framework
         public static IGroupElement Group<T>([NotNull] this IEnumerable<Element> elements)
             where T : IGroupElement, new()
         {
-            // Unlike the other overload, the group is created with no arguments, so elements is
-            // never passed to it.
-            IGroupElement result = new T();
+            // As in the other overload, the elements go in as the sole constructor argument.
+            IGroupElement result = (T) Activator.CreateInstance(typeof(T), new object[] { elements });
             result.Group();
 
             return result;
