@@ -923,11 +923,10 @@ namespace Sytazo.Windows.TextEditorPlus.Utils {
                 FontRendering = new MongolianTextRunProperties(newRunProperty)
             };
 
-            // This replaces the caller's DefaultRunProperty with a clone whose FontVariants is
-            // Normal, so the caller's paragraph property is changed as a side effect.
+            // The paragraph's DefaultRunProperty is cloned with FontVariants Normal; the caller's
+            // paragraph property is left unchanged.
             var newParagraphProperty = paragraphProperty.DefaultRunProperty.Clone();
             newParagraphProperty.FontVariants = FontVariants.Normal;
-            paragraphProperty.DefaultRunProperty = newParagraphProperty;
             var tmpTextParagraphProperties = new MongolianTextLineProperties {
                 SetDefaultTextRunProperties = new MongolianTextRunProperties(newParagraphProperty)
             };
