@@ -1,4 +1,5 @@
 using Sytazo.Windows.TextEditorPlus.Document;
+using Sytazo.Windows.TextEditorPlus.Utils;
 using Xunit;
 
 namespace Sytazo.Windows.TextEditorPlus.Tests
@@ -44,6 +45,14 @@ namespace Sytazo.Windows.TextEditorPlus.Tests
             Assert.True(inParagraph == atParagraphStart);
             Assert.False(inParagraph.Equals(atParagraphStart));
             Assert.True(new CaretOffset { Offset = -1 }.IsAtLineStart);
+        }
+
+        [Fact]
+        public void AcceptingInputTypes_PunctuationPassesWithEnglishButNotWithUpperCaseLettersAlone()
+        {
+            Assert.True(TextUtilities.IsValidInputByAcceptingInputType(AcceptingInputTypes.English, "Ab, cd!"));
+            Assert.True(TextUtilities.IsValidInputByAcceptingInputType(AcceptingInputTypes.UpperLetters, "ABC"));
+            Assert.False(TextUtilities.IsValidInputByAcceptingInputType(AcceptingInputTypes.UpperLetters, "ABC!"));
         }
     }
 }

@@ -362,8 +362,7 @@ namespace Sytazo.Windows.TextEditorPlus.Utils
                 pattern.Append(@"\s");
             }
 
-            if (acceptingInputType.HasFlag(AcceptingInputTypes.UpperLetters) 
-                || acceptingInputType.HasFlag(AcceptingInputTypes.UpperLetters))
+            if (acceptingInputType.HasFlag(AcceptingInputTypes.English))
             {
                 if (pattern.Length > 0)
                 {
