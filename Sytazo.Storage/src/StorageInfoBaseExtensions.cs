@@ -14,14 +14,14 @@ namespace Sytazo.Storage
         /// <returns>StorageName.无属性时反射的格式为(如果是AudioStorageInfo)Audio</returns>
         public static string GetStorageInfoMemberName(this StorageModel storageModel)
         {
-            // Only the class's own attribute is read, not an inherited one. With the attribute but
-            // no Name, the "StorageInfo" text is stripped from the type name, so AudioStorageInfo
-            // gives Audio. With no attribute the result is an empty string.
+            // Only the class's own attribute is read, not an inherited one. With no attribute, or
+            // one with no Name, the "StorageInfo" text is stripped from the type name, so
+            // AudioStorageInfo gives Audio.
             var type = storageModel.GetType();
             var attribute = type.GetCustomAttribute<StorageInfoMemberAttribute>(false);
             if (attribute != null)
                 return attribute.Name ?? type.Name.Replace(StorageInfoExtName, string.Empty);
-            return string.Empty;
+            return type.Name.Replace(StorageInfoExtName, string.Empty);
         }
 
         /// <summary>

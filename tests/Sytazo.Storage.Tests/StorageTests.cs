@@ -146,6 +146,12 @@ namespace Sytazo.Storage.Tests
         }
 
         [Fact]
+        public void ModelWithoutItsOwnAttributeIsNamedAfterItsType()
+        {
+            Assert.Equal("Audio", new AudioStorageInfo().GetStorageInfoMemberName());
+        }
+
+        [Fact]
         public void ActionLinksGoToTextAndBack()
         {
             var file = new Standard.FileLink();

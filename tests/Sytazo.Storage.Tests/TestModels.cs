@@ -73,6 +73,10 @@ namespace Sytazo.Storage.Tests
         public IList<SlideInfo> Slides { get; set; }
     }
 
+    public class AudioStorageInfo : StorageModel
+    {
+    }
+
     /// <summary>
     /// The program's part: where the version entry sits in the zip and how it reads. Saving adds
     /// that entry beside the built files.
