@@ -71,8 +71,8 @@ namespace Sytazo.Paint.Images
         }
 
         /// <summary>
-        /// Shared by the constructor and SetObjectData, so it resets brightness to 0 and replaces
-        /// Extensions on each restore.
+        /// Shared by the constructor and SetObjectData, so it resets brightness and contrast to 0
+        /// and replaces Extensions on each restore.
         /// </summary>
         private void InitPicture(Uri filePath)
         {
@@ -95,8 +95,8 @@ namespace Sytazo.Paint.Images
             Unloaded -= OnUnloaded;
             Unloaded += OnUnloaded;
 
-            // BitmapContrast is not reset here, so after a restore it keeps its previous value.
             BitmapBright = 0;
+            BitmapContrast = 0;
             Extensions = new ExtensionCollection<IElement>(this);
         }
 
