@@ -122,16 +122,18 @@ namespace Sytazo.Paint.Roaming
         public static void ResetRoam(this Slide slide)
         {
             Stack<TransformDelta> slideRecords = slide.GetSlideRoamRecords();
-            // Each popped delta is inverted and applied at the same center: translation and
-            // rotation negated, scale inverted. Example: translation (10,-5) at scale 2 undoes as
-            // (-10,5) at scale 0.5. The stack is empty afterwards.
+            // Each popped delta is inverted: translation and rotation negated, scale inverted.
+            // A delta translates first and then scales and rotates about its center, so the
+            // inverse scales and rotates about the center less the translation. Example:
+            // translation (10,-5) at scale 2 about (0,0) undoes as (-10,5) at scale 0.5 about
+            // (-10,5). The stack is empty afterwards.
             while (slideRecords.Count != 0)
             {
                 TransformDelta delta = slideRecords.Pop();
 
                 Vector translation = new Vector(-delta.Translation.X, -delta.Translation.Y);
                 Vector scale = new Vector(1 / delta.Scale.X, 1 / delta.Scale.Y);
-                TransformDelta reverseTransformDelta = new TransformDelta(translation, -delta.Rotation, scale, delta.Center);
+                TransformDelta reverseTransformDelta = new TransformDelta(translation, -delta.Rotation, scale, delta.Center - delta.Translation);
                 slide.Elements.Transform(reverseTransformDelta);
             }
         }
