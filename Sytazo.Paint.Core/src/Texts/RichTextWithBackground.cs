@@ -97,6 +97,11 @@ namespace Sytazo.Paint.Texts
 
         public override void Transform(TransformDelta delta)
         {
+            // A NaN height would make the ratio arithmetic below produce NaN padding.
+            if (double.IsNaN(Height))
+            {
+                Height = ActualHeight;
+            }
             // Ratios are relative to the size at first transform, so later padding scales with the
             // box, e.g. 18 padding on 180 width stays 10% at any width.
             if (!_ratioSetted)
@@ -106,11 +111,6 @@ namespace Sytazo.Paint.Texts
                 _topRatio = Text.Padding.Top / Height;
                 _rightRatio = Text.Padding.Right / Width;
                 _bottomRatio = Text.Padding.Bottom / Height;
-            }
-            // A NaN height would make the ratio arithmetic below produce NaN padding.
-            if (double.IsNaN(Height))
-            {
-                Height = ActualHeight;
             }
             double originWidth = Width;
             base.Transform(delta);
