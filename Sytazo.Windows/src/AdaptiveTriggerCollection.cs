@@ -25,10 +25,10 @@ namespace Sytazo.Windows
         internal SortedList<double, AdaptiveCondition> HeightSortedList { get; } = new();
 
         /// <summary>
-        /// Keyed by width plus height, so a 800x600 and a 600x800 condition share the key 1400 and
-        /// the second Add throws.
+        /// Keyed by width plus height, then width, so a 800x600 and a 600x800 condition both fit;
+        /// only a second condition of the same size makes Add throw.
         /// </summary>
-        internal SortedList<double, (Size size , AdaptiveCondition condition)> SizeSortedList { get; } = new();
+        internal SortedList<(double sum, double width), (Size size , AdaptiveCondition condition)> SizeSortedList { get; } = new();
 
         public AdaptiveTriggerCollection()
         {
@@ -54,10 +54,10 @@ namespace Sytazo.Windows
                     HeightSortedList.Add(item.MinWindowHeight, item);
                 }
 
-                // Size.Empty marks an unset size; a zero-by-zero size is still indexed with key 0.
+                // Size.Empty marks an unset size; a zero-by-zero size is still indexed with key (0, 0).
                 if (Size.Empty != item.MinWindowSize)
                 {
-                    SizeSortedList.Add(item.MinWindowSize.Width + item.MinWindowSize.Height, (item.MinWindowSize, item));
+                    SizeSortedList.Add((item.MinWindowSize.Width + item.MinWindowSize.Height, item.MinWindowSize.Width), (item.MinWindowSize, item));
                 }
             }
         }
@@ -76,7 +76,7 @@ namespace Sytazo.Windows
             }
             if (Size.Empty != item.MinWindowSize)
             {
-                SizeSortedList.Add(item.MinWindowSize.Width + item.MinWindowSize.Height, (item.MinWindowSize, item));
+                SizeSortedList.Add((item.MinWindowSize.Width + item.MinWindowSize.Height, item.MinWindowSize.Width), (item.MinWindowSize, item));
             }
         }
 
@@ -97,7 +97,7 @@ namespace Sytazo.Windows
             }
             if (Size.Empty != item.MinWindowSize)
             {
-                SizeSortedList.Remove(item.MinWindowSize.Width + item.MinWindowSize.Height);
+                SizeSortedList.Remove((item.MinWindowSize.Width + item.MinWindowSize.Height, item.MinWindowSize.Width));
             }
         }
 
@@ -118,7 +118,7 @@ namespace Sytazo.Windows
             }
             if (Size.Empty != oldItem.MinWindowSize)
             {
-                SizeSortedList.Remove(oldItem.MinWindowSize.Width + oldItem.MinWindowSize.Height);
+                SizeSortedList.Remove((oldItem.MinWindowSize.Width + oldItem.MinWindowSize.Height, oldItem.MinWindowSize.Width));
             }
             
             
@@ -132,7 +132,7 @@ namespace Sytazo.Windows
             }
             if (Size.Empty != item.MinWindowSize)
             {
-                SizeSortedList.Add(item.MinWindowSize.Width + item.MinWindowSize.Height, (item.MinWindowSize, item));
+                SizeSortedList.Add((item.MinWindowSize.Width + item.MinWindowSize.Height, item.MinWindowSize.Width), (item.MinWindowSize, item));
             }
         }
 
