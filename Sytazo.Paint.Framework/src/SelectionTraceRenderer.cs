@@ -127,14 +127,15 @@ namespace Sytazo.Paint.Framework
 		/// </summary>
 		public void Clear()
 		{
-			// hasLayouted tracks attachment, so Clear and Prepare add or remove the adorner at
-			// most once.
+			// The trace is reset even when the adorner is not attached, so a start point that no
+			// move followed does not stay in the next gesture's path. hasLayouted tracks
+			// attachment, so Clear and Prepare add or remove the adorner at most once.
+			traceAdorner.Clear();
 			if (!hasLayouted)
 				return;
 
 			hasLayouted = false;
 
-			traceAdorner.Clear();
 			adornerLayer?.Remove(traceAdorner);
 		}
 
