@@ -125,12 +125,11 @@ namespace Sytazo.Paint.Framework
         {
             lock (lockObj)
             {
-                // Boards that are already registered are searched first, so a slide that has moved
-                // still finds the package of the first board that lists it.
-                var board = collectionDictionary.Keys.FirstOrDefault(b => b.Slides.Contains(slide));
-                if (board != null)
+                // The board that lists the slide is its logical parent, so a slide that has moved
+                // finds the package of the board that holds it now, when that board is registered.
+                if (slide.Parent is Board board && collectionDictionary.TryGetValue(board, out var package))
                 {
-                    CurrentExceptionPackage = collectionDictionary[board];
+                    CurrentExceptionPackage = package;
                     return CurrentExceptionPackage;
                 }
                 else if (slide.Parent is Board parent)
@@ -154,8 +153,8 @@ namespace Sytazo.Paint.Framework
         {
             lock (lockObj)
             {
-                CurrentExceptionPackage = collectionDictionary.ContainsKey(board)
-                                              ? collectionDictionary[board]
+                CurrentExceptionPackage = collectionDictionary.TryGetValue(board, out var package)
+                                              ? package
                                               : new SaveInfoExceptionPackage(board);
 
                 return CurrentExceptionPackage;
@@ -169,7 +168,7 @@ namespace Sytazo.Paint.Framework
 
         readonly System.Collections.Generic.List<Exception> exceptions = new System.Collections.Generic.List<Exception>();
 
-        readonly static System.Collections.Generic.Dictionary<Board, SaveInfoExceptionPackage> collectionDictionary = new System.Collections.Generic.Dictionary<Board, SaveInfoExceptionPackage>();
+        readonly static System.Runtime.CompilerServices.ConditionalWeakTable<Board, SaveInfoExceptionPackage> collectionDictionary = new System.Runtime.CompilerServices.ConditionalWeakTable<Board, SaveInfoExceptionPackage>();
 
         /// <summary>
         /// 实例化Board对应的异常包裹
@@ -179,9 +178,10 @@ namespace Sytazo.Paint.Framework
         {
             lock (lockObj)
             {
-                // The last package built for a board wins. The dictionary holds each board for as
-                // long as the process runs.
-                collectionDictionary[board] = this;
+                // The last package built for a board wins. The table holds each board weakly, so a
+                // closed board and its package are released.
+                collectionDictionary.Remove(board);
+                collectionDictionary.Add(board, this);
             }
         }
 
