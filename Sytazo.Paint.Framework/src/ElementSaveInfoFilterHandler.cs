@@ -7,7 +7,7 @@ namespace Sytazo.Paint.Framework
     /// <summary>
     /// Runs the element's IElementSaveInfoFilter extensions, in list order, around getting and
     /// setting save info. The first failing filter stops the loop, and its error is wrapped with
-    /// the extension's type.
+    /// the extension's type. AfterGet and BeforeSet return the save info as the filters left it.
     /// </summary>
     internal static class ElementSaveInfoFilterHandler
     {
@@ -29,7 +29,7 @@ namespace Sytazo.Paint.Framework
             });
         }
 
-        public static void OnAfterGetElementSaveInfo(Element element, ElementSaveInfo elementSaveInfo)
+        public static ElementSaveInfo OnAfterGetElementSaveInfo(Element element, ElementSaveInfo elementSaveInfo)
         {
             element.Extensions.ForEach(extension =>
             {
@@ -37,9 +37,8 @@ namespace Sytazo.Paint.Framework
                 {
                     try
                     {
-                        // Passed by ref, but the lambda's captured copy is what changes; a
-                        // replacement made by a filter does not reach the next filter or the
-                        // caller.
+                        // Passed by ref, so a replacement made by a filter reaches the next filter
+                        // and is returned to the caller.
                         filter.AfterGetElementSaveInfo(element, ref elementSaveInfo);
                     }
                     catch (Exception ex)
@@ -48,13 +47,14 @@ namespace Sytazo.Paint.Framework
                     }
                 }
             });
+            return elementSaveInfo;
         }
 
         /// <summary>
         /// The extensions come in as a separate list because during creation only the newly created
         /// ones are meant to run.
         /// </summary>
-        public static void OnBeforeSetElementSaveInfo(Element element, IList<IExtension<Element>> extensions, ElementSaveInfo elementSaveInfo)
+        public static ElementSaveInfo OnBeforeSetElementSaveInfo(Element element, IList<IExtension<Element>> extensions, ElementSaveInfo elementSaveInfo)
         {
             extensions.ForEach(extension =>
             {
@@ -70,6 +70,7 @@ namespace Sytazo.Paint.Framework
                     }
                 }
             });
+            return elementSaveInfo;
         }
 
         public static void OnAfterSetElementSaveInfo(Element element, ElementSaveInfo elementSaveInfo)

@@ -69,7 +69,7 @@ namespace Sytazo.Paint.Framework
                         element.Extensions.AddWithoutAttached(extension);
                     }
 
-                    ElementSaveInfoFilterHandler.OnBeforeSetElementSaveInfo(element, createdExtensions, saveInfo);
+                    saveInfo = ElementSaveInfoFilterHandler.OnBeforeSetElementSaveInfo(element, createdExtensions, saveInfo);
                     SetElementSaveInfoWithoutExtension(element, saveInfo);
                     // Extensions attach only after the element's own properties and each
                     // extension's data are in place.
@@ -84,7 +84,7 @@ namespace Sytazo.Paint.Framework
                 }
                 else
                 {
-                    ElementSaveInfoFilterHandler.OnBeforeSetElementSaveInfo(element, element.Extensions, saveInfo);
+                    saveInfo = ElementSaveInfoFilterHandler.OnBeforeSetElementSaveInfo(element, element.Extensions, saveInfo);
                     SetElementSaveInfoWithoutExtension(element, saveInfo);
                     // On this path extensions are created after the element is set, and the Before
                     // filters see only the ones it already had.
@@ -189,7 +189,7 @@ namespace Sytazo.Paint.Framework
                 }
             });
 
-            ElementSaveInfoFilterHandler.OnAfterGetElementSaveInfo(element, saveInfo);
+            saveInfo = ElementSaveInfoFilterHandler.OnAfterGetElementSaveInfo(element, saveInfo);
 
             return saveInfo;
         }
@@ -212,7 +212,7 @@ namespace Sytazo.Paint.Framework
                 return;
             }
 
-            ElementSaveInfoFilterHandler.OnBeforeSetElementSaveInfo(element, element.Extensions, saveInfo);
+            saveInfo = ElementSaveInfoFilterHandler.OnBeforeSetElementSaveInfo(element, element.Extensions, saveInfo);
             SetSaveInfoInner(saveInfo, element);
 
             if (element is IElementSaveInfo elementSaveInfo)
