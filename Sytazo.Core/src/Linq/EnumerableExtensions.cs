@@ -69,8 +69,8 @@ namespace Linq
         }
 
         /// <summary>
-        /// Compares counts and checks that each item of item1 is in item2, so duplicates are not
-        /// counted: {1,1,2} and {1,2,2} are reported equal.
+        /// Compares counts and how often each item occurs in both, so duplicates are counted:
+        /// {1,1,2} and {1,2,2} are reported different.
         /// </summary>
         public static bool SequenceEqualIgnoringOrder<T>(this ICollection<T> item1, ICollection<T> item2)
         {
@@ -78,7 +78,8 @@ namespace Linq
                 throw new ArgumentNullException(nameof(item1));
             if (item2 == null)
                 throw new ArgumentNullException(nameof(item2));
-            return item1.Count == item2.Count && item1.All(item2.Contains);
+            var lookup2 = item2.ToLookup(x => x);
+            return item1.Count == item2.Count && item1.ToLookup(x => x).All(g => g.Count() == lookup2[g.Key].Count());
         }
 
         public static bool SequenceContains<T>(this ICollection<T> item1, ICollection<T> item2)
