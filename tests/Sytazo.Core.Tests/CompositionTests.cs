@@ -45,6 +45,18 @@ namespace Sytazo.Core.Tests
         }
 
         [Fact]
+        public void ModulesDetectedBeforeWatchingPassTheFilter()
+        {
+            Initialized.Clear();
+            var detector = new TypeDetector();
+            detector.Detect(typeof(CompositionTests).Assembly);
+
+            detector.StartWatchingOnNewModules(t => t == typeof(FirstModule));
+
+            Assert.Equal(new[] { nameof(FirstModule) }, Initialized);
+        }
+
+        [Fact]
         public void ModuleFailuresAreReportedTogether()
         {
             var detector = new TypeDetector();

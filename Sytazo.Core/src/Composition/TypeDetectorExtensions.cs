@@ -29,14 +29,17 @@ namespace Sytazo.Composition
                 throw new ArgumentNullException(nameof(typeDetector));
             }
 
-            // Replays instances detected earlier; these ignore typeFilter, which applies only to
-            // types detected later.
+            // Replays instances detected earlier; typeFilter applies to them as to types detected
+            // later.
             if (processTypesAlreadyDetected)
             {
                 var existsObjects = typeDetector.GetDetectedObjects<T>();
                 foreach (var existsObject in existsObjects)
                 {
-                    typeProcessingMethod(existsObject);
+                    if (typeFilter(existsObject.GetType()))
+                    {
+                        typeProcessingMethod(existsObject);
+                    }
                 }
             }
 
