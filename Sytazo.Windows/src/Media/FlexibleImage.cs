@@ -227,14 +227,16 @@ namespace Sytazo.Windows.Media {
 		static FlexibleImage() {
 			// 默认对齐设备像素。
 			SnapsToDevicePixelsProperty.OverrideMetadata(typeof (FlexibleImage), new FrameworkPropertyMetadata(true));
+			// The instance default yields to a value inherited from an ancestor.
+			RenderingModeProperty.OverrideMetadata(typeof (FlexibleImage), new FrameworkPropertyMetadata(BitmapRenderingMode.LoadForClearer));
 		}
 
 		#region Initialization
 
 		public FlexibleImage() {
-			// A local value overrides the registered default and any value inherited from an
-			// ancestor.
-			RenderingMode = BitmapRenderingMode.LoadForClearer;
+			// The type default is LoadForClearer (see the static constructor); no callback runs for
+			// it, so the mode used before load is taken here.
+			_renderingModeDuringLoad = RenderingMode;
 			Reloading += OnReloading;
 			Reloaded += OnReloaded;
 			Loaded += OnLoaded;
