@@ -454,6 +454,14 @@ namespace Sytazo.Windows.TextEditorPlus.Document
             }
             var validInputLength = CalcValidInputLength(segment);
             var validChars = (validInputLength > richTextProperty.CharObjects.Count) ? richTextProperty.CharObjects : richTextProperty.CharObjects.Take(validInputLength).ToList();
+            if (validChars.Count < richTextProperty.CharObjects.Count)
+            {
+                // Truncated under MaxLength: keep one run property per kept character and one
+                // paragraph property per kept paragraph, counted as PropertyManager counts them.
+                richTextProperty.RunProperties = richTextProperty.RunProperties.Take(validChars.Count).ToList();
+                richTextProperty.ParagraphProperties = richTextProperty.ParagraphProperties.Take(string.Concat(validChars.Select(x => x.ToText())).Split(new[] { "\r\n" }, StringSplitOptions.None).Length).ToList();
+                richTextProperty.CharObjects = validChars;
+            }
 
 
             var charChangeEventArgs = new CharChangeEventArgs(segment.StartOffset, this.CharsManager.GetChars(segment.StartOffset, segment.Length), validChars);
