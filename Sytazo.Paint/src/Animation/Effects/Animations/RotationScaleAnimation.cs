@@ -77,9 +77,10 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             if (ScaleAnimation == null || RotationAnimation == null)
                 return;
             // Center is pushed on every property change. The scale child takes it as it is, while
-            // the rotation child needs it converted from owner to board coordinates.
+            // the rotation child needs it converted from board to owner coordinates, as its
+            // storyboard converts it back to board coordinates.
             ScaleAnimation.ScaleCenter = Center;
-            RotationAnimation.RotationCenter = RotationAnimation.TransformPointOwnerToBoard(Center);
+            RotationAnimation.RotationCenter = RotationAnimation.TransformPointBoardToOwner(Center);
         }
 
         protected override AnimationSaveInfo GetSaveInfoData()
@@ -131,7 +132,7 @@ namespace Sytazo.Paint.Animation.Effects.Animations
             {
                 ScaleAnimation.Owner = owner;
                 RotationAnimation.Owner = owner;
-                RotationAnimation.RotationCenter = RotationAnimation.TransformPointOwnerToBoard(Center);
+                RotationAnimation.RotationCenter = RotationAnimation.TransformPointBoardToOwner(Center);
             }
 
             Children.Clear();
