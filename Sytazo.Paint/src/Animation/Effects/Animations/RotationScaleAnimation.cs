@@ -53,8 +53,8 @@ namespace Sytazo.Paint.Animation.Effects.Animations
         protected RotationAnimation RotationAnimation { get; private set; }
 
         /// <summary>
-        /// This constructor leaves ScaleAnimation and RotationAnimation unset and Children empty;
-        /// ApplyEffect checks for that.
+        /// This constructor leaves ScaleAnimation and RotationAnimation unset and Children empty
+        /// until saved data is loaded; ApplyEffect checks for that.
         /// </summary>
         internal RotationScaleAnimation()
         {
@@ -100,6 +100,9 @@ namespace Sytazo.Paint.Animation.Effects.Animations
                 Effect = saveInfo.Effect.Value;
             }
             base.SetSaveInfoData(saveInfo);
+            // The base replaces the children with the loaded ones, so Center goes to them from now on.
+            ScaleAnimation = Children.OfType<ScaleAnimation>().FirstOrDefault();
+            RotationAnimation = Children.OfType<RotationAnimation>().FirstOrDefault();
         }
 
         void Initialize(UIElement owner)
