@@ -309,8 +309,13 @@ namespace Sytazo.Paint.Media
 		/// </summary>
 		private void UpdateSizeWhenOpen()
 		{
-			// Runs inside the Opened handler, where MediaPlayer is set; a zero natural height
-			// gives an infinite ratio.
+			// Runs inside the Opened handler, where MediaPlayer is set; media with a zero natural
+			// width or height, such as a file without a video stream, keeps its size.
+			if (MediaPlayer.NaturalVideoWidth == 0 || MediaPlayer.NaturalVideoHeight == 0)
+			{
+				return;
+			}
+
 			var videoAspectRatio = (double)MediaPlayer.NaturalVideoWidth / MediaPlayer.NaturalVideoHeight;
 			if (!MathHelper.IsNearly(AspectRatio, videoAspectRatio))
 			{
