@@ -66,7 +66,7 @@ namespace Sytazo.Paint.Table
         protected override void OnUndo()
         {
             // The old skin is assigned first. Then each cell's background is compared and put
-            // back.
+            // back, and its custom-background flag is restored.
             _table.Skin = _oldSkin;
             for (var i = 0; i < _tableCells.Count; i++)
             {
@@ -79,6 +79,7 @@ namespace Sytazo.Paint.Table
                     // count.
                     cell.SetDiffBackground(_oldCellBrushes[i]);
                 }
+                cell.CustomBackgroundSetted = _oldCellCustoms[i];
             }
 
             _table.SetTableCellBorder(_oldCellStyle);
