@@ -276,9 +276,10 @@ namespace Sytazo.Paint.Images
             {
                 return;
             }
-            WriteableBitmap tempWriteBmp = new WriteableBitmap(this.Source as BitmapSource);
+            WriteableBitmap tempWriteBmp = new WriteableBitmap(new FormatConvertedBitmap(this.Source as BitmapSource, PixelFormats.Bgra32, null, 0));
             uint[] tempPixelArray = new uint[tempWriteBmp.PixelWidth * tempWriteBmp.PixelHeight];
-            // Assumes 32 bits per pixel; the stride is 4 bytes times the width.
+            // Any format is converted to Bgra32 above, so each pixel is 4 bytes with a straight
+            // alpha; the stride is 4 bytes times the width.
             tempWriteBmp.CopyPixels(tempPixelArray, 4 * tempWriteBmp.PixelWidth, 0);
             for (uint y = 0; y < tempWriteBmp.PixelHeight; y++)
             {
@@ -326,7 +327,7 @@ namespace Sytazo.Paint.Images
                 return;
             }
             double iContrastValue = (100.0 + iContrast) / 100.0;
-            WriteableBitmap tempWriteBmp = new WriteableBitmap(this.Source as BitmapSource);
+            WriteableBitmap tempWriteBmp = new WriteableBitmap(new FormatConvertedBitmap(this.Source as BitmapSource, PixelFormats.Bgra32, null, 0));
             uint[] tempPixelArray = new uint[tempWriteBmp.PixelWidth * tempWriteBmp.PixelHeight];
             tempWriteBmp.CopyPixels(tempPixelArray, 4 * tempWriteBmp.PixelWidth, 0);
             for (uint y = 0; y < tempWriteBmp.PixelHeight; y++)
