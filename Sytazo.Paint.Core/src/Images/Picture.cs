@@ -16,7 +16,8 @@ namespace Sytazo.Paint.Images
 {
     /// <summary>
     /// Images keep their aspect ratio under transform unless told otherwise; the brightness and
-    /// contrast values below are offsets already applied to Source, not settings reapplied on load.
+    /// contrast values below are offsets applied to Source, and applied again when Loaded or
+    /// Unloaded swaps Source for a fresh decode.
     /// </summary>
     [Transform(PermittedTransforms.FixedRatioTransformByDefault)]
     public class Picture : Image, IPicture
@@ -375,12 +376,13 @@ namespace Sytazo.Paint.Images
         #region 缓存加载原始图片和大图片之间的转换
 
         /// <summary>
-        /// Called on Loaded to restore full resolution, which drops any brightness or contrast
-        /// already applied to Source.
+        /// Called on Loaded to restore full resolution, with the stored brightness and contrast
+        /// applied again.
         /// </summary>
         public void LoadCache()
         {
             Source = LoadImageSource();
+            ReapplyLevels();
         }
 
         /// <summary>
@@ -390,6 +392,22 @@ namespace Sytazo.Paint.Images
         public void Cache()
         {
             Source = LoadImageSource(true);
+            ReapplyLevels();
+        }
+
+        /// <summary>
+        /// A freshly loaded Source holds the file's own pixels, so the stored levels are applied
+        /// to it again from 0; a failed load leaves them stored.
+        /// </summary>
+        private void ReapplyLevels()
+        {
+            if (Source == null)
+                return;
+            int bright = (int)BitmapBright, contrast = (int)BitmapContrast;
+            BitmapBright = 0;
+            BitmapContrast = 0;
+            BitmapBrightEvent(bright);
+            BitmapContrastEvent(contrast);
         }
         #endregion
     }
