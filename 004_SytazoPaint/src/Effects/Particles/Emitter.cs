@@ -119,6 +119,7 @@ namespace Sytazo.Paint.Effects.Particles
                 var p = ExpiredParticles.Peek();
                 //恢复生命
                 p.Expired = false;
+                p.CreationTime = Environment.TickCount;
                 ActivateParticle(p);
                 //移动队列
                 ActiveParticles.Enqueue(ExpiredParticles.Dequeue());

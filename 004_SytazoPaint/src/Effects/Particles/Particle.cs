@@ -69,7 +69,7 @@ namespace Sytazo.Paint.Effects.Particles
         /// <summary>
         ///  particles creation tick count.
         /// </summary>
-        public int CreationTime { get; private set; }
+        public int CreationTime { get; internal set; }
 
         /// <summary>
         /// gets or sets this particle life span (in ms).
