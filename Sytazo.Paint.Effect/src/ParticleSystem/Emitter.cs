@@ -132,6 +132,7 @@ namespace Sytazo.Paint.Effect.ParticleSystem
 			{
 				Particle wokenUpParticle = ExpiredParticles.Peek();
 				wokenUpParticle.Expired = false;
+				wokenUpParticle.CreationTime = Environment.TickCount;
 				ActivateParticle(wokenUpParticle);
 				ActiveParticles.Enqueue(ExpiredParticles.Dequeue());
 			}

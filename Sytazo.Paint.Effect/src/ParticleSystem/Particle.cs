@@ -39,7 +39,7 @@ namespace Sytazo.Paint.Effect.ParticleSystem
 			}
 		}
 
-		public int CreationTime { get; private set; }
+		public int CreationTime { get; internal set; }
 		public int LifeSpan { get; set; }
 		public double Age { get; private set; }
 
@@ -47,8 +47,8 @@ namespace Sytazo.Paint.Effect.ParticleSystem
 
 		public void Update()
 		{
-			// Fraction of LifeSpan since construction. For example, 500 ms after creation with a
-			// LifeSpan of 1000 gives 0.5.
+			// Fraction of LifeSpan since construction or the last wake-up. For example, 500 ms after
+			// creation with a LifeSpan of 1000 gives 0.5.
 			Age = (Environment.TickCount - CreationTime)/(double) LifeSpan;
 
 			if (Age >= 1)
