@@ -275,6 +275,7 @@ namespace Sytazo.Paint.Animation.Effects.Particles
                 // re-randomized before it joins the back of the active queue.
                 Particle particle = ExpiredParticles.Peek();
                 particle.Expired = false;
+                particle.CreationTime = Environment.TickCount;
                 ActivateParticle(particle);
                 ActiveParticles.Enqueue(ExpiredParticles.Dequeue());
             }

@@ -5,7 +5,7 @@ namespace Sytazo.Paint.Animation.Effects.Particles
 {
     /// <summary>
     /// A dot with a position, velocity, size, brush and opacity. Its age is measured against
-    /// LifeSpan in milliseconds from the moment it was constructed.
+    /// LifeSpan in milliseconds from the moment it was constructed or last woken up.
     /// </summary>
     public class Particle
     {
@@ -44,7 +44,7 @@ namespace Sytazo.Paint.Animation.Effects.Particles
             }
         }
 
-        public int CreationTime { get; private set; }
+        public int CreationTime { get; internal set; }
 
         public int LifeSpan { get; set; }
 
