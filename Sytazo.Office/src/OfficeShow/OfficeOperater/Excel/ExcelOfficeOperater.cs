@@ -46,6 +46,8 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.Excel
             catch (Exception ex)
             {
                 Log.Error(ex);
+                // A failed save drops the path, so the next Save asks for one again.
+                SavePath = null;
             }
         }
 

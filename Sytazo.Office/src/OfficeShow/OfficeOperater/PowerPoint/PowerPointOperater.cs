@@ -69,6 +69,8 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.PowerPoint
             catch (Exception e)
             {
                 Log.Error(e);
+                // A failed save drops the path, so the next Save asks for one again.
+                SavePath = null;
             }
         }
 

@@ -59,6 +59,8 @@ namespace Sytazo.Office.OfficeShow.OfficeOperater.Word
             catch (Exception ex)
             {
                 Log.Error(ex);
+                // A failed save drops the path, so the next Save asks for one again.
+                SavePath = null;
             }
         }
 
