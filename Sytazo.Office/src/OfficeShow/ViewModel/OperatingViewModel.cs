@@ -1053,8 +1053,11 @@ namespace Sytazo.Office.OfficeShow.ViewModel
             if (this.OfficeOperater.ActiveDocumentType == OfficeDocumentType.PowerPoint)
             {
                 //如果是PPT批注则加入批注集中
+                // Past the last slide the canvas is empty while the page index still names the last
+                // slide, so nothing is taken from it there.
                 if (!this.StrokeCollection.Contains(this.AnnotationInkCanvas.Strokes)
-                    && this.CurrentPageIndex < this.StrokeCollection.Count)
+                    && this.CurrentPageIndex < this.StrokeCollection.Count
+                    && !this._isEndPlayingPage)
                 {
                     this.StrokeCollection[this.CurrentPageIndex] = this.AnnotationInkCanvas.Strokes.Clone();
                     this.AnnotationInkCanvas.Strokes.Clear();
@@ -1349,6 +1352,9 @@ namespace Sytazo.Office.OfficeShow.ViewModel
         /// </summary>
         private void RestoreStrokeCollectionToCurrentPage()
         {
+            // A slide is shown again, so the show has left its end screen and the next move saves
+            // its notes.
+            this._isEndPlayingPage = false;
             try
             {
                 if (this.StrokeCollection == null)
