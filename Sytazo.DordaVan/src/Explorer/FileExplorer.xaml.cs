@@ -207,8 +207,8 @@ namespace Sytazo.DordaVan.Explorer
             if (DesignerProperties.GetIsInDesignMode(this))
                 return;
 
-            // This runs before the control is in a visual tree, so _scrollViewer may be null until
-            // the ViewState changes. Scroll calls made before that would throw.
+            // This runs before the control is in a visual tree; UpdateScrollViewer applies the
+            // list's template first, so the scroll viewer is found here already.
             UpdateScrollViewer();
 
             this.FilesListView.SelectionChanged += FilesListViewSelectionChanged;
@@ -581,9 +581,9 @@ namespace Sytazo.DordaVan.Explorer
         }
 
         /// <summary>
-        /// The item's name and state are updated even when the provider reports failure. A failed
-        /// rename therefore still shows the new name after the message box. FileProvider must be
-        /// set before a rename starts.
+        /// The item takes the new name only when the provider reports success; a failed rename
+        /// keeps the old name after the message box. Either way the item leaves the renaming
+        /// state. FileProvider must be set before a rename starts.
         /// </summary>
         private void FileItemRename(FileItem fileItem, string newName)
         {
@@ -591,8 +591,11 @@ namespace Sytazo.DordaVan.Explorer
             {
                 MessageBox.Show("Rename failed");
             }
+            else
+            {
+                fileItem.Name.Content = newName;
+            }
 
-            fileItem.Name.Content = newName;
             fileItem.State = FileState.Normal;
         }
 
@@ -698,6 +701,8 @@ namespace Sytazo.DordaVan.Explorer
                 return;
             }
 
+            // A new view changes the list's template, so it is applied before the lookup.
+            this.FilesListView.ApplyTemplate();
             _scrollViewer = VisualTreeHelperEx.FindDescendantByType<ScrollViewer>(this.FilesListView);
         }
 
@@ -755,10 +760,10 @@ namespace Sytazo.DordaVan.Explorer
 
                     // Items per row is the viewport width over one item's width including margins.
                     // For example, 700 / 160 gives 4, so index 9 lands on row 2 and the offset is
-                    // 2 * item height. The int cast truncates toward zero.
-                    int cellsOfLine = (int)(this._scrollViewer.ActualWidth / this._itemSize.Width);
-                    // Integer division picks the row. When the viewport is narrower than one item,
-                    // cellsOfLine is 0 and this division throws.
+                    // 2 * item height. The int cast truncates toward zero, and a row holds at least
+                    // one item, as the wrap panel places one even when the viewport is narrower.
+                    int cellsOfLine = Math.Max(1, (int)(this._scrollViewer.ActualWidth / this._itemSize.Width));
+                    // Integer division picks the row.
                     var offset = this.FilesListView.SelectedIndex / cellsOfLine * this._itemSize.Height;
                     this._scrollViewer.ScrollToVerticalOffset(offset);
                 }
