@@ -31,10 +31,11 @@ namespace ThumbnailGenerator
             {
                 StartCapture();
             };
-            // A failed open still raises ThumbnailCaptured so the caller's wait ends, though no
-            // file is written.
+            // A failed open is told as an error line, then still raises ThumbnailCaptured so the
+            // caller's wait ends, though no file is written.
             _mediaPlayer.MediaFailed += (s, e) =>
             {
+                Console.WriteLine("error : " + e.ErrorException.Message);
                 OnThumbnailCaptured();
             };
 
@@ -90,11 +91,11 @@ namespace ThumbnailGenerator
                     encoder.Save(stream);
                 }
             }
-            catch (Exception) { }
+            catch (Exception e) { Console.WriteLine("error : " + e.Message); }
             finally
             {
-                // This runs even when capture throws, so the caller is always notified, before the
-                // player is closed.
+                // This runs even when capture throws (after its error line), so the caller is
+                // always notified, before the player is closed.
                 OnThumbnailCaptured();
 
                 _mediaPlayer.Close();
