@@ -128,8 +128,8 @@ public abstract class MagnitudeAnimation : DirectAnimation
 				}
 			}
 		}
-		// Base runs after Magnitude is set, so the legacy branch reads Duration before the base
-		// class applies the saved data.
+		// Base runs after Magnitude is set. The legacy branch already reads the saved Duration,
+		// which Animation.SetSaveInfo applies before it calls this method.
 		base.SetSaveInfoData(saveInfo);
 	}
 }
