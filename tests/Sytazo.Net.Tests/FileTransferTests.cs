@@ -21,6 +21,12 @@ public class FileTransferTests
 
     private static byte[] RandomBytes(int length) => RandomNumberGenerator.GetBytes(length);
 
+    private static void InterlockedMax(ref long target, long value)
+    {
+        for (long seen = Interlocked.Read(ref target); seen < value; seen = Interlocked.Read(ref target))
+            if (Interlocked.CompareExchange(ref target, value, seen) == seen) return;
+    }
+
     [Fact]
     public async Task ResumedDownloadContinuesFromThePartialFileAndChecksTheHash()
     {
@@ -35,13 +41,15 @@ public class FileTransferTests
             FilePath = target, Size = content.Length, Hash = Convert.ToHexString(MD5.HashData(content)),
             DownloadUri = new Uri(server.BaseAddress, "files/data.bin"),
         };
-        long last = 0;
+        long most = 0;
 
-        var result = await DownloadFileHandler.DownloadFileListAsync([entry], new SyncProgress<DownloadProgress>(p => last = p.CurrentProgress), default, resume: true);
+        // WebClient raises progress on pool threads, so reports can land out of order or after the download returns.
+        var result = await DownloadFileHandler.DownloadFileListAsync([entry], new SyncProgress<DownloadProgress>(p => InterlockedMax(ref most, p.CurrentProgress)), default, resume: true);
+        SpinWait.SpinUntil(() => Interlocked.Read(ref most) >= content.Length, 5000);
 
         Assert.Null(result.Error);
         Assert.Equal(content, await File.ReadAllBytesAsync(target));
-        Assert.Equal(content.Length, last); // only the missing 200 000 bytes came over the wire
+        Assert.Equal(content.Length, Interlocked.Read(ref most)); // only the missing 200 000 bytes came over the wire
         Assert.Single(Directory.GetFiles(Path.GetDirectoryName(target)!));
     }
 
