@@ -6,21 +6,6 @@ using System.Windows.Media;
 namespace Sytazo.Paint.Effects.Animations
 {
     /// <summary>
-    /// 表示动画的特效类型。
-    /// </summary>
-    public enum AnimationEffect
-    {
-        /// <summary>
-        /// 伸展。
-        /// </summary>
-        Stretch,
-        /// <summary>
-        /// 收缩。
-        /// </summary>
-        Shrink
-    }
-
-    /// <summary>
     /// 表示一个具有点效果的动画类。
     /// </summary>
     public class DotAnimation : DirectAnimation
@@ -94,8 +79,8 @@ namespace Sytazo.Paint.Effects.Animations
             }
             Owner.OpacityMask = brush;
 
-            Rect viewStart = (Effect == AnimationEffect.Stretch) ? new Rect(-1.0, -1.0, 3.0, 3.0) : new Rect(0.49, 0.49, 0.02, 0.02);
-            Rect viewEnd = (Effect == AnimationEffect.Stretch) ? new Rect(0.49, 0.49, 0.02, 0.02) : new Rect(-1.0, -1.0, 3.0, 3.0);
+            Rect viewStart = (Effect == AnimationEffect.In) ? new Rect(-1.0, -1.0, 3.0, 3.0) : new Rect(0.49, 0.49, 0.02, 0.02);
+            Rect viewEnd = (Effect == AnimationEffect.In) ? new Rect(0.49, 0.49, 0.02, 0.02) : new Rect(-1.0, -1.0, 3.0, 3.0);
             RectAnimation dotAnimation = new RectAnimation()
             {
                 Duration = Duration,

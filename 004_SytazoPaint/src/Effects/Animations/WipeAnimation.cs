@@ -7,33 +7,6 @@ using Sytazo.IO;
 namespace Sytazo.Paint.Effects.Animations
 {
     /// <summary>
-    /// 擦除方向
-    /// </summary>
-    public enum AnimationOrientation : byte
-    {
-        /// <summary>从上到下</summary>
-        TopToBottom,
-
-        /// <summary>从右到左</summary>
-        RightToLeft,
-
-        /// <summary>从下到上</summary>
-        BottomToTop,
-
-        /// <summary>从左上到右下</summary>
-        LeftTopToRightBottom,
-
-        /// <summary>从右上到左下</summary>
-        RightTopToLeftBottom,
-
-        /// <summary>从右下到左上</summary>
-        RightBottomToLeftTop,
-
-        /// <summary>从左下到右上</summary>
-        LeftBottomToRightTop
-    }
-
-    /// <summary>
     /// 执行操作动画
     /// </summary>
     public enum AnimationEffect

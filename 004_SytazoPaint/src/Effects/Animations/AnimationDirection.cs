@@ -1,7 +1,0 @@
-namespace Sytazo.Paint.Effects.Animations
-{
-    public enum AnimationDirection
-    {
-        Horizontal, Vertical
-    }
-}
