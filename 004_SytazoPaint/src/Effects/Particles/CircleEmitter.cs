@@ -4,16 +4,6 @@ using System.Windows;
 namespace Sytazo.Paint.Effects.Particles
 {
     /// <summary>
-    /// enums for circle emitter type
-    /// </summary>
-    public enum CircleType
-    {
-        Perimeter,
-        CentralInward,
-        RadialSpread
-    }
-
-    /// <summary>
     /// circle particle emitter.
     /// </summary>
     public class CircleEmitter : Emitter
